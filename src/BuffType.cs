@@ -1,0 +1,8 @@
+/// <summary>
+/// HEAL = 0 and DAMAGE = 1.
+/// </summary>
+public enum BuffType
+{
+	HEAL,
+	DAMAGE
+}

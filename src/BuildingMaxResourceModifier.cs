@@ -1,0 +1,40 @@
+using UnityEngine;
+
+public class BuildingMaxResourceModifier : MaxResourcesModifier
+{
+    private BaseBuilding m_building;
+
+    protected override void OnEnable()
+    {
+        base.OnEnable();
+        m_building = GetComponent<BaseBuilding>();
+        
+        m_building.onBuilt += OnBuilt;
+        m_building.onPostLevelChange += OnPostLevelChange;
+    }
+
+    /// <summary>
+    /// The first level adds the full limits and each later level half of them.
+    /// </summary>
+    private void OnPostLevelChange(BaseBuilding building)
+    {        
+        AddResource(m_building.lvl == 1 ? 1.0f : 0.5f);
+    }
+
+    private void OnBuilt(BaseBuilding building)
+    {
+        AddResource(m_building.lvl == 1 ? 1.0f : 0.5f);
+    }
+
+    protected override void OnDisable()
+    {
+        base.OnDisable();
+        
+        m_building.onBuilt -= OnBuilt;
+        // On death, level 1 removes 1x and higher levels 1.5x.
+        if(m_building.dead)
+        {
+            RemoveResource(m_building.lvl == 1 ? 1.0f : 1.5f);
+        }
+    }
+}

@@ -1,0 +1,24 @@
+/// <summary>
+/// Implicit values start at HEAL = 0. Inserting an entry renumbers everything after it.
+/// </summary>
+public enum FX_TYPE
+{
+	HEAL,
+	SOME_FX,
+	CHAR_HEAL,
+	TROLL_HIT,
+	SHIELD_BLOCK,
+	BUILDING_FIRE,
+	ROB_BUILDING,
+	ARROW_STRIKE,
+	ARROW_STRIKE_ARROW_HIT,
+	INFINITE_HEAL,
+	BUILDING_COMPLETED,
+	PLACE_BUILDING,
+	CATAPULT_HIT,
+	MAGIC_ARROW_EXPLOTION,
+	ANCIENT_ARCHER_APPEAR,
+	KILL_NEUTRAL_SPAWN,
+	BALISTA_HIT_FX,
+	LVL_UP
+}

@@ -1,0 +1,9 @@
+/// <summary>
+/// DEFAULT = 0.
+/// </summary>
+public enum GrassType
+{
+    DEFAULT,
+    DOTS,
+    WHEAT_FLOWERS
+}

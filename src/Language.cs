@@ -1,0 +1,42 @@
+public enum Language
+{
+    /// <summary>
+    /// NULL = -1 puts EN at 0, so every later language counts up from there.
+    /// </summary>
+    NULL = -1, // this should not have index 0 since it messes up the drop down boxes in inspector views.
+    EN,
+    IT,
+    ES,
+    FR,
+    DE,
+    RU,
+    /// <summary>
+    /// PT takes RU's value, 6. The two compare equal and cannot be told apart at run time. TR then
+    /// continues at 7.
+    /// </summary>
+    PT = RU,
+    TR,
+    UA,
+    PL,
+    NL,
+    PT_BR,
+    CZ,
+    SE,
+    KG,
+    HR,
+    SL,
+    MS,
+    AF,
+    CH_S, // Chinese - simpl
+    CH_T, // Chinese - Traditional
+    KR,
+    HU,
+    FI,
+    NOR,
+    SK,
+    GR,
+    RO,
+    DK,
+    JP,
+    TH,
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// Has no behaviour beyond BaseBuilding.
+/// </summary>
+public class MiningBuilding : BaseBuilding
+{
+}

@@ -1,0 +1,10 @@
+/// <summary>
+/// NONE = 0 is the default for an unset position.
+/// </summary>
+public enum NearBuildingPositionType {
+    NONE,
+    AGENT,
+    RAM,
+    SIEGE_TOWER,
+    LADDER
+}

@@ -1,0 +1,26 @@
+using UnityEngine;
+
+/// <summary>
+/// Quest with a fixed caption; it has no OnUpdate, so it completes only when outside code calls
+/// Complete.
+/// </summary>
+public class QuestWall : BaseQuest
+{
+    private string m_questText;
+
+    protected override void OnCreate()
+    {
+        m_type = QuestType.QUEST_WALL;
+    }
+
+    private void UpdateStats()
+    {
+        m_questInfo.SetCaptionText(m_questText);
+    }
+
+    protected override void UpdateText()
+    {
+        m_questText = Localization.GetText("quest_wall", Language.NULL);
+        UpdateStats();
+    }
+}

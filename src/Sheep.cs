@@ -1,0 +1,7 @@
+using UnityEngine;
+
+/// <summary>
+/// Behaviour comes entirely from Animal.
+/// </summary>
+public class Sheep : Animal {
+}

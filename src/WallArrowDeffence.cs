@@ -1,0 +1,10 @@
+using UnityEngine;
+
+/// <summary>
+/// Component with no behaviour of its own.
+/// </summary>
+public class WallArrowDeffence : MonoBehaviour
+{
+
+
+}
