@@ -742,8 +742,8 @@ public class Agent : BaseAgent
                 {
                     if (false == HaveCondition(Conditions.MOVE_IN_FORMATION))
                     {
-                        m_onWallPath.UpdateTargetOnWallPosition();
-                        m_onWallPath.UpdatePositionsOccupation();
+                        m_onWallPath.UpdateTargetOnWallPosition(false);
+                        m_onWallPath.UpdatePositionsOccupation(false);
                     }
                 }
             }
@@ -1285,7 +1285,7 @@ public class Agent : BaseAgent
         {
             if (NotificationsGUI.instance != null)
             {
-                NotificationsGUI.instance.AddTargetsToNotification(NotificationType.AGENT_HEALTH_SMALL, new List<GameObject>() { gameObject });
+                NotificationsGUI.instance.AddTargetsToNotification(NotificationType.UNIT_ATTACKED, new List<GameObject>() { gameObject });
             }
         }
 

@@ -174,13 +174,13 @@ public class AgentAnimator : MonoBehaviour
                     m_meleeAttack3 = item.animationClip;
                     break;
                 case ("hit_axe"):
-                    m_animationList[(int)AgentAnimationType.HIT_AXE] = item.animationClip;
+                    m_animationList[(int)AgentAnimationType.MAN_HIT_AXE] = item.animationClip;
                     break;
                 case ("hit_pickaxe"):
-                    m_animationList[(int)AgentAnimationType.HIT_PICKAXE] = item.animationClip;
+                    m_animationList[(int)AgentAnimationType.MAN_HIT_PICKAXE] = item.animationClip;
                     break;
                 case ("hit_hammer"):
-                    m_animationList[(int)AgentAnimationType.HIT_HAMMER] = item.animationClip;
+                    m_animationList[(int)AgentAnimationType.MAN_HIT_HAMMER] = item.animationClip;
                     break;
                 case ("eat"):
                     m_animationList[(int)AgentAnimationType.EAT] = item.animationClip;
@@ -192,13 +192,13 @@ public class AgentAnimator : MonoBehaviour
                     m_animationList[(int)AgentAnimationType.GO_TO_SLEEP] = item.animationClip;
                     break;
                 case ("take_wheat"):
-                    m_animationList[(int)AgentAnimationType.TAKE_WHEAT] = item.animationClip;
+                    m_animationList[(int)AgentAnimationType.MAN_TAKE_WHEAT] = item.animationClip;
                     break;
                 case ("fishing_idle"):
-                    m_animationList[(int)AgentAnimationType.FISHING_IDLE] = item.animationClip;
+                    m_animationList[(int)AgentAnimationType.MAN_HIT_ROD] = item.animationClip;
                     break;
                 case ("healing"):
-                    m_animationList[(int)AgentAnimationType.HEAL] = item.animationClip;
+                    m_animationList[(int)AgentAnimationType.HEALING] = item.animationClip;
                     break;
                 case ("run_shield_1"):
                     m_animationList[(int)AgentAnimationType.RUN_SHIELD_1] = item.animationClip;
@@ -213,7 +213,7 @@ public class AgentAnimator : MonoBehaviour
                     m_runShild_3 = item.animationClip;
                     break;
                 case ("worker_all_walk_cart"):
-                    m_animationList[(int)AgentAnimationType.IDLE_WITH_CART] = item.animationClip;
+                    m_animationList[(int)AgentAnimationType.WORKER_ALL_WALK_CART] = item.animationClip;
                     break;
             }
         }

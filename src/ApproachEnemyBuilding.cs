@@ -41,7 +41,7 @@ public class ApproachEnemyBuilding: MoveCombatAgent
         }
         // Only melee agents take a near-building position; subclasses can turn this off through
         // addUseNearBuildingPos.
-        m_useNearBuildingPos = ht.combatType == AgentCombatType.MELEE && addUseNearBuildingPos;
+        m_useNearBuildingPos = ht.combatType == CombatType.MELEE && addUseNearBuildingPos;
         m_enemyBuilding = (BaseBuilding)ht.enemy;
 
         if (ht.useOnWallPath)

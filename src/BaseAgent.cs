@@ -680,7 +680,7 @@ public class BaseAgent : AliveObject, ISelectable {
 
     public GraphNode mainGraphNode {
         get {
-            if (m_mainGraphType == GameGraphType.UNITS) {
+            if (m_mainGraphType == GameGraphType.UNITS_GRAPH) {
                 return m_navAI.unitsGraphNode;
             } else {
                 return m_navAI.terrainGraphNode;
@@ -689,7 +689,7 @@ public class BaseAgent : AliveObject, ISelectable {
     }
 
     public GraphNode GetGraphNode(GameGraphType graphType) {
-        if (graphType == GameGraphType.UNITS) {
+        if (graphType == GameGraphType.UNITS_GRAPH) {
             return m_navAI.unitsGraphNode;
         } else {
             return m_navAI.terrainGraphNode;

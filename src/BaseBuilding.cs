@@ -532,9 +532,9 @@ public class BaseBuilding : AliveObject, ISelectable
 
         graphObstacle.SetActive(true);
         m_buildingProcessLadders.SetActive(true);
-        // Only ORANGE buildings mark their nodes under the building at placement, and Built clears
+        // Only player buildings mark their nodes under the building at placement, and Built clears
         // that mark again.
-        if (m_faction == Factions.ORANGE)
+        if (m_faction == Factions.PLAYER)
             m_graphUpdater.MarkNodesUnderBuilding();
 
         if (!Game.IN_SAVE_LOAD_GAME)
@@ -563,9 +563,9 @@ public class BaseBuilding : AliveObject, ISelectable
 
         CachedRagedCombatManager.instance.ClearCalculations();
         
-        // Only unbuilt ORANGE buildings wait in the worker build queue. With instant build they go
+        // Only unbuilt player buildings wait in the worker build queue. With instant build they go
         // through NEED_INSTABUILD instead.
-        if (!isBuild && m_faction == Factions.ORANGE && !Game.instance.isInstaBuild)
+        if (!isBuild && m_faction == Factions.PLAYER && !Game.instance.isInstaBuild)
         {
             AddToBuildingQueue();
         }
@@ -905,7 +905,7 @@ public class BaseBuilding : AliveObject, ISelectable
         if (dead) return;
         base.TakeDamage(damageData);
 
-        if (!dead && m_faction == Factions.ORANGE)
+        if (!dead && m_faction == Factions.PLAYER)
         {
             AddToRepairQueue();
         }
@@ -1795,7 +1795,7 @@ public class BaseBuilding : AliveObject, ISelectable
         m_currentLvl.gameObject.SetActive(true);
         m_buildingLevel.buildingProcess.Init(buildingTime);
         m_buildingLevel.buildingProcess.EnableMeshColliders(true);
-        if (m_faction == Factions.ORANGE)
+        if (m_faction == Factions.PLAYER)
         {
             AddToBuildingQueue();
         }

@@ -103,7 +103,7 @@ public class BaseWallSegment : BaseBuilding
         m_edgePointB = B;
 
         m_wallCreator = wallCreator;
-        m_cell = wallCreator;
+        m_cell = (MapCell)wallCreator;
         SetCharWallPosHeightPosition();
 
         var dist = Vector3.Distance(m_start, m_end);

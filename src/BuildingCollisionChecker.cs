@@ -28,7 +28,7 @@ public class BuildingCollisionChecker : MonoBehaviour
 		{
 			foreach(BaseBuilding b in m_buildings)
 			{
-				if( b.faction == Factions.ALLAY && b != m_buidling && !b.isWall )
+				if( b.faction == Factions.PLAYER && b != m_buidling && !b.isWall )
 					return false ;
 			}
 			

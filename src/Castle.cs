@@ -174,7 +174,7 @@ public class Castle : BaseBuilding
                 // Resets to zero rather than subtracting, so leftover time from the frame is
                 // dropped.
                 m_currentTimeToNextWorker = 0;
-                Worker w = WorkerManager.instance.CreateWorker(transform.position);
+                WorkerAgent w = WorkerManager.instance.CreateWorker(transform.position);
                 w.AddCondition(Conditions.WORKER_IDLE);
             }
 

@@ -17,7 +17,8 @@ public class Consts
         COMBAT = 1,
         DEFENCE_STRUCTURES = 2,
         COMBAT_UNDER_AGENT = 3,
-        NEAR_TREE = 4
+        NEAR_TREE = 4,
+        BUILDING_MESH = 5
     }
     public const string TAG_ENEMY = "enemy";
     public const string TAG_ENEMY_ARROW_STICK = "enemy_arrow_stick";

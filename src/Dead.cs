@@ -41,7 +41,7 @@ public class Dead : BaseTask
             a.EnableCollider(false);
             // Only kingdom soldiers, not workers, are sent on instead of being destroyed here;
             // m_destroyed stops the countdown for them.
-            m_canGoToValhala = a.faction == Factions.KINGDOM && !a.isWorker && !appearingEnemy;
+            m_canGoToValhala = a.faction == Factions.PLAYER && !a.isWorker && !appearingEnemy;
         }
 
         if (m_canGoToValhala)

@@ -739,7 +739,7 @@ public class EnemyManager : MonoBehaviour
         // The faction read here is not used further.
         if (SunAndMoon.instance.isDay && count > 0)
         {
-            EnemyFaction fact = debugAgent.GetComponent<Agent>().faction;
+            Factions fact = debugAgent.GetComponent<Agent>().faction;
         }
     }
 

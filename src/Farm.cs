@@ -201,7 +201,7 @@ public class Farm : BaseBuilding
 
         foreach (WildAnimal animal in m_animals)
         {
-            animal.SetFarm(this);
+            ((Animal)animal).SetFarm(this);
         }
     }
 
@@ -209,7 +209,7 @@ public class Farm : BaseBuilding
     {
         // Frees the animals before the building goes.
         foreach (WildAnimal animal in m_animals)
-            animal.SetFarm(null);
+            ((Animal)animal).SetFarm(null);
 
         base.Die();
     }

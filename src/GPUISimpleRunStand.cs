@@ -18,7 +18,7 @@ public class GPUISimpleRunStand : MonoBehaviour
 
         CreateModel();
 
-        m_animator.PlayRunAnim();
+        m_animator.PlayRunAnim(1f);
     }
 
     // Update is called once per frame
@@ -50,7 +50,7 @@ public class GPUISimpleRunStand : MonoBehaviour
         GPUInstancerAPI.AddPrefabInstance(m_gpuiCrowdManager, crowdInstance);
 
         m_animator = GetComponent<AgentAnimator>();
-        m_animator.Init(m_gpuiCrowdManager, prototype, crowdInstance);
+        m_animator.Init(m_gpuiCrowdManager, prototype, crowdInstance, null);
 
 
     }

@@ -284,7 +284,7 @@ public class Game : MonoBehaviour {
             m_agentsCount = m_agents.Count;
         }
 
-        if (agent.faction == Factions.HUMAN)
+        if (agent.faction == Factions.PLAYER)
         {
             StatsGUI.instance.UpdateArmyStats();
         }
@@ -449,7 +449,7 @@ public class Game : MonoBehaviour {
                         bool agentAttacksUserPick = agent.HaveCondition(Conditions.ATTACK_ENEMY_FROM_USER_PICK);
                         // Human ground melee units ignore non-ground targets unless the player
                         // picked this enemy directly.
-                        if (!(agent.faction == Factions.HUMAN && agent.surfaceType == SurfaceType.GROUND && agent.combatType == CombatType.MELEE && e2.surfaceType != SurfaceType.GROUND && !agentAttacksUserPick))
+                        if (!(agent.faction == Factions.PLAYER && agent.surfaceType == SurfaceType.TERRAIN && agent.combatType == CombatType.MELEE && e2.surfaceType != SurfaceType.TERRAIN && !agentAttacksUserPick))
                         {
                             float distance = Vector3.Distance(position, e2.position);
                             if(distance > radius)
@@ -461,7 +461,7 @@ public class Game : MonoBehaviour {
                             if (e2.faction == Factions.NEUTRALS)
                             {
                                 Neutral neutral = e2 as Neutral;
-                                if (neutral.cell != agent.cell || agent.surfaceType != SurfaceType.GROUND)
+                                if (neutral.cell != agent.cell || agent.surfaceType != SurfaceType.TERRAIN)
                                 {
                                     if(neutral.cell != includeNeutralsFromCell) {
                                         continue;
@@ -474,7 +474,7 @@ public class Game : MonoBehaviour {
                                 // Non-human melee units skip a tower whose defenders already have
                                 // 9 or more combined enemy assignments, spreading attackers across
                                 // towers.
-                                if (agent.faction != Factions.HUMAN && e2.building != null && e2.building.isTower)
+                                if (agent.faction != Factions.PLAYER && e2.building != null && e2.building.isTower)
                                 {
                                     List<Agent> agentsInBuilding = GetAgentsInBuilding(e2.building, faction);
                                     int tempCount = 0;
@@ -629,7 +629,7 @@ public class Game : MonoBehaviour {
         List<Agent> agentsInRect = new List<Agent>();
         foreach (Agent agent in m_agents)
         {
-            if (!agent.dead && !agent.isWorker && agent.faction == Factions.HUMAN)
+            if (!agent.dead && !agent.isWorker && agent.faction == Factions.PLAYER)
             {
                 Vector2 point = MyCamera.instance.camera.WorldToScreenPoint(agent.position);
                 if (screenRect.Contains(point))
@@ -1218,7 +1218,7 @@ public class Game : MonoBehaviour {
         int count = 0;
         foreach (Agent agent in m_agents)
         {
-            if (agent.faction == Factions.HUMAN && agent.agentType != AgentType.WORKER)
+            if (agent.faction == Factions.PLAYER && agent.agentType != AgentType.WORKER)
             {
                 ++count;
             }

@@ -35,7 +35,7 @@ public class GraphNodesFromTextureDeffenceStructuresTagModifier : GraphNodesFrom
                 float terrainHeight = color.r * 100f; // color value to meters
                 if (((Vector3)node.position).y - terrainHeight > MIN_DEF_STRUCT_TAG_HEIGHT)
                 {
-                    node.Tag = (uint)Consts.NavTagsTags.DEFFENCE_STRUCTURE;
+                    node.Tag = (uint)Consts.NavTags.DEFENCE_STRUCTURES;
                 }
             }
         }

@@ -258,19 +258,19 @@ public class GraphUpdater : GraphModifier
             allNodesUnderBuilding[node]++;
         }
 
-        node.Tag = (uint)Consts.NavTagsTags.BUILDING_MESH;
+        node.Tag = (uint)Consts.NavTags.BUILDING_MESH;
     }
 
     private void LoadNodeTag(GraphNode node)
     {
         if (allNodesUnderBuilding.ContainsKey(node))
         {
-            node.Tag = (uint)Consts.NavTagsTags.BUILDING_MESH;
+            node.Tag = (uint)Consts.NavTags.BUILDING_MESH;
         }
     }
 
     /// <summary>
-    /// Returns true only when the count reaches zero and the tag goes back to DEFAULT.
+    /// Returns true only when the count reaches zero and the tag goes back to BASIC_GROUND.
     /// </summary>
     private bool RemoveNodeUnderBuilding(GraphNode node)
     {
@@ -279,7 +279,7 @@ public class GraphUpdater : GraphModifier
             allNodesUnderBuilding[node]--;
             if (allNodesUnderBuilding[node] == 0)
             {
-                node.Tag = (uint)Consts.NavTagsTags.DEFAULT;
+                node.Tag = (uint)Consts.NavTags.BASIC_GROUND;
                 allNodesUnderBuilding.Remove(node);
                 return true;
             }

@@ -1235,7 +1235,7 @@ public class HandyFunctions
     {
         if (!agent.attackEnemiesOnDefStructures)
         {
-            if (target.surfaceType != SurfaceType.GROUND)
+            if (target.surfaceType != SurfaceType.TERRAIN)
                 return false;
         }
             

@@ -26,7 +26,7 @@ public class JsonSave
 		foreach (var a in Game.instance.agents)
 		{
 			// Workers are excluded here, so each worker is saved only once.
-			if (!a.isWorker && a.faction == Faction.G.PLAYER)
+			if (!a.isWorker && a.faction == Factions.PLAYER)
 			{
 				AgentSave agentSave = new AgentSave();
 				a.ApplySaveData(agentSave);

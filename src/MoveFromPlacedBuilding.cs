@@ -21,7 +21,7 @@ public class MoveFromPlacedBuilding : Move
         base.Enter(baseAgent);
         m_agent = baseAgent as Agent;
 
-        m_agent.EnableNavAIMovement();
+        m_agent.EnableNavAIMovement(true);
         // The agent may stand outside the graph here, so it is not clamped into it; Exit turns the
         // clamp back on.
         m_agent.navAI.constrainInsideGraph = false;

@@ -51,7 +51,7 @@ public class MoveToBuilding : WorkerMove
             {
                 m_worker.ResetWork();
                 if (NotificationsGUI.instance != null)
-                    NotificationsGUI.instance.AddTargetsToNotification(NotificationType.WORKER_CANT_FIND_JOB, new List<GameObject>() { m_worker.gameObject });
+                    NotificationsGUI.instance.AddTargetsToNotification(NotificationType.WORKER_CANT_REACH_WORK_PLACE, new List<GameObject>() { m_worker.gameObject });
             }
             return TaskStatus.FAILED;
         }

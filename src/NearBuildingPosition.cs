@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using GraphMod;
 
-public enum NearBuildingPositionType { AGENT, SIEGE_TOWER, RAM, LADDER}
 /// <summary>
 /// A slot beside a building that holds one main agent or piece of siege equipment. Overlapping
 /// slots are linked, so taking or leaving one is passed on to its neighbours.

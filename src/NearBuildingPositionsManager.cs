@@ -133,7 +133,7 @@ public class NearBuildingPositionsManager : CachedMonoBehaviour
 	{
 		foreach (NearBuildingPosition position in m_positions)
 		{
-			position.SetActive(active: true);
+			position.SetActive(flag: true);
 			position.ClearNeighbours();
 		}
 	}
@@ -399,7 +399,7 @@ public class NearBuildingPositionsManager : CachedMonoBehaviour
 						NearBuildingPosition nearBuildingPosition = item2.positions[i];
 						if (item3.IsNearBuildingPositionCollideWithMe(nearBuildingPosition))
 						{
-							nearBuildingPosition.SetActive(active: false);
+							nearBuildingPosition.SetActive(flag: false);
 						}
 					}
 				}

@@ -129,7 +129,7 @@ public class Neutral : Agent
         m_reachEnemies.Clear();
         Game.instance.GetEnemiesInCell(this, m_cell, m_reachEnemies);
         // Non-ground enemies are dropped, so flying units never draw aggro.
-        m_reachEnemies.RemoveAll((x) => x.agent.surfaceType != MapCell.SurfaceType.GROUND);
+        m_reachEnemies.RemoveAll((x) => x.agent.surfaceType != SurfaceType.TERRAIN);
         // Nearest first, so m_enemies[0] is the closest target used for the radius check.
         m_reachEnemies.Sort((a, b) => a.distance.CompareTo(b.distance));
         foreach(ReachableAgentStruct enemy in m_reachEnemies)

@@ -38,11 +38,11 @@ public class NewGameSettingsGUI : MonoBehaviour
     {
         // Stored ints are cast straight to the enums and fed to the dropdowns, so dropdown option
         // order must match enum order.
-        NewGameSettings.s_currentGameSettings.duration = (GameDurationSetting)PlayerPrefs.GetInt(GAME_DURATION_SETTING, (int)GameDurationSetting.NORM_GAME);
-        NewGameSettings.s_currentGameSettings.mapType = (MapType)PlayerPrefs.GetInt(MAP_TYPE_SETTING, (int)MapType.PLAINS);
-        NewGameSettings.s_currentGameSettings.combatDifficulty = (CombatDifficulty)PlayerPrefs.GetInt(COMBAT_DIFFICULTY_SETTING, (int)CombatDifficulty.GREAT);
+        NewGameSettings.s_currentGameSettings.duration = (GameDurationSetting)PlayerPrefs.GetInt(GAME_DURATION_SETTING, (int)GameDurationSetting.GD_10_DAYS);
+        NewGameSettings.s_currentGameSettings.mapType = (MapType)PlayerPrefs.GetInt(MAP_TYPE_SETTING, (int)MapType.FLATLAND);
+        NewGameSettings.s_currentGameSettings.combatDifficulty = (CombatDifficulty)PlayerPrefs.GetInt(COMBAT_DIFFICULTY_SETTING, (int)CombatDifficulty.RECRUIT);
         NewGameSettings.s_currentGameSettings.resourcesAmount = (ResourcesAmmount)PlayerPrefs.GetInt(RESOURCES_AMOUNT_SETTING, (int)ResourcesAmmount.STANDARD);
-        NewGameSettings.s_currentGameSettings.neutralsSettings = (NeutralsAmmount)PlayerPrefs.GetInt(NEUTRALS_SETTING, (int)NeutralsAmmount.STANDART);
+        NewGameSettings.s_currentGameSettings.neutralsSettings = (NeutralsAmmount)PlayerPrefs.GetInt(NEUTRALS_SETTING, (int)NeutralsAmmount.STANDARD);
         // Iron Will is stored as 1 for on and 0 for off; any other stored value reads as off.
         NewGameSettings.s_currentGameSettings.ironWill = PlayerPrefs.GetInt(IRON_WILL_SETTING, 0) == 1;
 

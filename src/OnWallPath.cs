@@ -106,7 +106,7 @@ public class OnWallPath
         }
 
         bool moveSideToSide = false;
-        if (m_agent.faction == Faction.CROWNSGUARD)
+        if (m_agent.faction == Factions.PLAYER)
         {
             if (m_agent.haveOnWallPosition)
             {
@@ -275,13 +275,13 @@ public class OnWallPath
             return;
         }
 
-        // Broken path: wait for graph updates, then non-Crownsguard agents drop the path, while
-        // Crownsguard ones replan or truncate toward their final target.
+        // Broken path: wait for graph updates, then non-player agents drop the path, while
+        // player ones replan or truncate toward their final target.
         if (CheckIfPathIsBroken())
         {
             if (!GraphUpdater.allUpdatesCompleted) return;
 
-            if (m_agent.faction != Faction.CROWNSGUARD)
+            if (m_agent.faction != Factions.PLAYER)
             {
                 Reset();
                 return;

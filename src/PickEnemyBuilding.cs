@@ -130,7 +130,7 @@ public class PickEnemyBuilding : BaseTask
                 // Positions are read by index from the dictionary in step with
                 // m_reachableBuildings, so both collections must receive entries in the same
                 // order.
-                positions[index] = m_reachablePositions.ElementAt(index).Key.GetGraphNode(m_agent.mainGraphType).position;
+                positions[index] = (Vector3)m_reachablePositions.ElementAt(index).Key.GetGraphNode(m_agent.mainGraphType).position;
 
                 // m_searchTargets keeps the same order as positions; the path callback matches
                 // targetsFound and vectorPaths to buildings by that index.

@@ -138,7 +138,7 @@ public class ResourceManager : MonoBehaviour
             {
                 if(m_markets.Count > 0)
                 {
-                    m_markets[0].GetComponent<WorkingPlace>().FreeWorkerInPlace();
+                    m_markets[0].GetComponent<WorkingPlace>().FreeWorkerInPlace(0);
                 }
                 else if(m_inTrade > 0)
                 {

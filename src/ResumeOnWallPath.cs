@@ -18,7 +18,7 @@ public class ResumeOnWallPath : BaseTask
         m_agent = (Agent)baseAgent;
         
         // Assumes a final wall position is set on entry; only Update checks it for null.
-        m_agent.SetTargetPos(m_agent.finalTargetWallPosition.unitsGraphNode.position, true);
+        m_agent.SetTargetPos((Vector3)m_agent.finalTargetWallPosition.unitsGraphNode.position, true);
     }
 
     public override TaskStatus Update(BaseAgent baseAgent)

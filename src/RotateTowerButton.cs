@@ -132,7 +132,7 @@ public class RotateTowerButton : BuildingInfoGridButton
             }
 
             //restore old sizes
-            List<BaseWallSegment> baseWallSegments = WallsAnalyzer.instance.GetWalls(tower.mapPoint.GetComponent<MapPoint>());
+            List<BaseWallSegment> baseWallSegments = WallsAnalyzer.instance.GetWalls(tower.mapPoint.GetComponent<MapPoint>(), false);
 
             // Walls are returned to full length before being cut again for the new tower
             // footprint.
@@ -142,7 +142,7 @@ public class RotateTowerButton : BuildingInfoGridButton
             Map.instance.cells.ForEach(x => x.ApplyCuts(tower));
 
             OnWallPositionsManager.instance.DestroyOverlapingWithQuadOnWallPositions(tower.transform, tower.m_combatSizeX, tower.m_combatSizeZ);
-            OnWallPositionsManager.instance.DestroyOverlapingOnWallPositions();
+            OnWallPositionsManager.instance.DestroyOverlapingOnWallPositions(true, true);
         }
         else
         {

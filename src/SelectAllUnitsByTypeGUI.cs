@@ -60,7 +60,7 @@ public class SelectAllUnitsByTypeGUI : MonoBehaviour
         {
             // The TROLL button also gathers every player unit that is not a worker, whatever its
             // type.
-            if ((agent.agentType == m_agentType) || (agent.faction == Faction.PLAYER && m_agentType == AgentType.TROLL && agent.agentType != AgentType.WORKER)) 
+            if ((agent.agentType == m_agentType) || (agent.faction == Factions.PLAYER && m_agentType == AgentType.TROLL && agent.agentType != AgentType.WORKER)) 
             {
                 m_agents.Add(agent);
             }

@@ -601,7 +601,7 @@ public class SelectionManager : MonoBehaviour
 		foreach (KeyValuePair<Formation, List<Agent>> newFormation in m_newFormations)
 		{
 			Formation key2 = newFormation.Key;
-			key2.InitAgents(newFormation.Value, ignoreSpawnCondition: true);
+			key2.InitAgents(newFormation.Value);
 			key2.AddNeedReachFormationCondition();
 			key2.aimDirection = m_formationAim;
 		}
@@ -633,7 +633,7 @@ public class SelectionManager : MonoBehaviour
 			{
 				if ((bool)NotificationsGUI.instance)
 				{
-					NotificationsGUI.instance.AddTargetsToNotification(NotificationType.CANT_FIND_PATH_RISE_INPUT, new List<GameObject> { m_agents[0].gameObject });
+					NotificationsGUI.instance.AddTargetsToNotification(NotificationType.SQUAD_CANT_REACH_DESTINATION, new List<GameObject> { m_agents[0].gameObject });
 				}
 				return dictionary;
 			}
@@ -641,7 +641,7 @@ public class SelectionManager : MonoBehaviour
 			{
 				if ((bool)NotificationsGUI.instance)
 				{
-					NotificationsGUI.instance.AddTargetsToNotification(NotificationType.NO_SPACE_TO_RISE_INPUT, new List<GameObject> { m_agents[0].gameObject });
+					NotificationsGUI.instance.AddTargetsToNotification(NotificationType.NOT_ENOUGHT_SPACE_FOR_SQUAD_ON_WALL, new List<GameObject> { m_agents[0].gameObject });
 				}
 				return dictionary;
 			}
@@ -881,7 +881,7 @@ public class SelectionManager : MonoBehaviour
 		{
 			return formation;
 		}
-		return FormationManager.instance.CreateFormation(agentsThatNeedFormation.Count, target, createWeaponBox: true);
+		return FormationManager.instance.CreateFormation(agentsThatNeedFormation.Count, target);
 	}
 
 	private void SelectUnitsInScreen()

@@ -82,7 +82,7 @@ public class SiegeBuildPlace : MonoBehaviour
 		{
 			m_progress = 1f;
 		}
-		m_buildingProcess.SetBuildingPercent(m_progress, append: false);
+		m_buildingProcess.SetBuildingPercent(m_progress, instaBuild: false);
 	}
 
 	public void SetWorker(WorkerAgent worker)
@@ -126,6 +126,6 @@ public class SiegeBuildPlace : MonoBehaviour
 	public void LoadSiege(float progress)
 	{
 		m_progress = progress;
-		m_buildingProcess.SetBuildingPercent(m_progress, append: false);
+		m_buildingProcess.SetBuildingPercent(m_progress, instaBuild: false);
 	}
 }

@@ -47,7 +47,7 @@ public class SpecialResMarketMenu : MonoBehaviour
 
 		foreach(ProductMenuElement elem in m_products)
 		{
-			if(elem.type != SpecialResourcesType.NULL)
+			if(elem.type != SpecialResourcesType.NONE)
 			{
 				ResourceManager.SpecialResourceData realData = ResourceManager.instance.GetSpecResData(elem.type);
 				// The market's chosen resource stays listed even when none of it is free.
@@ -67,8 +67,8 @@ public class SpecialResMarketMenu : MonoBehaviour
 
 		ShowEmpty();
 
-		// If nothing is chosen, NULL is selected, and SelectEmpty then marks the empty entry.
-		SetSelectedRes(m_market.specialResourceChosen ? m_market.currentResourceType : SpecialResourcesType.NULL);
+		// If nothing is chosen, NONE is selected, and SelectEmpty then marks the empty entry.
+		SetSelectedRes(m_market.specialResourceChosen ? m_market.currentResourceType : SpecialResourcesType.NONE);
 
 		if(m_market.specialResourceChosen == false)
 		{
@@ -112,7 +112,7 @@ public class SpecialResMarketMenu : MonoBehaviour
 	{
 		foreach(ProductMenuElement p in m_products)
 		{
-			if(p.type == SpecialResourcesType.NULL)
+			if(p.type == SpecialResourcesType.NONE)
 			{
 				p.gameObject.SetActive(true);
 			}
@@ -123,7 +123,7 @@ public class SpecialResMarketMenu : MonoBehaviour
 	{
 		foreach(ProductMenuElement p in m_products)
 		{
-			if(p.type == SpecialResourcesType.NULL)
+			if(p.type == SpecialResourcesType.NONE)
 			{
 				m_currentSelected = p;
 				p.ShowSelection();

@@ -26,7 +26,7 @@ public class StandCombatAgent : Stand
 
         m_onWall = false;
 
-        if (baseAgent.HaveCondition(Conditions.HAVE_FORMATION) && baseAgent.surfaceType == SurfaceType.ON_GROUND)
+        if (baseAgent.HaveCondition(Conditions.HAVE_FORMATION) && baseAgent.surfaceType == SurfaceType.TERRAIN)
         {
             m_lookAim = m_agent.formation.forward;
             m_useLookAim = true;

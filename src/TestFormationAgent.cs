@@ -29,7 +29,7 @@ public class TestFormationAgent : MonoBehaviour
         // CreateModel assigns m_animator, so it must run before PlayRunAnim.
         CreateModel();
 
-        m_animator.PlayRunAnim();
+        m_animator.PlayRunAnim(1f);
 
         // Looks the formation up by the object name "Formation".
         m_formation = GameObject.Find("Formation").GetComponent<TestFormation>();
@@ -98,7 +98,7 @@ public class TestFormationAgent : MonoBehaviour
         GPUInstancerAPI.AddPrefabInstance(m_gpuiCrowdManager, m_crowdInstance);
 
         m_animator = GetComponent<AgentAnimator>();
-        m_animator.Init(m_gpuiCrowdManager, m_prototype, m_crowdInstance);
+        m_animator.Init(m_gpuiCrowdManager, m_prototype, m_crowdInstance, null);
 
 
     }

@@ -134,7 +134,7 @@ public class Tower : BaseBuilding
             }
 
             // restore wall segment start end positions if tower edjust to walls
-            List<BaseWallSegment> wallSegments = WallsAnalyzer.instance.GetWalls(m_mapPoint.GetComponent<MapPoint>());
+            List<BaseWallSegment> wallSegments = WallsAnalyzer.instance.GetWalls(m_mapPoint.GetComponent<MapPoint>(), false);
             foreach (BaseWallSegment wallSegment in wallSegments)
             {
                 wallSegment.RestoreOriginalStartEndCornerVals();
@@ -149,7 +149,7 @@ public class Tower : BaseBuilding
 
             // destory on wall position
             OnWallPositionsManager.instance.RemoveBuilding(this);
-            OnWallPositionsManager.instance.DestroyOverlapingOnWallPositions();
+            OnWallPositionsManager.instance.DestroyOverlapingOnWallPositions(true, true);
         }
     }
 
@@ -385,7 +385,7 @@ public class Tower : BaseBuilding
             else if (m_isTower)
             {
                 RemoveConnectionsToOtherBuildings();
-                List<BaseWallSegment> targetWalls = m_cell.GetWallsWithEdgePointAsOriginalCornerPoint(m_mapPoint);
+                List<BaseWallSegment> targetWalls = m_cell.GetWallsWithEdgePointAsOriginalCornerPoint(m_mapPoint, null, false);
 
                 List<CharacterWallPosition> wallsPositions = new List<CharacterWallPosition>();
                 targetWalls.ForEach(x => {
@@ -586,7 +586,7 @@ public class Tower : BaseBuilding
 
     public void SetChildsAllAgentInTower()
     {
-        m_childAgents = Game.instance.GetAgentsInBuilding(this);
+        m_childAgents = Game.instance.GetAgentsInBuilding(this, Factions.ANY);
         foreach (var agent in m_childAgents)
         {
             agent.transform.parent = this.transform;
@@ -842,7 +842,7 @@ public class Tower : BaseBuilding
 
     public bool HaveAgentOnTowerTop()
     {
-        Game.instance.GetAgentsInBuilding(this);
+        Game.instance.GetAgentsInBuilding(this, Factions.ANY);
         foreach(CharacterWallPosition position in m_onWallPositionsList)
         {
             if (position.isOnTopOfTower)

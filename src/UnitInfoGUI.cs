@@ -143,7 +143,7 @@ public class UnitInfoGUI : InfoGUI
     {
         if (m_baseAgent != null)
         {
-            (m_baseAgent as SiegeBase).KillHelperAgents(kill_one: false);
+            (m_baseAgent as SiegeBase).KillHelperAgents(onlyOne: false);
         }
     }
 
@@ -151,7 +151,7 @@ public class UnitInfoGUI : InfoGUI
     {
         if (m_baseAgent != null)
         {
-            (m_baseAgent as SiegeBase).KillHelperAgents(kill_one: true);
+            (m_baseAgent as SiegeBase).KillHelperAgents(onlyOne: true);
         }
     }
     

@@ -9,7 +9,7 @@ public class VoronoiEventsQueue
     {
         foreach(VoronoiEvent e in m_queue)
         {
-            if(e.type == VoronoiEvent.SITE)
+            if(e.type == VoronoiEventType.POINT)
             {
                 Gizmos.color = Color.red;
             }

@@ -39,7 +39,7 @@ public class WithGraphNode : CachedMonoBehaviour
     /// </summary>
     public GraphNode GetGraphNode(GameGraphType graphType)
     {
-        if (graphType == GameGraphType.UNIT)
+        if (graphType == GameGraphType.UNITS_GRAPH)
             return m_withGraphNodeNoMono.unitsGraphNode;
         return m_withGraphNodeNoMono.terrainGraphNode;
     }

@@ -309,7 +309,7 @@ public class WorkerAgent : Agent
             if (newBuilding.type != BuildingType.CASTLE && HavePathToBuilding(newBuilding) == false)
             {
                 if (NotificationsGUI.instance != null)
-                    NotificationsGUI.instance.AddTargetsToNotification(NotificationType.CANT_REACH_THIS_BUILDING, new List<GameObject>() { gameObject });
+                    NotificationsGUI.instance.AddTargetsToNotification(NotificationType.WORKER_CANT_REACH_WORK_PLACE, new List<GameObject>() { gameObject });
                 return false;
             }
 
@@ -1127,7 +1127,7 @@ public class WorkerAgent : Agent
     {
         base.TakeDamage(damageData);
         if (NotificationsGUI.instance != null)
-            NotificationsGUI.instance.AddTargetsToNotification(NotificationType.WORKER_GET_DAMAGE, new List<GameObject>() { gameObject });
+            NotificationsGUI.instance.AddTargetsToNotification(NotificationType.WORKER_ATTACKED, new List<GameObject>() { gameObject });
     }
 
     public void SetCartType(WorkerCartType type)

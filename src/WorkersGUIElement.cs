@@ -38,12 +38,12 @@ public class WorkersGUIElement : MonoBehaviour
         {
             if (i >= m_workingPlace.workerPlace)
             {
-                m_places[i].Show(visible: false, index: i, null, building: m_building);
+                m_places[i].Show(val: false, index: i, null, building: m_building);
             }
             else
             {
                 WorkerAgent worker = m_workingPlace.GetWorker(i);
-                m_places[i].Show(visible: true, index: i, worker, building: m_building);
+                m_places[i].Show(val: true, index: i, worker, building: m_building);
                 m_places[i].ShowWorker(m_workingPlace.HaveWorker(i));
             }
         }

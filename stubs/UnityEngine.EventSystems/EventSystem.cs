@@ -1,0 +1,47 @@
+// Stand-in for UnityEngine.EventSystems (Unity UI): UIBehaviour, EventSystem, BaseEventData. The host decides
+// whether its pointer is over a UI control (Engine.pointerOverUI). Not Unity's code; written from the game's calls.
+using System.Collections.Generic;
+
+namespace UnityEngine.EventSystems
+{
+    public abstract class UIBehaviour : MonoBehaviour
+    {
+    }
+
+    public class BaseEventData
+    {
+    }
+
+    public class EventSystem : UIBehaviour
+    {
+        static readonly List<EventSystem> s_systems = new List<EventSystem>();
+
+        public static EventSystem current
+        {
+            get { return s_systems.Count > 0 ? s_systems[0] : null; }
+        }
+
+        public bool IsPointerOverGameObject()
+        {
+            return StandIn.Engine.pointerOverUI;
+        }
+
+        void OnEnable()
+        {
+            s_systems.Add(this);
+        }
+
+        void OnDisable()
+        {
+            s_systems.Remove(this);
+        }
+    }
+}
+
+namespace UnityEngine.StandIn
+{
+    public static partial class Engine
+    {
+        public static bool pointerOverUI;
+    }
+}

@@ -1,0 +1,110 @@
+// Stand-in for UnityEngine (Unity animation module): Animator keeping its parameters and current state
+// (no poses are evaluated), AnimationClip, Motion, RuntimeAnimatorController, AnimatorClipInfo and
+// AnimationCurve. Not Unity's code; written from the game's calls.
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    public class Motion : Object
+    {
+    }
+
+    public sealed class AnimationClip : Motion
+    {
+        // Settable so the host can give its clips a length.
+        public float length { get; set; }
+    }
+
+    public class RuntimeAnimatorController : Object
+    {
+        public AnimationClip[] animationClips { get; set; } = new AnimationClip[0];
+    }
+
+    public struct AnimatorClipInfo
+    {
+        internal AnimatorClipInfo(AnimationClip clip)
+        {
+            this.clip = clip;
+        }
+
+        public AnimationClip clip { get; }
+    }
+
+    [Serializable]
+    public class AnimationCurve
+    {
+    }
+
+    public class Animator : Behaviour
+    {
+        [NonSerialized] readonly Dictionary<string, object> m_parameters = new Dictionary<string, object>();
+        RuntimeAnimatorController m_controller;
+        [NonSerialized] string m_state;
+        [NonSerialized] float m_normalizedTime;
+
+        public RuntimeAnimatorController runtimeAnimatorController
+        {
+            get { return m_controller; }
+            set { m_controller = value; }
+        }
+
+        public void SetBool(string name, bool value)
+        {
+            m_parameters[name] = value;
+        }
+
+        public void SetFloat(string name, float value)
+        {
+            m_parameters[name] = value;
+        }
+
+        public void SetInteger(string name, int value)
+        {
+            m_parameters[name] = value;
+        }
+
+        public void SetTrigger(string name)
+        {
+            m_parameters[name] = true;
+        }
+
+        public void Play(string stateName)
+        {
+            Play(stateName, -1, 0f);
+        }
+
+        public void Play(string stateName, int layer, float normalizedTime)
+        {
+            m_state = stateName;
+            m_normalizedTime = float.IsInfinity(normalizedTime) ? 0f : normalizedTime;
+        }
+
+        // The game passes hash 0, the current state, so only the time moves.
+        public void Play(int stateNameHash, int layer, float normalizedTime)
+        {
+            Play(m_state, layer, normalizedTime);
+        }
+
+        public void Update(float deltaTime)
+        {
+            AnimationClip clip = CurrentClip();
+            if (clip != null && clip.length > 0f)
+                m_normalizedTime += deltaTime / clip.length;
+        }
+
+        // The clip of the current state: the controller clip named like it, else the controller's first clip.
+        public AnimatorClipInfo[] GetCurrentAnimatorClipInfo(int layerIndex)
+        {
+            AnimationClip clip = CurrentClip();
+            return clip != null ? new[] { new AnimatorClipInfo(clip) } : new AnimatorClipInfo[0];
+        }
+
+        AnimationClip CurrentClip()
+        {
+            AnimationClip[] clips = m_controller != null ? m_controller.animationClips : new AnimationClip[0];
+            AnimationClip clip = Array.Find(clips, c => c != null && c.name == m_state);
+            return clip != null || m_state != null || clips.Length == 0 ? clip : clips[0];
+        }
+    }
+}

@@ -1,0 +1,50 @@
+// Stand-in for UnityEngine (Unity engine core): Application, Screen, SystemLanguage. Not Unity's code; written from the game's calls.
+using System.IO;
+using UnityEngine.StandIn;
+
+namespace UnityEngine
+{
+    public static class Application
+    {
+        internal static string s_dataPath = Path.GetFullPath("./data");
+
+        public static bool isPlaying { get { return true; } }
+        public static bool isFocused { get { return true; } }
+        public static SystemLanguage systemLanguage { get { return SystemLanguage.English; } }
+
+        public static string persistentDataPath
+        {
+            get
+            {
+                Directory.CreateDirectory(s_dataPath);
+                return s_dataPath;
+            }
+        }
+
+        public static void OpenURL(string url) { }
+
+        public static void Quit() { Engine.quitRequested = true; }
+    }
+
+    public sealed class Screen
+    {
+        internal static int s_width = 1920, s_height = 1080;
+
+        public static int width { get { return s_width; } }
+        public static int height { get { return s_height; } }
+        public static Resolution[] resolutions { get { return new[] { new Resolution { width = s_width, height = s_height } }; } }
+
+        public static void SetResolution(int width, int height, bool fullscreen)
+        {
+            s_width = width;
+            s_height = height;
+        }
+    }
+
+    public enum SystemLanguage
+    {
+        Dutch = 9, English = 10, French = 14, German = 15, Hungarian = 18, Italian = 21, Japanese = 22, Korean = 23,
+        Polish = 27, Portuguese = 28, Romanian = 29, Russian = 30, Spanish = 34, Swedish = 35, Thai = 36, Turkish = 37,
+        Ukrainian = 38, ChineseSimplified = 40
+    }
+}

@@ -1,0 +1,46 @@
+// Stand-in for UnityEngine (Unity engine core): Vector2Int. Not Unity's code; written from the game's calls.
+using System;
+
+namespace UnityEngine
+{
+    [Serializable]
+    public struct Vector2Int : IEquatable<Vector2Int>
+    {
+        private int m_X;
+        private int m_Y;
+
+        public Vector2Int(int x, int y)
+        {
+            m_X = x;
+            m_Y = y;
+        }
+
+        public int x { readonly get { return m_X; } set { m_X = value; } }
+        public int y { readonly get { return m_Y; } set { m_Y = value; } }
+
+        public static Vector2Int zero { get { return new Vector2Int(0, 0); } }
+
+        public void Set(int x, int y)
+        {
+            m_X = x;
+            m_Y = y;
+        }
+
+        public static float Distance(Vector2Int a, Vector2Int b)
+        {
+            float dx = a.x - b.x;
+            float dy = a.y - b.y;
+            return (float)Math.Sqrt(dx * dx + dy * dy);
+        }
+
+        public static Vector2Int operator +(Vector2Int a, Vector2Int b) { return new Vector2Int(a.x + b.x, a.y + b.y); }
+        public static Vector2Int operator -(Vector2Int a, Vector2Int b) { return new Vector2Int(a.x - b.x, a.y - b.y); }
+        public static bool operator ==(Vector2Int lhs, Vector2Int rhs) { return lhs.x == rhs.x && lhs.y == rhs.y; }
+        public static bool operator !=(Vector2Int lhs, Vector2Int rhs) { return !(lhs == rhs); }
+
+        public readonly bool Equals(Vector2Int other) { return m_X == other.m_X && m_Y == other.m_Y; }
+        public override readonly bool Equals(object other) { return other is Vector2Int v && Equals(v); }
+        public override readonly int GetHashCode() { return m_X.GetHashCode() ^ (m_Y.GetHashCode() << 2); }
+        public override readonly string ToString() { return "(" + m_X + ", " + m_Y + ")"; }
+    }
+}
