@@ -128,6 +128,7 @@ namespace UnityEngine.StandIn
             Coroutine.Pass(false);
             Run(live, m => m.LateUpdate);
             ProcessDestroys();
+            Camera.RenderEnabledCameras();
             s_inEndOfFrame = true;
             Coroutine.Pass(true);
             s_inEndOfFrame = false;

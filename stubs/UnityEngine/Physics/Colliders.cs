@@ -78,7 +78,7 @@ namespace UnityEngine
 
         internal bool Active
         {
-            get { return m_enabled && gameObject.activeInHierarchy; }
+            get { return m_enabled && !m_destroyed && gameObject.activeInHierarchy; }
         }
 
         internal static float MaxAbs(Vector3 v)

@@ -258,7 +258,7 @@ namespace UnityEngine
                 if (c == null)
                     continue;
                 registry[kept++] = c;
-                if (c.gameObject.m_inScene)
+                if (c.gameObject != null && c.gameObject.m_inScene)
                     s_live.Add(c);
             }
             registry.RemoveRange(kept, registry.Count - kept);
@@ -309,12 +309,13 @@ namespace UnityEngine
         {
             if (s_gridEpoch != s_epoch)
                 BuildGrid();
-            List<Collider> result = new List<Collider>(s_unbinned);
+            List<Collider> result = new List<Collider>();
+            s_stamp++;
+            Collect(s_unbinned, result);
             min = Vector3.Max(min, s_worldMin);
             max = Vector3.Min(max, s_worldMax);
             if (min.x > max.x || min.y > max.y || min.z > max.z)
                 return result;
-            s_stamp++;
             int x0 = Mathf.FloorToInt(min.x / GridCell), x1 = Mathf.FloorToInt(max.x / GridCell);
             int z0 = Mathf.FloorToInt(min.z / GridCell), z1 = Mathf.FloorToInt(max.z / GridCell);
             if ((long)(x1 - x0 + 1) * (z1 - z0 + 1) > s_grid.Count)
@@ -356,9 +357,19 @@ namespace UnityEngine
             Vector3 lo = s_worldMin - half, hi = s_worldMax + half;
             if (!PhysicsShape.Slab(o.x, d.x, lo.x, hi.x, ref t0, ref t1) || !PhysicsShape.Slab(o.y, d.y, lo.y, hi.y, ref t0, ref t1)
                 || !PhysicsShape.Slab(o.z, d.z, lo.z, hi.z, ref t0, ref t1))
-                return new List<Collider>(s_unbinned);
+                return Near(Vector3.positiveInfinity, Vector3.negativeInfinity);
             Vector3 a = o + d * t0, b = o + d * t1;
             return Near(Vector3.Min(a, b) - half, Vector3.Max(a, b) + half);
+        }
+
+        // A collider moved after the grid was built stays a candidate for every query of the epoch.
+        static void Unbin(Collider c)
+        {
+            if (s_gridEpoch != s_epoch)
+                return;
+            s_unbinned.Add(c);
+            s_worldMin = Vector3.Min(s_worldMin, c.m_shape.min);
+            s_worldMax = Vector3.Max(s_worldMax, c.m_shape.max);
         }
 
         // One fixed step: integrate gravity, forces and velocity of non-kinematic bodies, stop them at
@@ -405,13 +416,15 @@ namespace UnityEngine
                 rb.velocity += (gravity + rb.m_force) * dt;
                 rb.m_force = Vector3.zero;
                 Vector3 done = Move(rb, owned[rb], rb.velocity * dt, touching);
-                if (done != Vector3.zero)
-                    moves.Add(new KeyValuePair<Transform, Vector3>(rb.transform, rb.transform.position + done));
+                if (done == Vector3.zero)
+                    continue;
+                moves.Add(new KeyValuePair<Transform, Vector3>(rb.transform, rb.transform.position + done));
+                foreach (Collider c in owned[rb])
+                    Unbin(c);
             }
             moves.Sort((x, y) => Depth(x.Key).CompareTo(Depth(y.Key)));
             foreach (KeyValuePair<Transform, Vector3> move in moves)
                 move.Key.position = move.Value;
-            s_gridEpoch = 0;
 
             foreach (Rigidbody rb in bodies)
             {
@@ -427,7 +440,7 @@ namespace UnityEngine
                         if (!PhysicsShape.AabbOverlap(s, os, ContactOffset))
                             continue;
                         Rigidbody ob = o.Body();
-                        if (ob == rb || !o.gameObject.activeInHierarchy)
+                        if (ob == rb || !o.Active)
                             continue;
                         bool trigger = c.isTrigger || o.isTrigger;
                         if (!trigger && rb.isKinematic && (ob == null || ob.isKinematic))
@@ -476,7 +489,7 @@ namespace UnityEngine
             }
             Vector3 margin = new Vector3(ContactOffset, ContactOffset, ContactOffset);
             List<Collider> near = colliders.Count == 0 ? new List<Collider>() : Near(swept.min - margin, swept.max + margin);
-            near.RemoveAll(o => !o.enabled || !PhysicsShape.AabbOverlap(swept, o.Shape(), ContactOffset) || o.Body() == rb || !o.gameObject.activeInHierarchy);
+            near.RemoveAll(o => !o.Active || !PhysicsShape.AabbOverlap(swept, o.Shape(), ContactOffset) || o.Body() == rb);
             int steps = near.Count == 0 ? 1 : Mathf.Clamp(Mathf.CeilToInt(delta.magnitude / Mathf.Max(thickness, 0.01f)), 1, 64);
             Vector3 done = Vector3.zero;
             for (int k = 1; k <= steps; k++)

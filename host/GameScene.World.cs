@@ -1,0 +1,280 @@
+using System.Collections.Generic;
+using GPUInstancer;
+using Pathfinding;
+using UnityEngine;
+using UnityEngine.AzureSky;
+
+namespace Host
+{
+    // The world half of the scene: managers, camera, terrain, map generation, render-texture cameras, A* graphs.
+    public static partial class GameScene
+    {
+        const float MapSize = 240f;
+        const int HeightmapResolution = 257;
+        // The height, in world units, the blank render-texture cameras leave on the flat terrain.
+        const float GroundHeight = 6f;
+
+        static Map s_map;
+        static Game s_game;
+        static Terrain s_terrain;
+        static Camera s_camera;
+
+        static void BuildWorld(GameObject game, GameObject map, List<GameObject> roots)
+        {
+            s_game = Add<Game>(game);
+            Add<FormationManager>(game, "m_formationPrefab", s_formationPrefab);
+            s_map = Add<Map>(map);
+            GameObject capturedArea = Go("capturedArea", map);
+            Add<MeshFilter>(capturedArea);
+            Add<MeshRenderer>(capturedArea);
+            CapturedArea captured = Add<CapturedArea>(capturedArea);
+
+            Add<EnemyManager>(Root("EnemyManager", roots),
+                "m_enemyDirrection", Go("Enemy direction", null, false),
+                "m_helperTransform", Go("Enemy helper", null).transform,
+                "m_borderFogMaterial", Mat("Border fog"));
+            Add<AnimationEvents>(Root("AnimationEvents", roots));
+            GameObject buildingManager = Root("BuildingManager", roots);
+            Add<BuildingManager>(buildingManager);
+            Add<BuildingLevelManager>(buildingManager);
+            GameObject workerManager = Root("WorkerManager", roots);
+            Add<WorkerManager>(workerManager, "m_startWorkerCount", 5, "m_workerPref", s_workerPrefab, "m_workerCartPref", s_workerCartPrefab);
+            GameObject queues = Go("Queues", workerManager);
+            Add<BuildingsRecruitQueue>(queues);
+            Add<BuildingsBuildQueue>(queues);
+            Add<BuildingsRepairQueue>(queues);
+            Add<ResourceManager>(Root("ResourceManager", roots));
+            Add<TaxManager>(Root("TaxManager", roots), "m_taxes", List(
+                New<Tax>("m_taxType", TaxType.NONE, "m_localizedId", "none_tax_info", "m_tax", 0f, "m_moodPenalty", 0f),
+                New<Tax>("m_taxType", TaxType.MIN, "m_localizedId", "min_tax_info", "m_tax", 0.5f, "m_moodPenalty", 0.2f),
+                New<Tax>("m_taxType", TaxType.MID, "m_localizedId", "mid_tax_info", "m_tax", 1f, "m_moodPenalty", 0.5f),
+                New<Tax>("m_taxType", TaxType.MAX, "m_localizedId", "max_tax_info", "m_tax", 2f, "m_moodPenalty", 1f)));
+
+            GameObject sun = Root("SunAndMoon", roots);
+            Add<SunAndMoon>(sun, "m_azureTimeController", Add<AzureTimeController>(sun),
+                "m_waterMaterial", Mat("Water"), "m_waterFoamMaterial", Mat("Water foam"),
+                "m_houseMaterial", Mat("House"), "m_cellAreaMaterial", Mat("Cell area"));
+            Add<DayNightPostProcessBlender>(Root("PostProcessBlender", roots), "nightPosition", new Vector3(0f, 0f, 1f));
+            Add<AttackArrow>(Root("AttackArrow", roots));
+
+            BuildCamera(roots);
+            BuildTerrain(roots);
+            BuildMapGeneration(map, captured, roots);
+            BuildTerrainCams(roots);
+            BuildPathfinding(roots);
+            BuildTrees(roots);
+            BuildManagers(roots);
+        }
+
+        static void BuildCamera(List<GameObject> roots)
+        {
+            GameObject holder = Root("CameraHolder", roots);
+            holder.transform.position = new Vector3(MapSize / 2f, GroundHeight, MapSize / 2f);
+            GameObject target = Go("Target", holder);
+            GameObject cam = Go("Camera", holder, new Vector3(0f, 20f, -15f));
+            cam.tag = "MainCamera";
+            s_camera = Add<Camera>(cam);
+            s_camera.farClipPlane = 1000f;
+            cam.transform.LookAt(target.transform);
+            MyScannerEffect scanner = Add<MyScannerEffect>(cam, "material", Mat("Scanner"), "scanerCenter", target.transform);
+            Add<MyCamera>(cam, "m_scannerEffect", scanner, "m_outlineCombinerMaterial", Mat("Outline combiner"));
+            Add<CameraHolder>(holder, "m_target", target.transform, "m_cam", cam.transform);
+            s_cameraHolder = holder;
+        }
+
+        static GameObject s_cameraHolder;
+
+        static void BuildTerrain(List<GameObject> roots)
+        {
+            GameObject terrain = Root("Terrain", roots);
+            terrain.layer = Layer(Consts.LAYER_FLOOR);
+            terrain.tag = Consts.TAG_GROUND;
+            s_terrain = Add<Terrain>(terrain);
+            s_terrain.terrainData = FlatTerrainData(GroundHeight);
+            TerrainCollider collider = Add<TerrainCollider>(terrain);
+            collider.terrainData = s_terrain.terrainData;
+            Add<TerrainEditor>(terrain, "m_renderTextureToUpdateFrom", s_modifiedTerrainTexture = RenderTex());
+            Add<TerrainSaver>(terrain);
+
+            GameObject water = Root("Water", roots);
+            Add<Terrain>(water).terrainData = FlatTerrainData(0f);
+            Set(s_cameraHolder.GetComponent<CameraHolder>(), "m_terrain", s_terrain, "m_waterTerrain", water.GetComponent<Terrain>());
+        }
+
+        static RenderTexture s_modifiedTerrainTexture;
+
+        static TerrainData FlatTerrainData(float height)
+        {
+            TerrainData data = new TerrainData();
+            data.heightmapResolution = HeightmapResolution;
+            data.size = new Vector3(MapSize, 100f, MapSize);
+            float[,] heights = new float[HeightmapResolution, HeightmapResolution];
+            for (int y = 0; y < HeightmapResolution; y++)
+            {
+                for (int x = 0; x < HeightmapResolution; x++) heights[y, x] = height / 100f;
+            }
+            data.SetHeights(0, 0, heights);
+            return data;
+        }
+
+        static RenderTexture RenderTex() { return new RenderTexture(HeightmapResolution - 1, HeightmapResolution - 1, 0); }
+
+        static void BuildMapGeneration(GameObject map, CapturedArea captured, List<GameObject> roots)
+        {
+            GameObject voronoiGo = Root("Voronoi", roots);
+            Voronoi voronoi = Add<Voronoi>(voronoiGo);
+            voronoiGo.transform.position = new Vector3(MapSize / 2f, 0f, MapSize / 2f);
+            Go("points", voronoiGo, false);
+            Set(captured, "m_terrain", s_terrain);
+
+            GameObject hills = Root("MapHillsCreator", roots);
+            Material helper = Mat("Hills helper");
+            helper.SetTexture("_MainTex", s_noiseTexture);
+            MapHillsCreator hillsCreator = Add<MapHillsCreator>(hills, "m_terrainEditor", s_terrain.GetComponent<TerrainEditor>(), "m_map", s_map,
+                "m_helperMaterial", helper, "m_terrainEditorHeightRemover_prefab", s_heightRemoverPrefab, "m_removers", Go("Removers", hills).transform);
+            Set(hillsCreator.m_highGroundSmoothEdgeRatio, "minValue", 0.2f, "maxValue", 0.4f);
+            Set(hillsCreator.m_lowGroundSmoothEdgeRatio, "minValue", 0.2f, "maxValue", 0.4f);
+            List<MapHillsCreatorSettings> hillSettings = List(Asset<MapHillsCreatorSettings>("Hills",
+                "m_noiseTexture", s_noiseTexture, "tiling", 1f, "edge1", 0.4f, "edge2", 0.7f));
+            MapHillsCreatorSettingsLibrary hillsLibrary = Add<MapHillsCreatorSettingsLibrary>(hills, "m_mapHillsCreator", hillsCreator,
+                "m_castleOnASmallHill", hillSettings, "m_castleOnABigHill", hillSettings, "m_smallHills", hillSettings,
+                "m_bigHills", hillSettings, "m_fractal", hillSettings);
+
+            GameObject spawnerGo = Root("ResourcesSpawner", roots);
+            ResourcesSpawner spawner = Add<ResourcesSpawner>(spawnerGo);
+            SetResourcePrefabs(spawner);
+            ResourcesSpawnerSettingsLibrary resourcesLibrary = Add<ResourcesSpawnerSettingsLibrary>(spawnerGo, "m_resourcesSpawner", spawner);
+            SetSpawnSettings(resourcesLibrary);
+
+            Add<GatePointsManger>(Root("GatePointsManger", roots), "m_gatePlacePrefab", s_gatePlacePrefab, "m_map", s_map);
+            Add<CellGraphCreater>(Root("CellGraphCreater", roots));
+
+            Set(s_map, "m_voronoi", voronoi, "m_terrain", s_terrain, "m_capturedArea", captured, "m_cellPrefab", s_cellPrefab,
+                "m_hillsCreator", hillsCreator, "m_hillsSettings", hillsLibrary, "m_resourcesSpawner", spawner, "m_resourcesSettings", resourcesLibrary,
+                "m_cylinderPrefab", s_cylinderPrefab, "m_torchPrefab", s_torchPrefab, "m_forestPrefab", s_forestPrefab, "m_agentPrefabs", s_agentPrefabs);
+        }
+
+        // The orthographic cameras that film the terrain into render textures. Nothing is drawn here, so each
+        // leaves its clear colour: height cameras clear to the flat ground height (red = height / terrain height).
+        static void BuildTerrainCams(List<GameObject> roots)
+        {
+            Color ground = new Color(GroundHeight / 100f, 0f, 0f, 1f);
+            TerrainCam<InitialCellsHeightCam>("InitialCellsHeightCam", roots, ground, RenderTex());
+            TerrainCam<InitialTerrainHeightCam>("InitialTerrainHeightCam", roots, ground, RenderTex());
+            TerrainCam<InitialTerrainHeightNoWaterCam>("InitialTerrainHeightNoWaterCam", roots, ground, RenderTex());
+            TerrainCam<InitialWaterHeightCam>("InitialWaterHeightCam", roots, Color.clear, RenderTex());
+            TerrainCam<ModifiedTerrainCam>("ModifiedTerrainCam", roots, ground, s_modifiedTerrainTexture);
+            TerrainCam<TerrainHeightWithSlopesCam>("TerrainHeightWithSlopesCam", roots, ground, RenderTex());
+            TerrainCam<TerrainEditorsCam>("TerrainEditorsCam", roots, Color.clear, RenderTex());
+            TerrainCam<GrassMaskCam>("GrassMaskCam", roots, Color.clear, RenderTex());
+            GameObject hillMap = TerrainCam<TerrainHillMapCam>("TerrainHillMapCam", roots, Color.clear, RenderTex());
+            Add<TerrainHillMapTexture>(hillMap, "m_renderTexture", hillMap.GetComponent<Camera>().targetTexture);
+
+            foreach (string name in new[] { "CellSelectionCam", "SelectedCellCam" })
+            {
+                GameObject g = Root(name, roots);
+                Camera cam = Add<Camera>(g);
+                cam.orthographic = true;
+                cam.enabled = false;
+                cam.targetTexture = new RenderTexture(64, 64, 0);
+                Projector projector = Add<Projector>(g);
+                if (name == "CellSelectionCam") Add<CellSelectionCam>(g, "m_projector", projector);
+                else Add<SelectedCellCam>(g, "m_projector", projector);
+            }
+        }
+
+        static GameObject TerrainCam<T>(string name, List<GameObject> roots, Color clear, RenderTexture target) where T : Component
+        {
+            GameObject g = Root(name, roots);
+            g.transform.position = new Vector3(MapSize / 2f, 200f, MapSize / 2f);
+            g.transform.rotation = Quaternion.Euler(90f, 0f, 0f);
+            Camera cam = Add<Camera>(g);
+            cam.orthographic = true;
+            cam.orthographicSize = MapSize / 2f;
+            cam.backgroundColor = clear;
+            cam.targetTexture = target;
+            cam.enabled = false;
+            Add<T>(g);
+            return g;
+        }
+
+        // Graph indices the game uses: 0 units (layered grid), 1 building helper grid, 2 wall positions (points),
+        // 3 terrain grid, 4 map cells (points).
+        static void BuildPathfinding(List<GameObject> roots)
+        {
+            AstarPath astar = Add<AstarPath>(Root("A*", roots));
+            LayerGridGraph units = (LayerGridGraph)astar.data.AddGraph(typeof(LayerGridGraph));
+            Grid(units, LayerMask.GetMask(Consts.LAYER_FLOOR, Consts.LAYER_GRAPH_WALKABLE, Consts.LAYER_AGENT_WALKABLE), LayerMask.GetMask(Consts.LAYER_GRAPH_OBSTACLE));
+            Grid((GridGraph)astar.data.AddGraph(typeof(GridGraph)), LayerMask.GetMask(Consts.LAYER_FLOOR), 0);
+            astar.data.AddGraph(typeof(PointGraph));
+            Grid((GridGraph)astar.data.AddGraph(typeof(GridGraph)), LayerMask.GetMask(Consts.LAYER_FLOOR), 0);
+            astar.data.AddGraph(typeof(PointGraph));
+        }
+
+        static void Grid(GridGraph graph, int heightMask, int obstacles)
+        {
+            graph.center = new Vector3(MapSize / 2f, 0f, MapSize / 2f);
+            graph.SetDimensions(120, 120, MapSize / 120);
+            graph.maxClimb = 1f;
+            graph.collision.heightMask = heightMask;
+            graph.collision.mask = obstacles;
+            graph.collision.collisionCheck = obstacles != 0;
+        }
+
+        static void BuildTrees(List<GameObject> roots)
+        {
+            GameObject treesGo = Root("TreesGenerator", roots);
+            GameObject managerGo = Root("GPUI Prefab Manager", roots);
+            GPUInstancerPrefabManager manager = Add<GPUInstancerPrefabManager>(managerGo);
+            Add<TreesGenerator>(treesGo, "m_prefabs", s_treePrefabs, "m_forestPrefab", s_forestPrefab, "prefabManager", manager,
+                "m_grassDensityMap", s_treesDensity, "dencityDiv", 1f, "bufferSize", 4000, "sizeIfNoTerrain", MapSize,
+                "randPower", 2f, "noiseOffset", 0f, "m_maxHeight", 100f);
+            Add<GPUInstancerPrefabManager>(Root("GPUI Crowd Manager", roots));
+            Add<GPUInstancerDetailManager>(Root("GPUI Detail Manager", roots));
+            Set(s_game, "m_prefabManager", manager, "m_crowdManager", GameObject.Find("GPUI Crowd Manager"));
+        }
+
+        static void BuildManagers(List<GameObject> roots)
+        {
+            Add<SelectionManager>(Root("SelectionManager", roots));
+            Add<CursorManager>(Root("CursorManager", roots));
+            Add<OnWallPositionsManager>(Root("OnWallPositionsManager", roots));
+            Add<LightsManager>(Root("LightsManager", roots));
+            Add<MaterialManager>(Root("MaterialManager", roots), "m_buildingProcessStep", Mat("Building process step"), "m_ghost", Mat("Ghost"));
+            GameObject icons = Root("IconRenderer", roots);
+            icons.transform.position = new Vector3(0f, -500f, 0f);
+            GameObject iconCam = Go("Icon camera", icons);
+            Camera iconCamera = Add<Camera>(iconCam);
+            iconCamera.enabled = false;
+            Add<IconRenderer>(icons, "m_camera", iconCamera, "m_light", Go("Icon light", icons).transform);
+            Add<QuestManager>(Root("QuestManager", roots));
+            Add<NotificationManager>(Root("NotificationManager", roots));
+            Add<TowerSiegeManager>(Root("TowerSiegeManager", roots), "m_towerSieges", s_towerSiegePrefabs);
+            Add<WallsAnalyzer>(Root("WallsAnalyzer", roots));
+            Add<DestroyedBuildingManger>(Root("DestroyedBuildingManger", roots), "m_1x1", List(s_ruinsPrefab), "m_2x1", List(s_ruinsPrefab),
+                "m_2x2", List(s_ruinsPrefab), "m_4x1", List(s_ruinsPrefab), "m_3x3", List(s_ruinsPrefab), "m_particles", s_fxPrefab);
+            Add<FXManager>(Root("FXManager", roots));
+            Add<DoorsManager>(Root("DoorsManager", roots));
+            Add<MarketsBonusAreaManager>(Root("MarketsBonusAreaManager", roots));
+            Add<SquadsBindManager>(Root("SquadsBindManager", roots));
+            Add<MapObjects>(Root("MapObjects", roots));
+            Add<SawmillTreesDistanceUpdater>(Root("SawmillTreesDistanceUpdater", roots));
+            Add<GroupSelection>(Root("GroupSelection", roots));
+            Add<Conditions>(Root("Conditions", roots));
+            GameObject audio = Root("AudioEventsManager", roots);
+            AudioEventsManager events = Add<AudioEventsManager>(audio, "m_sfxAudioSource_prefab", s_audioSourcePrefab);
+            foreach (System.Reflection.FieldInfo f in typeof(AudioEventsManager).GetFields())
+            {
+                if (typeof(AudioEvent).IsAssignableFrom(f.FieldType)) f.SetValue(events, s_silence);
+            }
+            GameObject music = Root("MusicManager", roots);
+            Add<MusicManager>(music, "m_dayAudioSource", Add<AudioSource>(music), "m_nightAudioSource", Add<AudioSource>(music));
+        }
+
+        // Fields of the world that point into the GUI, set once both halves exist.
+        static void BuildWorldLinks()
+        {
+            Set(s_game, "m_statsGUI", s_statsGUI, "m_cam", s_camera, "m_cameraHolder", s_cameraHolder, "m_canvas", s_canvas);
+        }
+    }
+}
