@@ -24,6 +24,7 @@ namespace Host
             Directory.CreateDirectory(Application.persistentDataPath);
             Engine.SetSeed(seed);
             Engine.SetScreenSize(1920, 1080);
+            Engine.SetMousePosition(new Vector3(960f, 540f, 0f));
             GameScene.Register();
             // The first scene of the build is the main menu: the game's own entry to it.
             Game.LoadMainMenu();

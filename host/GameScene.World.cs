@@ -29,9 +29,10 @@ namespace Host
             Add<MeshRenderer>(capturedArea);
             CapturedArea captured = Add<CapturedArea>(capturedArea);
 
-            Add<EnemyManager>(Root("EnemyManager", roots),
-                "m_enemyDirrection", Go("Enemy direction", null, false),
-                "m_helperTransform", Go("Enemy helper", null).transform,
+            GameObject enemies = Root("EnemyManager", roots);
+            Add<EnemyManager>(enemies,
+                "m_enemyDirrection", Go("Enemy direction", enemies, false),
+                "m_helperTransform", Go("Enemy helper", enemies).transform,
                 "m_borderFogMaterial", Mat("Border fog"));
             Add<AnimationEvents>(Root("AnimationEvents", roots));
             GameObject buildingManager = Root("BuildingManager", roots);
@@ -132,8 +133,8 @@ namespace Host
             helper.SetTexture("_MainTex", s_noiseTexture);
             MapHillsCreator hillsCreator = Add<MapHillsCreator>(hills, "m_terrainEditor", s_terrain.GetComponent<TerrainEditor>(), "m_map", s_map,
                 "m_helperMaterial", helper, "m_terrainEditorHeightRemover_prefab", s_heightRemoverPrefab, "m_removers", Go("Removers", hills).transform);
-            Set(hillsCreator.m_highGroundSmoothEdgeRatio, "minValue", 0.2f, "maxValue", 0.4f);
-            Set(hillsCreator.m_lowGroundSmoothEdgeRatio, "minValue", 0.2f, "maxValue", 0.4f);
+            hillsCreator.m_highGroundSmoothEdgeRatio = Range(0.2f, 0.4f);
+            hillsCreator.m_lowGroundSmoothEdgeRatio = Range(0.2f, 0.4f);
             List<MapHillsCreatorSettings> hillSettings = List(Asset<MapHillsCreatorSettings>("Hills",
                 "m_noiseTexture", s_noiseTexture, "tiling", 1f, "edge1", 0.4f, "edge2", 0.7f));
             MapHillsCreatorSettingsLibrary hillsLibrary = Add<MapHillsCreatorSettingsLibrary>(hills, "m_mapHillsCreator", hillsCreator,
@@ -229,9 +230,9 @@ namespace Host
             Add<TreesGenerator>(treesGo, "m_prefabs", s_treePrefabs, "m_forestPrefab", s_forestPrefab, "prefabManager", manager,
                 "m_grassDensityMap", s_treesDensity, "dencityDiv", 1f, "bufferSize", 4000, "sizeIfNoTerrain", MapSize,
                 "randPower", 2f, "noiseOffset", 0f, "m_maxHeight", 100f);
-            Add<GPUInstancerPrefabManager>(Root("GPUI Crowd Manager", roots));
-            Add<GPUInstancerDetailManager>(Root("GPUI Detail Manager", roots));
-            Set(s_game, "m_prefabManager", manager, "m_crowdManager", GameObject.Find("GPUI Crowd Manager"));
+            GPUInstancerPrefabManager crowd = Add<GPUInstancerPrefabManager>(Root("GPUI Crowd Manager", roots));
+            GPUInstancerDetailManager details = Add<GPUInstancerDetailManager>(Root("GPUI Detail Manager", roots));
+            Set(s_game, "m_prefabManager", manager, "m_crowdManager", crowd, "m_detailManager", details);
         }
 
         static void BuildManagers(List<GameObject> roots)

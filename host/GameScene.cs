@@ -117,6 +117,8 @@ namespace Host
 
         static List<T> List<T>(params T[] items) { return new List<T>(items); }
 
+        static RangedFloat Range(float min, float max) { return new RangedFloat { minValue = min, maxValue = max }; }
+
         // What a loaded scene holds for fields the scene file leaves empty: "" strings, empty lists and
         // arrays, and a default object for each serializable class field (object references stay null).
         static void FillSerialized(object o, int depth)

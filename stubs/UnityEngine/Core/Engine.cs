@@ -25,7 +25,10 @@ namespace UnityEngine.StandIn
         // resources unregistered, time and input cleared. Screen size, seed, data path and frameStep are kept.
         public static void Reset()
         {
-            foreach (GameObject g in GameObject.s_all.ToArray()) g.MarkDestroyed();
+            foreach (GameObject g in GameObject.s_all.ToArray())
+            {
+                if (!g.m_destroyed && g.transform.m_parent == null) g.DestroyNow();
+            }
             foreach (KeyValuePair<string, Object> r in Resources.s_items)
             {
                 if (r.Value is GameObject g) g.MarkDestroyed();

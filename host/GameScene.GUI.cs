@@ -1,0 +1,286 @@
+using System.Collections.Generic;
+using TMPro;
+using UnityEngine;
+using UnityEngine.Audio;
+using UnityEngine.EventSystems;
+using UnityEngine.StandIn;
+using UnityEngine.UI;
+
+namespace Host
+{
+    // The interface half of the scene: the canvas "MainGUI" with the in-game HUD, the main menu and the menus,
+    // wired to the game's handlers as the scene file wired them.
+    public static partial class GameScene
+    {
+        static StatsGUI s_statsGUI;
+        static GameObject s_canvas;
+
+        static void BuildGUI(List<GameObject> roots)
+        {
+            Add<EventSystem>(Root("EventSystem", roots));
+            GameObject canvas = Root("MainGUI", roots);
+            s_canvas = canvas;
+            canvas.AddComponent<RectTransform>().sizeDelta = new Vector2(1920f, 1080f);
+            Add<Canvas>(canvas);
+            Add<CanvasScaler>(canvas);
+
+            GameObject ingame = Ui("Ingame", canvas);
+            StatsGUI stats = BuildStats(ingame);
+            DayNightGUI dayNight = BuildDayNight(ingame);
+            TutorialGUI tutorial = BuildTutorial(ingame);
+            BuildHud(ingame);
+
+            LoadingGUI loading = BuildLoading(canvas);
+            GameObject settings = BuildSettings(canvas);
+            GameObject load = BuildLoad(canvas);
+            GameObject save = BuildSave(canvas);
+            GameObject pause = BuildPause(canvas, save, load, loading);
+            GameObject mainMenu = BuildMainMenu(canvas, settings, load, loading);
+            GameObject gameOver = Ui("Game over", canvas, false);
+            GameOverGUI gameOverGUI = Add<GameOverGUI>(gameOver, "m_winCaption", Label(gameOver, "Win", "Victory!", false),
+                "m_defeatCaption", Label(gameOver, "Defeat", "Defeat", false));
+            GameObject saveIndicator = Ui("Save indicator", canvas);
+            Label(saveIndicator, "Text", "Saving...");
+
+            Add<MainGUI>(canvas, "m_ingameGUI", ingame, "m_mainMenuGUI", mainMenu, "m_gameOverGUI", gameOverGUI,
+                "m_statsGUI", stats, "m_settingsGUI", settings, "m_pauseGUI", pause, "m_saveIndicatorGUI", saveIndicator,
+                "m_cameraSettingsGUI", Ui("Camera settings", canvas, false), "m_debugGameSettingsGUI", Ui("Debug settings", canvas, false),
+                "m_dayNightGUI", dayNight, "loadingGUI", loading, "m_tutorialGUI", tutorial,
+                "m_versionInfo", Label(canvas, "Version", "").GetComponent<TMP_Text>(), "m_audioSource", Add<AudioSource>(canvas));
+            s_statsGUI = stats;
+        }
+
+        // ---- widgets ----
+
+        static GameObject Ui(string name, GameObject parent, bool active = true)
+        {
+            GameObject g = Go(name, parent, active);
+            g.AddComponent<RectTransform>();
+            return g;
+        }
+
+        static GameObject Label(GameObject parent, string name, string text, bool active = true)
+        {
+            GameObject g = Ui(name, parent, active);
+            Add<TextMeshProUGUI>(g).text = text;
+            return g;
+        }
+
+        static TextMeshProUGUI Text(GameObject parent, string name, string text = "")
+        {
+            return Label(parent, name, text).GetComponent<TextMeshProUGUI>();
+        }
+
+        static Image Img(GameObject parent, string name, bool active = true)
+        {
+            return Add<Image>(Ui(name, parent, active));
+        }
+
+        // A button named as the player reads it, its click bound to target.method (with an optional fixed argument).
+        static GameObject Btn(GameObject parent, string text, Object target, string method, object argument = null, bool active = true)
+        {
+            GameObject g = Ui(text, parent, active);
+            Add<Image>(g);
+            Button button = Add<Button>(g);
+            if (target != null) Engine.AddPersistentListener(button.onClick, target, method, argument);
+            Label(g, "Label", text);
+            return g;
+        }
+
+        static TMP_Dropdown Dropdown(GameObject parent, string name, Object target, string method, params string[] options)
+        {
+            GameObject g = Ui(name, parent);
+            Label(g, "Name", name);
+            TMP_Dropdown d = Add<TMP_Dropdown>(g);
+            foreach (string o in options) d.options.Add(new TMP_Dropdown.OptionData(o));
+            d.captionText = Text(g, "Value");
+            if (target != null) Engine.AddPersistentListener(d.onValueChanged, target, method);
+            return d;
+        }
+
+        static Toggle Toggle(GameObject parent, string name, Object target, string method, bool on)
+        {
+            GameObject g = Ui(name, parent);
+            Label(g, "Label", name);
+            Toggle t = Add<Toggle>(g);
+            t.SetIsOnWithoutNotify(on);
+            if (target != null) Engine.AddPersistentListener(t.onValueChanged, target, method);
+            return t;
+        }
+
+        static Slider Slider(GameObject parent, string name, Object target, string method, float min, float max)
+        {
+            GameObject g = Ui(name, parent);
+            Label(g, "Label", name);
+            Slider s = Add<Slider>(g);
+            s.minValue = min;
+            s.maxValue = max;
+            if (target != null) Engine.AddPersistentListener(s.onValueChanged, target, method);
+            return s;
+        }
+
+        // ---- in-game HUD ----
+
+        static StatsGUI BuildStats(GameObject ingame)
+        {
+            GameObject g = Ui("Stats", ingame);
+            StatsGUI stats = Add<StatsGUI>(g);
+            DelayUpdateCallback delay = Add<DelayUpdateCallback>(g);
+            Engine.AddPersistentListener(delay.callback, stats, "UpdateStats", true);
+            foreach (string stat in new[] { "Gold", "Mood", "Food", "People", "Army", "Stone", "Wood" })
+            {
+                Set(stats, "m_" + stat.ToLowerInvariant() + "Text", Text(Ui(stat, g), "Value"));
+            }
+            Set(stats, "m_dayText", Text(g, "Day"));
+            return stats;
+        }
+
+        static DayNightGUI BuildDayNight(GameObject ingame)
+        {
+            GameObject g = Ui("Day night", ingame);
+            GameObject timer = Ui("Timer", g);
+            return Add<DayNightGUI>(g, "m_dayIcon", Img(g, "Day icon"), "m_phasePrc", Img(g, "Phase"),
+                "m_sunAndMoon", GameObject.Find("SunAndMoon") ?? null, "m_timerGO", timer, "m_anim", Add<Animator>(g),
+                "m_timer", Text(timer, "Time"));
+        }
+
+        static TutorialGUI BuildTutorial(GameObject ingame)
+        {
+            GameObject g = Ui("Tutorial", ingame);
+            TutorialGUI tutorial = Add<TutorialGUI>(g);
+            GameObject dialogue = Ui("Dialogue", g, false);
+            Set(tutorial, "m_dialogue", dialogue,
+                "m_generalAdviser", Ui("General adviser", dialogue, false), "m_combatAdviser", Ui("Combat adviser", dialogue, false),
+                "m_magicAdviser", Ui("Magic adviser", dialogue, false),
+                "m_dilogueCaption", Text(dialogue, "Caption"), "m_dilogueMsg", Text(dialogue, "Message"),
+                "m_nextTutorialStepButton", Btn(dialogue, "Next", tutorial, "StepTutorialStage"),
+                "m_skipTutorialButton", Btn(g, "Skip tutorial", tutorial, "SkipTutorial"));
+            return tutorial;
+        }
+
+        static LoadingGUI BuildLoading(GameObject canvas)
+        {
+            GameObject g = Ui("Loading", canvas);
+            Label(g, "Text", "Loading...");
+            LoadingScreenRandomImage image = Add<LoadingScreenRandomImage>(g, "m_image", Img(g, "Image"), "m_sprites", List(Sprite("Loading screen")));
+            return Add<LoadingGUI>(g, "m_loadingScreenRandomImage", image);
+        }
+
+        // ---- menus ----
+
+        static GameObject BuildMainMenu(GameObject canvas, GameObject settings, GameObject load, LoadingGUI loading)
+        {
+            GameObject g = Ui("Main menu", canvas, false);
+            MainMenuGUI menu = Add<MainMenuGUI>(g);
+
+            GameObject welcome = Ui("Welcome", g);
+            Label(welcome, "Title", "Welcome!");
+            Label(welcome, "Text", "Build a town by day, defend it by night.");
+            Btn(welcome, "Continue", menu, "HideWelcome");
+
+            GameObject panel = Ui("Menu", g);
+            GameObject buttons = Ui("Buttons", panel);
+            Btn(buttons, "New game", menu, "ShowGameSettings");
+            Btn(buttons, "Load game", menu, "ShowLoadGUI");
+            Btn(buttons, "Settings", menu, "ShowSettings");
+            Btn(buttons, "About", menu, "ShowAbout");
+            Btn(buttons, "Exit", menu, "ExitGame");
+
+            GameObject about = Ui("About", g, false);
+            Label(about, "Text", "A city builder with night siege defence.");
+            Btn(about, "Back", menu, "ShowMenu");
+
+            GameObject newGame = Ui("New game settings", g, false);
+            NewGameSettingsGUI gs = Add<NewGameSettingsGUI>(newGame, "m_mainMenuGUI", menu);
+            Set(gs,
+                "m_gameDuration", Dropdown(newGame, "Game duration", gs, "UpdateGameDuration", "10 days", "15 days", "20 days", "25 days", "30 days", "Unlimited"),
+                "m_mapType", Dropdown(newGame, "Map type", gs, "UpdateMapType", "Castle on a small hill", "Castle on a big hill", "Flatland", "Small hills", "Big hills", "Fractal", "Random"),
+                "m_combatDifficulty", Dropdown(newGame, "Combat difficulty", gs, "UpdateCombatDifficulty", "Happy sheep", "Villager", "Recruit", "Knight", "Veteran", "Hero", "King", "Divinity"),
+                "m_resourcesAmmount", Dropdown(newGame, "Resources", gs, "UpdateResourcesAmmount", "Sparse", "Standard", "Abundant"),
+                "m_neutralsSetting", Dropdown(newGame, "Neutrals", gs, "UpdateNeutralsAmmount", "None", "Standard", "A lot"),
+                "m_ironWill", Toggle(newGame, "Iron will", gs, "UpdateIronWill", false),
+                "m_tutorial", Toggle(newGame, "Tutorial", gs, "UpdateTutorial", true));
+            Btn(newGame, "Start", menu, "StartGame");
+            Btn(newGame, "Back", gs, "Hide");
+
+            Set(menu, "m_settingsGUI", settings, "m_loadGUI", load, "m_loadingGUI", loading, "m_about", about, "m_menu", panel,
+                "m_welcome", welcome, "m_gameSettings", newGame, "m_menuAllButtons", buttons);
+            return g;
+        }
+
+        static GameObject BuildSettings(GameObject canvas)
+        {
+            GameObject g = Ui("Settings", canvas, false);
+            SettingsGUI s = Add<SettingsGUI>(g, "m_masterMixer", new AudioMixer());
+            Set(s, "m_musicSlider", Slider(g, "Music volume", s, "SetMusicVolume", -80f, 0f),
+                "m_sfxSlider", Slider(g, "Sound volume", s, "SetSFXVolume", -80f, 0f),
+                "m_resolutions", Dropdown(g, "Resolution", s, "SetResolution"),
+                "m_selectLanguage", Dropdown(g, "Language", s, "SetLanguage", "English"),
+                "m_graphicsQuality", Dropdown(g, "Graphics quality", s, "SetGraphicsSetting", "Very low", "Low", "Medium", "High", "Very high", "Ultra"),
+                "m_grassQuality", Dropdown(g, "Grass quality", s, "SetGrassSetting", "Off", "Low", "High"),
+                "m_showDamagedHP", Toggle(g, "Show damaged units health", s, "ToggleDamagedHP", false),
+                "m_devCheats", Toggle(g, "Developer features", s, "ToggleDevFeatures", false));
+            Btn(g, "Back", s, "HideMenu");
+            return g;
+        }
+
+        static GameObject BuildLoad(GameObject canvas)
+        {
+            GameObject g = Ui("Load", canvas, false);
+            LoadGUI load = Add<LoadGUI>(g, "m_saveList", SaveList(g, SaveItemMode.LOAD_LEVEL));
+            GameObject info = Ui("Game settings info", g, false);
+            Set(load, "m_gameSettingsInfoGUI", Add<GameSettingsInfoGUI>(info, "m_caption", Text(info, "Caption"), "m_day", Text(info, "Day"),
+                "m_gameDuration", Text(info, "Game duration"), "m_mapType", Text(info, "Map type"), "m_combatDifficulty", Text(info, "Combat difficulty"),
+                "m_resourcesAmmount", Text(info, "Resources"), "m_neutrals", Text(info, "Neutrals")));
+            Btn(g, "Load", load, "LoadSave");
+            Btn(g, "Delete", load, "DeleteSave");
+            Btn(g, "Close", load, "Close");
+            return g;
+        }
+
+        static GameObject BuildSave(GameObject canvas)
+        {
+            GameObject g = Ui("Save", canvas, false);
+            SaveGUI save = Add<SaveGUI>(g, "m_saveList", SaveList(g, SaveItemMode.SAVE_LEVEL));
+            GameObject name = Ui("Save name", g);
+            TMP_InputField input = Add<TMP_InputField>(name);
+            GameObject overrideSave = Ui("Override save", g, false);
+            Set(save, "inputField", input, "m_overrideSave", overrideSave, "m_overrideMsg", Text(overrideSave, "Text"));
+            Btn(overrideSave, "Yes", save, "SaveGame");
+            Btn(overrideSave, "No", save, "HideSaveOverride");
+            Btn(g, "Save", save, "SaveGameWithWarning");
+            Btn(g, "Close", save, "Close");
+            return g;
+        }
+
+        static SavesList SaveList(GameObject parent, SaveItemMode mode)
+        {
+            GameObject g = Ui("Saves", parent);
+            GameObject list = Ui("List", g);
+            return Add<SavesList>(g, "m_saveItemTemplate", SaveItemTemplate(), "m_saveList", (RectTransform)list.transform,
+                "m_VLG", Add<VerticalLayoutGroup>(list), "m_mode", mode);
+        }
+
+        static GameObject BuildPause(GameObject canvas, GameObject save, GameObject load, LoadingGUI loading)
+        {
+            GameObject g = Ui("Pause", canvas, false);
+            PauseGUI pause = Add<PauseGUI>(g, "m_saveGUI", save, "m_loadGUI", load);
+            Btn(g, "Return", pause, "ReturnToGame");
+            Btn(g, "Save game", pause, "ShowSaveGame");
+            Btn(g, "Load game", pause, "ShowLoadGame");
+            Btn(g, "Settings", MainGUIOf(canvas), "ShowHideSettings");
+            GameObject restart = Btn(g, "Restart", null, null, null, false);
+            PauseGUIRestartButton restartButton = Add<PauseGUIRestartButton>(restart, "m_loadingGUI", loading);
+            Engine.AddPersistentListener(restart.GetComponent<Button>().onClick, restartButton, "RestartGame");
+            Btn(g, "Main menu", pause, "ShowNoSaveMsgMainMenu");
+            Btn(g, "Exit", pause, "ShowNoSaveMsgExitGame");
+            GameObject noSave = Ui("No save message", g, false);
+            Set(pause, "m_noSaveMsg", noSave, "m_noSaveMsgTxt", Add<LocalizedText>(Label(noSave, "Text", ""), "m_buildType", BuildSettings.buildType));
+            Btn(noSave, "Yes", pause, "ConfirmNoSave");
+            Btn(noSave, "No", pause, "HideNoSaveMsg");
+            return g;
+        }
+
+        static Object MainGUIOf(GameObject canvas) { return null; }
+    }
+}
