@@ -36,6 +36,19 @@ namespace Host
         {
             string[] a = line.Trim().Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
             if (a.Length == 0 || a[0].StartsWith("#")) return true;
+            try
+            {
+                Run(a);
+            }
+            catch (Exception e) when (e is ArgumentException || e is FormatException || e is IndexOutOfRangeException)
+            {
+                s_out.WriteLine(e.Message);
+            }
+            return a[0] != "quit" && !Engine.quitRequested;
+        }
+
+        static void Run(string[] a)
+        {
             switch (a[0])
             {
                 case "frames": Engine.Step(a.Length > 1 ? int.Parse(a[1]) : 1); break;
@@ -46,12 +59,11 @@ namespace Host
                     break;
                 case "button": Key(a[1], KeyCode.Mouse0 + int.Parse(a[2])); break;
                 case "click": Click(string.Join(" ", a.Skip(1))); break;
-                case "set": Set(a[1], string.Join(" ", a.Skip(2))); break;
+                case "set": Set(string.Join(" ", a.Skip(1).Take(a.Length - 2)), a[a.Length - 1]); break;
                 case "print": PrintScreen(); break;
-                case "quit": return false;
+                case "quit": break;
                 default: s_out.WriteLine("unknown command: " + a[0]); break;
             }
-            return !Engine.quitRequested;
         }
 
         static float F(string s) { return float.Parse(s, CultureInfo.InvariantCulture); }

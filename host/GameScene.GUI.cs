@@ -14,6 +14,7 @@ namespace Host
     {
         static StatsGUI s_statsGUI;
         static GameObject s_canvas;
+        static RectTransform s_selectionSquare, s_selectionSquareImage;
 
         static void BuildGUI(List<GameObject> roots)
         {
@@ -23,18 +24,23 @@ namespace Host
             canvas.AddComponent<RectTransform>().sizeDelta = new Vector2(1920f, 1080f);
             Add<Canvas>(canvas);
             Add<CanvasScaler>(canvas);
+            MainGUI mainGUI = Add<MainGUI>(canvas);
 
             GameObject ingame = Ui("Ingame", canvas);
+            GameObject selection = Ui("Selection", ingame);
+            s_selectionSquare = (RectTransform)selection.transform;
+            s_selectionSquareImage = Img(selection, "Image").rectTransform;
             StatsGUI stats = BuildStats(ingame);
             DayNightGUI dayNight = BuildDayNight(ingame);
             TutorialGUI tutorial = BuildTutorial(ingame);
             BuildHud(ingame);
+            BuildInfoGUIs(ingame, mainGUI);
 
             LoadingGUI loading = BuildLoading(canvas);
             GameObject settings = BuildSettings(canvas);
             GameObject load = BuildLoad(canvas);
             GameObject save = BuildSave(canvas);
-            GameObject pause = BuildPause(canvas, save, load, loading);
+            GameObject pause = BuildPause(canvas, mainGUI, save, load, loading);
             GameObject mainMenu = BuildMainMenu(canvas, settings, load, loading);
             GameObject gameOver = Ui("Game over", canvas, false);
             GameOverGUI gameOverGUI = Add<GameOverGUI>(gameOver, "m_winCaption", Label(gameOver, "Win", "Victory!", false),
@@ -42,7 +48,7 @@ namespace Host
             GameObject saveIndicator = Ui("Save indicator", canvas);
             Label(saveIndicator, "Text", "Saving...");
 
-            Add<MainGUI>(canvas, "m_ingameGUI", ingame, "m_mainMenuGUI", mainMenu, "m_gameOverGUI", gameOverGUI,
+            Set(mainGUI, "m_ingameGUI", ingame, "m_mainMenuGUI", mainMenu, "m_gameOverGUI", gameOverGUI,
                 "m_statsGUI", stats, "m_settingsGUI", settings, "m_pauseGUI", pause, "m_saveIndicatorGUI", saveIndicator,
                 "m_cameraSettingsGUI", Ui("Camera settings", canvas, false), "m_debugGameSettingsGUI", Ui("Debug settings", canvas, false),
                 "m_dayNightGUI", dayNight, "loadingGUI", loading, "m_tutorialGUI", tutorial,
@@ -98,6 +104,14 @@ namespace Host
             return d;
         }
 
+        // A dropdown whose handler takes the dropdown itself.
+        static TMP_Dropdown DropdownSelf(GameObject parent, string name, Object target, string method, params string[] options)
+        {
+            TMP_Dropdown d = Dropdown(parent, name, null, null, options);
+            Engine.AddPersistentListener(d.onValueChanged, target, method, d);
+            return d;
+        }
+
         static Toggle Toggle(GameObject parent, string name, Object target, string method, bool on)
         {
             GameObject g = Ui(name, parent);
@@ -138,10 +152,10 @@ namespace Host
         static DayNightGUI BuildDayNight(GameObject ingame)
         {
             GameObject g = Ui("Day night", ingame);
-            GameObject timer = Ui("Timer", g);
+            GameObject warning = Ui("Attack warning", g);
+            Label(warning, "Text", "Enemies are coming!");
             return Add<DayNightGUI>(g, "m_dayIcon", Img(g, "Day icon"), "m_phasePrc", Img(g, "Phase"),
-                "m_sunAndMoon", GameObject.Find("SunAndMoon") ?? null, "m_timerGO", timer, "m_anim", Add<Animator>(g),
-                "m_timer", Text(timer, "Time"));
+                "m_sunAndMoon", s_sunAndMoon, "m_timerGO", warning, "m_anim", Add<Animator>(g), "m_timer", Text(g, "Time"));
         }
 
         static TutorialGUI BuildTutorial(GameObject ingame)
@@ -164,6 +178,70 @@ namespace Host
             Label(g, "Text", "Loading...");
             LoadingScreenRandomImage image = Add<LoadingScreenRandomImage>(g, "m_image", Img(g, "Image"), "m_sprites", List(Sprite("Loading screen")));
             return Add<LoadingGUI>(g, "m_loadingScreenRandomImage", image);
+        }
+
+        static void BuildHud(GameObject ingame)
+        {
+            BuildBuildingsGUI(ingame);
+            Add<HpBarsGUI>(Ui("HP bars", ingame), "m_barPref", HpBarPrefab());
+            Add<InfoWindow>(Ui("Info window", ingame));
+            GameObject workers = Ui("Workers", ingame);
+            GameObject workersHolder = Ui("Workers list", workers);
+            Btn(workers, "Workers", null, null);
+            Add<WorkersGUI>(workers, "m_holder", workersHolder, "m_contaner", Ui("Content", workersHolder).transform,
+                "m_filter", Add<UnityEngine.UI.Dropdown>(Ui("Filter", workersHolder)), "m_guiElementPref", WorkersElementPrefab());
+            Engine.AddPersistentListener(workers.transform.Find("Workers").GetComponent<Button>().onClick, workers.GetComponent<WorkersGUI>(), "ChangeVisability");
+            GameObject quests = Ui("Quests", ingame);
+            Add<QuestsGUI>(quests, "m_questsList", Ui("List", quests).transform, "m_caption", Label(quests, "Caption", "Quests"),
+                "m_questInfoGUI_prefab", QuestPrefab());
+            GameObject notifications = Ui("Notifications", ingame);
+            Add<NotificationsGUI>(notifications, "m_contaner", notifications.transform, "m_notificationPrefs", NotificationPrefabs());
+            GameObject magic = Ui("Magic", ingame);
+            Add<MagicGUI>(magic, "m_summonSpell", Ui("Summon spell", magic));
+        }
+
+        static GameObject HpBarPrefab()
+        {
+            GameObject g = Prefab("HP bar");
+            g.AddComponent<RectTransform>();
+            GameObject bar = Ui("Bar", g);
+            Add<Image>(bar);
+            Add<SingleHpBarGUI>(g, "m_bar", bar, "m_progressBar", Add<SimpleProgressBar>(bar, "m_bar", (RectTransform)Ui("Fill", bar).transform));
+            return g;
+        }
+
+        static GameObject WorkersElementPrefab()
+        {
+            GameObject g = Prefab("Workers element");
+            g.AddComponent<RectTransform>();
+            GameObject icon = Ui("Building", g);
+            Img(icon, "icon").material = Mat("Icon");
+            Add<WorkersGUIElement>(g, "m_buildingIcon", Add<Button3D>(icon, "renderOnMouseOver", false), "m_name", Text(g, "Name"));
+            return g;
+        }
+
+        static QuestInfoGUI QuestPrefab()
+        {
+            GameObject g = Prefab("Quest");
+            g.AddComponent<RectTransform>();
+            return Add<QuestInfoGUI>(g, "m_caption", Text(g, "Caption"), "m_reward", Text(g, "Reward"), "m_anim", Add<Animator>(g));
+        }
+
+        // One notification icon per type; the text is looked up by id when it is hovered.
+        static List<GameObject> NotificationPrefabs()
+        {
+            List<GameObject> list = new List<GameObject>();
+            foreach (NotificationType type in System.Enum.GetValues(typeof(NotificationType)))
+            {
+                if (type == NotificationType.NONE) continue;
+                GameObject g = Prefab(type.ToString());
+                g.AddComponent<RectTransform>();
+                Add<NotificationGUI>(g, "m_count", Text(g, "Count"), "m_type", type, "m_textId", "notification_" + type.ToString().ToLowerInvariant(),
+                    "m_isSelfDestroyed", type == NotificationType.WORKER_CANT_REACH_WORK_PLACE_SELF_DESTROYED || type == NotificationType.SQUAD_CANT_REACH_DESTINATION
+                        || type == NotificationType.NOT_ENOUGHT_SPACE_FOR_SQUAD_ON_WALL || type == NotificationType.WORKER_ATTACKED || type == NotificationType.UNIT_ATTACKED);
+                list.Add(g);
+            }
+            return list;
         }
 
         // ---- menus ----
@@ -212,15 +290,29 @@ namespace Host
         {
             GameObject g = Ui("Settings", canvas, false);
             SettingsGUI s = Add<SettingsGUI>(g, "m_masterMixer", new AudioMixer());
-            Set(s, "m_musicSlider", Slider(g, "Music volume", s, "SetMusicVolume", -80f, 0f),
-                "m_sfxSlider", Slider(g, "Sound volume", s, "SetSFXVolume", -80f, 0f),
-                "m_resolutions", Dropdown(g, "Resolution", s, "SetResolution"),
-                "m_selectLanguage", Dropdown(g, "Language", s, "SetLanguage", "English"),
-                "m_graphicsQuality", Dropdown(g, "Graphics quality", s, "SetGraphicsSetting", "Very low", "Low", "Medium", "High", "Very high", "Ultra"),
-                "m_grassQuality", Dropdown(g, "Grass quality", s, "SetGrassSetting", "Off", "Low", "High"),
-                "m_showDamagedHP", Toggle(g, "Show damaged units health", s, "ToggleDamagedHP", false),
-                "m_devCheats", Toggle(g, "Developer features", s, "ToggleDevFeatures", false));
+            Btn(g, "General", s, "ShowGeneralSettings");
+            Btn(g, "Graphics", s, "ShowGraphicsSettings");
+            Btn(g, "Sound", s, "ShowSoundSettings");
+            GameObject general = SettingsPage(g, "General settings", SettingsGUIElementType.GENERAL);
+            GameObject graphics = SettingsPage(g, "Graphics settings", SettingsGUIElementType.GRAPHICS);
+            GameObject sound = SettingsPage(g, "Sound settings", SettingsGUIElementType.SOUND);
+            Set(s, "m_musicSlider", Slider(sound, "Music volume", s, "SetMusicVolume", 0.0001f, 1f),
+                "m_sfxSlider", Slider(sound, "Sound volume", s, "SetSFXVolume", 0.0001f, 1f),
+                "m_selectLanguage", DropdownSelf(general, "Language", s, "SetLanguage", System.Enum.GetNames(typeof(Language))[1..]),
+                "m_showDamagedHP", Toggle(general, "Show damaged units health", s, "ToggleDamagedHP", false),
+                "m_devCheats", Toggle(general, "Developer features", s, "ToggleDevFeatures", false),
+                "m_resolutions", DropdownSelf(graphics, "Resolution", s, "SetResolution"),
+                "m_graphicsQuality", DropdownSelf(graphics, "Graphics quality", s, "SetGraphicsSetting", "Very low", "Low", "Medium", "High", "Very high", "Ultra"),
+                "m_grassQuality", DropdownSelf(graphics, "Grass quality", s, "SetGrassSetting", "Off", "Low", "High"));
+            Toggle(graphics, "Fullscreen", s, "ToggleFullscreen", true);
             Btn(g, "Back", s, "HideMenu");
+            return g;
+        }
+
+        static GameObject SettingsPage(GameObject settings, string name, SettingsGUIElementType type)
+        {
+            GameObject g = Ui(name, settings);
+            Add<SettingsGUIElement>(g, "m_type", type);
             return g;
         }
 
@@ -261,26 +353,24 @@ namespace Host
                 "m_VLG", Add<VerticalLayoutGroup>(list), "m_mode", mode);
         }
 
-        static GameObject BuildPause(GameObject canvas, GameObject save, GameObject load, LoadingGUI loading)
+        static GameObject BuildPause(GameObject canvas, MainGUI mainGUI, GameObject save, GameObject load, LoadingGUI loading)
         {
             GameObject g = Ui("Pause", canvas, false);
             PauseGUI pause = Add<PauseGUI>(g, "m_saveGUI", save, "m_loadGUI", load);
             Btn(g, "Return", pause, "ReturnToGame");
             Btn(g, "Save game", pause, "ShowSaveGame");
             Btn(g, "Load game", pause, "ShowLoadGame");
-            Btn(g, "Settings", MainGUIOf(canvas), "ShowHideSettings");
-            GameObject restart = Btn(g, "Restart", null, null, null, false);
+            Btn(g, "Settings", mainGUI, "ShowHideSettings");
+            GameObject restart = Btn(g, "Restart", null, null);
             PauseGUIRestartButton restartButton = Add<PauseGUIRestartButton>(restart, "m_loadingGUI", loading);
             Engine.AddPersistentListener(restart.GetComponent<Button>().onClick, restartButton, "RestartGame");
             Btn(g, "Main menu", pause, "ShowNoSaveMsgMainMenu");
             Btn(g, "Exit", pause, "ShowNoSaveMsgExitGame");
             GameObject noSave = Ui("No save message", g, false);
-            Set(pause, "m_noSaveMsg", noSave, "m_noSaveMsgTxt", Add<LocalizedText>(Label(noSave, "Text", ""), "m_buildType", BuildSettings.buildType));
+            Set(pause, "m_noSaveMsg", noSave, "m_noSaveMsgTxt", Add<LocalizedText>(Label(noSave, "Text", ""), "m_buildType", global::BuildSettings.buildType));
             Btn(noSave, "Yes", pause, "ConfirmNoSave");
             Btn(noSave, "No", pause, "HideNoSaveMsg");
             return g;
         }
-
-        static Object MainGUIOf(GameObject canvas) { return null; }
     }
 }

@@ -1,5 +1,7 @@
 using System.Collections.Generic;
 using GPUInstancer;
+using GPUInstancer.CrowdAnimations;
+using UnityEngine.UI;
 using Pathfinding;
 using UnityEngine;
 using UnityEngine.AzureSky;
@@ -18,6 +20,9 @@ namespace Host
         static Game s_game;
         static Terrain s_terrain;
         static Camera s_camera;
+        static SunAndMoon s_sunAndMoon;
+        static SelectionManager s_selection;
+        static BuildingRotationIndicator s_rotationIndicator;
 
         static void BuildWorld(GameObject game, GameObject map, List<GameObject> roots)
         {
@@ -28,36 +33,53 @@ namespace Host
             Add<MeshFilter>(capturedArea);
             Add<MeshRenderer>(capturedArea);
             CapturedArea captured = Add<CapturedArea>(capturedArea);
+            Conditions conditions = Add<Conditions>(Root("Conditions", roots));
+            foreach (System.Reflection.FieldInfo group in typeof(Conditions).GetFields())
+            {
+                object value = group.GetValue(conditions);
+                foreach (System.Reflection.FieldInfo f in group.FieldType.GetFields())
+                {
+                    if (f.FieldType == typeof(Condition)) f.SetValue(value, ConditionAsset(f.Name));
+                }
+            }
 
             GameObject enemies = Root("EnemyManager", roots);
             Add<EnemyManager>(enemies,
                 "m_enemyDirrection", Go("Enemy direction", enemies, false),
                 "m_helperTransform", Go("Enemy helper", enemies).transform,
-                "m_borderFogMaterial", Mat("Border fog"));
-            Add<AnimationEvents>(Root("AnimationEvents", roots));
+                "m_borderFogMaterial", Mat("Border fog"), "m_linesData", s_enemyLines, "m_enemyRules", s_enemyRules, "m_enemyAgents", s_enemyPrefabs);
+            BuildHiddenSiegeAgents(enemies);
+            GameObject animationEvents = Root("AnimationEvents", roots);
+            Add<AnimationEvents>(animationEvents);
+            SetCrowdEvents(animationEvents);
             GameObject buildingManager = Root("BuildingManager", roots);
             Add<BuildingManager>(buildingManager);
             Add<BuildingLevelManager>(buildingManager);
             GameObject workerManager = Root("WorkerManager", roots);
             Add<WorkerManager>(workerManager, "m_startWorkerCount", 5, "m_workerPref", s_workerPrefab, "m_workerCartPref", s_workerCartPrefab);
             GameObject queues = Go("Queues", workerManager);
+            Add<Pathfinding.Seeker>(queues).graphMask = Consts.LAYERED_GRID_GRAPH;
             Add<BuildingsRecruitQueue>(queues);
             Add<BuildingsBuildQueue>(queues);
             Add<BuildingsRepairQueue>(queues);
             Add<ResourceManager>(Root("ResourceManager", roots));
-            Add<TaxManager>(Root("TaxManager", roots), "m_taxes", List(
+            GameObject taxes = Root("TaxManager", roots);
+            Add<TaxManagerResourceModifier>(taxes, "m_resourceType", ResourceType.GOLD, "m_sourceCatergory", ResourceSourceCategory.GENERAL);
+            Add<TaxManager>(taxes, "m_taxes", List(
                 New<Tax>("m_taxType", TaxType.NONE, "m_localizedId", "none_tax_info", "m_tax", 0f, "m_moodPenalty", 0f),
                 New<Tax>("m_taxType", TaxType.MIN, "m_localizedId", "min_tax_info", "m_tax", 0.5f, "m_moodPenalty", 0.2f),
                 New<Tax>("m_taxType", TaxType.MID, "m_localizedId", "mid_tax_info", "m_tax", 1f, "m_moodPenalty", 0.5f),
                 New<Tax>("m_taxType", TaxType.MAX, "m_localizedId", "max_tax_info", "m_tax", 2f, "m_moodPenalty", 1f)));
 
             GameObject sun = Root("SunAndMoon", roots);
-            Add<SunAndMoon>(sun, "m_azureTimeController", Add<AzureTimeController>(sun),
+            s_sunAndMoon = Add<SunAndMoon>(sun, "m_azureTimeController", Add<AzureTimeController>(sun),
                 "m_waterMaterial", Mat("Water"), "m_waterFoamMaterial", Mat("Water foam"),
                 "m_houseMaterial", Mat("House"), "m_cellAreaMaterial", Mat("Cell area"));
             Add<DayNightPostProcessBlender>(Root("PostProcessBlender", roots), "nightPosition", new Vector3(0f, 0f, 1f));
             Add<AttackArrow>(Root("AttackArrow", roots));
 
+            GameObject rotation = Root("Rotation indicator", roots);
+            s_rotationIndicator = Add<BuildingRotationIndicator>(rotation, "m_circle", Go("circle", rotation).transform, "m_arrow", Go("arrow", rotation).transform);
             BuildCamera(roots);
             BuildTerrain(roots);
             BuildMapGeneration(map, captured, roots);
@@ -65,6 +87,12 @@ namespace Host
             BuildPathfinding(roots);
             BuildTrees(roots);
             BuildManagers(roots);
+            GameObject icons = Root("IconRenderer", roots);
+            icons.transform.position = new Vector3(0f, -500f, 0f);
+            GameObject iconCam = Go("Icon camera", icons);
+            Camera iconCamera = Add<Camera>(iconCam);
+            iconCamera.enabled = false;
+            Add<IconRenderer>(icons, "m_camera", iconCamera, "m_light", Go("Icon light", icons).transform);
         }
 
         static void BuildCamera(List<GameObject> roots)
@@ -123,7 +151,7 @@ namespace Host
         static void BuildMapGeneration(GameObject map, CapturedArea captured, List<GameObject> roots)
         {
             GameObject voronoiGo = Root("Voronoi", roots);
-            Voronoi voronoi = Add<Voronoi>(voronoiGo);
+            Voronoi voronoi = Add<Voronoi>(voronoiGo, "m_mergeDistance", 2.5f);
             voronoiGo.transform.position = new Vector3(MapSize / 2f, 0f, MapSize / 2f);
             Go("points", voronoiGo, false);
             Set(captured, "m_terrain", s_terrain);
@@ -230,38 +258,46 @@ namespace Host
             Add<TreesGenerator>(treesGo, "m_prefabs", s_treePrefabs, "m_forestPrefab", s_forestPrefab, "prefabManager", manager,
                 "m_grassDensityMap", s_treesDensity, "dencityDiv", 1f, "bufferSize", 4000, "sizeIfNoTerrain", MapSize,
                 "randPower", 2f, "noiseOffset", 0f, "m_maxHeight", 100f);
-            GPUInstancerPrefabManager crowd = Add<GPUInstancerPrefabManager>(Root("GPUI Crowd Manager", roots));
+            GPUICrowdManager crowd = Add<GPUICrowdManager>(Root("GPUI Crowd Manager", roots));
+            crowd.prototypeList.AddRange(s_crowdPrototypes);
             GPUInstancerDetailManager details = Add<GPUInstancerDetailManager>(Root("GPUI Detail Manager", roots));
             Set(s_game, "m_prefabManager", manager, "m_crowdManager", crowd, "m_detailManager", details);
         }
 
         static void BuildManagers(List<GameObject> roots)
         {
-            Add<SelectionManager>(Root("SelectionManager", roots));
+            s_selection = Add<SelectionManager>(Root("SelectionManager", roots), "m_fxTargetPoint_prefab", s_fxPrefab);
             Add<CursorManager>(Root("CursorManager", roots));
             Add<OnWallPositionsManager>(Root("OnWallPositionsManager", roots));
             Add<LightsManager>(Root("LightsManager", roots));
             Add<MaterialManager>(Root("MaterialManager", roots), "m_buildingProcessStep", Mat("Building process step"), "m_ghost", Mat("Ghost"));
-            GameObject icons = Root("IconRenderer", roots);
-            icons.transform.position = new Vector3(0f, -500f, 0f);
-            GameObject iconCam = Go("Icon camera", icons);
-            Camera iconCamera = Add<Camera>(iconCam);
-            iconCamera.enabled = false;
-            Add<IconRenderer>(icons, "m_camera", iconCamera, "m_light", Go("Icon light", icons).transform);
             Add<QuestManager>(Root("QuestManager", roots));
-            Add<NotificationManager>(Root("NotificationManager", roots));
+            GameObject notifications = Root("NotificationManager", roots);
+            List<BaseNotificationChecker> checkers = new List<BaseNotificationChecker>
+            {
+                Checker<BarnLimitChecker>(notifications, NotificationType.BARN_LIMIT),
+                Checker<BuildingNotWorkingChecker>(notifications, NotificationType.BUILDING_NOT_WORKING),
+                Checker<BuildingWaitBuilder>(notifications, NotificationType.BUILDING_WAIT_BUILDER),
+                Checker<HomeChecker>(notifications, NotificationType.NOT_ENOUGH_HOME),
+                Checker<MoodChecker>(notifications, NotificationType.LOW_MOOD),
+                Checker<NoFoodCheker>(notifications, NotificationType.NO_FOOD),
+                Checker<NoGoldChecker>(notifications, NotificationType.NO_GOLD_ARMY),
+                Checker<TreasuryLimitChecker>(notifications, NotificationType.TREASURY_LIMIT),
+                Checker<WarehouseLimitChecker>(notifications, NotificationType.WAREHOUSE_LIMIT),
+                Checker<WorkerCantReachWorkingPlace>(notifications, NotificationType.WORKER_CANT_REACH_WORK_PLACE),
+            };
+            Add<NotificationManager>(notifications, "m_notifications", checkers);
             Add<TowerSiegeManager>(Root("TowerSiegeManager", roots), "m_towerSieges", s_towerSiegePrefabs);
             Add<WallsAnalyzer>(Root("WallsAnalyzer", roots));
             Add<DestroyedBuildingManger>(Root("DestroyedBuildingManger", roots), "m_1x1", List(s_ruinsPrefab), "m_2x1", List(s_ruinsPrefab),
                 "m_2x2", List(s_ruinsPrefab), "m_4x1", List(s_ruinsPrefab), "m_3x3", List(s_ruinsPrefab), "m_particles", s_fxPrefab);
-            Add<FXManager>(Root("FXManager", roots));
+            Add<FXManager>(Root("FXManager", roots), "m_fxList", s_fx);
             Add<DoorsManager>(Root("DoorsManager", roots));
             Add<MarketsBonusAreaManager>(Root("MarketsBonusAreaManager", roots));
             Add<SquadsBindManager>(Root("SquadsBindManager", roots));
             Add<MapObjects>(Root("MapObjects", roots));
             Add<SawmillTreesDistanceUpdater>(Root("SawmillTreesDistanceUpdater", roots));
             Add<GroupSelection>(Root("GroupSelection", roots));
-            Add<Conditions>(Root("Conditions", roots));
             GameObject audio = Root("AudioEventsManager", roots);
             AudioEventsManager events = Add<AudioEventsManager>(audio, "m_sfxAudioSource_prefab", s_audioSourcePrefab);
             foreach (System.Reflection.FieldInfo f in typeof(AudioEventsManager).GetFields())
@@ -269,12 +305,21 @@ namespace Host
                 if (typeof(AudioEvent).IsAssignableFrom(f.FieldType)) f.SetValue(events, s_silence);
             }
             GameObject music = Root("MusicManager", roots);
-            Add<MusicManager>(music, "m_dayAudioSource", Add<AudioSource>(music), "m_nightAudioSource", Add<AudioSource>(music));
+            Add<MusicManager>(music, "m_dayAudioSource", Add<AudioSource>(music), "m_nightAudioSource", Add<AudioSource>(music),
+                "m_dayMusicList", List(Clip("Day music", 180f)), "m_nightMusicList", List(Clip("Night music", 180f)), "m_mainMenuMusic", Clip("Menu music", 180f));
+        }
+
+        // The checkers run from NotificationManager's Update, so their own objects stay inactive.
+        static BaseNotificationChecker Checker<T>(GameObject parent, NotificationType type) where T : BaseNotificationChecker
+        {
+            return Add<T>(Go(typeof(T).Name, parent, false), "m_type", type);
         }
 
         // Fields of the world that point into the GUI, set once both halves exist.
         static void BuildWorldLinks()
         {
+            Set(s_selection, "m_selectionSquare", s_selectionSquare, "m_selectionSquareImage", s_selectionSquareImage,
+                "m_canvasScaler", s_canvas.GetComponent<CanvasScaler>());
             Set(s_game, "m_statsGUI", s_statsGUI, "m_cam", s_camera, "m_cameraHolder", s_cameraHolder, "m_canvas", s_canvas);
         }
     }

@@ -48,7 +48,13 @@ namespace Host
         {
             GameObject g = new GameObject(name);
             if (!active) g.SetActive(false);
-            if (parent != null) g.transform.parent = parent.transform;
+            if (parent != null)
+            {
+                g.transform.parent = parent.transform;
+                g.transform.localPosition = Vector3.zero;
+                g.transform.localEulerAngles = Vector3.zero;
+                g.transform.localScale = Vector3.one;
+            }
             return g;
         }
 
@@ -173,6 +179,14 @@ namespace Host
             t.SetPixels(pixels);
             t.Apply();
             return t;
+        }
+
+        static AudioClip Clip(string name, float length)
+        {
+            AudioClip c = new AudioClip();
+            c.name = name;
+            c.length = length;
+            return c;
         }
 
         static Sprite Sprite(string name)

@@ -1,0 +1,150 @@
+using System.Collections.Generic;
+using Pathfinding;
+using UnityEngine;
+
+namespace Host
+{
+    // Soldiers, enemies, neutrals and their data: unit prefabs for the barracks, the night armies of
+    // EnemyManager (line data and spawn rules), the wolf den, arrows and formations.
+    public static partial class GameScene
+    {
+        static GameObject s_knightPrefab, s_spearmanPrefab, s_knight2hPrefab, s_archerPrefab;
+        static List<GameObject> s_enemyPrefabs;
+        static List<EnemyLineData> s_enemyLines;
+        static List<EnemySpawnRules> s_enemyRules;
+        static GameObject s_spawnEffectPrefab;
+
+        static void BuildMilitaryAssets()
+        {
+            s_arrowPrefab = ArrowPrefab();
+            s_formationPrefab = Prefab("Formation");
+            Add<Seeker>(s_formationPrefab).graphMask = Consts.LAYERED_GRID_GRAPH;
+            Add<NavAI>(s_formationPrefab);
+            GameObject positions = Go("positions", s_formationPrefab, false);
+            GameObject selection = Prefab("Agent selection");
+            Add<Formation>(s_formationPrefab, "m_audioSource", Add<AudioSource>(s_formationPrefab), "m_agentsPositions", positions.transform,
+                "m_agentSelection_prefab", selection, "rowSpace", 1.2f, "columnSpace", 1.2f);
+
+            s_knightPrefab = Soldier("Knight", AgentType.KNIGHT, PrototypeType.knight, 150f, 15f, CombatType.MELEE, 20f, ArmorType.HEAVY);
+            s_spearmanPrefab = Soldier("Spearman", AgentType.SPEARMAN, PrototypeType.spearman, 120f, 12f, CombatType.MELEE, 15f, ArmorType.MEDIUM);
+            s_knight2hPrefab = Soldier("Two-handed knight", AgentType.KNIGTS2H, PrototypeType.knight2h, 160f, 25f, CombatType.MELEE, 30f, ArmorType.HEAVY);
+            s_archerPrefab = Soldier("Archer", AgentType.ARCHER, PrototypeType.archer, 80f, 10f, CombatType.RANGED, 15f, ArmorType.LIGHT);
+            s_startUnitPrefab = s_knightPrefab;
+            s_agentPrefabs.AddRange(new[] { s_knightPrefab, s_spearmanPrefab, s_knight2hPrefab, s_archerPrefab });
+
+            s_enemyPrefabs = new List<GameObject>
+            {
+                Enemy("Axeman", AgentType.AXEMAN, PrototypeType.enemy_axeman, 100f, 12f, CombatType.MELEE, ArmorType.LIGHT),
+                Enemy("Shield axeman", AgentType.AXEMAN_SHIELD, PrototypeType.enemy_axeman_shield, 140f, 12f, CombatType.MELEE, ArmorType.MEDIUM),
+                Enemy("Enemy archer", AgentType.ENEMY_ARCHER, PrototypeType.enemy_archer, 70f, 10f, CombatType.RANGED, ArmorType.LIGHT),
+                Enemy("Enemy two-handed knight", AgentType.ENEMY_KNIGHT2H, PrototypeType.enemy_knight2h, 180f, 25f, CombatType.MELEE, ArmorType.HEAVY),
+                Enemy("Troll", AgentType.TROLL, PrototypeType.troll, 600f, 40f, CombatType.MELEE, ArmorType.FORTIFIED),
+            };
+            s_enemyLines = new List<EnemyLineData>();
+            s_enemyRules = new List<EnemySpawnRules>();
+            EnemyData(AgentType.AXEMAN, 10, 0, 3, 5);
+            EnemyData(AgentType.AXEMAN_SHIELD, 15, 60, 3, 5);
+            EnemyData(AgentType.ENEMY_ARCHER, 12, 40, 3, 5);
+            EnemyData(AgentType.ENEMY_KNIGHT2H, 25, 120, 2, 4);
+            EnemyData(AgentType.TROLL, 80, 300, 1, 1);
+
+            BuildNeutralsSpawn();
+            BuildSpawnEffect();
+        }
+
+        static GameObject Soldier(string name, AgentType type, PrototypeType model, float health, float damage, CombatType combat, float gold, ArmorType armor)
+        {
+            GameObject g = AgentPrefab(new AgentDef { name = name, component = typeof(Agent), type = type, model = model, faction = Factions.PLAYER,
+                health = health, damage = damage, combat = combat, armor = armor, attackRadius = combat == CombatType.RANGED ? 15f : 1.5f,
+                damageType = combat == CombatType.RANGED ? DamageType.ARROW : DamageType.NORMAL });
+            Add<PriceHolder>(g, "m_price", Asset<PriceData>(name + " price", "m_gold", gold, "m_wood", 0f, "m_stone", 0f));
+            Add<AgentResourceModifier>(g, "m_resourceType", ResourceType.GOLD, "m_sourceCatergory", ResourceSourceCategory.MILITARY_TROOPS_SPENDING);
+            Add<AgentLevelModifier>(g, "m_expForHit", 5f);
+            Add<AgentLevelUpModifier>(g);
+            return g;
+        }
+
+        static GameObject Enemy(string name, AgentType type, PrototypeType model, float health, float damage, CombatType combat, ArmorType armor)
+        {
+            return AgentPrefab(new AgentDef { name = name, component = typeof(Agent), type = type, model = model, faction = Factions.ORCS,
+                health = health, damage = damage, combat = combat, armor = armor, speed = 2.5f, attackRadius = combat == CombatType.RANGED ? 14f : 1.5f,
+                damageType = combat == CombatType.RANGED ? DamageType.ARROW : DamageType.NORMAL });
+        }
+
+        static void EnemyData(AgentType type, int cost, int minDanger, int lineSize, int squads)
+        {
+            s_enemyRules.Add(Asset<EnemySpawnRules>(type + " rule", "type", type, "dangerCost", cost, "minWaveDanger", minDanger));
+            s_enemyLines.Add(Asset<EnemyLineData>(type + " line", "m_enemyType", type, "m_minSquadLineSize", lineSize, "m_maxSquadLineSize", lineSize,
+                "m_maxSquadLineCount", 2, "m_maxSquadsInLine", squads, "m_distBetweenSquads", 2f, "m_distBetweenAgents", 1f, "m_formationType", AgentType.AXEMAN));
+        }
+
+        static GameObject ArrowPrefab()
+        {
+            GameObject g = Prefab("Arrow");
+            Sphere(g, 0.1f);
+            GameObject holder = Go("arrow_holder", g);
+            Add<TrailRenderer>(Go("fire_trail", holder, false));
+            Add<Arrow>(g, "m_trail", Add<TrailRenderer>(Go("trail", g)), "m_audioSource", Add<AudioSource>(g), "m_rotateToSpeed", holder.transform,
+                "m_damageDataSO", Asset<DamageDataSO>("Arrow damage", "baseDamage", 10f, "damageType", DamageType.ARROW, "radius", 0.3f));
+            return g;
+        }
+
+        static void BuildNeutralsSpawn()
+        {
+            GameObject wolf = AgentPrefab(new AgentDef { name = "Wolf", component = typeof(Neutral), type = AgentType.NEUTRAL_WOLF, model = PrototypeType.neutral_wolf,
+                faction = Factions.NEUTRALS, health = 80f, damage = 8f, speed = 3.5f });
+            GameObject boss = AgentPrefab(new AgentDef { name = "Wolf leader", component = typeof(Neutral), type = AgentType.NEUTRAL_WOLF_BOSS, model = PrototypeType.neutral_wolf_boss,
+                faction = Factions.NEUTRALS, health = 250f, damage = 15f, speed = 3.5f });
+            Set(boss.GetComponent<Neutral>(), "m_isBoss", true);
+            BuildingDef den = Def(BuildingType.NEUTRAL_EASY, typeof(NeutralsSpawn), "Wolf den", BuildingCategory.MILITARY, 4f, 3f, 0f, 0f, 0f, 500,
+                (root, building) =>
+                {
+                    Set(building, "m_neutralPref", wolf, "m_bossPref", boss, "m_faction", Factions.NEUTRALS, "m_spendResourcesForBuilding", false);
+                    Add<BaseResource>(root, "m_type", ResourceType.NEUTRALS_EASY, "m_colliders", List<Collider>(Sphere(root, 4f)));
+                }, BuildingLevelType.NEUTRAL_EASY_1);
+            den.inMenu = false;
+            s_neutralsSpawnPrefab = BuildingPrefab(den);
+        }
+
+        // The crystal that falls on the cell enemies come from; the army marches once it has landed.
+        static void BuildSpawnEffect()
+        {
+            GameObject g = Prefab("Enemy spawn effect");
+            GameObject crystal = Go("crystal", g, new Vector3(0f, 1f, 0f));
+            Sphere(crystal, 0.3f);
+            Add<Rigidbody>(crystal).isKinematic = true;
+            EnemySpawnEffect effect = Add<EnemySpawnEffect>(g, "m_sparklings", Add<ParticleSystem>(Go("sparks", g)), "m_sparklings2", Add<ParticleSystem>(Go("sparks trail", g)),
+                "m_fog", Add<ParticleSystem>(Go("fog", g)));
+            GameObject burst = Prefab("Crystal burst");
+            ParticleSystem particles = Add<ParticleSystem>(burst);
+            ParticleSystem.MainModule main = particles.main;
+            main.loop = false;
+            Add<DestroyWhepPSStoped>(burst, "m_particles", List(particles));
+            Set(effect, "m_core", Add<SpawnCrystal>(crystal, "m_destroyParticleSystem", burst, "m_crystalAnim", Add<Animator>(crystal), "m_enemySpawnEffect", effect));
+            s_spawnEffectPrefab = g;
+        }
+
+        // The invisible scouts EnemyManager sends to find walls for ladders and siege towers.
+        static void BuildHiddenSiegeAgents(GameObject enemyManager)
+        {
+            foreach (string name in new[] { "Hidden siege tower agent", "Hidden siege ladder agent" })
+            {
+                GameObject g = Go(name, enemyManager, false);
+                g.layer = Layer(Consts.LAYER_ENEMY);
+                Add<AudioSource>(Go("audio_source", g));
+                Go("agent_selection", g);
+                Go("rvo_status", g);
+                Add<CapsuleCollider>(g).isTrigger = true;
+                Add<Seeker>(g).graphMask = Consts.LAYERED_GRID_GRAPH;
+                Add<Pathfinding.RVO.RVOController>(g);
+                Add<NavAI>(g, "radius", 0.4f, "maxSpeed", 3f);
+                Add<AgentAnimator>(g);
+                bool ladder = name.Contains("ladder");
+                EnemyManagerAgent agent = Add<EnemyManagerAgent>(g, "m_useGPUI", false, "m_faction", Factions.ORCS, "m_agentType", ladder ? AgentType.LADDER : AgentType.SIEGE_TOWER,
+                    "m_nearBuildingPositionType", ladder ? NearBuildingPositionType.LADDER : NearBuildingPositionType.SIEGE_TOWER, "m_baseHealth", 1f, "m_godMode", true,
+                    "m_levelStats", Asset<AgentLvLStats>(name + " levels", "maxLvl", 1), "m_moveSpeed", 3f, "m_onSelectedSFX", s_silence, "m_startMoveSFX", s_silence);
+                Set(enemyManager.GetComponent<EnemyManager>(), ladder ? "m_hidenSiegeLadderAgent" : "m_hidenSiegeTowerAgent", agent);
+            }
+        }
+    }
+}
