@@ -109,7 +109,8 @@ namespace Host
             FillSerialized(agent, 0);
             Set(agent, "m_useGPUI", true, "m_prototypeType", def.model, "m_mainGraphType", GameGraphType.UNITS_GRAPH, "m_faction", def.faction,
                 "m_baseHealth", def.health, "m_armorType", def.armor, "m_nameLocalizationId", def.name.ToLowerInvariant().Replace(' ', '_'),
-                "m_onSelectedSFX", s_silence, "m_hpBarYOffset", 2.5f, "m_hpBarWidth", 1f, "m_combatSizeX", 0.8f, "m_combatSizeZ", 0.8f);
+                "m_onSelectedSFX", s_silence, "m_hpBarYOffset", 2.5f, "m_hpBarWidth", 1f, "m_combatSizeX", 0.8f, "m_combatSizeZ", 0.8f,
+                "m_ragdollPrefab", s_ragdollPrefab);
             if (agent is Agent)
             {
                 DamageDataSO damage = Asset<DamageDataSO>(def.name + " damage", "baseDamage", def.damage, "damageType", def.damageType,
@@ -124,11 +125,25 @@ namespace Host
             return root;
         }
 
-        static GameObject s_arrowPrefab;
+        static GameObject s_arrowPrefab, s_ragdollPrefab;
+
+        // The body a dead agent falls as: an animator for the last pose, a rigid body and a skinned mesh.
+        static GameObject RagdollPrefab()
+        {
+            GameObject g = Prefab("Ragdoll");
+            Add<Animator>(g);
+            GameObject body = Go("body", g, new Vector3(0f, 1f, 0f));
+            Add<CapsuleCollider>(body);
+            Add<Rigidbody>(body);
+            Add<SkinnedMeshRenderer>(body).material = Mat("Body");
+            Add<Ragdoll>(g);
+            return g;
+        }
 
         static void BuildAgentAssets()
         {
             BuildCrowdPrototypes();
+            s_ragdollPrefab = RagdollPrefab();
             s_workerPrefab = AgentPrefab(new AgentDef { name = "Worker", component = typeof(WorkerAgent), type = AgentType.WORKER, model = PrototypeType.man_worker, faction = Factions.PLAYER, health = 50f, damage = 5f });
             Set(s_workerPrefab.GetComponent<WorkerAgent>(), "m_hammerHitSFX", s_silence);
             Add<WorkerResourceModifier>(s_workerPrefab, "m_resourceType", ResourceType.WHEAT, "m_sourceCatergory", ResourceSourceCategory.WORKERS_EATING,

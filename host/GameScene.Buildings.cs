@@ -62,6 +62,7 @@ namespace Host
             BuildingCategory general = BuildingCategory.GENERAL, resources = BuildingCategory.RESOURCES, military = BuildingCategory.MILITARY;
             BuildingDef castle = Def(BuildingType.CASTLE, typeof(Castle), "Castle", general, 6f, 10f, 0f, 0f, 0f, 3000, SetupCastle, BuildingLevelType.CASTLE_1, BuildingLevelType.CASTLE_2, BuildingLevelType.CASTLE_3);
             castle.people = 5;
+            castle.attraction = 60;
             castle.inMenu = false;
             s_buildings.Add(Stores(castle, 1500f, 600f, 300f, 500f));
             BuildingDef house = Def(BuildingType.HOUSE, typeof(BaseBuilding), "House", general, 3f, 4f, 30f, 0f, 0f, 200, null, BuildingLevelType.HOUSE_1, BuildingLevelType.HOUSE_2, BuildingLevelType.HOUSE_3);
@@ -76,7 +77,7 @@ namespace Host
             s_buildings.Add(Stores(Def(BuildingType.STORAGE, typeof(BaseBuilding), "Warehouse", general, 4f, 4f, 50f, 0f, 0f, 300, null, BuildingLevelType.STORAGE_1, BuildingLevelType.STORAGE_2), 0f, 400f, 200f, 0f));
             s_buildings.Add(Stores(Def(BuildingType.STORAGE_FOOD, typeof(BaseBuilding), "Barn", general, 4f, 4f, 50f, 0f, 0f, 300, null, BuildingLevelType.STORAGE_FOOD_1, BuildingLevelType.STORAGE_FOOD_2), 0f, 0f, 0f, 400f));
 
-            s_buildings.Add(Workers(Def(BuildingType.SAWMILL, typeof(Sawmill), "Sawmill", resources, 4f, 4f, 40f, 0f, 0f, 250, null, BuildingLevelType.SAWMIL_1, BuildingLevelType.SAWMIL_2), 3, 0f));
+            s_buildings.Add(Workers(Def(BuildingType.SAWMILL, typeof(Sawmill), "Sawmill", resources, 4f, 4f, 40f, 0f, 0f, 250, SetupSawmill, BuildingLevelType.SAWMIL_1, BuildingLevelType.SAWMIL_2), 3, 0f));
             s_buildings.Add(Produces(Workers(Def(BuildingType.MINING_STONE, typeof(MiningBuilding), "Stone mine", resources, 4f, 4f, 60f, 0f, 0f, 250, null, BuildingLevelType.STONE_QUARRY_1, BuildingLevelType.STONE_QUARRY_2), 3, 0f), ResourceType.STONE, 10f));
             s_buildings.Add(Produces(Workers(Def(BuildingType.MINING_GOLD, typeof(MiningBuilding), "Gold mine", resources, 4f, 4f, 60f, 20f, 0f, 250, null, BuildingLevelType.SUNSTONE_WORKSHOP_1, BuildingLevelType.SUNSTONE_WORKSHOP_2), 3, 0f), ResourceType.GOLD, 8f));
             s_buildings.Add(Produces(Workers(Def(BuildingType.FARM, typeof(Farm), "Farm", resources, 6f, 3f, 60f, 0f, 0f, 250, SetupFarm, BuildingLevelType.FARM_1, BuildingLevelType.FARM_2), 2, 0f), ResourceType.WHEAT, 12f));
@@ -93,6 +94,7 @@ namespace Host
 
             BuildingDef statue = Def(BuildingType.STATUE, typeof(BaseBuilding), "Statue", BuildingCategory.DECORATIONS, 2f, 3f, 20f, 40f, 20f, 150, null, BuildingLevelType.DEC_STATUE1_1);
             statue.mood = 2f;
+            statue.attraction = 50;
             statue.decoration = true;
             s_buildings.Add(statue);
         }
@@ -155,7 +157,12 @@ namespace Host
             Add<SelectableObject>(root);
             Add<BaseBuildingMaterials>(root, "m_ghostMaterial", Mat("Ghost"), "m_ghostMaterialCantPlace", Mat("Ghost cant place"),
                 "m_ghostMaterialInBuildingRadius", Mat("Ghost in radius"), "m_lvlUpMaterial", Mat("Level up"));
-            if (def.maxWorker > 0) Add<BuildingWorkingPlace>(root);
+            if (def.maxWorker > 0)
+            {
+                if (def.component == typeof(MilitaryBuilding)) Add<MilitaryBuildingWorkingPlace>(root);
+                else if (def.component == typeof(Market)) Add<MarketBuildingWorkingPlace>(root);
+                else Add<BuildingWorkingPlace>(root);
+            }
             BaseBuilding building = (BaseBuilding)root.AddComponent(def.component);
             FillSerialized(building, 0);
             Set(building, "m_currentLvlContaner", container, "m_currentLvl", level, "m_forCollision", forCollision, "m_grassRemover", grassRemover,
@@ -170,7 +177,7 @@ namespace Host
             if (def.storage != null)
             {
                 List<MaxResourcesModifier.ResourceData> room = new List<MaxResourcesModifier.ResourceData>();
-                ResourceType[] types = { ResourceType.GOLD, ResourceType.WOOD, ResourceType.STONE, ResourceType.WHEAT };
+                ResourceType[] types = { ResourceType.GOLD, ResourceType.WOOD, ResourceType.STONE, ResourceType.FOOD };
                 for (int i = 0; i < types.Length; i++)
                 {
                     if (def.storage[i] > 0f) room.Add(new MaxResourcesModifier.ResourceData { type = types[i], count = def.storage[i] });
@@ -225,6 +232,8 @@ namespace Host
             Set(building, "m_positionForWorker", Go("worker position", root, new Vector3(0f, 0f, -5f)).transform,
                 "m_bonfirePosition", Go("bonfire", root, new Vector3(0f, 0f, -8f)).transform, "m_startUnit", s_startUnitPrefab,
                 "m_baseTimeToNextWorker", 20f, "m_baseNextWorkerTimeIncrease", 1f, "m_functionType", BuildingFunctionType.MAIN_TARGET);
+            GameObject lantern = Go("Lantern", root, new Vector3(2f, 3f, -5f));
+            Add<Lantern>(lantern, "m_light", Go("light", lantern, false));
         }
 
         static void SetupGatherPoint(GameObject root, BaseBuilding building)
@@ -270,9 +279,24 @@ namespace Host
             Set(building, "m_fish", Go("fish", root, false), "m_pointsCount", 4, "m_checkWaterRadius", 10f);
         }
 
+        // The sawmill ranks its trees by path length with its own seeker.
+        static void SetupSawmill(GameObject root, BaseBuilding building)
+        {
+            Add<Pathfinding.Seeker>(root).graphMask = Consts.LAYERED_GRID_GRAPH;
+        }
+
         static void SetupMilitary(GameObject root, BaseBuilding building)
         {
             bool melee = building.GetComponentInChildren<BuildingLevel>().type == BuildingType.BARRACK_MELLEE;
+            for (int i = 0; i < 3; i++)
+            {
+                GameObject place = Go("training place " + (i + 1), root, new Vector3(-2f + 2f * i, 0f, -5f));
+                place.transform.localEulerAngles = new Vector3(0f, 180f, 0f);
+                GameObject target = Go("target", place, new Vector3(0f, 0f, melee ? 0.9f : 6f));
+                Add<TrainingPlace>(place, "m_placeType", melee ? CombatType.MELEE : CombatType.RANGED, "m_target", Add<TrainingTarget>(target,
+                    "m_audioSource", Add<AudioSource>(target), "m_takeDamageSound", s_silence, "m_godMode", true, "m_baseHealth", 100f, "m_faction", Factions.ORCS,
+                    "m_onSelectedSFX", s_silence));
+            }
             Set(building, "m_unitPref", melee ? List(s_knightPrefab, s_spearmanPrefab, s_knight2hPrefab) : List(s_archerPrefab), "m_squadSpawnPosition", new Vector3(0f, 0f, -5f), "m_gatherPoint", Go("gather point", root, new Vector3(0f, 0f, -8f)),
                 "m_gatherPointChanged", s_silence);
         }
@@ -298,6 +322,7 @@ namespace Host
                 BuildingCategoryGUI button = Add<BuildingCategoryGUI>(Btn(holder, names[i], gui, handlers[i]));
                 button.category = category;
                 categoryButtons.Add(button);
+                button.gameObject.SetActive(false);
                 GameObject panel = Ui(names[i] + " buildings", g);
                 Add<BuildingCategoryGUI>(panel).category = category;
                 categories.Add(panel.GetComponent<BuildingCategoryGUI>());
@@ -309,6 +334,7 @@ namespace Host
                 if (def.type == BuildingType.CASTLE) castle = BuildingButton(g, def);
                 else if (def.inMenu) BuildingButton(panels[def.category], def);
             }
+            DefenceButtons(panels[BuildingCategory.MILITARY]);
             Set(gui, "m_categories", categories, "m_categoryButtons", categoryButtons, "m_categoryButtonsHolder", holder, "m_castleButton", castle);
         }
 

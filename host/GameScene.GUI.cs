@@ -32,7 +32,7 @@ namespace Host
             s_selectionSquareImage = Img(selection, "Image").rectTransform;
             StatsGUI stats = BuildStats(ingame);
             DayNightGUI dayNight = BuildDayNight(ingame);
-            TutorialGUI tutorial = BuildTutorial(ingame);
+            TutorialGUI tutorial = BuildTutorial(canvas);
             BuildHud(ingame);
             BuildInfoGUIs(ingame, mainGUI);
 
@@ -50,7 +50,7 @@ namespace Host
 
             Set(mainGUI, "m_ingameGUI", ingame, "m_mainMenuGUI", mainMenu, "m_gameOverGUI", gameOverGUI,
                 "m_statsGUI", stats, "m_settingsGUI", settings, "m_pauseGUI", pause, "m_saveIndicatorGUI", saveIndicator,
-                "m_cameraSettingsGUI", Ui("Camera settings", canvas, false), "m_debugGameSettingsGUI", Ui("Debug settings", canvas, false),
+                "m_cameraSettingsGUI", Ui("Camera settings", canvas, false), "m_debugGameSettingsGUI", BuildDebugSettings(canvas, ingame, mainGUI),
                 "m_dayNightGUI", dayNight, "loadingGUI", loading, "m_tutorialGUI", tutorial,
                 "m_versionInfo", Label(canvas, "Version", "").GetComponent<TMP_Text>(), "m_audioSource", Add<AudioSource>(canvas));
             s_statsGUI = stats;
@@ -158,9 +158,9 @@ namespace Host
                 "m_sunAndMoon", s_sunAndMoon, "m_timerGO", warning, "m_anim", Add<Animator>(g), "m_timer", Text(g, "Time"));
         }
 
-        static TutorialGUI BuildTutorial(GameObject ingame)
+        static TutorialGUI BuildTutorial(GameObject canvas)
         {
-            GameObject g = Ui("Tutorial", ingame);
+            GameObject g = Ui("Tutorial", canvas);
             TutorialGUI tutorial = Add<TutorialGUI>(g);
             GameObject dialogue = Ui("Dialogue", g, false);
             Set(tutorial, "m_dialogue", dialogue,
@@ -170,6 +170,27 @@ namespace Host
                 "m_nextTutorialStepButton", Btn(dialogue, "Next", tutorial, "StepTutorialStage"),
                 "m_skipTutorialButton", Btn(g, "Skip tutorial", tutorial, "SkipTutorial"));
             return tutorial;
+        }
+
+        // The developer panel; its HUD button shows only while the Developer features setting is on.
+        static GameObject BuildDebugSettings(GameObject canvas, GameObject ingame, MainGUI mainGUI)
+        {
+            GameObject g = Ui("Debug settings", canvas, false);
+            GameDebugSettingsGUI d = Add<GameDebugSettingsGUI>(g);
+            GameObject sunMoon = Ui("Sun and moon", g, false);
+            Set(d, "m_freeBuilding", Toggle(g, "Free building", d, "TogleFreeBuilding", false),
+                "m_instabuild", Toggle(g, "Insta-build", d, "ToggleInstabuild", false),
+                "m_enemyControll", Toggle(g, "Control enemies", d, "ToggleControllEnemyUnits", false),
+                "m_autoStartNight", Toggle(g, "Auto day and night", d, "TogleAutoStartNight", false),
+                "m_showCaptureArea", Toggle(g, "Show capture area", d, "TogleShowCaptureArea", false),
+                "m_disableInputAndGUI", Toggle(g, "Hide HUD and input", d, "TogleDisableInputAndGUI", false),
+                "m_phaseTimeSlider", Slider(g, "Phase time", d, "OnPhaseSliderValueChanged", 0f, 1f),
+                "m_sunMoonToggle", Toggle(g, "Custom sun angle", d, "TogleSunMoonCustomAngle", false),
+                "m_sunMoonSettings", sunMoon, "m_sunMoonSlider", Slider(sunMoon, "Sun angle", d, "OnSunMoonSliderValueChanged", 0f, 1f),
+                "m_sunMoonCustonAngleTitleText", Text(sunMoon, "Title"));
+            Btn(g, "Close", d, "Close");
+            Add<DevFeatureGUI>(Btn(ingame, "Debug menu", mainGUI, "ShowHideDebugGameSettings"));
+            return g;
         }
 
         static LoadingGUI BuildLoading(GameObject canvas)
@@ -198,6 +219,28 @@ namespace Host
             Add<NotificationsGUI>(notifications, "m_contaner", notifications.transform, "m_notificationPrefs", NotificationPrefabs());
             GameObject magic = Ui("Magic", ingame);
             Add<MagicGUI>(magic, "m_summonSpell", Ui("Summon spell", magic));
+            BuildArmyButtons(ingame);
+            GameObject speed = Ui("Game speed", ingame);
+            SlowMoGUI slowMo = Add<SlowMoGUI>(speed);
+            Set(slowMo, "m_scale1", Btn(speed, "x1", slowMo, "Scale1").GetComponent<Button>(),
+                "m_scale025", Btn(speed, "x0.25", slowMo, "Scale025").GetComponent<Button>());
+        }
+
+        // The side buttons that select every unit of a type (the TROLL slot stands for the whole army), and the idle workers' button.
+        static void BuildArmyButtons(GameObject ingame)
+        {
+            GameObject army = Ui("Army", ingame);
+            string[] names = { "Knights", "Spearmen", "Two-handed knights", "Archers", "Whole army" };
+            AgentType[] types = { AgentType.KNIGHT, AgentType.SPEARMAN, AgentType.KNIGTS2H, AgentType.ARCHER, AgentType.TROLL };
+            for (int i = 0; i < names.Length; i++)
+            {
+                GameObject g = Btn(army, names[i], null, null);
+                SelectAllUnitsByTypeGUI all = Add<SelectAllUnitsByTypeGUI>(g, "m_agentType", types[i], "m_selection", Img(g, "Highlight"));
+                Engine.AddPersistentListener(g.GetComponent<Button>().onClick, all, "SelectAllAgents");
+            }
+            GameObject free = Btn(ingame, "Free workers", null, null);
+            FreeWorkersGUI workers = Add<FreeWorkersGUI>(free, "m_count", Text(free, "Count"), "m_selection", Img(free, "Highlight"));
+            Engine.AddPersistentListener(free.GetComponent<Button>().onClick, workers, "SelectRandomWorker");
         }
 
         static GameObject HpBarPrefab()
@@ -262,6 +305,7 @@ namespace Host
             Btn(buttons, "Load game", menu, "ShowLoadGUI");
             Btn(buttons, "Settings", menu, "ShowSettings");
             Btn(buttons, "About", menu, "ShowAbout");
+            Btn(buttons, "Wishlist", menu, "AddToWishlist");
             Btn(buttons, "Exit", menu, "ExitGame");
 
             GameObject about = Ui("About", g, false);
@@ -305,6 +349,7 @@ namespace Host
                 "m_graphicsQuality", DropdownSelf(graphics, "Graphics quality", s, "SetGraphicsSetting", "Very low", "Low", "Medium", "High", "Very high", "Ultra"),
                 "m_grassQuality", DropdownSelf(graphics, "Grass quality", s, "SetGrassSetting", "Off", "Low", "High"));
             Toggle(graphics, "Fullscreen", s, "ToggleFullscreen", true);
+            Add<LocalizedText>(general.transform.Find("Language/Name").gameObject, "m_id", "language", "m_buildType", global::BuildSettings.buildType);
             Btn(g, "Back", s, "HideMenu");
             return g;
         }
@@ -320,7 +365,7 @@ namespace Host
         {
             GameObject g = Ui("Load", canvas, false);
             LoadGUI load = Add<LoadGUI>(g, "m_saveList", SaveList(g, SaveItemMode.LOAD_LEVEL));
-            GameObject info = Ui("Game settings info", g, false);
+            GameObject info = Ui("Game settings info", g);
             Set(load, "m_gameSettingsInfoGUI", Add<GameSettingsInfoGUI>(info, "m_caption", Text(info, "Caption"), "m_day", Text(info, "Day"),
                 "m_gameDuration", Text(info, "Game duration"), "m_mapType", Text(info, "Map type"), "m_combatDifficulty", Text(info, "Combat difficulty"),
                 "m_resourcesAmmount", Text(info, "Resources"), "m_neutrals", Text(info, "Neutrals")));
@@ -358,7 +403,7 @@ namespace Host
             GameObject g = Ui("Pause", canvas, false);
             PauseGUI pause = Add<PauseGUI>(g, "m_saveGUI", save, "m_loadGUI", load);
             Btn(g, "Return", pause, "ReturnToGame");
-            Btn(g, "Save game", pause, "ShowSaveGame");
+            Add<SaveGameButton>(Btn(g, "Save game", pause, "ShowSaveGame"));
             Btn(g, "Load game", pause, "ShowLoadGame");
             Btn(g, "Settings", mainGUI, "ShowHideSettings");
             GameObject restart = Btn(g, "Restart", null, null);

@@ -74,14 +74,17 @@ namespace Host
             for (int i = 0; i < 5; i++)
             {
                 GameObject place = Ui("Worker " + (i + 1), workers);
-                WorkerIconPlaceGUI icon = Add<WorkerIconPlaceGUI>(place, "m_icon", Ui("Icon", place), "m_empty", Ui("Empty", place),
+                GameObject portrait = Ui("Icon", place);
+                Img(portrait, "icon").material = Mat("Icon");
+                Add<Button3D>(portrait, "renderOnMouseOver", false);
+                WorkerIconPlaceGUI icon = Add<WorkerIconPlaceGUI>(place, "m_icon", portrait, "m_empty", Ui("Empty", place),
                     "m_emptyBorder", Ui("Border", place, false), "m_progress", Ui("Progress", place).transform, "m_plusSign", Ui("Plus", place));
                 Engine.AddPersistentListener(Add<Button>(place).onClick, icon, "AddRemoveWorker");
             }
             GameObject newWorker = Ui("New worker", menus);
-            Add<NewWorkerGUI>(newWorker, "m_text", Text(newWorker, "Text"), "m_bar", Bar(newWorker, "Progress"));
+            Add<NewWorkerGUI>(newWorker, "m_text", (TextMeshProUGUI)Localized(newWorker, "Text", "new_worker"), "m_bar", Bar(newWorker, "Progress"));
             GameObject progress = Ui("Construction", menus);
-            Add<BuidlingProgressGUI>(progress, "m_text", Text(progress, "Text"), "m_bar", Bar(progress, "Progress"),
+            Add<BuidlingProgressGUI>(progress, "m_text", (TextMeshProUGUI)Localized(progress, "Text", "construction"), "m_bar", Bar(progress, "Progress"),
                 "m_dbgFinishBuilding", Ui("Finish", progress, false), "m_dbgBuildingPercent", Add<Scrollbar>(Ui("Percent", progress, false)));
             GameObject health = Ui("Health", menus);
             GameObject doors = Ui("Doors", menus, false);
@@ -128,7 +131,7 @@ namespace Host
             GridButton<RepairBuildingButton>(grid, "Repair", "repair");
             GridButton<DisassembleBuildingButton>(grid, "Disassemble", "disassemble");
 
-            Set(info, "m_name", Text(g, "Name"), "m_workersCountGUI", count, "m_newWorkerGUI", newWorker.GetComponent<NewWorkerGUI>(),
+            Set(info, "m_name", Localized(g, "Name", ""), "m_workersCountGUI", count, "m_newWorkerGUI", newWorker.GetComponent<NewWorkerGUI>(),
                 "m_buidlingProgressGUI", progress.GetComponent<BuidlingProgressGUI>(), "m_healthVal", Text(health, "Value"), "m_healtProgressBar", Bar(health, "Bar"),
                 "m_doorsHealth", doors, "m_doorsHealthList", doors.transform, "m_doorHealthTemplate", doorTemplate, "m_createUnitGUI", createUnit,
                 "m_resUnitsGUI", resurrect.GetComponent<ResUnitsGUI>(), "m_marketResGUI", market.GetComponent<MarketResourcesGUI>(),
@@ -178,7 +181,12 @@ namespace Host
             GameObject g = Ui("Units info", ingame, false);
             GameObject item = Prefab("Units item");
             item.AddComponent<RectTransform>();
-            Add<MUIItem>(item, "selection", Img(item, "Selection"), "text", Text(item, "Count"), "icon", Img(item, "Icon"));
+            List<MUIItem.UnitIconType> portraits = new List<MUIItem.UnitIconType>();
+            foreach (AgentType type in new[] { AgentType.KNIGHT, AgentType.SPEARMAN, AgentType.KNIGTS2H, AgentType.ARCHER, AgentType.WORKER })
+            {
+                portraits.Add(New<MUIItem.UnitIconType>("sprite", Sprite(type + " portrait"), "type", type));
+            }
+            Add<MUIItem>(item, "selection", Img(item, "Selection"), "text", Text(item, "Count"), "icon", Img(item, "Icon"), "icons", portraits);
             GameObject list = Ui("List", g);
             return Add<MultiplyUnitsInfoGUI>(g, "m_itemPrefab", item, "m_vlg", Add<VerticalLayoutGroup>(list), "m_iconContaner", list.transform, "m_itemHeight", 40f);
         }

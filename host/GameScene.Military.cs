@@ -22,7 +22,9 @@ namespace Host
             Add<NavAI>(s_formationPrefab);
             GameObject positions = Go("positions", s_formationPrefab, false);
             GameObject selection = Prefab("Agent selection");
-            Add<Formation>(s_formationPrefab, "m_audioSource", Add<AudioSource>(s_formationPrefab), "m_agentsPositions", positions.transform,
+            AudioSource march = Add<AudioSource>(s_formationPrefab);
+            march.clip = Clip("March", 4f);
+            Add<Formation>(s_formationPrefab, "m_audioSource", march, "m_agentsPositions", positions.transform,
                 "m_agentSelection_prefab", selection, "rowSpace", 1.2f, "columnSpace", 1.2f);
 
             s_knightPrefab = Soldier("Knight", AgentType.KNIGHT, PrototypeType.knight, 150f, 15f, CombatType.MELEE, 20f, ArmorType.HEAVY);
@@ -96,6 +98,7 @@ namespace Host
             GameObject boss = AgentPrefab(new AgentDef { name = "Wolf leader", component = typeof(Neutral), type = AgentType.NEUTRAL_WOLF_BOSS, model = PrototypeType.neutral_wolf_boss,
                 faction = Factions.NEUTRALS, health = 250f, damage = 15f, speed = 3.5f });
             Set(boss.GetComponent<Neutral>(), "m_isBoss", true);
+            s_agentPrefabs.AddRange(new[] { wolf, boss });
             BuildingDef den = Def(BuildingType.NEUTRAL_EASY, typeof(NeutralsSpawn), "Wolf den", BuildingCategory.MILITARY, 4f, 3f, 0f, 0f, 0f, 500,
                 (root, building) =>
                 {

@@ -77,6 +77,7 @@ namespace Host
             BuildResourceAssets();
             BuildBuildingAssets();
             BuildCellPrefab();
+            BuildDefenceAssets();
 
             Engine.RegisterResource("xmlLocalization", new TextAsset(File.ReadAllText(DataPath("xmlLocalization.xml"))));
             // The main menu's backdrop: a save of a started town (Map loads it when the menu opens).
@@ -104,7 +105,7 @@ namespace Host
             Add<MapCell>(cell, "m_wallSegmentColliderPrefab", Add<WallSegmentCollider>(segment), "m_outsideMeshRenderer", outside, "m_insideMeshRenderer", inside, "m_selectionMeshRenderer", selection,
                 "m_grassFilter_mat", Mat("Grass filter"), "m_resourceHighlight_mat", Mat("Resource highlight"),
                 "m_terrainEditorSetHeightEmpty_mat", Mat("Terrain height"), "m_towerPoint_prefab", towerPoint,
-                "m_neutralsBonus_prefab", Prefab("Neutrals bonus"), "m_towerPointsHolder", Go("Tower points", cell).transform,
+                "m_neutralsBonus_prefab", NeutralsBonusPrefab(), "m_towerPointsHolder", Go("Tower points", cell).transform,
                 "m_wallSegmentCollidersHolder", Go("Wall colliders", cell).transform, "m_physHolder", Go("Walls", cell).transform,
                 "m_wallCylinderColliderPrefab", cylinder, "m_checkTransform", Go("Check", cell).transform,
                 "m_ghostMaterial", Mat("Ghost"));
@@ -114,6 +115,14 @@ namespace Host
             Add<CellLevelModifier>(cell);
             Add<CellMoodModifier>(cell, "m_moodType", MoodType.CELL);
             s_cellPrefab = cell;
+        }
+
+        // The floating "+300 gold" a cleared wolf camp leaves; its Start pays the bonus.
+        static GameObject NeutralsBonusPrefab()
+        {
+            GameObject g = Prefab("Neutrals bonus");
+            Add<NeutralClearBonus>(g, "m_text", Add<TMPro.TextMeshPro>(Go("text", g)));
+            return g;
         }
 
         // A trigger that lists the buildings it overlaps (a kinematic body, so it gets trigger messages).

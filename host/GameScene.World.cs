@@ -26,7 +26,7 @@ namespace Host
 
         static void BuildWorld(GameObject game, GameObject map, List<GameObject> roots)
         {
-            s_game = Add<Game>(game);
+            s_game = Add<Game>(game, "m_stunCirclePrefab", Prefab("Stun circle"));
             Add<FormationManager>(game, "m_formationPrefab", s_formationPrefab);
             s_map = Add<Map>(map);
             GameObject capturedArea = Go("capturedArea", map);
@@ -47,7 +47,7 @@ namespace Host
             Add<EnemyManager>(enemies,
                 "m_enemyDirrection", Go("Enemy direction", enemies, false),
                 "m_helperTransform", Go("Enemy helper", enemies).transform,
-                "m_borderFogMaterial", Mat("Border fog"), "m_linesData", s_enemyLines, "m_enemyRules", s_enemyRules, "m_enemyAgents", s_enemyPrefabs);
+                "m_borderFogMaterial", Mat("Border fog"), "m_spawnEnemy", true, "m_linesData", s_enemyLines, "m_enemyRules", s_enemyRules, "m_enemyAgents", s_enemyPrefabs);
             BuildHiddenSiegeAgents(enemies);
             GameObject animationEvents = Root("AnimationEvents", roots);
             Add<AnimationEvents>(animationEvents);
@@ -163,11 +163,15 @@ namespace Host
                 "m_helperMaterial", helper, "m_terrainEditorHeightRemover_prefab", s_heightRemoverPrefab, "m_removers", Go("Removers", hills).transform);
             hillsCreator.m_highGroundSmoothEdgeRatio = Range(0.2f, 0.4f);
             hillsCreator.m_lowGroundSmoothEdgeRatio = Range(0.2f, 0.4f);
+            Texture2D hillsNoise = HillsNoise(64);
             List<MapHillsCreatorSettings> hillSettings = List(Asset<MapHillsCreatorSettings>("Hills",
-                "m_noiseTexture", s_noiseTexture, "tiling", 1f, "edge1", 0.4f, "edge2", 0.7f));
+                "m_noiseTexture", hillsNoise, "tiling", 1f, "edge1", 0.2f, "edge2", 0.4f));
+            // Every texel in the lowest band: all open cells at the base ground.
+            List<MapHillsCreatorSettings> flatSettings = List(Asset<MapHillsCreatorSettings>("Flatland",
+                "m_noiseTexture", hillsNoise, "tiling", 1f, "edge1", 1f, "edge2", 1f));
             MapHillsCreatorSettingsLibrary hillsLibrary = Add<MapHillsCreatorSettingsLibrary>(hills, "m_mapHillsCreator", hillsCreator,
                 "m_castleOnASmallHill", hillSettings, "m_castleOnABigHill", hillSettings, "m_smallHills", hillSettings,
-                "m_bigHills", hillSettings, "m_fractal", hillSettings);
+                "m_bigHills", hillSettings, "m_fractal", hillSettings, "m_flatland", flatSettings);
 
             GameObject spawnerGo = Root("ResourcesSpawner", roots);
             ResourcesSpawner spawner = Add<ResourcesSpawner>(spawnerGo);
@@ -181,6 +185,32 @@ namespace Host
             Set(s_map, "m_voronoi", voronoi, "m_terrain", s_terrain, "m_capturedArea", captured, "m_cellPrefab", s_cellPrefab,
                 "m_hillsCreator", hillsCreator, "m_hillsSettings", hillsLibrary, "m_resourcesSpawner", spawner, "m_resourcesSettings", resourcesLibrary,
                 "m_cylinderPrefab", s_cylinderPrefab, "m_torchPrefab", s_torchPrefab, "m_forestPrefab", s_forestPrefab, "m_agentPrefabs", s_agentPrefabs);
+        }
+
+        // Smooth grey noise (bilinear over a 6x6 lattice) that the hill bands cut into hills and hollows.
+        static Texture2D HillsNoise(int size)
+        {
+            System.Random random = new System.Random(3);
+            float[,] grid = new float[6, 6];
+            for (int y = 0; y < 6; y++)
+            {
+                for (int x = 0; x < 6; x++) grid[y, x] = (float)random.NextDouble();
+            }
+            Color[] pixels = new Color[size * size];
+            for (int y = 0; y < size; y++)
+            {
+                for (int x = 0; x < size; x++)
+                {
+                    float gx = x * 5f / (size - 1), gy = y * 5f / (size - 1);
+                    int x0 = System.Math.Min((int)gx, 4), y0 = System.Math.Min((int)gy, 4);
+                    float v = Mathf.Lerp(Mathf.Lerp(grid[y0, x0], grid[y0, x0 + 1], gx - x0), Mathf.Lerp(grid[y0 + 1, x0], grid[y0 + 1, x0 + 1], gx - x0), gy - y0);
+                    pixels[y * size + x] = new Color(v, v, v, 1f);
+                }
+            }
+            Texture2D t = new Texture2D(size, size);
+            t.SetPixels(pixels);
+            t.Apply();
+            return t;
         }
 
         // The orthographic cameras that film the terrain into render textures. Nothing is drawn here, so each
@@ -233,7 +263,9 @@ namespace Host
         {
             AstarPath astar = Add<AstarPath>(Root("A*", roots));
             LayerGridGraph units = (LayerGridGraph)astar.data.AddGraph(typeof(LayerGridGraph));
+            // Nodes 0.5 apart: a spot beside a building is usable only within 0.4 of its node (NearBuildingPosition.UpdateNode).
             Grid(units, LayerMask.GetMask(Consts.LAYER_FLOOR, Consts.LAYER_GRAPH_WALKABLE, Consts.LAYER_AGENT_WALKABLE), LayerMask.GetMask(Consts.LAYER_GRAPH_OBSTACLE));
+            units.SetDimensions(480, 480, MapSize / 480);
             Grid((GridGraph)astar.data.AddGraph(typeof(GridGraph)), LayerMask.GetMask(Consts.LAYER_FLOOR), 0);
             astar.data.AddGraph(typeof(PointGraph));
             Grid((GridGraph)astar.data.AddGraph(typeof(GridGraph)), LayerMask.GetMask(Consts.LAYER_FLOOR), 0);
@@ -261,6 +293,8 @@ namespace Host
             GPUICrowdManager crowd = Add<GPUICrowdManager>(Root("GPUI Crowd Manager", roots));
             crowd.prototypeList.AddRange(s_crowdPrototypes);
             GPUInstancerDetailManager details = Add<GPUInstancerDetailManager>(Root("GPUI Detail Manager", roots));
+            s_terrain.terrainData.SetDetailResolution(256, 16);
+            Add<GrassSpawner>(Root("GrassSpawner", roots), "m_terrain", s_terrain, "m_grassDensityMap", HillsNoise(64), "m_detailmanager", details);
             Set(s_game, "m_prefabManager", manager, "m_crowdManager", crowd, "m_detailManager", details);
         }
 
@@ -290,7 +324,7 @@ namespace Host
             Add<TowerSiegeManager>(Root("TowerSiegeManager", roots), "m_towerSieges", s_towerSiegePrefabs);
             Add<WallsAnalyzer>(Root("WallsAnalyzer", roots));
             Add<DestroyedBuildingManger>(Root("DestroyedBuildingManger", roots), "m_1x1", List(s_ruinsPrefab), "m_2x1", List(s_ruinsPrefab),
-                "m_2x2", List(s_ruinsPrefab), "m_4x1", List(s_ruinsPrefab), "m_3x3", List(s_ruinsPrefab), "m_particles", s_fxPrefab);
+                "m_2x2", List(s_ruinsPrefab), "m_4x1", List(s_ruinsPrefab), "m_3x3", List(s_ruinsPrefab), "m_particles", Add<ParticleSystem>(Prefab("Building dust")).gameObject);
             Add<FXManager>(Root("FXManager", roots), "m_fxList", s_fx);
             Add<DoorsManager>(Root("DoorsManager", roots));
             Add<MarketsBonusAreaManager>(Root("MarketsBonusAreaManager", roots));
@@ -300,9 +334,11 @@ namespace Host
             Add<GroupSelection>(Root("GroupSelection", roots));
             GameObject audio = Root("AudioEventsManager", roots);
             AudioEventsManager events = Add<AudioEventsManager>(audio, "m_sfxAudioSource_prefab", s_audioSourcePrefab);
+            // The manager's UI and world sounds are a short blank clip, so they play (and end) as sounds do.
+            SimpleAudioEvent sound = Asset<SimpleAudioEvent>("Sound", "clips", new[] { Clip("Sound", 0.2f) }, "volume", Range(1f, 1f), "pitch", Range(1f, 1f));
             foreach (System.Reflection.FieldInfo f in typeof(AudioEventsManager).GetFields())
             {
-                if (typeof(AudioEvent).IsAssignableFrom(f.FieldType)) f.SetValue(events, s_silence);
+                if (typeof(AudioEvent).IsAssignableFrom(f.FieldType)) f.SetValue(events, sound);
             }
             GameObject music = Root("MusicManager", roots);
             Add<MusicManager>(music, "m_dayAudioSource", Add<AudioSource>(music), "m_nightAudioSource", Add<AudioSource>(music),

@@ -615,10 +615,8 @@ public class BaseBuilding : AliveObject, ISelectable
         local += HandyFunctions.XYtoXYZ(combatBordersOffset, 0f);
         float border_x = m_combatSizeX / 2f;
         float border_z = m_combatSizeZ / 2f;
-        // local.y is compared against the Z half-size. This relies on combatBordersOffset being a
-        // 2D vector mapped by XYtoXYZ.
         bool result = local.x >= -border_x && local.x <= border_x &&
-            local.y >= -border_z && local.y <= border_z;
+            local.z >= -border_z && local.z <= border_z;
         return result;
     }
 

@@ -140,7 +140,7 @@ public class MainGUI : MonoBehaviour
 
     public void ToMainMenu()
     {
-        SceneManager.LoadScene("MainMenu");
+        Game.LoadMainMenu();
     }
 
     public void ShowHideSettings()

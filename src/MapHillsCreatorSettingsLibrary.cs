@@ -14,6 +14,7 @@ public class MapHillsCreatorSettingsLibrary : MonoBehaviour
     [SerializeField] List<MapHillsCreatorSettings> m_bigHills;
 
     [SerializeField] List<MapHillsCreatorSettings> m_fractal;
+    [SerializeField] List<MapHillsCreatorSettings> m_flatland;
 
     [SerializeField] bool m_useNewGameSettings = true;
 
@@ -44,6 +45,12 @@ public class MapHillsCreatorSettingsLibrary : MonoBehaviour
             case MapType.FRACTAL:
                 mapSettings = m_fractal;
                 break;
+            case MapType.FLATLAND:
+                mapSettings = m_flatland;
+                break;
+            case MapType.RANDOM_MAP:
+                LoadSettings((MapType)UnityEngine.Random.Range(0, (int)MapType.RANDOM_MAP));
+                return;
             default:
                 mapSettings = m_castleOnASmallHill;
                 break;

@@ -54,6 +54,7 @@ public class NewGameSettingsGUI : MonoBehaviour
         m_resourcesAmmount.value = (int)NewGameSettings.s_currentGameSettings.resourcesAmount;
         m_neutralsSetting.value = (int)NewGameSettings.s_currentGameSettings.neutralsSettings;
         m_ironWill.isOn = NewGameSettings.s_currentGameSettings.ironWill;
+        m_tutorial.isOn = PlayerPrefs.GetInt("TUTORIAL_ENABLED", 1) == 1;
     }
 
     // Update is called once per frame
@@ -101,8 +102,6 @@ public class NewGameSettingsGUI : MonoBehaviour
 
     public void UpdateTutorial()
     {
-        // The tutorial flag is saved here but Start does not reload it or set the tutorial toggle
-        // from it.
         Game.TUTORIAL_ENABLED = m_tutorial.isOn;
         PlayerPrefs.SetInt("TUTORIAL_ENABLED", m_tutorial.isOn ? 1 : 0);
     }

@@ -113,6 +113,7 @@ public class SelectionManager : MonoBehaviour
 	private void Start()
 	{
 		m_instance = this;
+		disabledInput = false;
 		m_selectionSquare.gameObject.SetActive(value: false);
 		m_selectionSquareImage.gameObject.SetActive(value: false);
 		m_map = Map.instance;

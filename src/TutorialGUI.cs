@@ -177,6 +177,7 @@ public class TutorialGUI : MonoBehaviour
     public void ResetTutorialFlags()
     {
         TutorialFood2.COMPLETED = false;
+        TutorialAssignWorkers.COMPLETED = false;
 
         TutorialMood.ACTIVE = false;
         TutorialMood.COMPLETED = false;

@@ -107,7 +107,8 @@ public class VoronoiSite : MonoBehaviourWithID
     /// <summary>
     /// Walks the corners around the site. Two neighbouring corners must be the ends of one edge
     /// (they share another site) or both lie on the map border; every corner must lie inside the
-    /// map. Anything else means an edge was lost or left unclipped.
+    /// map and turn the same way, as a merge of near corners can bend one inward, which the cell's
+    /// rounded outline cannot take. Anything else means an edge was lost or left unclipped.
     /// </summary>
     public bool HaveBrokenEdges()
     {
@@ -129,6 +130,12 @@ public class VoronoiSite : MonoBehaviourWithID
 
             bool borderSide = Voronoi.instance.IsLiesInBorder(a.position) && Voronoi.instance.IsLiesInBorder(b.position);
             if (!borderSide && !ShareOtherSite(a, b))
+            {
+                return true;
+            }
+
+            Vector3 c = sorted[(i + 2) % sorted.Count].position;
+            if ((b.position.x - a.position.x) * (c.z - b.position.z) - (b.position.z - a.position.z) * (c.x - b.position.x) < 0f)
             {
                 return true;
             }

@@ -35,6 +35,7 @@ namespace Pathfinding
         public static implicit operator Vector3(Int3 ob) { return new Vector3(ob.x / Precision, ob.y / Precision, ob.z / Precision); }
     }
 
+    [Serializable]
     public struct GraphMask
     {
         internal int value;

@@ -21,7 +21,7 @@ namespace UnityEngine
             }
         }
 
-        public static void OpenURL(string url) { }
+        public static void OpenURL(string url) { Engine.openedURL = url; }
 
         public static void Quit() { Engine.quitRequested = true; }
     }

@@ -11,6 +11,7 @@ namespace UnityEngine.StandIn
         public static float frameStep = 0.02f;
         public static readonly List<string> LoggedErrors = new List<string>();
         public static bool quitRequested;
+        public static string openedURL;
         public static TextWriter log;
 
         internal static bool s_inEndOfFrame;
@@ -46,6 +47,7 @@ namespace UnityEngine.StandIn
             LoggedErrors.Clear();
             s_pendingScene = null;
             quitRequested = s_quitSent = false;
+            openedURL = null;
         }
 
         public static void RegisterScene(string name, Action build) { s_scenes[name] = build; }

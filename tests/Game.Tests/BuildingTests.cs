@@ -1,0 +1,288 @@
+using System;
+using System.Linq;
+using System.Reflection;
+using Host;
+using UnityEngine;
+using UnityEngine.StandIn;
+using Xunit;
+
+// Jobs 24-29: the build menu and placement, builders, levels, repair and ruins, walls, towers and gates.
+public class BuildingTests
+{
+    static MapCell CentreCell()
+    {
+        return (MapCell)typeof(Map).GetField("m_centerCell", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(Map.instance);
+    }
+
+    static void Mouse(Vector3 p) { GameHost.Execute(FormattableString.Invariant($"mouseworld {p.x} {p.y} {p.z}")); }
+
+    // A press and release of the left button over the point, as a player fixes a ghost's spot.
+    static void PlaceAt(Vector3 p)
+    {
+        Mouse(p);
+        GameHost.Execute("frames 2");
+        GameHost.Execute("button press 0");
+        GameHost.Execute("frames 2");
+    }
+
+    static void Select(BaseBuilding building)
+    {
+        Mouse(building.position);
+        GameHost.Execute("button press 0");
+        GameHost.Execute("frames 2");
+    }
+
+    // The errors of these paths; seed 1's map has cells whose enemy paths fail once the castle stands.
+    static string[] Errors() { return Engine.LoggedErrors.Where(e => !e.StartsWith("Map cell path error")).ToArray(); }
+
+    // A new game whose castle stands on the centre cell; with instaBuild it is finished at once.
+    static BaseBuilding StartWithCastle(bool instaBuild)
+    {
+        GameStart.NewGame();
+        Game.instance.isInstaBuild = instaBuild;
+        GameHost.Click("Buildings/Castle");
+        PlaceAt(CentreCell().massCenter);
+        return Map.instance.GetMainTarget();
+    }
+
+    // The free spot of a cell nearest its centre where a building of this type fits, clear of the others.
+    static Vector3 FreeSpot(MapCell cell, BuildingType type)
+    {
+        BaseBuilding prefab = BuildingManager.instance.GetBuildingPrefab(type).GetComponent<BaseBuilding>();
+        float hx = prefab.m_combatSizeX / 2f + 0.5f, hz = prefab.m_combatSizeZ / 2f + 0.5f;
+        Vector3 best = Vector3.zero;
+        float bestDistance = float.MaxValue;
+        foreach (MapPoint a in cell.mapPoints)
+        {
+            foreach (MapPoint b in cell.mapPoints)
+            {
+                for (float f = 0.05f; f < 1f; f += 0.05f)
+                {
+                    Vector3 p = Vector3.Lerp(cell.massCenter, Vector3.Lerp(a.transform.position, b.transform.position, 0.5f), f);
+                    bool fits = true;
+                    for (int k = 0; k < 4; k++)
+                    {
+                        fits &= cell.IsPointInCell(p + new Vector3(k < 2 ? -hx : hx, 0f, k % 2 == 0 ? -hz : hz), MapCell.CellAreaType.INSIDE_ROUNDED);
+                    }
+                    foreach (BaseBuilding o in cell.buildings)
+                    {
+                        fits &= Mathf.Abs(p.x - o.position.x) > hx + o.m_combatSizeX / 2f + 0.5f || Mathf.Abs(p.z - o.position.z) > hz + o.m_combatSizeZ / 2f + 0.5f;
+                    }
+                    float d = Vector3.Distance(p, cell.massCenter);
+                    if (fits && d < bestDistance)
+                    {
+                        best = p;
+                        bestDistance = d;
+                    }
+                }
+            }
+        }
+        return best;
+    }
+
+    // Picks the building on the open build menu and places it on a free spot of a captured cell, nearest the start.
+    static BaseBuilding Build(string button, BuildingType type)
+    {
+        int before = Map.instance.GetBuildingsByType(type).Count;
+        GameHost.Click(button);
+        Vector3 start = Map.instance.startCell.massCenter;
+        foreach (MapCell cell in Map.instance.capturedArea.cells.Where(c => !c.blocked).OrderBy(c => Vector3.Distance(c.massCenter, start)))
+        {
+            Vector3 spot = FreeSpot(cell, type);
+            if (spot == Vector3.zero) continue;
+            PlaceAt(spot);
+            if (Map.instance.GetBuildingsByType(type).Count > before) return Map.instance.GetBuildingsByType(type).Last();
+        }
+        return null;
+    }
+
+    // Room for more buildings: the start cell's neighbours, explored and captured.
+    static void CaptureAround(MapCell cell)
+    {
+        foreach (MapCell n in cell.edgeNeighbors.Cast<MapCell>().ToList())
+        {
+            n.Explore();
+            n.Capture();
+        }
+    }
+
+    [Fact]
+    public void TheCastleGoesOnTheCentreCellThenAHouseIsBoughtFromTheBuildMenu()
+    {
+        GameStart.NewGame();
+        Assert.Throws<ArgumentException>(() => GameHost.Find("Categories/General"));
+        MapCell centre = CentreCell();
+
+        GameHost.Click("Buildings/Castle");
+        PlaceAt(centre.massCenter);
+        Assert.Single(Map.instance.GetBuildingsByType(BuildingType.CASTLE));
+        Assert.Same(centre, Map.instance.startCell);
+        Assert.True(centre.captured);
+
+        float wood = ResourceManager.instance.wood;
+        GameHost.Click("Categories/General");
+        BaseBuilding house = Build("House", BuildingType.HOUSE);
+        Assert.NotNull(house);
+        Assert.True(house.cell.captured);
+        Assert.Equal(wood - BuildingManager.instance.GetPrice(BuildingType.HOUSE).wood, ResourceManager.instance.wood);
+        Assert.Empty(Errors());
+    }
+
+    [Fact]
+    public void AGhostIsRefusedOffItsGroundTurnsWithTheKeyAndARightClickDropsItFree()
+    {
+        GameStart.NewGame();
+        MapCell centre = CentreCell();
+        MapCell outside = centre.edgeNeighbors.Cast<MapCell>().First(c => !c.blocked);
+
+        GameHost.Click("Buildings/Castle");
+        PlaceAt(outside.massCenter);
+        Assert.Empty(Map.instance.GetBuildingsByType(BuildingType.CASTLE));
+        GameHost.Execute("button press 1");
+        Assert.Null(Map.instance.notPlacedBuilding);
+
+        GameHost.Click("Buildings/Castle");
+        PlaceAt(centre.massCenter);
+        BaseBuilding castle = Map.instance.GetMainTarget();
+        float wood = ResourceManager.instance.wood;
+        GameHost.Click("Categories/General");
+        GameHost.Click("House");
+        PlaceAt(castle.position);
+        PlaceAt(outside.massCenter);
+        BaseBuilding ghost = Map.instance.notPlacedBuilding;
+        float yaw = ghost.transform.eulerAngles.y;
+        GameHost.Execute("key press " + KeyBindings.GetKeyCode(InputAction.ROTATE_BUILDING_R));
+        Assert.Equal(45f, Mathf.DeltaAngle(yaw, ghost.transform.eulerAngles.y), 2);
+        GameHost.Execute("button press 1");
+        GameHost.Execute("frames 1");
+
+        Assert.Null(Map.instance.notPlacedBuilding);
+        Assert.Empty(Map.instance.GetBuildingsByType(BuildingType.HOUSE));
+        Assert.Equal(wood, ResourceManager.instance.wood);
+        Assert.Empty(Errors());
+    }
+
+    [Fact]
+    public void WorkersBuildAPlacedHouseStepByStepAndItThenHousesMorePeople()
+    {
+        StartWithCastle(true);
+        Game.instance.isInstaBuild = false;
+        int places = ResourceManager.instance.workerPlaces;
+        GameHost.Click("Categories/General");
+        BaseBuilding house = Build("House", BuildingType.HOUSE);
+
+        bool underway = false;
+        for (int i = 0; i < 30 && !house.isBuild; i++)
+        {
+            GameHost.Execute("frames 50");
+            underway |= house.buildingProgress > 0f && house.buildingProgress < 1f;
+        }
+        Assert.True(underway);
+        Assert.True(house.isBuild);
+        Assert.Equal(places + 5, ResourceManager.instance.workerPlaces);
+        Assert.Empty(Errors());
+    }
+
+    [Fact]
+    public void LevelUpSwapsInTheNextLevelForItsPrice()
+    {
+        StartWithCastle(true);
+        GameHost.Click("Categories/General");
+        BaseBuilding house = Build("House", BuildingType.HOUSE);
+        GameHost.Execute("frames 2");
+        float wood = ResourceManager.instance.wood - house.nextLvlPrice.wood;
+        int places = ResourceManager.instance.workerPlaces;
+
+        Select(house);
+        GameHost.Click("Buttons/Level up");
+
+        Assert.Equal(BuildingLevelType.HOUSE_2, house.buildingLevel.lvlType);
+        Assert.Equal(wood, ResourceManager.instance.wood);
+        Assert.Equal(300f, house.maxHealth);
+        Assert.Equal(places + 2, ResourceManager.instance.workerPlaces);
+        Assert.Empty(Errors());
+    }
+
+    [Fact]
+    public void BuildingsRaiseTheirCellsLevelAndTheCellLevelRaisesTheMood()
+    {
+        StartWithCastle(true);
+        CellLevelModifier cell = Map.instance.startCell.GetComponent<CellLevelModifier>();
+        Assert.Equal(1, cell.currentLvl);
+        float mood = ResourceManager.instance.mood;
+
+        GameHost.Click("Categories/Decorations");
+        BaseBuilding statue = Build("Statue", BuildingType.STATUE);
+        GameHost.Execute("frames 2");
+
+        Assert.Same(Map.instance.startCell, statue.cell);
+        Assert.Equal(2, cell.currentLvl);
+        Assert.Equal(mood + 2f + 1.5f, ResourceManager.instance.mood);
+        Assert.Empty(Errors());
+    }
+
+    [Fact]
+    public void GuildBuildersRepairADamagedBuilding()
+    {
+        BaseBuilding castle = StartWithCastle(true);
+        CaptureAround(Map.instance.startCell);
+        GameHost.Click("Categories/General");
+        BaseBuilding guild = Build("Builders guild", BuildingType.BUILDERS_GUILD);
+        Game.instance.isInstaBuild = false;
+        Select(guild);
+        GameHost.Click("Worker 1");
+        GameHost.Execute("frames 50");
+
+        castle.TakeDamage(new DamageData(100f));
+        for (int i = 0; i < 10 && castle.health < castle.maxHealth; i++) GameHost.Execute("frames 50");
+
+        Assert.Equal(castle.maxHealth, castle.health);
+        Assert.Empty(Errors());
+    }
+
+    [Fact]
+    public void ABuildingBelowAFifthOfItsHealthBurnsDown()
+    {
+        StartWithCastle(true);
+        GameHost.Click("Categories/General");
+        BaseBuilding house = Build("House", BuildingType.HOUSE);
+        GameHost.Execute("frames 2");
+        int places = ResourceManager.instance.workerPlaces;
+
+        house.TakeDamage(new DamageData(house.maxHealth * 0.85f));
+        float hit = house.health;
+        GameHost.Execute("frames 60");
+        Assert.True(house.health < hit);
+        for (int i = 0; i < 10 && Map.instance.GetBuildingsByType(BuildingType.HOUSE).Count > 0; i++) GameHost.Execute("frames 50");
+
+        Assert.Empty(Map.instance.GetBuildingsByType(BuildingType.HOUSE));
+        Assert.Equal(places - 5, ResourceManager.instance.workerPlaces);
+        Assert.Empty(Errors());
+    }
+
+    [Fact]
+    public void DisassemblingALevelTwoWarehouseRefundsHalfItsPriceAndTakesBackItsRoom()
+    {
+        StartWithCastle(true);
+        CaptureAround(Map.instance.startCell);
+        float limit = ResourceManager.instance.woodLimit;
+        GameHost.Click("Categories/General");
+        BaseBuilding warehouse = Build("Warehouse", BuildingType.STORAGE);
+        GameHost.Execute("frames 2");
+        Assert.Equal(limit + 400f, ResourceManager.instance.woodLimit);
+        Select(warehouse);
+        GameHost.Click("Buttons/Level up");
+        Assert.Equal(limit + 600f, ResourceManager.instance.woodLimit);
+        float wood = ResourceManager.instance.wood + warehouse.buildingLevel.GetComponent<PriceHolder>().price.wood / 2f;
+
+        GameHost.Click("Buttons/Disassemble");
+        for (int i = 0; i < 10 && warehouse != null; i++) GameHost.Execute("frames 50");
+
+        Assert.True(warehouse == null);
+        Assert.Empty(Map.instance.GetBuildingsByType(BuildingType.STORAGE));
+        Assert.Equal(wood, ResourceManager.instance.wood);
+        Assert.Equal(limit, ResourceManager.instance.woodLimit);
+        Assert.Empty(Errors());
+    }
+
+}

@@ -1,0 +1,171 @@
+using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
+using System.Reflection;
+using Host;
+using UnityEngine;
+using UnityEngine.StandIn;
+using Xunit;
+
+// Jobs 19-22: camera control, selection and its panels, unit groups, and orders, played through the scene.
+public class CameraSelectionTests
+{
+    static string F(float v) { return v.ToString(CultureInfo.InvariantCulture); }
+
+    static void Mouse(Vector2 p) { GameHost.Execute("mouse " + F(p.x) + " " + F(p.y)); }
+
+    // Points at a spot for a frame (the hover a click acts on), then presses and releases the button there.
+    static void ClickWorld(Vector3 p, int button)
+    {
+        GameHost.Execute("mouseworld " + F(p.x) + " " + F(p.y) + " " + F(p.z));
+        GameHost.Execute("frames 1");
+        GameHost.Execute("button press " + button);
+        GameHost.Execute("frames 1");
+    }
+
+    // A new game whose castle, placed from the build menu on the centre cell, is finished at once; returns the
+    // start soldiers it puts out.
+    static List<Agent> NewGameWithCastle()
+    {
+        GameStart.NewGame();
+        Game.instance.isInstaBuild = true;
+        MapCell centre = (MapCell)typeof(Map).GetField("m_centerCell", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Map.instance);
+        GameHost.Execute("click Castle");
+        ClickWorld(centre.massCenter, 0);
+        GameHost.Execute("frames 5");
+        return Game.instance.agents.FindAll(a => a.agentType == AgentType.KNIGHT);
+    }
+
+    // The selection box dragged with the left button around the agents.
+    static void BoxAround(List<Agent> agents)
+    {
+        Vector2[] points = agents.Select(a => (Vector2)Camera.main.WorldToScreenPoint(a.position)).ToArray();
+        Mouse(new Vector2(points.Min(p => p.x) - 20f, points.Min(p => p.y) - 20f));
+        GameHost.Execute("button down 0");
+        GameHost.Execute("frames 1");
+        Mouse(new Vector2(points.Max(p => p.x) + 20f, points.Max(p => p.y) + 20f));
+        GameHost.Execute("frames 2");
+        GameHost.Execute("button up 0");
+        GameHost.Execute("frames 1");
+    }
+
+    static bool OnScreen(string text) { return GameHost.ScreenTexts().Any(t => t.Contains(text)); }
+
+    static float ClosestPair(List<Agent> agents)
+    {
+        return agents.SelectMany(a => agents.Where(b => b != a).Select(b => Vector3.Distance(a.position, b.position))).Min();
+    }
+
+    [Fact]
+    public void CameraPansWithArrowsAndScreenEdgeZoomsWithTheWheelTurnsWithTheMiddleMouseAndStaysOnTheMap()
+    {
+        GameStart.NewGame();
+        Transform holder = CameraHolder.instance.transform;
+        Vector3 start = holder.position;
+
+        GameHost.Execute("key down UpArrow");
+        GameHost.Execute("frames 10");
+        GameHost.Execute("key up UpArrow");
+        Assert.True(holder.position.z - start.z > 3f, "arrow " + holder.position);
+
+        Mouse(new Vector2(1919f, 540f));
+        GameHost.Execute("frames 10");
+        Assert.True(holder.position.x - start.x > 3f, "edge " + holder.position);
+        Mouse(new Vector2(960f, 540f));
+
+        // A long turn of the wheel zooms in down to the lowest height, 10.
+        Engine.SetScroll(1000f);
+        GameHost.Execute("frames 60");
+        Assert.InRange(Camera.main.transform.localPosition.y, 10f, 11f);
+
+        // Dragging the middle button 100 pixels right turns the view 20 degrees.
+        GameHost.Execute("button down 2");
+        GameHost.Execute("frames 1");
+        Mouse(new Vector2(1060f, 540f));
+        GameHost.Execute("frames 30");
+        GameHost.Execute("button up 2");
+        GameHost.Execute("frames 1");
+        Assert.InRange(holder.eulerAngles.y, 19f, 21f);
+
+        // A notification's fly-to aimed past the map's corner stops on the map's edge.
+        CameraHolder.instance.GoTo(new Vector3(-20f, 0f, 260f), 100f);
+        GameHost.Execute("frames 120");
+        Assert.Equal(0f, holder.position.x);
+        Assert.Equal(240f, holder.position.z);
+        Assert.Empty(Engine.LoggedErrors);
+    }
+
+    [Fact]
+    public void ClickingAUnitOrTheCastleOrDraggingABoxAroundSoldiersShowsTheirPanel()
+    {
+        // As the end of an earlier game in this session leaves it ([B18]).
+        SelectionManager.disabledInput = true;
+        List<Agent> knights = NewGameWithCastle();
+
+        ClickWorld(knights[0].position + Vector3.up, 0);
+        Assert.Same(knights[0], SelectionManager.instance.agents.Single());
+        Assert.True(OnScreen("Unit info/Health: 150/150"));
+
+        BoxAround(knights);
+        Assert.Equal(5, SelectionManager.instance.agents.Count);
+        Assert.True(OnScreen("Units info/List/Units item(Clone)/Count: 5"));
+        Assert.False(OnScreen("Unit info/"));
+
+        ClickWorld(Castle.instance.position + Vector3.up * 2f, 0);
+        Assert.Empty(SelectionManager.instance.agents);
+        Assert.True(OnScreen("Building info/Menus/Health/Value: 3000/3000"));
+        Assert.False(OnScreen("Units info/"));
+        Assert.Empty(Engine.LoggedErrors);
+    }
+
+    [Fact]
+    public void TheArmyButtonSelectsAllSoldiersCtrlDigitStoresThemAndTheFreeWorkersButtonPicksAnIdleWorker()
+    {
+        List<Agent> knights = NewGameWithCastle();
+
+        GameHost.Execute("click Whole army");
+        Assert.Equal(knights.OrderBy(k => k.id), SelectionManager.instance.agents.OrderBy(k => k.id));
+        GameHost.Execute("key down LeftControl");
+        GameHost.Execute("key press Alpha1");
+
+        GameHost.Execute("key up LeftControl");
+        GameHost.Execute("click Free workers");
+        int free = WorkerManager.instance.GetFreeWorkers().Count;
+        Assert.True(free > 0);
+        Assert.True(OnScreen("Free workers/Count: " + free));
+        Assert.Empty(SelectionManager.instance.agents);
+        Assert.True(OnScreen("Unit info/Health: 50/50"));
+        // Ctrl+1 with no soldier selected keeps the stored squad.
+        GameHost.Execute("key down LeftControl");
+        GameHost.Execute("key press Alpha1");
+        GameHost.Execute("key up LeftControl");
+
+        GameHost.Execute("key press Alpha1");
+        Assert.Equal(5, SelectionManager.instance.agents.Count);
+        Assert.True(OnScreen("Units info/List/Units item(Clone)/Count: 5"));
+        Assert.Empty(Engine.LoggedErrors);
+    }
+
+    [Fact]
+    public void RightClickWalksTheSelectedSquadToThePointInFormationAndRightClickOnAWolfSendsItToAttack()
+    {
+        List<Agent> knights = NewGameWithCastle();
+        BoxAround(knights);
+        Vector3 target = knights[0].position + new Vector3(10f, 0f, -8f);
+
+        ClickWorld(target, 1);
+        for (int i = 0; i < 80 && (knights.Any(k => Vector3.Distance(k.position, target) > 2f) || ClosestPair(knights) < 0.3f); i++) GameHost.Execute("frames 10");
+        Assert.All(knights, k => Assert.True(Vector3.Distance(k.position, target) <= 2f, "knight at " + k.position));
+        Assert.True(ClosestPair(knights) >= 0.3f, "knights stacked at " + knights[0].position);
+
+        Neutral wolf = Game.instance.neutrals.OrderBy(n => Vector3.Distance(n.position, target)).First();
+        CameraHolder.instance.GoTo(wolf.position, 100f);
+        GameHost.Execute("frames 30");
+        ClickWorld(wolf.position + Vector3.up * 0.5f, 1);
+        float before = Vector3.Distance(knights[0].position, wolf.position);
+        GameHost.Execute("frames 60");
+        Assert.All(knights, k => Assert.True(k.HaveCondition(Conditions.ATTACK_ENEMY_FROM_USER_PICK)));
+        Assert.True(Vector3.Distance(knights[0].position, wolf.position) < before - 2f);
+        Assert.Empty(Engine.LoggedErrors);
+    }
+}

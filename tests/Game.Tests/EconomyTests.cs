@@ -1,0 +1,251 @@
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
+using System.Reflection;
+using Host;
+using UnityEngine;
+using UnityEngine.StandIn;
+using Xunit;
+using Xunit.Abstractions;
+
+public class EconomyTests
+{
+    readonly ITestOutputHelper m_out;
+    public EconomyTests(ITestOutputHelper o) { m_out = o; }
+
+    static object Get(object o, string name)
+    {
+        for (Type t = o.GetType(); t != null; t = t.BaseType)
+        {
+            FieldInfo f = t.GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
+            if (f != null) return f.GetValue(o);
+        }
+        throw new MissingFieldException(name);
+    }
+
+    static void Mouse(Vector3 p)
+    {
+        GameHost.Execute(string.Format(CultureInfo.InvariantCulture, "mouseworld {0} {1} {2}", p.x, p.y, p.z));
+    }
+
+    static bool Until(Func<bool> done, int maxFrames, int step = 10)
+    {
+        for (int f = 0; f < maxFrames && !done(); f += step) Engine.Step(step);
+        return done();
+    }
+
+    // A new game at 4x speed with the castle placed on the centre cell and built.
+    static Castle StartTown()
+    {
+        GameStart.NewGame();
+        Time.timeScale = 4f;
+        MapCell centre = (MapCell)Get(Map.instance, "m_centerCell");
+        GameHost.Click("Castle");
+        Mouse(centre.massCenter);
+        GameHost.Execute("frames 1");
+        GameHost.Execute("button press 0");
+        GameHost.Execute("frames 1");
+        Castle castle = (Castle)Map.instance.GetBuildingsByType(BuildingType.CASTLE)[0];
+        int n = 0;
+        while (!castle.isBuild && n < 600) { Engine.Step(10); n += 10; }
+        Console.WriteLine("castle frames " + n + " type " + NewGameSettings.s_currentGameSettings.mapType + " cellh " + Map.instance.startCell.height + " pos " + castle.position);
+        return castle;
+    }
+
+    static void ClickWorld(Vector3 p)
+    {
+        Mouse(p);
+        GameHost.Execute("frames 1");
+        GameHost.Execute("button press 0");
+        GameHost.Execute("frames 1");
+    }
+
+    // A cell whose inside holds a building's footprint round its centre.
+    static bool Roomy(MapCell c)
+    {
+        return new[] { -3.5f, 3.5f }.All(d => c.IsPointInCell(c.massCenter + new Vector3(d, 0f, d), MapCell.CellAreaType.INSIDE_ROUNDED)
+            && c.IsPointInCell(c.massCenter + new Vector3(d, 0f, -d), MapCell.CellAreaType.INSIDE_ROUNDED));
+    }
+
+    // Captures the nearest cell that passes the filter, first capturing the cells on the way to it: each is
+    // selected by clicking its ground, then captured from the cell panel. Cells the click does not reach (a
+    // building in front of them from the camera, neutrals) are passed over.
+    static MapCell Capture(Func<MapCell, bool> want)
+    {
+        List<MapCell> tried = new List<MapCell>();
+        Vector3 start = Map.instance.startCell.massCenter;
+        for (int i = 0; i < 8; i++)
+        {
+            MapCell target = Map.instance.cells.Where(c => !c.captured && !c.blocked && !tried.Contains(c) && want(c))
+                .OrderBy(c => Vector3.Distance(c.massCenter, start)).First();
+            MapCell next = target.canBeExplored ? target : Map.instance.cells.Where(c => c.canBeExplored && !c.captured && !c.blocked && !tried.Contains(c))
+                .OrderBy(c => Vector3.Distance(c.massCenter, target.massCenter)).First();
+            ClickWorld(next.massCenter);
+            try { GameHost.Click("Cell info/Capture"); }
+            catch (ArgumentException) { }
+            if (!next.captured) tried.Add(next);
+            else if (next == target) return target;
+        }
+        throw new InvalidOperationException("no cell captured");
+    }
+
+    // Picks the building in the build menu and clicks it down in the middle of a captured cell.
+    static BaseBuilding Place(string category, string name, MapCell cell)
+    {
+        try { GameHost.Find(category + " buildings/" + name); }
+        catch (ArgumentException) { GameHost.Click("Categories/" + category); }
+        GameHost.Click(category + " buildings/" + name);
+        BaseBuilding ghost = Map.instance.notPlacedBuilding;
+        ClickWorld(cell.massCenter);
+        Assert.Null(Map.instance.notPlacedBuilding);
+        return ghost;
+    }
+
+    static BaseBuilding Built(BaseBuilding building)
+    {
+        Assert.True(Until(() => building.isBuild, 900), building.name + " not built");
+        return building;
+    }
+
+    // Clicks the building, as the player does to open its panel.
+    static void Select(BaseBuilding building)
+    {
+        ClickWorld(building.position + Vector3.up * building.height * 0.5f);
+        Assert.Contains(GameHost.ScreenTexts(), t => t.Contains("Building info/Name"));
+    }
+
+    static string Screen(string path)
+    {
+        return GameHost.ScreenTexts().Single(t => t.Contains(path + ": "));
+    }
+
+    [Fact]
+    public void TopBarShowsTheStockAndTheStorageRoomCapsIt()
+    {
+        StartTown();
+        ResourceManager rm = ResourceManager.instance;
+        Assert.Equal(1000f, rm.foodLimit);
+        Engine.SetInputString("greedisgood");
+        GameHost.Execute("frames 20");
+
+        Assert.Equal(new[] { 2000f, 1000f, 450f }, new[] { rm.goldLimit, rm.wood, rm.stone });
+        Assert.InRange(rm.gold, 1999f, 2000f);
+        Assert.Matches("ic_gold> (1999|2000)$", Screen("Stats/Gold/Value"));
+        Assert.EndsWith("ic_wood> 1000", Screen("Stats/Wood/Value"));
+        Assert.EndsWith("ic_stone> 450", Screen("Stats/Stone/Value"));
+        GameHost.Find("Notifications/" + NotificationType.TREASURY_LIMIT + "(Clone)");
+        GameHost.Find("Notifications/" + NotificationType.WAREHOUSE_LIMIT + "(Clone)");
+    }
+
+    [Fact]
+    public void HighTaxBringsGoldPerWorkerAndCostsMoodPerWorker()
+    {
+        StartTown();
+        BaseBuilding treasury = Built(Place("General", "Treasury", Capture(Roomy)));
+        Select(treasury);
+        int workers = WorkerManager.instance.workerCount;
+        float gold = ResourceManager.instance.gold;
+        GameHost.Execute("frames 150");
+        float untaxed = ResourceManager.instance.gold - gold;
+
+        GameHost.Click("Treasury/High tax");
+        gold = ResourceManager.instance.gold;
+        GameHost.Execute("frames 150");
+
+        Assert.Equal(TaxType.MAX, TaxManager.instance.currentTax.type);
+        Assert.Equal(workers * 2f, ResourceModifier.GetModificationsAmmount(ResourceType.GOLD, ResourceSourceCategory.GENERAL));
+        Assert.True(ResourceManager.instance.gold - gold > untaxed + 1f);
+        Assert.Equal(-workers, ResourceManager.instance.mood);
+        Assert.EndsWith(">-" + workers + "</color>", Screen("Stats/Mood/Value"));
+    }
+
+    [Fact]
+    public void AHouseTakesInANewVillagerFromTheCastle()
+    {
+        StartTown();
+        BaseBuilding house = Built(Place("General", "House", Capture(Roomy)));
+        Assert.True(Until(() => WorkerManager.instance.workerCount == 6, 600));
+        GameHost.Execute("frames 5");
+
+        WorkerAgent villager = WorkerManager.instance.workers.Last();
+        Assert.Same(house, villager.home);
+        Assert.Equal(0f, ResourceManager.instance.mood);
+        Assert.EndsWith("ic_man> 6/10", Screen("Stats/People/Value"));
+    }
+
+    [Fact]
+    public void WorkersWithoutFoodGoHungryAndLowerTheMood()
+    {
+        StartTown();
+        ResourceManager.instance.ChangeResource(ResourceType.FOOD, -ResourceManager.instance.food);
+        GameHost.Execute("frames 30");
+
+        int workers = WorkerManager.instance.workerCount;
+        Assert.All(WorkerManager.instance.workers, w => Assert.True(w.HaveCondition(Conditions.HUNGRY)));
+        Assert.Equal(-workers, ResourceManager.instance.mood);
+
+        ResourceManager.instance.ChangeResource(ResourceType.FOOD, 50f);
+        GameHost.Execute("frames 30");
+        Assert.Equal(0f, ResourceManager.instance.mood);
+    }
+
+    static WorkerAgent WorkerAt(BaseBuilding building)
+    {
+        return WorkerManager.instance.workers.Single(w => w.workPlace == building);
+    }
+
+    [Fact]
+    public void AnEmptySlotInTheBuildingPanelPullsInAFreeWorkerAndAFilledOneLetsHimGo()
+    {
+        StartTown();
+        BaseBuilding tavern = Built(Place("General", "Tavern", Capture(Roomy)));
+        Select(tavern);
+        GameHost.Click("Workers/Worker 1");
+
+        WorkerAgent bartender = WorkerAt(tavern);
+        Assert.True(bartender.HaveCondition(Conditions.BARTENDER));
+        Assert.True(Until(() => tavern.workersInPlace.Contains(bartender), 400));
+        Assert.Equal(PrototypeType.man_bartender, Get(bartender, "m_prototypeType"));
+        Assert.Equal(1.5f, ResourceManager.instance.mood);
+
+        GameHost.Click("Workers/Worker 1");
+        GameHost.Execute("frames 10");
+        Assert.Null(bartender.workPlace);
+        Assert.True(bartender.HaveCondition(Conditions.WORKER));
+        Assert.Empty(tavern.workersInPlace);
+        Assert.Equal(0f, ResourceManager.instance.mood);
+    }
+
+    [Fact]
+    public void ALumberjackChopsATreeAndCartsItsWoodToTheSawmill()
+    {
+        StartTown();
+        BaseBuilding sawmill = Built(Place("Resources", "Sawmill", Capture(c => Roomy(c) && c.forest != null)));
+        Select(sawmill);
+        GameHost.Click("Workers/Worker 1");
+        float wood = ResourceManager.instance.wood;
+
+        Assert.True(Until(() => ResourceManager.instance.wood > wood, 900));
+        Assert.Equal(wood + GameSettings.TREE_PER_1_CART, ResourceManager.instance.wood);
+        Assert.True(WorkerAt(sawmill).HaveCondition(Conditions.LUMBERJACK));
+    }
+
+    [Fact]
+    public void APriestRaisesAFallenSoldier()
+    {
+        StartTown();
+        BaseBuilding church = Built(Place("General", "Church", Capture(Roomy)));
+        Select(church);
+        GameHost.Click("Workers/Worker 1");
+        Agent knight = Game.instance.agents.First(a => a.faction == Factions.PLAYER && !a.isWorker);
+        knight.TakeDamage(new DamageData(100000f));
+        GameHost.Execute("frames 30");
+        Assert.EndsWith("ic_units>4 /<color=#ffcc00>1</color>", Screen("Stats/Army/Value"));
+
+        Assert.True(Until(() => Game.instance.deadPlayerWariors.Count == 0, 900));
+        Assert.False(knight.dead);
+        Assert.EndsWith("ic_units>5 /<color=#ffcc00>0</color>", Screen("Stats/Army/Value"));
+    }
+
+}

@@ -1,0 +1,181 @@
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
+using System.Reflection;
+using Host;
+using UnityEngine;
+using UnityEngine.StandIn;
+using Xunit;
+
+// Military and threats (jobs 38-44), each through a started game: castle placed, start units out.
+public class MilitaryTests : IDisposable
+{
+    // The towns here run at 20 frames a second, so the long waits (construction, marches) take fewer frames.
+    public void Dispose() { Engine.frameStep = 0.02f; }
+
+    static object Get(object target, string name)
+    {
+        for (Type t = target.GetType(); t != null; t = t.BaseType)
+        {
+            FieldInfo f = t.GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
+            if (f != null) return f.GetValue(target);
+        }
+        throw new ArgumentException(name);
+    }
+
+    static void MouseAt(Vector3 p)
+    {
+        GameHost.Execute(string.Format(CultureInfo.InvariantCulture, "mouseworld {0} {1} {2}", p.x, p.y, p.z));
+        GameHost.Execute("frames 1");
+    }
+
+    static void LeftClickAt(Vector3 p)
+    {
+        MouseAt(p);
+        GameHost.Execute("button press 0");
+        GameHost.Execute("frames 1");
+    }
+
+    // A left click on a UI button: press and release land on the button, whose handler reads the release.
+    static void ClickUi(string path, int button = 0)
+    {
+        Engine.pointerOverUI = true;
+        GameHost.Execute("button down " + button);
+        GameHost.Execute("frames 1");
+        GameHost.Execute("button up " + button);
+        GameHost.Execute("frames 1");
+        GameHost.Click(path);
+    }
+
+    static bool Wait(Func<bool> done, int frames)
+    {
+        for (int i = 0; i < frames && !done(); i += 10) GameHost.Execute("frames 10");
+        return done();
+    }
+
+    // A new game without tutorial: the castle placed from the build menu on the centre cell and built.
+    static BaseBuilding StartTown()
+    {
+        GameStart.NewGame();
+        return PlaceCastle();
+    }
+
+    static BaseBuilding PlaceCastle()
+    {
+        Engine.frameStep = 0.05f;
+        GameHost.Execute("click Castle");
+        LeftClickAt(((MapCell)Get(Map.instance, "m_centerCell")).massCenter);
+        BaseBuilding castle = Map.instance.GetBuildingsByType(BuildingType.CASTLE).Single();
+        Assert.True(Wait(() => castle.isBuild && Soldiers().All(s => !s.HaveCondition(Conditions.STAND_IN_BUILDING)), 600));
+        return castle;
+    }
+
+    static List<Agent> Soldiers() { return Game.instance.agents.Where(a => a.faction == Factions.PLAYER && !(a is WorkerAgent)).ToList(); }
+
+    static List<Agent> Orcs() { return Game.instance.GetAllEnemies(); }
+
+    // Selects the roomiest free neighbour of the start cell with the mouse and captures it from the cell panel.
+    static MapCell CaptureNeighbour()
+    {
+        MapCell cell = Map.instance.startCell.neighbors.Cast<MapCell>()
+            .Where(c => !c.captured && !c.blocked && !c.occupiedNeutrals && c.resources.Count == 0).OrderByDescending(c => c.space).First();
+        LeftClickAt(cell.massCenter);
+        GameHost.Execute("click Cell info/Capture");
+        Assert.True(cell.captured);
+        return cell;
+    }
+
+    // Picks the building in the build menu, moves the mouse over the cell until the ghost may stand there, and clicks.
+    static BaseBuilding Build(string category, string name, MapCell cell)
+    {
+        GameHost.Execute("click " + category);
+        GameHost.Execute("click " + name);
+        MethodInfo canPlace = typeof(Map).GetMethod("CanPlace", BindingFlags.Instance | BindingFlags.NonPublic);
+        for (int r = 0; r < 6; r++)
+        {
+            for (int a = 0; a < 360; a += 30)
+            {
+                BaseBuilding ghost = Map.instance.notPlacedBuilding;
+                MouseAt(cell.massCenter + Quaternion.Euler(0f, a, 0f) * new Vector3(0f, 0f, r));
+                if (!(bool)canPlace.Invoke(Map.instance, new object[] { ghost, Map.instance.GetCell(ghost.position) })) continue;
+                GameHost.Execute("button press 0");
+                GameHost.Execute("frames 1");
+                Assert.True(Wait(() => ghost.isBuild, 1500));
+                return ghost;
+            }
+        }
+        throw new InvalidOperationException("no room for " + name);
+    }
+
+    [Fact]
+    public void ABarracksTakesPaymentUpFrontRefundsACancelAndTrainsAWorkerIntoAKnight()
+    {
+        StartTown();
+        MilitaryBuilding barracks = (MilitaryBuilding)Build("Military", "Barracks", CaptureNeighbour());
+        LeftClickAt(barracks.position);
+        float gold = ResourceManager.instance.gold, price = barracks.GetUnitPrice(AgentType.KNIGHT).gold;
+        int workers = WorkerManager.instance.workerCount, knights = Soldiers().Count;
+
+        ClickUi("Recruit/Melee units/Knight");
+        ClickUi("Recruit/Melee units/Knight");
+        Assert.Equal(2, barracks.recruitsInQueue);
+        Assert.Equal(gold - 2 * price, ResourceManager.instance.gold, 1);
+        ClickUi("Recruit/Melee units/Knight", 1);
+        Assert.Equal(1, barracks.recruitsInQueue);
+        Assert.Equal(gold - price, ResourceManager.instance.gold, 1);
+
+        Assert.True(Wait(() => Soldiers().Count > knights, 1500));
+        Agent recruit = Soldiers().Last();
+        Assert.Equal(AgentType.KNIGHT, recruit.agentType);
+        Assert.True(Vector3.Distance(barracks.position, recruit.position) < 10f);
+        Assert.Equal(workers - 1, WorkerManager.instance.workerCount);
+        Assert.Equal(0, barracks.recruitsInQueue);
+        Assert.Empty(Engine.LoggedErrors);
+    }
+
+    [Fact]
+    public void KnightsThatMeetAnOrcFightItToDeathGainExperienceAndLeaveARagdoll()
+    {
+        StartTown();
+        List<Agent> knights = Soldiers();
+        Agent orc = EnemyManager.instance.CreateAgent(AgentType.AXEMAN, knights[0].position + new Vector3(3f, 0f, 0f));
+
+        Assert.True(Wait(() => orc.dead, 400));
+        Assert.All(knights, k => Assert.True(k.GetComponent<AgentLevelModifier>().currentExp > 0f));
+        Assert.Contains(knights, k => k.health < k.maxHealth);
+        Assert.NotNull(orc.ragdoll);
+        Assert.Empty(Engine.LoggedErrors);
+    }
+
+    [Fact]
+    public void AtNightTheFirstWaveSpawnsAtTheAttackCellWithTheDangerOfTheChosenDifficultyAndMarchesOnTheCastle()
+    {
+        GameStart.MainMenu();
+        GameHost.Execute("click New game");
+        GameHost.Execute("set New game settings/Combat difficulty " + (int)CombatDifficulty.DIVINITY);
+        GameHost.Execute("set New game settings/Tutorial false");
+        GameHost.Execute("click Start");
+        GameHost.Execute("frames 30");
+        BaseBuilding castle = PlaceCastle();
+        MapCell attackCell = EnemyManager.instance.startCell;
+        Assert.NotNull(attackCell);
+        Assert.False(attackCell.captured);
+
+        // The day's end, as Game.UpdateDayTime calls it.
+        Game.instance.NextPhase(true);
+        Assert.True(Wait(() => Orcs().Count > 0, 300));
+        Assert.All(Orcs(), o => Assert.True(Vector3.Distance(o.position, attackCell.massCenter) < 20f));
+        Assert.True(Wait(() => EnemyManager.instance.allArmiesSpawned, 600));
+        float danger = EnemyManager.instance.waveDanger;
+        Assert.Equal(3f * (Mathf.Sqrt(20f * 50f) + Mathf.Pow(20f, 1.55f) / 200f), danger, 2);
+        List<Agent> orcs = Orcs();
+        Assert.InRange(orcs.Sum(o => EnemyManager.instance.GetRule(o.agentType).dangerCost), danger / 2f, danger);
+
+        float before = orcs.Average(o => Vector3.Distance(o.position, castle.position));
+        GameHost.Execute("frames 100");
+        Assert.True(orcs.Average(o => Vector3.Distance(o.position, castle.position)) < before - 5f);
+    }
+
+
+}

@@ -1,0 +1,65 @@
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using Host;
+using UnityEngine;
+using UnityEngine.Audio;
+using UnityEngine.StandIn;
+using Xunit;
+
+// Jobs 9, 11 and 12: the settings menu, the localization sheet and the store builds.
+public class SettingsTests
+{
+    const BindingFlags Private = BindingFlags.Static | BindingFlags.Instance | BindingFlags.NonPublic;
+
+    static float Mixer(string parameter)
+    {
+        SettingsGUI settings = Engine.SceneObjects().Select(g => g.GetComponent<SettingsGUI>()).First(c => c != null);
+        AudioMixer mixer = (AudioMixer)typeof(SettingsGUI).GetField("m_masterMixer", Private).GetValue(settings);
+        return ((Dictionary<string, float>)typeof(AudioMixer).GetField("m_parameters", Private).GetValue(mixer))[parameter];
+    }
+
+    // A new run of the program: the sheet and the language are read again on first use.
+    static void ForgetLocalization()
+    {
+        foreach (string field in new[] { "m_instance", "m_locDict" }) typeof(Localization).GetField(field, Private).SetValue(null, null);
+        typeof(Localization).GetField("m_createInstance", Private).SetValue(null, false);
+        typeof(Localization).GetField("m_currentLanguage", Private).SetValue(null, Language.EN);
+    }
+
+    [Fact]
+    public void SettingsChangeVolumesAndDamagedHealthAndAreAppliedOnTheNextStart()
+    {
+        string data = GameStart.MainMenu();
+        GameHost.Execute("click Menu/Buttons/Settings");
+        GameHost.Execute("click Settings/Sound");
+        GameHost.Execute("set Sound settings/Music volume 0.1");
+        GameHost.Execute("set Sound settings/Sound volume 0.5");
+        Assert.Equal(-20f, Mixer("musicVolume"), 3);
+        Assert.Equal(-6.0206f, Mixer("sfxVolume"), 3);
+        GameHost.Execute("click Settings/General");
+        GameHost.Execute("set General settings/Show damaged units health true");
+        Assert.True(GameSettings.SHOW_DAMAGED_UNITS_HEALTH);
+
+        GameSettings.SHOW_DAMAGED_UNITS_HEALTH = false;
+        GameHost.Start(data, 1, null);
+        GameHost.Execute("frames 5");
+        Assert.Equal(-20f, Mixer("musicVolume"), 3);
+        Assert.Equal(-6.0206f, Mixer("sfxVolume"), 3);
+        Assert.True(GameSettings.SHOW_DAMAGED_UNITS_HEALTH);
+        GameHost.Execute("click Menu/Buttons/Settings");
+        Assert.True(GameHost.Find("General settings/Show damaged units health").GetComponent<UnityEngine.UI.Toggle>().isOn);
+        Assert.Empty(Engine.LoggedErrors);
+    }
+
+
+    [Fact]
+    public void WithoutSteamTheGogBuildRunsAndTheWishlistOpensTheStorePage()
+    {
+        GameStart.MainMenu();
+        Assert.False(SteamManager.Initialized);
+        GameHost.Execute("click Menu/Buttons/Wishlist");
+        Assert.Equal("https://www.gog.com/game/becastled", Engine.openedURL);
+        Assert.Empty(Engine.LoggedErrors);
+    }
+}

@@ -1,0 +1,233 @@
+using System.Collections.Generic;
+using System.Linq;
+using Host;
+using Pathfinding;
+using UnityEngine;
+using UnityEngine.StandIn;
+using Xunit;
+
+// Jobs 13-18 and 23: map generation, resources, grass and trees, day and night, lights, navigation graphs,
+// cell capture.
+public class WorldTests
+{
+    // A new game with the given choices on the new-game panel (dropdown indices as the player picks them).
+    static void NewGame(MapType map, ResourcesAmmount resources = ResourcesAmmount.STANDARD, NeutralsAmmount neutrals = NeutralsAmmount.STANDARD)
+    {
+        GameStart.MainMenu();
+        GameHost.Execute("click New game");
+        GameHost.Execute("set New game settings/Map type " + (int)map);
+        GameHost.Execute("set New game settings/Resources " + (int)resources);
+        GameHost.Execute("set New game settings/Neutrals " + (int)neutrals);
+        GameHost.Execute("set New game settings/Tutorial false");
+        GameHost.Execute("click Start");
+        GameHost.Execute("frames 30");
+    }
+
+    // The castle button, the ghost moved onto the centre cell, a press and a release.
+    static BaseBuilding PlaceCastle()
+    {
+        Vector3 c = Map.instance.GetCell(new Vector3(120f, 0f, 120f), false).massCenter;
+        GameHost.Execute("click Buildings/Castle");
+        GameHost.Execute($"mouseworld {c.x} {c.y} {c.z}");
+        GameHost.Execute("frames 2");
+        GameHost.Execute("button down 0");
+        GameHost.Execute("frames 1");
+        GameHost.Execute("button up 0");
+        GameHost.Execute("frames 2");
+        return Map.instance.GetBuildingsByType(BuildingType.CASTLE).Single();
+    }
+
+    static void Click(Vector3 world)
+    {
+        GameHost.Execute($"mouseworld {world.x} {world.y} {world.z}");
+        GameHost.Execute("frames 2");
+        GameHost.Execute("button press 0");
+        GameHost.Execute("frames 1");
+    }
+
+    static List<BaseResource> Resources(ResourceType type)
+    {
+        return Map.instance.cells.SelectMany(c => c.resources).Where(r => r.type == type).ToList();
+    }
+
+    static int Torches()
+    {
+        return Map.instance.cells.SelectMany(c => c.mapPoints).Distinct().Count(p => p.haveTorch);
+    }
+
+    static int Grass()
+    {
+        TerrainData data = Map.instance.terrain.terrainData;
+        int count = 0;
+        foreach (int v in data.GetDetailLayer(0, 0, data.detailWidth, data.detailHeight, 0)) count += v;
+        return count;
+    }
+
+    static bool Linked(MapCell a, MapCell b)
+    {
+        GraphNode na = AstarPath.active.data.graphs[4].GetNearest(a.massCenter).node;
+        return na.ContainsConnection(AstarPath.active.data.graphs[4].GetNearest(b.massCenter).node);
+    }
+
+    static string Screen(string path)
+    {
+        return GameHost.ScreenTexts().FirstOrDefault(t => t.Contains(path + ": "));
+    }
+
+    [Fact]
+    public void AHillMapRaisesCellsWithSlopesBetweenThemAndFlatlandKeepsOneLevel()
+    {
+        NewGame(MapType.BIG_HILLS);
+        List<MapCell> open = Map.instance.cells.Where(c => !c.blocked).ToList();
+        Assert.True(open.Select(c => c.height).Distinct().Count() > 1);
+        Assert.NotEmpty(Resources(ResourceType.TERRAIN_SLOPE));
+        Assert.All(Map.instance.cells, c => Assert.False(float.IsNaN(c.massCenter.x), c.name));
+        Assert.Empty(Engine.LoggedErrors);
+
+        NewGame(MapType.FLATLAND);
+        Assert.Single(Map.instance.cells.Where(c => !c.blocked).Select(c => c.height).Distinct());
+        Assert.All(Map.instance.cells, c => Assert.False(float.IsNaN(c.massCenter.x), c.name));
+    }
+
+    [Fact]
+    public void ResourcesSpreadInRingsAroundTheStartByTheChosenAmounts()
+    {
+        NewGame(MapType.FLATLAND, ResourcesAmmount.ABUNDANT, NeutralsAmmount.NONE);
+        MapCell center = Map.instance.GetCell(new Vector3(120f, 0f, 120f), false);
+
+        // Abundant: one gold deposit in the second ring and three more farther out; a stone next to the start.
+        Assert.Equal(4, Resources(ResourceType.GOLD).Count);
+        Assert.Contains(Resources(ResourceType.STONE), r => center.edgeNeighbors.Contains(r.cell));
+        Assert.DoesNotContain(center.resources, r => r.type == ResourceType.GOLD || r.type == ResourceType.STONE);
+        Assert.NotEmpty(Resources(ResourceType.FOREST));
+        Assert.Empty(Resources(ResourceType.NEUTRALS_EASY));
+        Assert.Empty(Engine.LoggedErrors);
+    }
+
+    [Fact]
+    public void GrassFollowsTheGrassQualityAndTreesStandInTheirForestsCells()
+    {
+        NewGame(MapType.FLATLAND);
+        int low = Grass();
+        Assert.True(low > 0);
+        Assert.True(TreesGenerator.instance.treesGenerated > 0);
+        foreach (Forest forest in Resources(ResourceType.FOREST).Cast<Forest>())
+        {
+            Assert.All(forest.m_trees, t => Assert.Same(forest.cell, Map.instance.GetCell(t.spawnPosition, false)));
+        }
+
+        GameHost.Execute("key press Escape");
+        GameHost.Execute("click Pause/Settings");
+        GameHost.Execute("click Settings/Graphics");
+        GameHost.Execute("set Graphics settings/Grass quality 0");
+        Assert.Equal(0, Grass());
+        GameHost.Execute("set Graphics settings/Grass quality 2");
+        Assert.True(Grass() > low);
+        Assert.Empty(Engine.LoggedErrors);
+    }
+
+    [Fact]
+    public void TheDayTimerBringsNightThatClosesTheGatesAndDawnOpensThem()
+    {
+        NewGame(MapType.FLATLAND);
+        PlaceCastle();
+        // The enemies' start cell is chosen from the paths each cell finds to the new captured area.
+        GameHost.Execute("frames 75");
+        Assert.EndsWith("Time: 5:58", Screen("Day night/Time"));
+
+        // The debug jump to the last moment of the day; the timer itself turns the phase.
+        Game.instance.DBGSetPhaseTimePrc(0.9999f);
+        GameHost.Execute("frames 25");
+        Assert.False(SunAndMoon.instance.isDay);
+        Assert.Equal(DayNightGUI.AnimState.NIGHT, MainGUI.instance.dayNightGUI.animState);
+        Assert.Null(Screen("Buildings/Categories/General/Label"));
+        Assert.True(Map.instance.gatesOpened);
+        GameHost.Execute("frames 50");
+        Assert.False(Map.instance.gatesOpened);
+
+        // Once the gates are shut the wave comes, and the night's countdown runs; at its end the enemies fall.
+        GameHost.Execute("frames 25");
+        Assert.NotEmpty(Game.instance.GetAllEnemies());
+        Assert.Matches("Time: 0:[0-5][0-9]$", Screen("Day night/Time"));
+        Game.instance.DBGSetPhaseTimePrc(0.9999f);
+        GameHost.Execute("frames 2");
+        Assert.Empty(Game.instance.GetAllEnemies().Where(e => !e.dead));
+        for (int i = 0; i < 15 && !SunAndMoon.instance.isDay; i++) GameHost.Execute("frames 25");
+        Assert.True(SunAndMoon.instance.isDay);
+        Assert.True(Map.instance.gatesOpened);
+        Assert.Equal(DayNightGUI.AnimState.DAY, MainGUI.instance.dayNightGUI.animState);
+        Assert.Empty(Engine.LoggedErrors);
+    }
+
+    [Fact]
+    public void TorchesStandOnTheCapturedBorderAndLanternsBurnOnlyAtNight()
+    {
+        NewGame(MapType.FLATLAND);
+        BaseBuilding castle = PlaceCastle();
+        Assert.Equal(Map.instance.startCell.mapPoints.Count, Torches());
+        Assert.All(Map.instance.startCell.mapPoints, p => Assert.True(p.haveTorch));
+
+        GameObject flame = castle.transform.Find("Lantern/light").gameObject;
+        Assert.False(flame.activeSelf);
+        Game.instance.DBGNextPhase();
+        GameHost.Execute("frames 25");
+        Assert.True(flame.activeSelf);
+        Game.instance.DBGNextPhase();
+        GameHost.Execute("frames 25");
+        Assert.False(flame.activeSelf);
+        Assert.Empty(Engine.LoggedErrors);
+    }
+
+    [Fact]
+    public void CellGraphLinksLevelNeighboursAndSlopesAndAPlacedBuildingBlocksItsNodes()
+    {
+        NewGame(MapType.BIG_HILLS);
+        IEnumerable<(MapCell a, MapCell b)> pairs = Map.instance.cells.SelectMany(a => a.edgeNeighbors.Cast<MapCell>().Select(b => (a, b)));
+        Assert.All(Map.instance.cells, c => Assert.Equal(c.massCenter.x, ((Vector3)AstarPath.active.data.graphs[4].GetNearest(c.massCenter).node.position).x, 1));
+        Assert.All(pairs.Where(p => p.a.height == p.b.height), p => Assert.True(Linked(p.a, p.b)));
+        // Between heights only a slope links two cells.
+        Assert.Contains(pairs, p => p.a.height != p.b.height && Linked(p.a, p.b));
+        Assert.Contains(pairs, p => p.a.height != p.b.height && !Linked(p.a, p.b));
+
+        BaseBuilding castle = PlaceCastle();
+        GameHost.Execute("frames 3");
+        GraphNode under = AstarPath.active.data.graphs[0].GetNearest(castle.position).node;
+        Assert.False(under.Walkable);
+        Assert.Equal((uint)Consts.NavTags.BUILDING_MESH, under.Tag);
+        Assert.True(GraphUpdater.allUpdatesCompleted);
+        Assert.Empty(Engine.LoggedErrors);
+    }
+
+    [Fact]
+    public void CapturingANeighbourCellCostsWoodAndGrowsTheCapturedArea()
+    {
+        NewGame(MapType.FLATLAND);
+        PlaceCastle();
+        // The start workers build the castle first; capture needs it.
+        GameHost.Execute("frames 600");
+        Assert.NotNull(Castle.instance);
+        MapCell start = Map.instance.startCell;
+        MapCell next = start.edgeNeighbors.Cast<MapCell>().First(c => !c.blocked && c.canBeExplored);
+        Assert.False(Map.instance.IsPointInCapturedArea(next.massCenter));
+
+        Click(next.massCenter);
+        Assert.EndsWith("40", Screen("Cell info/Capture/Label"));
+        float wood = ResourceManager.instance.wood;
+        int torches = Torches();
+        GameHost.Execute("click Cell info/Capture");
+
+        Assert.Equal(wood - 40, ResourceManager.instance.wood);
+        Assert.True(next.captured);
+        Assert.Equal(2, Map.instance.capturedArea.cellsCount);
+        Assert.True(Map.instance.IsPointInCapturedArea(next.massCenter));
+        Assert.All(next.edgeNeighbors.Cast<MapCell>(), c => Assert.True(c.canBeExplored || c.captured));
+        // Every corner of the new cell is on the border (each shared corner also touches a third cell).
+        Assert.All(next.mapPoints, p => Assert.True(p.haveTorch));
+        Assert.Equal(torches + next.mapPoints.Count - 2, Torches());
+
+        // The next cell costs 40 more.
+        Click(next.edgeNeighbors.Cast<MapCell>().First(c => !c.blocked && !c.captured).massCenter);
+        Assert.EndsWith("80", Screen("Cell info/Capture/Label"));
+        Assert.Empty(Engine.LoggedErrors);
+    }
+}
