@@ -17,7 +17,7 @@ namespace Host
         {
             new[] { "stand", "2" }, new[] { "run", "0.8" }, new[] { "walk", "1" }, new[] { "combat_stand", "1" }, new[] { "move_backwards", "1" },
             new[] { "melee_attack_1", "1", "DoMeleeDamage" }, new[] { "melee_attack_2", "1", "DoMeleeDamage" }, new[] { "melee_attack_3", "1", "DoMeleeDamage" },
-            new[] { "ranged_attack_1", "1" }, new[] { "ranged_attack_2", "1" }, new[] { "ranged_attack_3", "1" }, new[] { "ranged_attack_4", "1" }, new[] { "ranged_attack_5", "1" },
+            new[] { "ranged_attack_1", "1", "ShotArrow" }, new[] { "ranged_attack_2", "1", "ShotArrow" }, new[] { "ranged_attack_3", "1", "ShotArrow" }, new[] { "ranged_attack_4", "1", "ShotArrow" }, new[] { "ranged_attack_5", "1", "ShotArrow" },
             new[] { "ranged_aim_1", "1" }, new[] { "ranged_aim_2", "1" }, new[] { "ranged_aim_3", "1" }, new[] { "ranged_aim_4", "1" }, new[] { "ranged_aim_5", "1" },
             new[] { "hit_axe", "1.2", "ChopTree" }, new[] { "hit_pickaxe", "1.2", "WorkerPickaxeHit" }, new[] { "hit_hammer", "1", "WorkerHammerHit" },
             new[] { "eat", "2" }, new[] { "sleep", "2" }, new[] { "go_to_sleep", "1.5", "AnimalGoToSleepAndAnim" }, new[] { "take_wheat", "1.5" },
@@ -154,6 +154,8 @@ namespace Host
             Add<WorkerCart>(s_workerCartPrefab, "m_wood", Go("wood", s_workerCartPrefab, false), "m_stone", Go("stone", s_workerCartPrefab, false),
                 "m_gold", Go("gold", s_workerCartPrefab, false));
             BuildMilitaryAssets();
+            // Hunters shoot the soldiers' arrows.
+            Set(s_workerPrefab.GetComponent<WorkerAgent>(), "m_arrowPrefab", s_arrowPrefab);
         }
     }
 }

@@ -17,7 +17,7 @@ namespace Host
             public BuildingCategory category;
             public float sizeX, sizeZ, height;
             public float gold, wood, stone;
-            public int health, people, maxWorker, foodStorage, attraction;
+            public int health, people, maxWorker, attraction;
             public float mood;
             public Action<GameObject, BaseBuilding> setup;
             public Type button = typeof(BuildingButtonGUI);
@@ -85,7 +85,7 @@ namespace Host
             BuildingDef windmill = Workers(Def(BuildingType.WINDMILL, typeof(Windmill), "Windmill", resources, 4f, 8f, 60f, 20f, 0f, 250, SetupWindmill, BuildingLevelType.WINDMILL_1, BuildingLevelType.WINDMILL_2), 1, 0f);
             windmill.button = typeof(WindmillButtonGUI);
             s_buildings.Add(windmill);
-            s_buildings.Add(Produces(Workers(Def(BuildingType.HUNTER_HUT, typeof(HunterHut), "Hunter hut", resources, 3f, 4f, 40f, 0f, 0f, 200, null, BuildingLevelType.HUNTER_HUT_1, BuildingLevelType.HUNTER_HUT_2), 2, 0f), ResourceType.WHEAT, 10f));
+            s_buildings.Add(Produces(Workers(Def(BuildingType.HUNTER_HUT, typeof(HunterHut), "Hunter hut", resources, 3f, 4f, 40f, 0f, 0f, 200, SetupHunterHut, BuildingLevelType.HUNTER_HUT_1, BuildingLevelType.HUNTER_HUT_2), 2, 0f), ResourceType.WHEAT, 10f));
             s_buildings.Add(Produces(Workers(Def(BuildingType.FISH_HOUSE, typeof(FishingHouse), "Fishing house", resources, 4f, 4f, 40f, 0f, 0f, 200, SetupFishingHouse, BuildingLevelType.FISHING_HOUSE_1, BuildingLevelType.FISHING_HOUSE_2), 2, 0f), ResourceType.WHEAT, 10f));
 
             s_buildings.Add(Workers(Def(BuildingType.BARRACK_MELLEE, typeof(MilitaryBuilding), "Barracks", military, 6f, 5f, 80f, 40f, 0f, 500, SetupMilitary, BuildingLevelType.BARRACK_MELLEE_1, BuildingLevelType.BARRACK_MELLEE_2), 3, 0f));
@@ -197,9 +197,9 @@ namespace Host
         {
             float k = 1f + 0.5f * i;
             BuildingStats stats = Asset<BuildingStats>(def.name + " stats " + (i + 1), "health", (int)(def.health * k), "mood", def.mood * k,
-                "attraction", def.attraction, "foodStorage", (int)(def.foodStorage * k), "people", def.people * k, "maxWorker", def.maxWorker + i);
-            Add<BuildingLevel>(level, "m_localizationId", Id(def.type), "m_type", def.type, "m_lvlType", def.levels[i], "m_height", def.height,
-                "m_stats", stats, "m_nextLvl", next);
+                "attraction", def.attraction, "people", def.people * k, "maxWorker", def.maxWorker > 0 ? def.maxWorker + i : 0);
+            Set(def.type == BuildingType.MARKET ? MarketLooks(level) : Add<BuildingLevel>(level), "m_localizationId", Id(def.type), "m_type", def.type,
+                "m_lvlType", def.levels[i], "m_height", def.height, "m_stats", stats, "m_nextLvl", next);
             Add<PriceHolder>(level, "m_price", Asset<PriceData>(def.name + " price " + (i + 1), "m_gold", def.gold * k, "m_wood", def.wood * k, "m_stone", def.stone * k));
             Add<BuildingLevelView>(level);
             Go("graph_walkable", level).layer = Layer(Consts.LAYER_GRAPH_WALKABLE);
@@ -244,9 +244,29 @@ namespace Host
         static void SetupMarket(GameObject root, BaseBuilding building)
         {
             GameObject radius = Go("bonus radius", root, false);
+            Add<cakeslice.Outline>(radius);
+            GameObject text = Go("bonus text", root, false);
+            Add<TMPro.TextMeshPro>(text);
+            Add<Billboard>(text);
             Set(building, "m_tradingPlace", Go("trading place", root, new Vector3(0f, 0f, -4f)).transform, "m_bonusRadiusCylinder", radius,
-                "m_bonusText", Go("bonus text", root, false), "m_bonusMeshFilter", Add<MeshFilter>(radius),
+                "m_bonusText", text, "m_bonusMeshFilter", Add<MeshFilter>(radius),
                 "m_bonusRadius", 15f, "m_maxBonus", 0.5f, "m_bonusStep", 0.1f);
+        }
+
+        // A market level holds four looks (one is kept at random), each with a view of every special good.
+        static BuildingLevel MarketLooks(GameObject level)
+        {
+            List<GameObject> looks = new List<GameObject>();
+            for (int i = 0; i < 4; i++)
+            {
+                GameObject look = Go("look " + (i + 1), level);
+                foreach (SpecialResourcesType type in Enum.GetValues(typeof(SpecialResourcesType)))
+                {
+                    if (type != SpecialResourcesType.NONE) Add<MarketResourceView>(Go(type.ToString(), look, false), "m_type", type);
+                }
+                looks.Add(look);
+            }
+            return Add<MarketLevel>(level, "m_marketType", looks);
         }
 
         static void SetupFarm(GameObject root, BaseBuilding building)
@@ -279,6 +299,12 @@ namespace Host
             Set(building, "m_fish", Go("fish", root, false), "m_pointsCount", 4, "m_checkWaterRadius", 10f);
         }
 
+        // The hut claims its cell's herd, whose leather is a special good for the markets.
+        static void SetupHunterHut(GameObject root, BaseBuilding building)
+        {
+            Add<ResourceBuilding>(root, "m_type", ResourceType.WILD_ANIMAL);
+        }
+
         // The sawmill ranks its trees by path length with its own seeker.
         static void SetupSawmill(GameObject root, BaseBuilding building)
         {
@@ -301,8 +327,16 @@ namespace Host
                 "m_gatherPointChanged", s_silence);
         }
 
+        // Two slots in front of the workshop where its siege builders assemble the engines bought in its panel.
         static void SetupSiegeWorkshop(GameObject root, BaseBuilding building)
         {
+            List<SiegeBuildPlace> places = new List<SiegeBuildPlace>();
+            for (int i = 0; i < 2; i++)
+            {
+                GameObject slot = Go("siege place " + (i + 1), root, new Vector3(-2f + 4f * i, 0f, -5f));
+                places.Add(Add<SiegeBuildPlace>(slot, "m_place", Go("place", slot)));
+            }
+            Set(building, "m_siegePref", s_siegeKits, "m_places", places);
         }
 
         // ---- build menu ----

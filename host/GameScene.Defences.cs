@@ -5,7 +5,8 @@ using UnityEngine.StandIn;
 
 namespace Host
 {
-    // The defences: wall segments (the cells' WallCreator builds them edge by edge), their build menu buttons.
+    // The defences: wall segments (the cells' WallCreator builds them edge by edge), towers on corners and gates on walled
+    // edges, their build menu and panel buttons.
     public static partial class GameScene
     {
         sealed class WallDef
@@ -38,6 +39,13 @@ namespace Host
                 s_defencePrefabs[s_walls[i].type] = WallSegmentPrefab(s_walls[i], nextType);
                 nextType = level;
             }
+            for (int i = s_towers.Length - 1; i >= 0; i--)
+            {
+                bool upgrades = i + 1 < s_towers.Length && s_towers[i + 1].gate == s_towers[i].gate;
+                GameObject level = TowerLook(s_towers[i], Prefab(s_towers[i].name + " level"), upgrades ? nextType : null);
+                s_defencePrefabs[s_towers[i].type] = TowerPrefab(s_towers[i], upgrades ? nextType : null);
+                nextType = level;
+            }
             foreach (KeyValuePair<BuildingType, GameObject> pair in s_defencePrefabs)
             {
                 Engine.RegisterResource("buildings/" + pair.Value.name, pair.Value);
@@ -53,11 +61,55 @@ namespace Host
             {
                 BuildingButton(panel, new BuildingDef { type = wall.type, name = wall.name });
             }
+            BuildingButton(panel, new BuildingDef { type = BuildingType.TOWER_WOOD, name = "Wood tower" });
+            BuildingButton(panel, new BuildingDef { type = BuildingType.TOWER_STONE, name = "Stone tower" });
+            BuildingButton(panel, new BuildingDef { type = BuildingType.GATE_FENCE, name = "Gate", button = typeof(GateButtonGUI) });
+        }
+
+        // The building panel's actions for walls, towers and gates.
+        static void DefenceGridButtons(GameObject grid)
+        {
+            GridButton<BuildTwoSideWallButton>(grid, "Two sides", "two_side_wall");
+            GridButton<ChangeSideButton>(grid, "Change side", "change_side");
+            GridButton<RotateTowerButton>(grid, "Rotate tower", "rotate_tower");
+            GridButton<AddRemoveTowerGroundDoor>(grid, "Ground door", "ground_door");
+            GridButton<OpenCloseGateButton>(grid, "Open gate", "open_close_gate");
+            GameObject open = grid.transform.Find("Open gate").gameObject;
+            Set(open.GetComponent<OpenCloseGateButton>(), "m_icon", Img(open, "Icon"), "m_openDoor", Sprite("Door open"), "m_closedDoor", Sprite("Door closed"));
+            GridButton<LockDoorButton>(grid, "Lock gate", "lock_door");
+            GameObject lockGate = grid.transform.Find("Lock gate").gameObject;
+            Set(lockGate.GetComponent<LockDoorButton>(), "m_caption", lockGate.transform.Find("Label").GetComponent<TMPro.TMP_Text>());
+        }
+
+        // The tooltips of panel buttons: a line of text, and one with a price that blinks when money is short.
+        static List<BaseInfoWindow> ButtonInfoWindows()
+        {
+            GameObject info = Prefab("Button info");
+            info.AddComponent<RectTransform>();
+            BaseInfoWindow plain = Add<BaseInfoWindow>(info, "m_type", InfoWindowType.MENU_BUTTON_INFO, "m_info", Text(info, "Text"));
+            GameObject priced = Prefab("Button price info");
+            priced.AddComponent<RectTransform>();
+            GameObject price = Ui("Price", priced);
+            Add<Animator>(price);
+            BuildingPriceGUI priceGUI = Add<BuildingPriceGUI>(price, "m_price", Text(price, "Value"));
+            return List(plain, Add<GridButtonInfoWindow>(priced, "m_type", InfoWindowType.MENU_BUTTON_INFO_PRICE, "m_info", Text(priced, "Text"), "m_priceGUI", priceGUI));
         }
 
         static GameObject WallSegmentPrefab(WallDef def, GameObject nextType)
         {
-            GameObject root = Prefab(def.name);
+            GameObject root = DefenceRoot(def.name);
+            GameObject container = root.transform.Find("level").gameObject;
+            GameObject level = WallLevel(def, Go(def.name + " 1", container), nextType);
+            GameObject onWall = Prefab("On wall position");
+            Add<CharacterWallPosition>(onWall, "m_indicator", Add<MeshRenderer>(Go("indicator", onWall)), "materialCanReach", Mat("Can reach"), "materialCanNotReach", Mat("Can not reach"));
+            Add<BaseWallSegment>(root, "m_characterPositionOnWallPrefab", onWall, "m_onWallPositionsHolder", Go("on wall positions", root).transform);
+            return DefenceBuilding(root, root.GetComponent<BaseWallSegment>(), level, def.type, def.health);
+        }
+
+        // The parts every defence shares with other buildings: build ladders, stone mask, sound, level container, colliders.
+        static GameObject DefenceRoot(string name)
+        {
+            GameObject root = Prefab(name);
             root.layer = Layer(Consts.LAYER_SELECTABLE_OBJECT);
             GameObject ladders = Go("building_process_ladders", root);
             GameObject ladderBase = Go("base", ladders);
@@ -68,30 +120,29 @@ namespace Host
                 "m_rightLine", Go("right", ladderBase).transform, "m_bottomLine", Go("bottom", ladderBase).transform, "m_leftLine", Go("left", ladderBase).transform);
             Go("stone_mask", root);
             Add<AudioSource>(Go("audio_source", root));
-            GameObject container = Go("level", root);
-            GameObject level = WallLevel(def, Go(def.name + " 1", container), nextType);
-
+            Go("level", root);
             GameObject collision = Go("collision", root);
             collision.layer = Layer(Consts.LAYER_BUILDINGS_COLLISIONS);
             BoxCollider forCollision = Add<BoxCollider>(collision);
             forCollision.isTrigger = true;
             Add<Rigidbody>(collision).isKinematic = true;
             Add<BuildingCollisionChecker>(collision);
-            BoxCollider grassRemover = Add<BoxCollider>(Go("grass_remover", root));
-            grassRemover.isTrigger = true;
-            GameObject destroyed = Go("destroyed", root, false);
-            Add<BoxCollider>(destroyed).isTrigger = true;
-            GameObject onWall = Prefab("On wall position");
-            Add<CharacterWallPosition>(onWall, "m_indicator", Add<MeshRenderer>(Go("indicator", onWall)), "materialCanReach", Mat("Can reach"), "materialCanNotReach", Mat("Can not reach"));
-
+            // Under the body of the collision checker, so a gate's checker does not count the gate itself.
+            Add<BoxCollider>(Go("grass_remover", collision)).isTrigger = true;
+            Add<BoxCollider>(Go("destroyed", root, false)).isTrigger = true;
             Add<GroundChecker>(root);
             Add<SelectableObject>(root);
             Add<BaseBuildingMaterials>(root, "m_ghostMaterial", Mat("Ghost"), "m_ghostMaterialCantPlace", Mat("Ghost cant place"),
                 "m_ghostMaterialInBuildingRadius", Mat("Ghost in radius"), "m_lvlUpMaterial", Mat("Level up"));
-            Add<BaseWallSegment>(root, "m_currentLvlContaner", container, "m_currentLvl", level, "m_forCollision", forCollision, "m_grassRemover", grassRemover,
-                "m_destroyedObject", destroyed, "m_destroyedDebrisPrefab", Prefab("Wall debris"), "m_characterPositionOnWallPrefab", onWall,
-                "m_onWallPositionsHolder", Go("on wall positions", root).transform, "m_nameLocalizationId", Id(def.type), "m_baseHealth", (float)def.health,
-                "m_faction", Factions.PLAYER, "m_onSelectedSFX", s_silence, "m_hpBarWidth", 1f);
+            return root;
+        }
+
+        static GameObject DefenceBuilding(GameObject root, BaseBuilding building, GameObject level, BuildingType type, int health)
+        {
+            Set(building, "m_currentLvlContaner", root.transform.Find("level").gameObject, "m_currentLvl", level,
+                "m_forCollision", root.transform.Find("collision").GetComponent<BoxCollider>(), "m_grassRemover", root.transform.Find("collision").Find("grass_remover").GetComponent<BoxCollider>(),
+                "m_destroyedObject", root.transform.Find("destroyed").gameObject, "m_destroyedDebrisPrefab", Prefab("Debris"), "m_nameLocalizationId", Id(type),
+                "m_baseHealth", (float)health, "m_faction", Factions.PLAYER, "m_onSelectedSFX", s_silence, "m_hpBarWidth", 1f);
             Add<NearBuildingPositionsManager>(Go("near_building_positions", root), "m_nearBuildingPosition_prefab", s_nearPositionPrefab);
             return root;
         }
@@ -99,16 +150,7 @@ namespace Host
         // One wall type's look: its parts are laid along the segment by the type's WallView.
         static GameObject WallLevel(WallDef def, GameObject level, GameObject nextType)
         {
-            BuildingStats stats = Asset<BuildingStats>(def.name + " stats", "health", def.health);
-            Add<BuildingLevel>(level, "m_localizationId", Id(def.type), "m_type", def.type, "m_lvlType", def.level, "m_height", def.height,
-                "m_stats", stats, "m_nextType", nextType);
-            Add<PriceHolder>(level, "m_price", Asset<PriceData>(def.name + " price", "m_wood", def.wood, "m_stone", def.stone));
-            Add<BuildingLevelView>(level);
-            Go("graph_walkable", level).layer = Layer(Consts.LAYER_GRAPH_WALKABLE);
-            Go("agent_walkable", level).layer = Layer(Consts.LAYER_AGENT_WALKABLE);
-            GameObject obstacle = Go("graph_obstacle", level);
-            obstacle.layer = Layer(Consts.LAYER_GRAPH_OBSTACLE);
-            Add<BoxCollider>(obstacle);
+            DefenceLevel<BuildingLevel>(level, def.name, def.type, def.level, def.height, def.health, def.wood, def.stone, nextType, Vector3.one);
             GameObject physics = Go("physics", level);
             physics.layer = Layer(Consts.LAYER_WALLS);
             Add<BoxCollider>(physics);
@@ -138,10 +180,99 @@ namespace Host
             return level;
         }
 
+        // A level of a defence: its stats, price, look, graph and selection colliders; nextType is what Upgrade turns it into.
+        static T DefenceLevel<T>(GameObject level, string name, BuildingType type, BuildingLevelType lvlType, float height, int health, float wood, float stone,
+            GameObject nextType, Vector3 size) where T : BuildingLevel
+        {
+            BuildingStats stats = Asset<BuildingStats>(name + " stats", "health", health);
+            T buildingLevel = Add<T>(level, "m_localizationId", Id(type), "m_type", type, "m_lvlType", lvlType, "m_height", height,
+                "m_stats", stats, "m_nextType", nextType);
+            Add<PriceHolder>(level, "m_price", Asset<PriceData>(name + " price", "m_wood", wood, "m_stone", stone));
+            Add<BuildingLevelView>(level);
+            Go("graph_walkable", level).layer = Layer(Consts.LAYER_GRAPH_WALKABLE);
+            Go("agent_walkable", level).layer = Layer(Consts.LAYER_AGENT_WALKABLE);
+            GameObject obstacle = Go("graph_obstacle", level);
+            obstacle.layer = Layer(Consts.LAYER_GRAPH_OBSTACLE);
+            BoxCollider box = Add<BoxCollider>(obstacle);
+            box.size = size;
+            box.center = new Vector3(0f, size.y / 2f, 0f);
+            GameObject selection = Go("buildings_collision", level, false);
+            selection.layer = Layer(Consts.LAYER_BUILDINGS_COLLISIONS);
+            BoxCollider select = Add<BoxCollider>(selection);
+            select.size = box.size;
+            select.center = box.center;
+            return buildingLevel;
+        }
+
+        sealed class TowerDef
+        {
+            public BuildingType type;
+            public BuildingLevelType level;
+            public string name;
+            public bool gate;
+            public float wood, stone, sizeX, sizeZ, height;
+            public int health;
+        }
+
+        static readonly TowerDef[] s_towers =
+        {
+            new TowerDef { type = BuildingType.TOWER_WOOD, level = BuildingLevelType.WOOD_TOWER_1, name = "Wood tower", wood = 40f, sizeX = 3f, sizeZ = 3f, height = 6f, health = 600 },
+            new TowerDef { type = BuildingType.TOWER_STONE, level = BuildingLevelType.STONE_TOWER_1, name = "Stone tower", stone = 60f, sizeX = 3f, sizeZ = 3f, height = 7f, health = 1200 },
+            new TowerDef { type = BuildingType.GATE_FENCE, level = BuildingLevelType.FENCE_GATE_1, name = "Fence gate", gate = true, wood = 10f, sizeX = 4f, sizeZ = 1.5f, height = 2f, health = 150 },
+            new TowerDef { type = BuildingType.GATE_WOOD, level = BuildingLevelType.WOOD_GATE_1, name = "Wood gate", gate = true, wood = 30f, sizeX = 4f, sizeZ = 1.5f, height = 4f, health = 400 },
+            new TowerDef { type = BuildingType.GATE_STONE, level = BuildingLevelType.STONE_GATE_1, name = "Stone gate", gate = true, stone = 40f, sizeX = 4f, sizeZ = 1.5f, height = 4.5f, health = 900 },
+        };
+
+        // A tower stands on a corner of the captured area, a gate on a walled edge; both are Towers.
+        static GameObject TowerPrefab(TowerDef def, GameObject nextType)
+        {
+            GameObject root = DefenceRoot(def.name);
+            BoxCollider forCollision = root.transform.Find("collision").GetComponent<BoxCollider>();
+            forCollision.size = new Vector3(def.sizeX, def.height, def.sizeZ);
+            forCollision.center = new Vector3(0f, def.height / 2f, 0f);
+            GameObject level = TowerLook(def, Go(def.name + " 1", root.transform.Find("level").gameObject), nextType);
+            Tower tower = Add<Tower>(root, "m_siegePosition", Go("siege position", root).transform, "m_combatSizeX", def.sizeX, "m_combatSizeZ", def.sizeZ,
+                def.gate ? "m_isGate" : "m_isTower", true);
+            if (def.gate)
+            {
+                GameObject price = Go("price", root, new Vector3(0f, def.height + 2f, 0f));
+                Add<TMPro.TextMeshPro>(price);
+                Add<Billboard>(price);
+                Set(tower, "m_gatePriceText", price);
+            }
+            return DefenceBuilding(root, tower, level, def.type, def.health);
+        }
+
+        static GameObject TowerLook(TowerDef def, GameObject level, GameObject nextType)
+        {
+            Vector3 size = new Vector3(def.sizeX, def.height, def.sizeZ);
+            if (def.gate)
+            {
+                GateLevel gate = DefenceLevel<GateLevel>(level, def.name, def.type, def.level, def.height, def.health, def.wood, def.stone, nextType, size);
+                GameObject obstacle = Go("door obstacle", level, false);
+                obstacle.layer = Layer(Consts.LAYER_GRAPH_OBSTACLE);
+                Add<BoxCollider>(obstacle).size = size;
+                GameObject door = Go("door", level);
+                Set(gate, "m_doorObstacle", obstacle, "m_gateDoor", Add<WoodenGateDoor>(door, "m_door", Go("leaf", door)),
+                    "m_oneSide", Go("one side", level), "m_twoSide", Go("two sides", level, false));
+            }
+            else
+            {
+                TowerLevel tower = DefenceLevel<TowerLevel>(level, def.name, def.type, def.level, def.height, def.health, def.wood, def.stone, nextType, size);
+                Set(tower, "m_defTop", Go("defence top", level), "m_catapultTop", Go("catapult top", level, false));
+                foreach (string side in new[] { "l", "r", "b", "f" })
+                {
+                    Set(tower, "m_" + side + "Door", List(Go(side + " door", level, false)), "m_" + side + "Wall", List(Go(side + " wall", level)));
+                }
+                Set(tower, "m_fDoorGround", List(Go("ground door", level, false)), "m_fWallGround", List(Go("ground wall", level)));
+            }
+            return level;
+        }
+
         static GameObject WallPart(string name, float length)
         {
             GameObject g = Prefab(name);
-            Add<MeshRenderer>(g);
+            Add<MeshRenderer>(g).sharedMaterial = Mat(name);
             Add<WallElement>(g, "m_length", length);
             return g;
         }

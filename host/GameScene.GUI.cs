@@ -205,7 +205,7 @@ namespace Host
         {
             BuildBuildingsGUI(ingame);
             Add<HpBarsGUI>(Ui("HP bars", ingame), "m_barPref", HpBarPrefab());
-            Add<InfoWindow>(Ui("Info window", ingame));
+            Add<InfoWindow>(Ui("Info window", ingame), "m_windows", ButtonInfoWindows());
             GameObject workers = Ui("Workers", ingame);
             GameObject workersHolder = Ui("Workers list", workers);
             Btn(workers, "Workers", null, null);
@@ -218,7 +218,7 @@ namespace Host
             GameObject notifications = Ui("Notifications", ingame);
             Add<NotificationsGUI>(notifications, "m_contaner", notifications.transform, "m_notificationPrefs", NotificationPrefabs());
             GameObject magic = Ui("Magic", ingame);
-            Add<MagicGUI>(magic, "m_summonSpell", Ui("Summon spell", magic));
+            Add<MagicGUI>(magic, "m_summonSpell", SummonSpell(magic));
             BuildArmyButtons(ingame);
             GameObject speed = Ui("Game speed", ingame);
             SlowMoGUI slowMo = Add<SlowMoGUI>(speed);

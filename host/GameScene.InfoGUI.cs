@@ -105,6 +105,7 @@ namespace Host
             GameObject resButton = Ui("Fallen unit", resurrect, false);
             Img(resButton, "icon").material = Mat("Icon");
             Add<Button3D>(resButton, "renderOnMouseOver", false);
+            Add<ResUnitIcon>(resButton, "m_progressor", Ui("Progress", resButton).transform);
             Add<ResUnitsGUI>(resurrect, "m_buttonTemplate", resButton, "m_iconsHolder", Ui("Fallen", resurrect).transform, "m_caption", Label(resurrect, "Caption", "Fallen soldiers"));
 
             GameObject market = Ui("Market", menus, false);
@@ -117,7 +118,7 @@ namespace Host
             Add<NeutralDenGUI>(den, "m_regularContaner", Ui("Wolves", den), "m_button3DPref", Prefab("Wolf icon"));
 
             GameObject siege = Ui("Siege", menus, false);
-            Add<CreateSiegeGUI>(siege);
+            SiegePanel(siege);
 
             GameObject treasury = Ui("Treasury", menus, false);
             TreasuryGUI taxes = Add<TreasuryGUI>(treasury);
@@ -130,6 +131,7 @@ namespace Host
             GridButton<BuildingUpgradeButton>(grid, "Upgrade", "upgrade");
             GridButton<RepairBuildingButton>(grid, "Repair", "repair");
             GridButton<DisassembleBuildingButton>(grid, "Disassemble", "disassemble");
+            DefenceGridButtons(grid);
 
             Set(info, "m_name", Localized(g, "Name", ""), "m_workersCountGUI", count, "m_newWorkerGUI", newWorker.GetComponent<NewWorkerGUI>(),
                 "m_buidlingProgressGUI", progress.GetComponent<BuidlingProgressGUI>(), "m_healthVal", Text(health, "Value"), "m_healtProgressBar", Bar(health, "Bar"),

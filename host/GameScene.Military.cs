@@ -1,6 +1,8 @@
 using System.Collections.Generic;
 using Pathfinding;
 using UnityEngine;
+using UnityEngine.StandIn;
+using UnityEngine.UI;
 
 namespace Host
 {
@@ -41,6 +43,7 @@ namespace Host
                 Enemy("Enemy archer", AgentType.ENEMY_ARCHER, PrototypeType.enemy_archer, 70f, 10f, CombatType.RANGED, ArmorType.LIGHT),
                 Enemy("Enemy two-handed knight", AgentType.ENEMY_KNIGHT2H, PrototypeType.enemy_knight2h, 180f, 25f, CombatType.MELEE, ArmorType.HEAVY),
                 Enemy("Troll", AgentType.TROLL, PrototypeType.troll, 600f, 40f, CombatType.MELEE, ArmorType.FORTIFIED),
+                RamPrefab(),
             };
             s_enemyLines = new List<EnemyLineData>();
             s_enemyRules = new List<EnemySpawnRules>();
@@ -49,9 +52,49 @@ namespace Host
             EnemyData(AgentType.ENEMY_ARCHER, 12, 40, 3, 5);
             EnemyData(AgentType.ENEMY_KNIGHT2H, 25, 120, 2, 4);
             EnemyData(AgentType.TROLL, 80, 300, 1, 1);
+            EnemyData(AgentType.RAM, 40, 200, 1, 2);
+            Set(s_enemyLines[s_enemyLines.Count - 1], "m_maxSquadLineCount", 1, "m_canHaveFormation", true, "m_formationSize", new Vector2Int(4, 1));
 
             BuildNeutralsSpawn();
             BuildSpawnEffect();
+            s_siegeKits = new List<GameObject> { SiegeKit("Trebuchet", SiegeType.TREBUCHET, 100f, 100f, 20f), SiegeKit("Ballista", SiegeType.BALLISTA, 60f, 60f, 0f) };
+        }
+
+        static List<GameObject> s_siegeKits;
+
+        // An engine as the workshop assembles it on a slot; its price sets the assembly time.
+        static GameObject SiegeKit(string name, SiegeType type, float gold, float wood, float stone)
+        {
+            GameObject g = Prefab(name + " kit");
+            Add<PriceHolder>(g, "m_price", Asset<PriceData>(name + " price", "m_gold", gold, "m_wood", wood, "m_stone", stone));
+            Add<SelectableObject>(g);
+            Add<BuildingProcess>(g);
+            Add<NotBuildedSiege>(g, "m_type", type);
+            return g;
+        }
+
+        // The workshop panel: a buy button per engine and a widget per build slot.
+        static void SiegePanel(GameObject panel)
+        {
+            Add<CreateSiegeGUI>(panel);
+            foreach (GameObject kit in s_siegeKits)
+            {
+                SiegeType type = kit.GetComponent<NotBuildedSiege>().type;
+                GameObject g = Ui(kit.name.Replace(" kit", ""), panel);
+                Img(g, "icon").material = Mat("Icon");
+                Add<Button3D>(g, "renderOnMouseOver", false);
+                CreateSiegeButtonGUI button = Add<CreateSiegeButtonGUI>(g, "m_siegeType", type, "m_descriptionID", type.ToString().ToLowerInvariant() + "_info");
+                Engine.AddPersistentListener(Add<Button>(g).onClick, button, "BuySiege");
+                Label(g, "Label", kit.name.Replace(" kit", ""));
+            }
+            for (int i = 0; i < 2; i++)
+            {
+                GameObject g = Ui("Place " + (i + 1), panel);
+                GameObject engine = Ui("Engine", g, false);
+                Img(engine, "icon").material = Mat("Icon");
+                Add<Button3D>(engine, "renderOnMouseOver", false);
+                Add<SiegePlaceGUI>(g, "m_icon", engine, "m_empty", Ui("Empty", g), "m_emptyBorder", Ui("Border", g, false), "m_progress", Ui("Progress", g).transform);
+            }
         }
 
         static GameObject Soldier(string name, AgentType type, PrototypeType model, float health, float damage, CombatType combat, float gold, ArmorType armor)
@@ -73,6 +116,27 @@ namespace Host
                 damageType = combat == CombatType.RANGED ? DamageType.ARROW : DamageType.NORMAL });
         }
 
+        // The battering ram: four orcs push it from their places at its sides; its "attack" clip strikes half-way and ends the blow.
+        static GameObject RamPrefab()
+        {
+            GameObject g = AgentPrefab(new AgentDef { name = "Ram", component = typeof(Ram), type = AgentType.RAM, model = PrototypeType.troll, faction = Factions.ORCS,
+                health = 400f, damage = 60f, armor = ArmorType.FORTIFIED, speed = 1.5f, attackRadius = 2f });
+            g.GetComponent<Seeker>().graphMask = Consts.TERRAIN_GRAPH;
+            AnimationClip attack = new AnimationClip { name = "attack", length = 2f };
+            attack.events = new[] { new AnimationEvent { time = 1f, functionName = "DoMeleeDamage" }, new AnimationEvent { time = 2f, functionName = "StopAttack" } };
+            Animator animator = Add<Animator>(g);
+            animator.runtimeAnimatorController = new RuntimeAnimatorController { animationClips = new[] { attack } };
+            List<SiegeAgentPlace> places = new List<SiegeAgentPlace>();
+            for (int i = 0; i < 4; i++)
+            {
+                places.Add(Add<SiegeAgentPlace>(Go("crew place " + (i + 1), g, new Vector3(i < 2 ? -1f : 1f, 0f, i % 2 == 0 ? 0.8f : -0.8f))));
+            }
+            Set(g.GetComponent<Ram>(), "m_useGPUI", false, "m_unityAnimator", animator, "m_places", places, "m_ramModel", Go("ram", g).transform,
+                "m_slopePos1", Go("front", g, new Vector3(0f, 0f, 1.5f)).transform, "m_slopePos2", Go("back", g, new Vector3(0f, 0f, -1.5f)).transform,
+                "m_wheels1", new List<Transform>(), "m_wheels2", new List<Transform>(), "m_combatSizeX", 2f, "m_combatSizeZ", 3f);
+            return g;
+        }
+
         static void EnemyData(AgentType type, int cost, int minDanger, int lineSize, int squads)
         {
             s_enemyRules.Add(Asset<EnemySpawnRules>(type + " rule", "type", type, "dangerCost", cost, "minWaveDanger", minDanger));
@@ -86,6 +150,7 @@ namespace Host
             Sphere(g, 0.1f);
             GameObject holder = Go("arrow_holder", g);
             Add<TrailRenderer>(Go("fire_trail", holder, false));
+            Add<ParticleSystem>(Go("fire", holder, false));
             Add<Arrow>(g, "m_trail", Add<TrailRenderer>(Go("trail", g)), "m_audioSource", Add<AudioSource>(g), "m_rotateToSpeed", holder.transform,
                 "m_damageDataSO", Asset<DamageDataSO>("Arrow damage", "baseDamage", 10f, "damageType", DamageType.ARROW, "radius", 0.3f));
             return g;
@@ -125,6 +190,17 @@ namespace Host
             Add<DestroyWhepPSStoped>(burst, "m_particles", List(particles));
             Set(effect, "m_core", Add<SpawnCrystal>(crystal, "m_destroyParticleSystem", burst, "m_crystalAnim", Add<Animator>(crystal), "m_enemySpawnEffect", effect));
             s_spawnEffectPrefab = g;
+        }
+
+        // The summon button and the spell it arms: the spell follows the mouse until a click calls the archers there.
+        static GameObject SummonSpell(GameObject magic)
+        {
+            GameObject spell = Go("Summon ancient archers", null, false);
+            Add<SummonAncientArchers>(spell, "m_archerPrefab", s_archerPrefab, "m_summonFX", s_fxPrefab);
+            GameObject button = Btn(magic, "Summon spell", null, null);
+            SummonSpellGUI gui = Add<SummonSpellGUI>(button, "m_spell", spell, "m_icon", Img(button, "Icon"), "m_progressBar", Img(button, "Recharge"));
+            Engine.AddPersistentListener(button.GetComponent<Button>().onClick, gui, "CastSpell");
+            return button;
         }
 
         // The invisible scouts EnemyManager sends to find walls for ladders and siege towers.

@@ -97,7 +97,10 @@ namespace Host
             agent.layer = Layer(Consts.LAYER_SELECTABLE_OBJECT);
             agent.tag = "Untagged";
             Set(agent.GetComponent<WildAnimal>(), "m_animalType", animal, "m_canSleep", true);
-            Add<WildAnimalSpawner>(g, "m_type", type, "m_count", count, "m_animalPref", agent, "m_colliders", List<Collider>(Sphere(g, 4f)));
+            // The herd's area is only measured (resource spacing), never touched: hunters' arrows fly through it.
+            SphereCollider area = Sphere(g, 4f);
+            area.enabled = false;
+            Add<WildAnimalSpawner>(g, "m_type", type, "m_count", count, "m_animalPref", agent, "m_colliders", List<Collider>(area));
             return g;
         }
 

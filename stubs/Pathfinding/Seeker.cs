@@ -9,7 +9,6 @@ namespace Pathfinding
     /// Requests paths for its GameObject. A new request cancels the pending one (a cancelled path
     /// never calls back). When a path returns, the enabled modifiers of this GameObject run on it in
     /// their Order (not on multi-target paths), then the request's callback and pathCallback are called.
-    /// A multi-target request without its own mask searches the seeker's graphMask.
     /// </summary>
     public class Seeker : VersionedMonoBehaviour
     {
@@ -33,7 +32,7 @@ namespace Pathfinding
 
         public MultiTargetPath StartMultiTargetPath(Vector3 start, Vector3[] endPoints, bool pathsForAll, OnPathDelegate callback = null, int graphMask = -1)
         {
-            return (MultiTargetPath)StartPath(new MultiTargetPath(start, endPoints, pathsForAll), callback, graphMask == -1 ? this.graphMask : (GraphMask)graphMask);
+            return (MultiTargetPath)StartPath(new MultiTargetPath(start, endPoints, pathsForAll), callback, graphMask);
         }
 
         Path StartPath(Path p, OnPathDelegate callback, GraphMask mask)

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using Host;
@@ -25,11 +26,22 @@ public class BuildingTests
         GameHost.Execute("frames 2");
     }
 
+    // A click on the building's top, in front of what stands around it.
     static void Select(BaseBuilding building)
     {
-        Mouse(building.position);
+        Mouse(building.position + Vector3.up * building.height * 0.9f);
+        GameHost.Execute("frames 1");
         GameHost.Execute("button press 0");
         GameHost.Execute("frames 2");
+    }
+
+    // A click on open ground away from the town drops the selection.
+    static void Deselect()
+    {
+        Mouse(Map.instance.startCell.edgeNeighbors.Cast<MapCell>().First(c => !c.captured).massCenter);
+        GameHost.Execute("frames 1");
+        GameHost.Execute("button press 0");
+        GameHost.Execute("frames 1");
     }
 
     // The errors of these paths; seed 1's map has cells whose enemy paths fail once the castle stands.
@@ -104,6 +116,39 @@ public class BuildingTests
             n.Explore();
             n.Capture();
         }
+    }
+
+    // Opens the build menu's category unless the button already shows, then clicks the button.
+    static void Pick(string category, string button)
+    {
+        try { GameHost.Find(button); }
+        catch (ArgumentException) { GameHost.Click("Categories/" + category); }
+        GameHost.Click(button);
+    }
+
+    // The start cell's longest edge, long enough for a gate.
+    static int LongestEdge(MapCell cell)
+    {
+        var points = cell.cellPoints;
+        return Enumerable.Range(0, points.Count).OrderByDescending(i => Vector3.Distance(points[i].transform.position, points[(i + 1) % points.Count].transform.position)).First();
+    }
+
+    // Wall mode from the military menu: hovering the middle of the start cell's longest edge shows the wall ghost and its
+    // price; a click builds the edge. Returns the edge's walls and the price read off the label.
+    static List<BaseWallSegment> WallEdge(string button, out int price)
+    {
+        MapCell start = Map.instance.startCell;
+        int edge = LongestEdge(start);
+        var points = start.cellPoints;
+        Pick("Military", button);
+        Mouse(Vector3.Lerp(points[edge].transform.position, points[(edge + 1) % points.Count].transform.position, 0.5f));
+        GameHost.Execute("frames 2");
+        string label = GameHost.ScreenTexts().Single(t => t.Contains("Wall price/Price"));
+        price = int.Parse(System.Text.RegularExpressions.Regex.Match(label, @"<#ffffff>(\d+)</color>").Groups[1].Value);
+        GameHost.Execute("button press 0");
+        GameHost.Execute("button press 1");
+        GameHost.Execute("frames 2");
+        return start.m_aliveWalls.Where(w => w.edgeId == edge).ToList();
     }
 
     [Fact]
@@ -184,7 +229,7 @@ public class BuildingTests
     }
 
     [Fact]
-    public void LevelUpSwapsInTheNextLevelForItsPrice()
+    public void LevelUpAndUpgradeSwapInTheNextLevelForItsPrice()
     {
         StartWithCastle(true);
         GameHost.Click("Categories/General");
@@ -200,6 +245,16 @@ public class BuildingTests
         Assert.Equal(wood, ResourceManager.instance.wood);
         Assert.Equal(300f, house.maxHealth);
         Assert.Equal(places + 2, ResourceManager.instance.workerPlaces);
+
+        int price;
+        var walls = WallEdge("Wood fence", out price);
+        wood = ResourceManager.instance.wood - walls.Count * BuildingManager.instance.GetPrice(BuildingType.WOOD_WALL).wood;
+        Select(walls[0]);
+        GameHost.Click("Buttons/Upgrade");
+
+        Assert.All(walls, w => Assert.Equal(BuildingType.WOOD_WALL, w.type));
+        Assert.All(walls, w => Assert.Equal(250f, w.maxHealth));
+        Assert.Equal(wood, ResourceManager.instance.wood);
         Assert.Empty(Errors());
     }
 
@@ -285,4 +340,119 @@ public class BuildingTests
         Assert.Empty(Errors());
     }
 
+    [Fact]
+    public void AWallIsBuiltOnACapturedEdgeForItsShownPriceThenDefendsBothSidesAndFlips()
+    {
+        StartWithCastle(true);
+        float wood = ResourceManager.instance.wood;
+        int price;
+        var walls = WallEdge("Wood wall", out price);
+
+        Assert.NotEmpty(walls);
+        Assert.Equal(walls.Count * BuildingManager.instance.GetPrice(BuildingType.WOOD_WALL).wood, price);
+        Assert.Equal(wood - price, ResourceManager.instance.wood);
+        Assert.All(walls, w => Assert.True(w.isBuild && w.type == BuildingType.WOOD_WALL));
+        Assert.All(walls, w => Assert.NotEmpty(w.onWallPositionsList));
+        Assert.Equal(walls.Skip(1), walls.Take(walls.Count - 1).Select(w => w.nextWallSegment));
+
+        Select(walls[0]);
+        GameHost.Click("Buttons/Two sides");
+        Assert.All(walls, w => Assert.True(w.twoSideDeffence));
+        Assert.Equal(wood - price * 1.5f, ResourceManager.instance.wood);
+        GameHost.Click("Buttons/Change side");
+        Assert.All(walls, w => Assert.True(w.sideChanged));
+        Assert.Empty(Errors());
+    }
+
+    [Fact]
+    public void ADestroyedWallLeavesARuinThatRepairRebuildsForHalfItsPrice()
+    {
+        StartWithCastle(true);
+        int price;
+        BaseWallSegment wall = WallEdge("Wood wall", out price)[0];
+        Game.instance.isInstaBuild = false;
+        wall.TakeDamage(new DamageData(wall.maxHealth));
+        for (int i = 0; i < 10 && wall.needHide; i++) GameHost.Execute("frames 25");
+        Assert.True(wall.dead);
+        Assert.True(wall.cell.HaveDeadWallsOnEdge(wall.edgeId));
+        float wood = ResourceManager.instance.wood - wall.price.wood / 2f;
+
+        Select(wall);
+        GameHost.Click("Buttons/Repair");
+        Assert.Equal(wood, ResourceManager.instance.wood);
+        for (int i = 0; i < 20 && !wall.isBuild; i++) GameHost.Execute("frames 50");
+
+        Assert.False(wall.dead);
+        Assert.True(wall.isBuild);
+        Assert.Equal(wall.maxHealth, wall.health);
+        Assert.Empty(Errors());
+    }
+
+    [Fact]
+    public void ATowerSnapsToACapturedCornerTurnsToTheNextCellAndTogglesItsGroundDoor()
+    {
+        StartWithCastle(true);
+        MapCell start = Map.instance.startCell;
+        CaptureAround(start);
+        GameObject corner = start.cellPoints[0];
+        float wood = ResourceManager.instance.wood;
+
+        Pick("Military", "Wood tower");
+        Mouse(corner.transform.position + new Vector3(1f, 0f, 1f));
+        GameHost.Execute("frames 1");
+        GameHost.Execute("button press 0");
+        GameHost.Execute("frames 2");
+        Tower tower = (Tower)Map.instance.GetBuildingsByType(BuildingType.TOWER_WOOD).Single();
+        Assert.Same(corner, tower.mapPoint);
+        Assert.Equal(wood - BuildingManager.instance.GetPrice(BuildingType.TOWER_WOOD).wood, ResourceManager.instance.wood);
+
+        Select(tower);
+        Vector3 forward = tower.transform.forward;
+        bool groundDoor = tower.groundDoor;
+        GameHost.Click("Buttons/Rotate tower");
+        GameHost.Click("Buttons/Ground door");
+
+        Assert.True(Vector3.Angle(forward, tower.transform.forward) > 10f);
+        Assert.NotEqual(groundDoor, tower.groundDoor);
+        Assert.Empty(Errors());
+    }
+
+    [Fact]
+    public void AGateOnAWalledEdgeClosesAtNightOpensOnClickAndStaysOpenWhenLocked()
+    {
+        StartWithCastle(true);
+        int price;
+        var walls = WallEdge("Wood wall", out price);
+        MapCell start = Map.instance.startCell;
+        var points = start.cellPoints;
+        int edge = walls[0].edgeId;
+        GatePoint gatePoint = GatePointsManger.instance.gatePoints.Single(g => g.IsOnEdge(points[edge], points[(edge + 1) % points.Count]));
+        float wood = ResourceManager.instance.wood;
+
+        Pick("Military", "Gate");
+        Mouse(gatePoint.position);
+        GameHost.Execute("frames 1");
+        GameHost.Execute("button press 0");
+        GameHost.Execute("frames 2");
+        Tower gate = (Tower)Map.instance.GetBuildingsByType(BuildingType.GATE_WOOD).Single();
+        Assert.Equal(wood - BuildingManager.instance.GetPrice(BuildingType.GATE_WOOD).wood, ResourceManager.instance.wood);
+        Assert.True(gate.doorOpend);
+
+        Game.instance.NextPhase(false);
+        GameHost.Execute("frames 60");
+        Assert.False(gate.doorOpend);
+        Deselect();
+        Select(gate);
+        GameHost.Click("Buttons/Open gate");
+        Assert.True(gate.doorOpend);
+
+        Game.instance.NextPhase(false);
+        Deselect();
+        Select(gate);
+        GameHost.Click("Buttons/Lock gate");
+        Game.instance.NextPhase(false);
+        GameHost.Execute("frames 60");
+        Assert.True(gate.doorOpend);
+        Assert.Empty(Errors());
+    }
 }

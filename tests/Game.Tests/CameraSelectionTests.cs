@@ -49,6 +49,19 @@ public class CameraSelectionTests
         GameHost.Execute("frames 1");
     }
 
+    // A wood wall along the start cell's longest edge, built from the build menu's wall mode.
+    static List<BaseWallSegment> WoodWall()
+    {
+        MapCell start = Map.instance.startCell;
+        List<GameObject> points = start.cellPoints;
+        int edge = Enumerable.Range(0, points.Count).OrderByDescending(i => Vector3.Distance(points[i].transform.position, points[(i + 1) % points.Count].transform.position)).First();
+        GameHost.Execute("click Categories/Military");
+        GameHost.Execute("click Wood wall");
+        ClickWorld(Vector3.Lerp(points[edge].transform.position, points[(edge + 1) % points.Count].transform.position, 0.5f), 0);
+        GameHost.Execute("button press 1");
+        return start.m_aliveWalls.Where(w => w.edgeId == edge).ToList();
+    }
+
     static bool OnScreen(string text) { return GameHost.ScreenTexts().Any(t => t.Contains(text)); }
 
     static float ClosestPair(List<Agent> agents)
@@ -96,7 +109,7 @@ public class CameraSelectionTests
     }
 
     [Fact]
-    public void ClickingAUnitOrTheCastleOrDraggingABoxAroundSoldiersShowsTheirPanel()
+    public void ClickingAUnitOrTheCastleDoubleClickingOrDraggingABoxShowsTheMatchingPanel()
     {
         // As the end of an earlier game in this session leaves it ([B18]).
         SelectionManager.disabledInput = true;
@@ -105,16 +118,19 @@ public class CameraSelectionTests
         ClickWorld(knights[0].position + Vector3.up, 0);
         Assert.Same(knights[0], SelectionManager.instance.agents.Single());
         Assert.True(OnScreen("Unit info/Health: 150/150"));
-
-        BoxAround(knights);
+        // A second click within a second selects every soldier of that type on screen.
+        ClickWorld(knights[0].position + Vector3.up, 0);
         Assert.Equal(5, SelectionManager.instance.agents.Count);
-        Assert.True(OnScreen("Units info/List/Units item(Clone)/Count: 5"));
-        Assert.False(OnScreen("Unit info/"));
 
         ClickWorld(Castle.instance.position + Vector3.up * 2f, 0);
         Assert.Empty(SelectionManager.instance.agents);
         Assert.True(OnScreen("Building info/Menus/Health/Value: 3000/3000"));
-        Assert.False(OnScreen("Units info/"));
+        Assert.False(OnScreen("Unit info/"));
+
+        BoxAround(knights);
+        Assert.Equal(5, SelectionManager.instance.agents.Count);
+        Assert.True(OnScreen("Units info/List/Units item(Clone)/Count: 5"));
+        Assert.False(OnScreen("Building info/"));
         Assert.Empty(Engine.LoggedErrors);
     }
 
@@ -127,8 +143,8 @@ public class CameraSelectionTests
         Assert.Equal(knights.OrderBy(k => k.id), SelectionManager.instance.agents.OrderBy(k => k.id));
         GameHost.Execute("key down LeftControl");
         GameHost.Execute("key press Alpha1");
-
         GameHost.Execute("key up LeftControl");
+
         GameHost.Execute("click Free workers");
         int free = WorkerManager.instance.GetFreeWorkers().Count;
         Assert.True(free > 0);
@@ -147,7 +163,7 @@ public class CameraSelectionTests
     }
 
     [Fact]
-    public void RightClickWalksTheSelectedSquadToThePointInFormationAndRightClickOnAWolfSendsItToAttack()
+    public void RightClickWalksTheSquadToAPointInFormationGivesItSlotsOnAWallAndSendsItAtAWolf()
     {
         List<Agent> knights = NewGameWithCastle();
         BoxAround(knights);
@@ -158,12 +174,20 @@ public class CameraSelectionTests
         Assert.All(knights, k => Assert.True(Vector3.Distance(k.position, target) <= 2f, "knight at " + k.position));
         Assert.True(ClosestPair(knights) >= 0.3f, "knights stacked at " + knights[0].position);
 
+        // On a wall each soldier is given a slot of its own on the wall's top.
+        List<BaseWallSegment> walls = WoodWall();
+        BoxAround(knights);
+        ClickWorld(walls[walls.Count / 2].position + Vector3.up * 2f, 1);
+        List<CharacterWallPosition> slots = knights.Select(k => k.finalTargetWallPosition).ToList();
+        Assert.All(slots, p => Assert.Contains(p.building, walls));
+        Assert.Equal(knights.Count, slots.Distinct().Count());
+
         Neutral wolf = Game.instance.neutrals.OrderBy(n => Vector3.Distance(n.position, target)).First();
         CameraHolder.instance.GoTo(wolf.position, 100f);
         GameHost.Execute("frames 30");
         ClickWorld(wolf.position + Vector3.up * 0.5f, 1);
         float before = Vector3.Distance(knights[0].position, wolf.position);
-        GameHost.Execute("frames 60");
+        GameHost.Execute("frames 100");
         Assert.All(knights, k => Assert.True(k.HaveCondition(Conditions.ATTACK_ENEMY_FROM_USER_PICK)));
         Assert.True(Vector3.Distance(knights[0].position, wolf.position) < before - 2f);
         Assert.Empty(Engine.LoggedErrors);

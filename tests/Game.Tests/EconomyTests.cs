@@ -7,13 +7,11 @@ using Host;
 using UnityEngine;
 using UnityEngine.StandIn;
 using Xunit;
-using Xunit.Abstractions;
 
+// Economy and population, played through the scene: a new game, the castle placed and built, cells captured and
+// buildings placed from the build menu, workers assigned from the building panel.
 public class EconomyTests
 {
-    readonly ITestOutputHelper m_out;
-    public EconomyTests(ITestOutputHelper o) { m_out = o; }
-
     static object Get(object o, string name)
     {
         for (Type t = o.GetType(); t != null; t = t.BaseType)
@@ -47,24 +45,45 @@ public class EconomyTests
         GameHost.Execute("button press 0");
         GameHost.Execute("frames 1");
         Castle castle = (Castle)Map.instance.GetBuildingsByType(BuildingType.CASTLE)[0];
-        int n = 0;
-        while (!castle.isBuild && n < 600) { Engine.Step(10); n += 10; }
-        Console.WriteLine("castle frames " + n + " type " + NewGameSettings.s_currentGameSettings.mapType + " cellh " + Map.instance.startCell.height + " pos " + castle.position);
+        Assert.True(Until(() => castle.isBuild, 400));
         return castle;
     }
 
+    // A point off the middle of the screen is first brought there, as a notification click moves the camera.
     static void ClickWorld(Vector3 p)
     {
+        Vector3 v = Camera.main.WorldToViewportPoint(p);
+        if (v.z < 0f || Mathf.Abs(v.x - 0.5f) > 0.3f || Mathf.Abs(v.y - 0.5f) > 0.3f)
+        {
+            CameraHolder.instance.GoTo(p, 100f);
+            GameHost.Execute("frames 10");
+        }
         Mouse(p);
         GameHost.Execute("frames 1");
         GameHost.Execute("button press 0");
         GameHost.Execute("frames 1");
     }
 
+    // Clicks the ground of the cell, beside whatever stands on it, until the cell is selected.
+    static void SelectCell(MapCell cell)
+    {
+        foreach (Vector3 d in new[] { Vector3.zero, new Vector3(3f, 0f, 0f), new Vector3(-3f, 0f, 0f), new Vector3(0f, 0f, 3f), new Vector3(0f, 0f, -3f) })
+        {
+            if (!cell.IsPointInCell(cell.massCenter + d, MapCell.CellAreaType.INSIDE_ROUNDED)) continue;
+            ClickWorld(cell.massCenter + d);
+            if (Get(Map.instance, "m_selectedCell") == cell) return;
+        }
+    }
+
     // A cell whose inside holds a building's footprint round its centre.
     static bool Roomy(MapCell c)
     {
-        return new[] { -3.5f, 3.5f }.All(d => c.IsPointInCell(c.massCenter + new Vector3(d, 0f, d), MapCell.CellAreaType.INSIDE_ROUNDED)
+        return Roomy(c, 3.5f);
+    }
+
+    static bool Roomy(MapCell c, float half)
+    {
+        return new[] { -half, half }.All(d => c.IsPointInCell(c.massCenter + new Vector3(d, 0f, d), MapCell.CellAreaType.INSIDE_ROUNDED)
             && c.IsPointInCell(c.massCenter + new Vector3(d, 0f, -d), MapCell.CellAreaType.INSIDE_ROUNDED));
     }
 
@@ -81,7 +100,7 @@ public class EconomyTests
                 .OrderBy(c => Vector3.Distance(c.massCenter, start)).First();
             MapCell next = target.canBeExplored ? target : Map.instance.cells.Where(c => c.canBeExplored && !c.captured && !c.blocked && !tried.Contains(c))
                 .OrderBy(c => Vector3.Distance(c.massCenter, target.massCenter)).First();
-            ClickWorld(next.massCenter);
+            SelectCell(next);
             try { GameHost.Click("Cell info/Capture"); }
             catch (ArgumentException) { }
             if (!next.captured) tried.Add(next);
@@ -136,6 +155,7 @@ public class EconomyTests
         Assert.EndsWith("ic_stone> 450", Screen("Stats/Stone/Value"));
         GameHost.Find("Notifications/" + NotificationType.TREASURY_LIMIT + "(Clone)");
         GameHost.Find("Notifications/" + NotificationType.WAREHOUSE_LIMIT + "(Clone)");
+        Assert.Empty(Engine.LoggedErrors);
     }
 
     [Fact]
@@ -158,6 +178,7 @@ public class EconomyTests
         Assert.True(ResourceManager.instance.gold - gold > untaxed + 1f);
         Assert.Equal(-workers, ResourceManager.instance.mood);
         Assert.EndsWith(">-" + workers + "</color>", Screen("Stats/Mood/Value"));
+        Assert.Empty(Engine.LoggedErrors);
     }
 
     [Fact]
@@ -172,6 +193,7 @@ public class EconomyTests
         Assert.Same(house, villager.home);
         Assert.Equal(0f, ResourceManager.instance.mood);
         Assert.EndsWith("ic_man> 6/10", Screen("Stats/People/Value"));
+        Assert.Empty(Engine.LoggedErrors);
     }
 
     [Fact]
@@ -215,6 +237,7 @@ public class EconomyTests
         Assert.True(bartender.HaveCondition(Conditions.WORKER));
         Assert.Empty(tavern.workersInPlace);
         Assert.Equal(0f, ResourceManager.instance.mood);
+        Assert.Empty(Engine.LoggedErrors);
     }
 
     [Fact]
@@ -229,6 +252,7 @@ public class EconomyTests
         Assert.True(Until(() => ResourceManager.instance.wood > wood, 900));
         Assert.Equal(wood + GameSettings.TREE_PER_1_CART, ResourceManager.instance.wood);
         Assert.True(WorkerAt(sawmill).HaveCondition(Conditions.LUMBERJACK));
+        Assert.Empty(Engine.LoggedErrors);
     }
 
     [Fact]
@@ -246,6 +270,71 @@ public class EconomyTests
         Assert.True(Until(() => Game.instance.deadPlayerWariors.Count == 0, 900));
         Assert.False(knight.dead);
         Assert.EndsWith("ic_units>5 /<color=#ffcc00>0</color>", Screen("Stats/Army/Value"));
+        Assert.Empty(Engine.LoggedErrors);
     }
 
+    [Fact]
+    public void StorageRoomOfALevelThreeBuildingGoesWithIt()
+    {
+        Castle castle = StartTown();
+        ResourceManager rm = ResourceManager.instance;
+        Select(castle);
+        GameHost.Click("Buttons/Level up");
+        GameHost.Click("Buttons/Level up");
+        Assert.Equal(3, castle.lvl);
+        Assert.Equal(500f + 1500f * 2f, rm.goldLimit);
+
+        castle.TakeDamage(new DamageData(1e6f));
+        for (int i = 0; i < 40 && rm.goldLimit > 500f; i++) GameHost.Execute("frames 20");
+        Assert.Equal(new[] { 500f, 400f, 150f, 500f }, new[] { rm.goldLimit, rm.woodLimit, rm.stoneLimit, rm.foodLimit });
+    }
+
+    static bool WildHerd(MapCell c)
+    {
+        return Roomy(c, 2f) && c.animalSpawner != null && (c.animalSpawner.type & ResourceType.WILD_ANIMAL) > 0;
+    }
+
+    [Fact]
+    public void HuntersShootTheHerdOfTheirCellAndTheHutFeedsTheTown()
+    {
+        StartTown();
+        MapCell forest = Capture(WildHerd);
+        BaseBuilding hut = Built(Place("Resources", "Hunter hut", forest));
+        Select(hut);
+        GameHost.Click("Workers/Worker 1");
+        GameHost.Click("Workers/Worker 2");
+        List<WildAnimal> herd = forest.animalSpawner.animals.ToList();
+        HunterHutResourceModifier meat = hut.GetComponent<HunterHutResourceModifier>();
+
+        Assert.True(Until(() => herd.Any(a => a == null || a.dead), 900));
+        Assert.True(meat.active);
+        Assert.Equal(2 * 10f, meat.ammountPerMinute);
+        float food = ResourceManager.instance.food;
+        GameHost.Execute("frames 50");
+        Assert.True(ResourceManager.instance.food > food);
+        Assert.Empty(Engine.LoggedErrors);
+    }
+
+    [Fact]
+    public void AMarketTradesTheLeatherOfAHunterHutForGoldAndMood()
+    {
+        StartTown();
+        BaseBuilding hut = Built(Place("Resources", "Hunter hut", Capture(WildHerd)));
+        Market market = (Market)Place("General", "Market", Capture(Roomy));
+        Select(hut);
+        GameHost.Click("Workers/Worker 1");
+        Built(market);
+        Select(market);
+        GameHost.Click("Workers/Worker 1");
+
+        Assert.True(Until(() => market.isWorking, 600));
+        Select(hut);
+        Select(market);
+        Assert.True(market.currentResourceType == SpecialResourcesType.LEAGHER_BOAR || market.currentResourceType == SpecialResourcesType.LEAGHER_DEER);
+        Assert.False(ResourceManager.instance.HaveFreeSpecResource());
+        Assert.Equal(6f, ResourceModifier.GetModificationsAmmount(ResourceType.GOLD, true));
+        Assert.Equal(1f, ResourceManager.instance.mood);
+        Assert.EndsWith("ic_gold> 6", Screen("Market/Gold"));
+        Assert.Empty(Engine.LoggedErrors);
+    }
 }

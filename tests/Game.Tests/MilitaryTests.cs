@@ -116,6 +116,7 @@ public class MilitaryTests : IDisposable
         LeftClickAt(barracks.position);
         float gold = ResourceManager.instance.gold, price = barracks.GetUnitPrice(AgentType.KNIGHT).gold;
         int workers = WorkerManager.instance.workerCount, knights = Soldiers().Count;
+        float upkeep = ResourceModifier.GetModificationsAmmount(ResourceType.GOLD, ResourceSourceCategory.MILITARY_TROOPS_SPENDING);
 
         ClickUi("Recruit/Melee units/Knight");
         ClickUi("Recruit/Melee units/Knight");
@@ -131,6 +132,7 @@ public class MilitaryTests : IDisposable
         Assert.True(Vector3.Distance(barracks.position, recruit.position) < 10f);
         Assert.Equal(workers - 1, WorkerManager.instance.workerCount);
         Assert.Equal(0, barracks.recruitsInQueue);
+        Assert.Equal(upkeep - price / 10f, ResourceModifier.GetModificationsAmmount(ResourceType.GOLD, ResourceSourceCategory.MILITARY_TROOPS_SPENDING), 2);
         Assert.Empty(Engine.LoggedErrors);
     }
 
@@ -149,7 +151,53 @@ public class MilitaryTests : IDisposable
     }
 
     [Fact]
-    public void AtNightTheFirstWaveSpawnsAtTheAttackCellWithTheDangerOfTheChosenDifficultyAndMarchesOnTheCastle()
+    public void ASiegeWorkshopSellsABallistaThatItsSiegeBuilderAssemblesOnAFreeSlot()
+    {
+        StartTown();
+        SiegeWorkshop workshop = (SiegeWorkshop)Build("Military", "Siege workshop", CaptureNeighbour());
+        LeftClickAt(workshop.position);
+        GameHost.Click("Workers/Worker 1");
+        float gold = ResourceManager.instance.gold, wood = ResourceManager.instance.wood;
+        PriceData price = workshop.GetPrice(SiegeType.BALLISTA);
+
+        ClickUi("Siege/Ballista");
+        Assert.Equal(gold - price.gold, ResourceManager.instance.gold, 0);
+        Assert.Equal(wood - price.wood, ResourceManager.instance.wood, 0);
+        SiegeBuildPlace place = workshop.places[0];
+        Assert.True(place.inProgress);
+        Assert.False(workshop.places[1].inProgress);
+        Assert.True(Wait(() => place.siegeBuilded, 600));
+        Assert.Equal(SiegeType.BALLISTA, place.siegeType);
+        Assert.True(WorkerManager.instance.workers.Single(w => w.workPlace == workshop).HaveCondition(Conditions.SIEGE_BUILDER));
+        Assert.Empty(Engine.LoggedErrors);
+    }
+
+    [Fact]
+    public void TheSummonSpellCallsFiveArchersWhereTheGroundIsClickedThenRechargesForTwentySeconds()
+    {
+        BaseBuilding castle = StartTown();
+        // The stage that hands the player the spell (nothing in the game starts it yet, [B16]).
+        TutorialGUI.instance.SetStage(new TutorialMagic());
+        int archers = Soldiers().Count(a => a.agentType == AgentType.ARCHER);
+
+        ClickUi("Magic/Summon spell");
+        Vector3 target = castle.position + new Vector3(0f, 0f, -10f);
+        LeftClickAt(target);
+        List<Agent> summoned = Soldiers().Where(a => a.agentType == AgentType.ARCHER).ToList();
+        Assert.Equal(archers + 5, summoned.Count);
+        Assert.All(summoned, a => Assert.True(Vector3.Distance(a.position, target) < 3f));
+        UnityEngine.UI.Button button = GameHost.Find("Magic/Summon spell").GetComponent<UnityEngine.UI.Button>();
+        Assert.False(button.interactable);
+
+        GameHost.Execute("frames 390");
+        Assert.False(button.interactable);
+        GameHost.Execute("frames 20");
+        Assert.True(button.interactable);
+        Assert.Empty(Engine.LoggedErrors);
+    }
+
+    [Fact]
+    public void AtNightTheFirstWaveSpawnsWithTheDangerOfTheChosenDifficultyMarchesOnTheCastleAndIsGoneAtDawn()
     {
         GameStart.MainMenu();
         GameHost.Execute("click New game");
@@ -175,7 +223,66 @@ public class MilitaryTests : IDisposable
         float before = orcs.Average(o => Vector3.Distance(o.position, castle.position));
         GameHost.Execute("frames 100");
         Assert.True(orcs.Average(o => Vector3.Distance(o.position, castle.position)) < before - 5f);
+
+        // The night's timer ends the wave: the orcs left fall, dawn comes and the next wave is readied.
+        Assert.True(Wait(() => SunAndMoon.instance.isDay, 1200));
+        Assert.Empty(Orcs());
+        Assert.Equal(2, EnemyManager.instance.wave);
+        Assert.Empty(Engine.LoggedErrors);
     }
 
+    [Fact]
+    public void ABatteringRamTakesOnItsCrewRollsOnTheCastleAndItsBlowsHurtTheDefenders()
+    {
+        BaseBuilding castle = StartTown();
+        // A ram line with its axemen, as the developer panel's custom army sends it (CreateEnemyGUI.Create).
+        EnemyArmyData army = ScriptableObject.CreateInstance<EnemyArmyData>();
+        army.AddLine(AgentType.RAM, AgentType.AXEMAN, 80, 1f);
+        EnemyManager.instance.SpawnEnemies(army);
+        Assert.True(Wait(() => Orcs().Count == 5, 100));
+        SiegeBase ram = (SiegeBase)Orcs().Single(o => o.agentType == AgentType.RAM);
+        List<AliveObject> hit = new List<AliveObject>();
+        ram.onDoDamage += (attacker, target) => hit.Add(target);
+        float start = Vector3.Distance(ram.position, castle.position);
 
+        Assert.True(Wait(() => Orcs().Count(o => o.HaveCondition(Conditions.NEAR_SIEGE)) == 4, 200));
+        Assert.False(ram.HaveCondition(Conditions.SIEGE_CANT_MOVE));
+        Assert.True(Wait(() => hit.Count > 0, 1200));
+        Assert.True(Vector3.Distance(ram.position, castle.position) < start - 20f);
+        Assert.True(hit[0].health < hit[0].maxHealth);
+        Assert.Equal(Factions.PLAYER, hit[0].faction);
+        Assert.Empty(Engine.LoggedErrors);
+    }
+
+    [Fact]
+    public void WolvesRoamTheirDenCellAClearedCampPaysGoldAndFreesItADenFallingAtNightReleasesItsBoss()
+    {
+        BaseBuilding castle = StartTown();
+        NeutralsSpawn den = Map.instance.buildings.OfType<NeutralsSpawn>().OrderBy(d => Vector3.Distance(d.position, castle.position)).First();
+        MapCell cell = den.cell;
+        List<Neutral> wolves = Game.instance.agents.OfType<Neutral>().Where(n => n.spawner == den).ToList();
+        Assert.Equal(3, wolves.Count);
+        Assert.True(cell.occupiedNeutrals);
+        Vector3[] start = wolves.Select(w => w.position).ToArray();
+        GameHost.Execute("frames 100");
+        Assert.Contains(wolves, w => Vector3.Distance(w.position, start[wolves.IndexOf(w)]) > 1f);
+        Assert.All(wolves, w => Assert.Equal(cell, Map.instance.GetCell(w.position)));
+
+        // The hits the soldiers would land: first the den, which sinks and lets its wolves go, then the wolves.
+        float gold = ResourceManager.instance.gold;
+        den.TakeDamage(new DamageData(den.maxHealth));
+        Assert.True(Wait(() => wolves.All(w => w.spawner == null), 400));
+        Assert.True(cell.occupiedNeutrals);
+        foreach (Neutral wolf in wolves) wolf.TakeDamage(new DamageData(wolf.maxHealth));
+        GameHost.Execute("frames 5");
+        Assert.False(cell.occupiedNeutrals);
+        Assert.Equal(gold + 300f, ResourceManager.instance.gold, 0);
+
+        // A den destroyed at night lets its boss out.
+        NeutralsSpawn other = Map.instance.buildings.OfType<NeutralsSpawn>().Single(d => d != den);
+        Game.instance.NextPhase(false);
+        other.TakeDamage(new DamageData(other.maxHealth));
+        Assert.Contains(Game.instance.agents.OfType<Neutral>(), n => n.isBoss && n.spawner == other && !n.dead);
+        Assert.Empty(Engine.LoggedErrors);
+    }
 }

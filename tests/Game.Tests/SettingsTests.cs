@@ -28,7 +28,7 @@ public class SettingsTests
     }
 
     [Fact]
-    public void SettingsChangeVolumesAndDamagedHealthAndAreAppliedOnTheNextStart()
+    public void SettingsChangeVolumesGrassAndDamagedHealthAndAreAppliedOnTheNextStart()
     {
         string data = GameStart.MainMenu();
         GameHost.Execute("click Menu/Buttons/Settings");
@@ -37,6 +37,9 @@ public class SettingsTests
         GameHost.Execute("set Sound settings/Sound volume 0.5");
         Assert.Equal(-20f, Mixer("musicVolume"), 3);
         Assert.Equal(-6.0206f, Mixer("sfxVolume"), 3);
+        GameHost.Execute("click Settings/Graphics");
+        GameHost.Execute("set Graphics settings/Grass quality 0");
+        Assert.Equal(GrassSettings.NONE, GrassSpawner.instance.grassQuality);
         GameHost.Execute("click Settings/General");
         GameHost.Execute("set General settings/Show damaged units health true");
         Assert.True(GameSettings.SHOW_DAMAGED_UNITS_HEALTH);
@@ -47,11 +50,38 @@ public class SettingsTests
         Assert.Equal(-20f, Mixer("musicVolume"), 3);
         Assert.Equal(-6.0206f, Mixer("sfxVolume"), 3);
         Assert.True(GameSettings.SHOW_DAMAGED_UNITS_HEALTH);
+        Assert.Equal(GrassSettings.NONE, GrassSpawner.instance.grassQuality);
         GameHost.Execute("click Menu/Buttons/Settings");
         Assert.True(GameHost.Find("General settings/Show damaged units health").GetComponent<UnityEngine.UI.Toggle>().isOn);
         Assert.Empty(Engine.LoggedErrors);
     }
 
+    [Fact]
+    public void ChoosingALanguageRelabelsTheMenuAndIsKeptForTheNextStart()
+    {
+        ForgetLocalization();
+        try
+        {
+            string data = GameStart.MainMenu();
+            Assert.Equal("Day", Localization.GetText("day"));
+            GameHost.Execute("click Menu/Buttons/Settings");
+            Assert.Contains("MainGUI/Settings/General settings/Language/Name: Language", GameHost.ScreenTexts());
+
+            GameHost.Execute("set General settings/Language 1");
+            Assert.Contains("MainGUI/Settings/General settings/Language/Name: Idioma", GameHost.ScreenTexts());
+
+            ForgetLocalization();
+            GameHost.Start(data, 1, null);
+            GameHost.Execute("frames 5");
+            Assert.Equal(Language.ES, Localization.currentLanguage);
+            Assert.Equal("Día", Localization.GetText("day"));
+            Assert.Empty(Engine.LoggedErrors);
+        }
+        finally
+        {
+            ForgetLocalization();
+        }
+    }
 
     [Fact]
     public void WithoutSteamTheGogBuildRunsAndTheWishlistOpensTheStorePage()

@@ -134,6 +134,7 @@ public class WorldTests
         // The enemies' start cell is chosen from the paths each cell finds to the new captured area.
         GameHost.Execute("frames 75");
         Assert.EndsWith("Time: 5:58", Screen("Day night/Time"));
+        Assert.NotNull(Screen("Buildings/Categories/General/Label"));
 
         // The debug jump to the last moment of the day; the timer itself turns the phase.
         Game.instance.DBGSetPhaseTimePrc(0.9999f);
@@ -156,6 +157,10 @@ public class WorldTests
         Assert.True(SunAndMoon.instance.isDay);
         Assert.True(Map.instance.gatesOpened);
         Assert.Equal(DayNightGUI.AnimState.DAY, MainGUI.instance.dayNightGUI.animState);
+        Assert.NotNull(Screen("Buildings/Categories/General/Label"));
+        // The counter turns when the sun has risen (the stats redraw a second later).
+        GameHost.Execute("frames 75");
+        Assert.EndsWith("Day 2/10", Screen("Stats/Day"));
         Assert.Empty(Engine.LoggedErrors);
     }
 

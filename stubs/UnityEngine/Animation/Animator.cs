@@ -1,5 +1,5 @@
-// Stand-in for UnityEngine (Unity animation module): Animator keeping its parameters and current state
-// (no poses are evaluated), AnimationClip, Motion, RuntimeAnimatorController, AnimatorClipInfo and
+// Stand-in for UnityEngine (Unity animation module): Animator keeping its parameters and current state and
+// firing the current clip's events (no poses are evaluated), AnimationClip, AnimationEvent, Motion, RuntimeAnimatorController, AnimatorClipInfo and
 // AnimationCurve. Not Unity's code; written from the game's calls.
 using System;
 using System.Collections.Generic;
@@ -12,8 +12,16 @@ namespace UnityEngine
 
     public sealed class AnimationClip : Motion
     {
-        // Settable so the host can give its clips a length.
+        // Settable so the host can give its clips a length and events.
         public float length { get; set; }
+        public AnimationEvent[] events { get; set; } = new AnimationEvent[0];
+    }
+
+    // A call the clip makes on its animator's object when its time passes.
+    public sealed class AnimationEvent
+    {
+        public float time { get; set; }
+        public string functionName { get; set; }
     }
 
     public class RuntimeAnimatorController : Object
@@ -64,9 +72,24 @@ namespace UnityEngine
             m_parameters[name] = value;
         }
 
+        // Without a state machine, a trigger starts the controller clip of the same name, if there is one.
         public void SetTrigger(string name)
         {
             m_parameters[name] = true;
+            if (m_controller != null && Array.Exists(m_controller.animationClips, c => c != null && c.name == name)) Play(name, -1, 0f);
+        }
+
+        // Each frame the current clip plays on and fires the events whose time it passes, once (clips do not loop).
+        void Update()
+        {
+            AnimationClip clip = m_state != null ? CurrentClip() : null;
+            if (clip == null || clip.length <= 0f || clip.events.Length == 0 || m_normalizedTime >= 1f) return;
+            float from = m_normalizedTime * clip.length;
+            m_normalizedTime = Math.Min(1f, m_normalizedTime + Time.deltaTime / clip.length);
+            foreach (AnimationEvent e in clip.events)
+            {
+                if (e.time > from && e.time <= m_normalizedTime * clip.length) gameObject.SendUnityMessage(e.functionName, null);
+            }
         }
 
         public void Play(string stateName)
