@@ -1200,6 +1200,8 @@ public class Map : MonoBehaviour
         {
             TerrainSaver.instance.Load(saveName);
         }
+        // The hill map that ground checks read is drawn from the restored heights, as after a terrain edit.
+        TerrainHillMapCam.instance.EnableCam();
 
         for (int i = 0; i < m_cells.Count && i < mapSave.cellsHeights.Count; i++)
         {
@@ -1233,6 +1235,14 @@ public class Map : MonoBehaviour
         buildingSaves.AddRange(mapSave.siegeWorkshops);
         buildingSaves.AddRange(mapSave.towers);
         buildingSaves.ForEach(x => LoadBuilding(x));
+        // Castle.Place leaves the build menu to the loader.
+        if (GetBuildingsByType(BuildingType.CASTLE).Count > 0)
+        {
+            if (!Game.TUTORIAL_ENABLED)
+                BuildingsGUI.instance.OnCastlePlaced();
+            else
+                BuildingsGUI.instance.HideCastleButton();
+        }
 
         LoadWalls(mapSave.walls);
         UpdateAllGraphs();
@@ -1281,7 +1291,11 @@ public class Map : MonoBehaviour
             }
         }
 
+        // Saves are made by day, whose length the live game set at the last dusk, before dawn raised the wave.
         EnemyManager enemyManager = EnemyManager.instance;
+        enemyManager.wave = Mathf.Max(1, mapSave.m_wave - 1);
+        Game game = Game.instance;
+        game.UpdateCurrDayTime();
         enemyManager.wave = mapSave.m_wave;
         enemyManager.baseWaveDanger = mapSave.m_baseWaveDanger;
         enemyManager.waveDanger = mapSave.m_waveDanger;
@@ -1289,8 +1303,6 @@ public class Map : MonoBehaviour
         enemyManager.radius = mapSave.m_attackRadius;
         enemyManager.Load(mapSave.enemyManagerSave);
 
-        Game game = Game.instance;
-        game.UpdateCurrDayTime();
         game.currentDayTime = mapSave.m_currentDayTime;
         game.useCustomSunMoonAngle = mapSave.m_useCustomSunMoodAngle;
         if (mapSave.m_useCustomSunMoodAngle)

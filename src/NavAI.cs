@@ -10,7 +10,7 @@ namespace Pathfinding
     {
         /// <summary>
         /// Automatic repath every repathRate seconds (with canSearch); when off, paths are only
-        /// searched on request.
+        /// searched on request or for a new destination.
         /// </summary>
         public bool useAutoRepath = true;
 
@@ -19,6 +19,7 @@ namespace Pathfinding
         private Vector3 m_lastGraphNodesPosition;
 
         private bool m_repathASAP = false;
+        private Vector3 m_searchedDestination;
 
         private RaycastHit m_lastRaycastHit;
         private bool m_raycastedOnce = false;
@@ -59,7 +60,8 @@ namespace Pathfinding
         {
             get
             {
-                if (m_repathASAP)
+                // A new destination is searched at once, with or without auto repath.
+                if (m_repathASAP || (destination != m_searchedDestination && !float.IsPositiveInfinity(destination.x)))
                 {
                     return true;
                 }
@@ -70,6 +72,7 @@ namespace Pathfinding
         public override void SearchPath()
         {
             m_repathASAP = false;
+            m_searchedDestination = destination;
             base.SearchPath();
         }
 

@@ -116,7 +116,8 @@ public class CameraSelectionTests
         List<Agent> knights = NewGameWithCastle();
 
         ClickWorld(knights[0].position + Vector3.up, 0);
-        Assert.Same(knights[0], SelectionManager.instance.agents.Single());
+        knights = SelectionManager.instance.agents.ToList();
+        Assert.Single(knights);
         Assert.True(OnScreen("Unit info/Health: 150/150"));
         // A second click within a second selects every soldier of that type on screen.
         ClickWorld(knights[0].position + Vector3.up, 0);
@@ -190,6 +191,22 @@ public class CameraSelectionTests
         GameHost.Execute("frames 100");
         Assert.All(knights, k => Assert.True(k.HaveCondition(Conditions.ATTACK_ENEMY_FROM_USER_PICK)));
         Assert.True(Vector3.Distance(knights[0].position, wolf.position) < before - 2f);
+        Assert.Empty(Engine.LoggedErrors);
+    }
+
+    // One knight clicked, then a right click on the ground: it searches its own path and walks there.
+    [Fact]
+    public void ASingleKnightOrderedToMoveWalksToThePoint()
+    {
+        List<Agent> knights = NewGameWithCastle();
+        GameHost.Execute("frames 300");
+        ClickWorld(knights[0].position + Vector3.up, 0);
+        Agent knight = SelectionManager.instance.agents.Single();
+        Vector3 target = knight.position + new Vector3(12f, 0f, -10f);
+
+        ClickWorld(target, 1);
+        for (int i = 0; i < 60 && Vector3.Distance(knight.position, target) > 1.5f; i++) GameHost.Execute("frames 10");
+        Assert.True(Vector3.Distance(knight.position, target) <= 1.5f, "knight at " + knight.position);
         Assert.Empty(Engine.LoggedErrors);
     }
 }

@@ -204,4 +204,24 @@ public class SaveLoadTests
         Assert.True(File.GetLastWriteTimeUtc(SavePath(data, "autosave_3", ".json")) > File.GetLastWriteTimeUtc(SavePath(data, "autosave_2", ".json")));
         Assert.Empty(Engine.LoggedErrors);
     }
+
+    // A loaded town gets its build menu back, so a house can be bought, and its day keeps the length it had when
+    // saved: on the second day that is the first day's length, set at the last dusk.
+    [Fact]
+    public void ALoadedTownBuildsAgainAndItsDayLastsAsLongAsTheSavedOne()
+    {
+        GameStart.NewGame();
+        PlaceCastle();
+        EnemyManager.instance.wave = 2;
+        GameHost.Execute("frames 1");
+        string timer = GameHost.ScreenTexts().Single(t => t.Contains("Day night/Time: "));
+        Save("town");
+
+        Load("town");
+        Assert.Equal(timer, GameHost.ScreenTexts().Single(t => t.Contains("Day night/Time: ")));
+        Assert.True(GameHost.Find("Categories/General").activeInHierarchy);
+        PlaceHouse();
+        Assert.Single(Map.instance.GetBuildingsByType(BuildingType.HOUSE));
+        Assert.Empty(Engine.LoggedErrors);
+    }
 }
