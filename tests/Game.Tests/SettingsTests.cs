@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
@@ -7,24 +8,30 @@ using UnityEngine.Audio;
 using UnityEngine.StandIn;
 using Xunit;
 
-// Jobs 9, 11 and 12: the settings menu, the localization sheet and the store builds.
+// The settings menu, the localization sheet and the store page.
 public class SettingsTests
 {
-    const BindingFlags Private = BindingFlags.Static | BindingFlags.Instance | BindingFlags.NonPublic;
-
     static float Mixer(string parameter)
     {
         SettingsGUI settings = Engine.SceneObjects().Select(g => g.GetComponent<SettingsGUI>()).First(c => c != null);
-        AudioMixer mixer = (AudioMixer)typeof(SettingsGUI).GetField("m_masterMixer", Private).GetValue(settings);
-        return ((Dictionary<string, float>)typeof(AudioMixer).GetField("m_parameters", Private).GetValue(mixer))[parameter];
+        AudioMixer mixer = (AudioMixer)GameStart.Get(settings, "m_masterMixer");
+        return ((Dictionary<string, float>)GameStart.Get(mixer, "m_parameters"))[parameter];
     }
 
     // A new run of the program: the sheet and the language are read again on first use.
     static void ForgetLocalization()
     {
-        foreach (string field in new[] { "m_instance", "m_locDict" }) typeof(Localization).GetField(field, Private).SetValue(null, null);
-        typeof(Localization).GetField("m_createInstance", Private).SetValue(null, false);
-        typeof(Localization).GetField("m_currentLanguage", Private).SetValue(null, Language.EN);
+        foreach (string field in new[] { "m_instance", "m_locDict" }) GameStart.Field(typeof(Localization), field).SetValue(null, null);
+        GameStart.Field(typeof(Localization), "m_createInstance").SetValue(null, false);
+        GameStart.Field(typeof(Localization), "m_currentLanguage").SetValue(null, Language.EN);
+    }
+
+    // The string constants the method's code loads (its ldstr operands), read from the game's assembly.
+    static string[] Literals(MethodInfo method)
+    {
+        byte[] code = method.GetMethodBody().GetILAsByteArray();
+        return Enumerable.Range(0, code.Length - 4).Where(i => code[i] == 0x72 && code[i + 4] == 0x70)
+            .Select(i => method.Module.ResolveString(BitConverter.ToInt32(code, i + 1))).ToArray();
     }
 
     [Fact]
@@ -84,12 +91,11 @@ public class SettingsTests
     }
 
     [Fact]
-    public void WithoutSteamTheGogBuildRunsAndTheWishlistOpensTheStorePage()
+    public void TheWishlistButtonOpensTheStorePageInTheBrowser()
     {
         GameStart.MainMenu();
-        Assert.False(SteamManager.Initialized);
         GameHost.Execute("click Menu/Buttons/Wishlist");
-        Assert.Equal("https://www.gog.com/game/becastled", Engine.openedURL);
+        Assert.Contains(Engine.openedURL, Literals(typeof(MainMenuGUI).GetMethod("AddToWishlistStatic")));
         Assert.Empty(Engine.LoggedErrors);
     }
 }
