@@ -1,60 +1,32 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using Host;
 using UnityEngine;
 using UnityEngine.StandIn;
 using Xunit;
 
-// Jobs 24-29: the build menu and placement, builders, levels, repair and ruins, walls, towers and gates.
+// The build menu and placement, builders, levels, repair and ruins, walls, towers and gates.
 public class BuildingTests
 {
-    static MapCell CentreCell()
-    {
-        return (MapCell)typeof(Map).GetField("m_centerCell", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(Map.instance);
-    }
-
-    static void Mouse(Vector3 p) { GameHost.Execute(FormattableString.Invariant($"mouseworld {p.x} {p.y} {p.z}")); }
-
-    // A press and release of the left button over the point, as a player fixes a ghost's spot.
-    static void PlaceAt(Vector3 p)
-    {
-        Mouse(p);
-        GameHost.Execute("frames 2");
-        GameHost.Execute("button press 0");
-        GameHost.Execute("frames 2");
-    }
-
     // A click on the building's top, in front of what stands around it.
     static void Select(BaseBuilding building)
     {
-        Mouse(building.position + Vector3.up * building.height * 0.9f);
-        GameHost.Execute("frames 1");
-        GameHost.Execute("button press 0");
-        GameHost.Execute("frames 2");
+        GameStart.ClickWorld(building.position + Vector3.up * building.height * 0.9f, 0, 2);
     }
 
     // A click on open ground away from the town drops the selection.
     static void Deselect()
     {
-        Mouse(Map.instance.startCell.edgeNeighbors.Cast<MapCell>().First(c => !c.captured).massCenter);
-        GameHost.Execute("frames 1");
-        GameHost.Execute("button press 0");
-        GameHost.Execute("frames 1");
+        GameStart.ClickWorld(Map.instance.startCell.edgeNeighbors.Cast<MapCell>().First(c => !c.captured).massCenter);
     }
-
-    // The errors of these paths; seed 1's map has cells whose enemy paths fail once the castle stands.
-    static string[] Errors() { return Engine.LoggedErrors.Where(e => !e.StartsWith("Map cell path error")).ToArray(); }
 
     // A new game whose castle stands on the centre cell; with instaBuild it is finished at once.
     static BaseBuilding StartWithCastle(bool instaBuild)
     {
         GameStart.NewGame();
         Game.instance.isInstaBuild = instaBuild;
-        GameHost.Click("Buildings/Castle");
-        PlaceAt(CentreCell().massCenter);
-        return Map.instance.GetMainTarget();
+        return GameStart.PlaceCastle();
     }
 
     // The free spot of a cell nearest its centre where a building of this type fits, clear of the others.
@@ -102,7 +74,7 @@ public class BuildingTests
         {
             Vector3 spot = FreeSpot(cell, type);
             if (spot == Vector3.zero) continue;
-            PlaceAt(spot);
+            GameStart.ClickWorld(spot, 0, 2);
             if (Map.instance.GetBuildingsByType(type).Count > before) return Map.instance.GetBuildingsByType(type).Last();
         }
         return null;
@@ -141,7 +113,7 @@ public class BuildingTests
         int edge = LongestEdge(start);
         var points = start.cellPoints;
         Pick("Military", button);
-        Mouse(Vector3.Lerp(points[edge].transform.position, points[(edge + 1) % points.Count].transform.position, 0.5f));
+        GameStart.MouseWorld(Vector3.Lerp(points[edge].transform.position, points[(edge + 1) % points.Count].transform.position, 0.5f));
         GameHost.Execute("frames 2");
         string label = GameHost.ScreenTexts().Single(t => t.Contains("Wall price/Price"));
         price = int.Parse(System.Text.RegularExpressions.Regex.Match(label, @"<#ffffff>(\d+)</color>").Groups[1].Value);
@@ -156,11 +128,9 @@ public class BuildingTests
     {
         GameStart.NewGame();
         Assert.Throws<ArgumentException>(() => GameHost.Find("Categories/General"));
-        MapCell centre = CentreCell();
+        MapCell centre = GameStart.CentreCell();
 
-        GameHost.Click("Buildings/Castle");
-        PlaceAt(centre.massCenter);
-        Assert.Single(Map.instance.GetBuildingsByType(BuildingType.CASTLE));
+        GameStart.PlaceCastle();
         Assert.Same(centre, Map.instance.startCell);
         Assert.True(centre.captured);
 
@@ -170,30 +140,28 @@ public class BuildingTests
         Assert.NotNull(house);
         Assert.True(house.cell.captured);
         Assert.Equal(wood - BuildingManager.instance.GetPrice(BuildingType.HOUSE).wood, ResourceManager.instance.wood);
-        Assert.Empty(Errors());
+        Assert.Empty(Engine.LoggedErrors);
     }
 
     [Fact]
     public void AGhostIsRefusedOffItsGroundTurnsWithTheKeyAndARightClickDropsItFree()
     {
         GameStart.NewGame();
-        MapCell centre = CentreCell();
+        MapCell centre = GameStart.CentreCell();
         MapCell outside = centre.edgeNeighbors.Cast<MapCell>().First(c => !c.blocked);
 
         GameHost.Click("Buildings/Castle");
-        PlaceAt(outside.massCenter);
+        GameStart.ClickWorld(outside.massCenter, 0, 2);
         Assert.Empty(Map.instance.GetBuildingsByType(BuildingType.CASTLE));
         GameHost.Execute("button press 1");
         Assert.Null(Map.instance.notPlacedBuilding);
 
-        GameHost.Click("Buildings/Castle");
-        PlaceAt(centre.massCenter);
-        BaseBuilding castle = Map.instance.GetMainTarget();
+        BaseBuilding castle = GameStart.PlaceCastle();
         float wood = ResourceManager.instance.wood;
         GameHost.Click("Categories/General");
         GameHost.Click("House");
-        PlaceAt(castle.position);
-        PlaceAt(outside.massCenter);
+        GameStart.ClickWorld(castle.position, 0, 2);
+        GameStart.ClickWorld(outside.massCenter, 0, 2);
         BaseBuilding ghost = Map.instance.notPlacedBuilding;
         float yaw = ghost.transform.eulerAngles.y;
         GameHost.Execute("key press " + KeyBindings.GetKeyCode(InputAction.ROTATE_BUILDING_R));
@@ -204,7 +172,7 @@ public class BuildingTests
         Assert.Null(Map.instance.notPlacedBuilding);
         Assert.Empty(Map.instance.GetBuildingsByType(BuildingType.HOUSE));
         Assert.Equal(wood, ResourceManager.instance.wood);
-        Assert.Empty(Errors());
+        Assert.Empty(Engine.LoggedErrors);
     }
 
     [Fact]
@@ -225,7 +193,7 @@ public class BuildingTests
         Assert.True(underway);
         Assert.True(house.isBuild);
         Assert.Equal(places + 5, ResourceManager.instance.workerPlaces);
-        Assert.Empty(Errors());
+        Assert.Empty(Engine.LoggedErrors);
     }
 
     [Fact]
@@ -255,7 +223,7 @@ public class BuildingTests
         Assert.All(walls, w => Assert.Equal(BuildingType.WOOD_WALL, w.type));
         Assert.All(walls, w => Assert.Equal(250f, w.maxHealth));
         Assert.Equal(wood, ResourceManager.instance.wood);
-        Assert.Empty(Errors());
+        Assert.Empty(Engine.LoggedErrors);
     }
 
     [Fact]
@@ -273,7 +241,7 @@ public class BuildingTests
         Assert.Same(Map.instance.startCell, statue.cell);
         Assert.Equal(2, cell.currentLvl);
         Assert.Equal(mood + 2f + 1.5f, ResourceManager.instance.mood);
-        Assert.Empty(Errors());
+        Assert.Empty(Engine.LoggedErrors);
     }
 
     [Fact]
@@ -292,7 +260,7 @@ public class BuildingTests
         for (int i = 0; i < 10 && castle.health < castle.maxHealth; i++) GameHost.Execute("frames 50");
 
         Assert.Equal(castle.maxHealth, castle.health);
-        Assert.Empty(Errors());
+        Assert.Empty(Engine.LoggedErrors);
     }
 
     [Fact]
@@ -312,7 +280,7 @@ public class BuildingTests
 
         Assert.Empty(Map.instance.GetBuildingsByType(BuildingType.HOUSE));
         Assert.Equal(places - 5, ResourceManager.instance.workerPlaces);
-        Assert.Empty(Errors());
+        Assert.Empty(Engine.LoggedErrors);
     }
 
     [Fact]
@@ -337,7 +305,7 @@ public class BuildingTests
         Assert.Empty(Map.instance.GetBuildingsByType(BuildingType.STORAGE));
         Assert.Equal(wood, ResourceManager.instance.wood);
         Assert.Equal(limit, ResourceManager.instance.woodLimit);
-        Assert.Empty(Errors());
+        Assert.Empty(Engine.LoggedErrors);
     }
 
     [Fact]
@@ -361,7 +329,7 @@ public class BuildingTests
         Assert.Equal(wood - price * 1.5f, ResourceManager.instance.wood);
         GameHost.Click("Buttons/Change side");
         Assert.All(walls, w => Assert.True(w.sideChanged));
-        Assert.Empty(Errors());
+        Assert.Empty(Engine.LoggedErrors);
     }
 
     [Fact]
@@ -385,7 +353,7 @@ public class BuildingTests
         Assert.False(wall.dead);
         Assert.True(wall.isBuild);
         Assert.Equal(wall.maxHealth, wall.health);
-        Assert.Empty(Errors());
+        Assert.Empty(Engine.LoggedErrors);
     }
 
     [Fact]
@@ -398,7 +366,7 @@ public class BuildingTests
         float wood = ResourceManager.instance.wood;
 
         Pick("Military", "Wood tower");
-        Mouse(corner.transform.position + new Vector3(1f, 0f, 1f));
+        GameStart.MouseWorld(corner.transform.position + new Vector3(1f, 0f, 1f));
         GameHost.Execute("frames 1");
         GameHost.Execute("button press 0");
         GameHost.Execute("frames 2");
@@ -414,7 +382,7 @@ public class BuildingTests
 
         Assert.True(Vector3.Angle(forward, tower.transform.forward) > 10f);
         Assert.NotEqual(groundDoor, tower.groundDoor);
-        Assert.Empty(Errors());
+        Assert.Empty(Engine.LoggedErrors);
     }
 
     [Fact]
@@ -430,7 +398,7 @@ public class BuildingTests
         float wood = ResourceManager.instance.wood;
 
         Pick("Military", "Gate");
-        Mouse(gatePoint.position);
+        GameStart.MouseWorld(gatePoint.position);
         GameHost.Execute("frames 1");
         GameHost.Execute("button press 0");
         GameHost.Execute("frames 2");
@@ -453,6 +421,6 @@ public class BuildingTests
         Game.instance.NextPhase(false);
         GameHost.Execute("frames 60");
         Assert.True(gate.doorOpend);
-        Assert.Empty(Errors());
+        Assert.Empty(Engine.LoggedErrors);
     }
 }

@@ -1,27 +1,17 @@
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
-using System.Reflection;
 using Host;
 using UnityEngine;
 using UnityEngine.StandIn;
 using Xunit;
 
-// Jobs 19-22: camera control, selection and its panels, unit groups, and orders, played through the scene.
+// Camera control, selection and its panels, unit groups, and orders, played through the scene.
 public class CameraSelectionTests
 {
     static string F(float v) { return v.ToString(CultureInfo.InvariantCulture); }
 
     static void Mouse(Vector2 p) { GameHost.Execute("mouse " + F(p.x) + " " + F(p.y)); }
-
-    // Points at a spot for a frame (the hover a click acts on), then presses and releases the button there.
-    static void ClickWorld(Vector3 p, int button)
-    {
-        GameHost.Execute("mouseworld " + F(p.x) + " " + F(p.y) + " " + F(p.z));
-        GameHost.Execute("frames 1");
-        GameHost.Execute("button press " + button);
-        GameHost.Execute("frames 1");
-    }
 
     // A new game whose castle, placed from the build menu on the centre cell, is finished at once; returns the
     // start soldiers it puts out.
@@ -29,9 +19,7 @@ public class CameraSelectionTests
     {
         GameStart.NewGame();
         Game.instance.isInstaBuild = true;
-        MapCell centre = (MapCell)typeof(Map).GetField("m_centerCell", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Map.instance);
-        GameHost.Execute("click Castle");
-        ClickWorld(centre.massCenter, 0);
+        GameStart.PlaceCastle();
         GameHost.Execute("frames 5");
         return Game.instance.agents.FindAll(a => a.agentType == AgentType.KNIGHT);
     }
@@ -57,12 +45,10 @@ public class CameraSelectionTests
         int edge = Enumerable.Range(0, points.Count).OrderByDescending(i => Vector3.Distance(points[i].transform.position, points[(i + 1) % points.Count].transform.position)).First();
         GameHost.Execute("click Categories/Military");
         GameHost.Execute("click Wood wall");
-        ClickWorld(Vector3.Lerp(points[edge].transform.position, points[(edge + 1) % points.Count].transform.position, 0.5f), 0);
+        GameStart.ClickWorld(Vector3.Lerp(points[edge].transform.position, points[(edge + 1) % points.Count].transform.position, 0.5f), 0);
         GameHost.Execute("button press 1");
         return start.m_aliveWalls.Where(w => w.edgeId == edge).ToList();
     }
-
-    static bool OnScreen(string text) { return GameHost.ScreenTexts().Any(t => t.Contains(text)); }
 
     static float ClosestPair(List<Agent> agents)
     {
@@ -111,26 +97,26 @@ public class CameraSelectionTests
     [Fact]
     public void ClickingAUnitOrTheCastleDoubleClickingOrDraggingABoxShowsTheMatchingPanel()
     {
-        // As the end of an earlier game in this session leaves it ([B18]).
+        // As the end of an earlier game in this session leaves it.
         SelectionManager.disabledInput = true;
         List<Agent> knights = NewGameWithCastle();
 
-        ClickWorld(knights[0].position + Vector3.up, 0);
+        GameStart.ClickWorld(knights[0].position + Vector3.up, 0);
         Assert.Same(knights[0], SelectionManager.instance.agents.Single());
-        Assert.True(OnScreen("Unit info/Health: 150/150"));
+        Assert.True(GameStart.OnScreen("Unit info/Health: 150/150"));
         // A second click within a second selects every soldier of that type on screen.
-        ClickWorld(knights[0].position + Vector3.up, 0);
+        GameStart.ClickWorld(knights[0].position + Vector3.up, 0);
         Assert.Equal(5, SelectionManager.instance.agents.Count);
 
-        ClickWorld(Castle.instance.position + Vector3.up * 2f, 0);
+        GameStart.ClickWorld(Castle.instance.position + Vector3.up * 2f, 0);
         Assert.Empty(SelectionManager.instance.agents);
-        Assert.True(OnScreen("Building info/Menus/Health/Value: 3000/3000"));
-        Assert.False(OnScreen("Unit info/"));
+        Assert.True(GameStart.OnScreen("Building info/Menus/Health/Value: 3000/3000"));
+        Assert.Null(GameStart.Screen("Unit info/Health"));
 
         BoxAround(knights);
         Assert.Equal(5, SelectionManager.instance.agents.Count);
-        Assert.True(OnScreen("Units info/List/Units item(Clone)/Count: 5"));
-        Assert.False(OnScreen("Building info/"));
+        Assert.True(GameStart.OnScreen("Units info/List/Units item(Clone)/Count: 5"));
+        Assert.Null(GameStart.Screen("Building info/Name"));
         Assert.Empty(Engine.LoggedErrors);
     }
 
@@ -148,9 +134,9 @@ public class CameraSelectionTests
         GameHost.Execute("click Free workers");
         int free = WorkerManager.instance.GetFreeWorkers().Count;
         Assert.True(free > 0);
-        Assert.True(OnScreen("Free workers/Count: " + free));
+        Assert.True(GameStart.OnScreen("Free workers/Count: " + free));
         Assert.Empty(SelectionManager.instance.agents);
-        Assert.True(OnScreen("Unit info/Health: 50/50"));
+        Assert.True(GameStart.OnScreen("Unit info/Health: 50/50"));
         // Ctrl+1 with no soldier selected keeps the stored squad.
         GameHost.Execute("key down LeftControl");
         GameHost.Execute("key press Alpha1");
@@ -158,7 +144,7 @@ public class CameraSelectionTests
 
         GameHost.Execute("key press Alpha1");
         Assert.Equal(5, SelectionManager.instance.agents.Count);
-        Assert.True(OnScreen("Units info/List/Units item(Clone)/Count: 5"));
+        Assert.True(GameStart.OnScreen("Units info/List/Units item(Clone)/Count: 5"));
         Assert.Empty(Engine.LoggedErrors);
     }
 
@@ -169,7 +155,7 @@ public class CameraSelectionTests
         BoxAround(knights);
         Vector3 target = knights[0].position + new Vector3(10f, 0f, -8f);
 
-        ClickWorld(target, 1);
+        GameStart.ClickWorld(target, 1);
         for (int i = 0; i < 80 && (knights.Any(k => Vector3.Distance(k.position, target) > 2f) || ClosestPair(knights) < 0.3f); i++) GameHost.Execute("frames 10");
         Assert.All(knights, k => Assert.True(Vector3.Distance(k.position, target) <= 2f, "knight at " + k.position));
         Assert.True(ClosestPair(knights) >= 0.3f, "knights stacked at " + knights[0].position);
@@ -177,7 +163,7 @@ public class CameraSelectionTests
         // On a wall each soldier is given a slot of its own on the wall's top.
         List<BaseWallSegment> walls = WoodWall();
         BoxAround(knights);
-        ClickWorld(walls[walls.Count / 2].position + Vector3.up * 2f, 1);
+        GameStart.ClickWorld(walls[walls.Count / 2].position + Vector3.up * 2f, 1);
         List<CharacterWallPosition> slots = knights.Select(k => k.finalTargetWallPosition).ToList();
         Assert.All(slots, p => Assert.Contains(p.building, walls));
         Assert.Equal(knights.Count, slots.Distinct().Count());
@@ -185,7 +171,7 @@ public class CameraSelectionTests
         Neutral wolf = Game.instance.neutrals.OrderBy(n => Vector3.Distance(n.position, target)).First();
         CameraHolder.instance.GoTo(wolf.position, 100f);
         GameHost.Execute("frames 30");
-        ClickWorld(wolf.position + Vector3.up * 0.5f, 1);
+        GameStart.ClickWorld(wolf.position + Vector3.up * 0.5f, 1);
         float before = Vector3.Distance(knights[0].position, wolf.position);
         GameHost.Execute("frames 100");
         Assert.All(knights, k => Assert.True(k.HaveCondition(Conditions.ATTACK_ENEMY_FROM_USER_PICK)));

@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
-using System.Globalization;
 using System.Linq;
-using System.Reflection;
 using Host;
 using UnityEngine;
 using UnityEngine.StandIn;
@@ -12,45 +10,18 @@ using Xunit;
 // buildings placed from the build menu, workers assigned from the building panel.
 public class EconomyTests
 {
-    static object Get(object o, string name)
-    {
-        for (Type t = o.GetType(); t != null; t = t.BaseType)
-        {
-            FieldInfo f = t.GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-            if (f != null) return f.GetValue(o);
-        }
-        throw new MissingFieldException(name);
-    }
-
-    static void Mouse(Vector3 p)
-    {
-        GameHost.Execute(string.Format(CultureInfo.InvariantCulture, "mouseworld {0} {1} {2}", p.x, p.y, p.z));
-    }
-
-    static bool Until(Func<bool> done, int maxFrames, int step = 10)
-    {
-        for (int f = 0; f < maxFrames && !done(); f += step) Engine.Step(step);
-        return done();
-    }
-
     // A new game at 4x speed with the castle placed on the centre cell and built.
     static Castle StartTown()
     {
         GameStart.NewGame();
         Time.timeScale = 4f;
-        MapCell centre = (MapCell)Get(Map.instance, "m_centerCell");
-        GameHost.Click("Castle");
-        Mouse(centre.massCenter);
-        GameHost.Execute("frames 1");
-        GameHost.Execute("button press 0");
-        GameHost.Execute("frames 1");
-        Castle castle = (Castle)Map.instance.GetBuildingsByType(BuildingType.CASTLE)[0];
-        Assert.True(Until(() => castle.isBuild, 400));
+        Castle castle = (Castle)GameStart.PlaceCastle();
+        Assert.True(GameStart.Until(() => castle.isBuild, 400));
         return castle;
     }
 
     // A point off the middle of the screen is first brought there, as a notification click moves the camera.
-    static void ClickWorld(Vector3 p)
+    static void ClickInView(Vector3 p)
     {
         Vector3 v = Camera.main.WorldToViewportPoint(p);
         if (v.z < 0f || Mathf.Abs(v.x - 0.5f) > 0.3f || Mathf.Abs(v.y - 0.5f) > 0.3f)
@@ -58,10 +29,7 @@ public class EconomyTests
             CameraHolder.instance.GoTo(p, 100f);
             GameHost.Execute("frames 10");
         }
-        Mouse(p);
-        GameHost.Execute("frames 1");
-        GameHost.Execute("button press 0");
-        GameHost.Execute("frames 1");
+        GameStart.ClickWorld(p);
     }
 
     // Clicks the ground of the cell, beside whatever stands on it, until the cell is selected.
@@ -70,8 +38,8 @@ public class EconomyTests
         foreach (Vector3 d in new[] { Vector3.zero, new Vector3(3f, 0f, 0f), new Vector3(-3f, 0f, 0f), new Vector3(0f, 0f, 3f), new Vector3(0f, 0f, -3f) })
         {
             if (!cell.IsPointInCell(cell.massCenter + d, MapCell.CellAreaType.INSIDE_ROUNDED)) continue;
-            ClickWorld(cell.massCenter + d);
-            if (Get(Map.instance, "m_selectedCell") == cell) return;
+            ClickInView(cell.massCenter + d);
+            if (GameStart.Get(Map.instance, "m_selectedCell") == cell) return;
         }
     }
 
@@ -116,27 +84,22 @@ public class EconomyTests
         catch (ArgumentException) { GameHost.Click("Categories/" + category); }
         GameHost.Click(category + " buildings/" + name);
         BaseBuilding ghost = Map.instance.notPlacedBuilding;
-        ClickWorld(cell.massCenter);
+        ClickInView(cell.massCenter);
         Assert.Null(Map.instance.notPlacedBuilding);
         return ghost;
     }
 
     static BaseBuilding Built(BaseBuilding building)
     {
-        Assert.True(Until(() => building.isBuild, 900), building.name + " not built");
+        Assert.True(GameStart.Until(() => building.isBuild, 900), building.name + " not built");
         return building;
     }
 
     // Clicks the building, as the player does to open its panel.
     static void Select(BaseBuilding building)
     {
-        ClickWorld(building.position + Vector3.up * building.height * 0.5f);
+        ClickInView(building.position + Vector3.up * building.height * 0.5f);
         Assert.Contains(GameHost.ScreenTexts(), t => t.Contains("Building info/Name"));
-    }
-
-    static string Screen(string path)
-    {
-        return GameHost.ScreenTexts().Single(t => t.Contains(path + ": "));
     }
 
     [Fact]
@@ -150,9 +113,9 @@ public class EconomyTests
 
         Assert.Equal(new[] { 2000f, 1000f, 450f }, new[] { rm.goldLimit, rm.wood, rm.stone });
         Assert.InRange(rm.gold, 1999f, 2000f);
-        Assert.Matches("ic_gold> (1999|2000)$", Screen("Stats/Gold/Value"));
-        Assert.EndsWith("ic_wood> 1000", Screen("Stats/Wood/Value"));
-        Assert.EndsWith("ic_stone> 450", Screen("Stats/Stone/Value"));
+        Assert.Matches("ic_gold> (1999|2000)$", GameStart.Screen("Stats/Gold/Value"));
+        Assert.EndsWith("ic_wood> 1000", GameStart.Screen("Stats/Wood/Value"));
+        Assert.EndsWith("ic_stone> 450", GameStart.Screen("Stats/Stone/Value"));
         GameHost.Find("Notifications/" + NotificationType.TREASURY_LIMIT + "(Clone)");
         GameHost.Find("Notifications/" + NotificationType.WAREHOUSE_LIMIT + "(Clone)");
         Assert.Empty(Engine.LoggedErrors);
@@ -177,7 +140,7 @@ public class EconomyTests
         Assert.Equal(workers * 2f, ResourceModifier.GetModificationsAmmount(ResourceType.GOLD, ResourceSourceCategory.GENERAL));
         Assert.True(ResourceManager.instance.gold - gold > untaxed + 1f);
         Assert.Equal(-workers, ResourceManager.instance.mood);
-        Assert.EndsWith(">-" + workers + "</color>", Screen("Stats/Mood/Value"));
+        Assert.EndsWith(">-" + workers + "</color>", GameStart.Screen("Stats/Mood/Value"));
         Assert.Empty(Engine.LoggedErrors);
     }
 
@@ -186,13 +149,13 @@ public class EconomyTests
     {
         StartTown();
         BaseBuilding house = Built(Place("General", "House", Capture(Roomy)));
-        Assert.True(Until(() => WorkerManager.instance.workerCount == 6, 600));
+        Assert.True(GameStart.Until(() => WorkerManager.instance.workerCount == 6, 600));
         GameHost.Execute("frames 5");
 
         WorkerAgent villager = WorkerManager.instance.workers.Last();
         Assert.Same(house, villager.home);
         Assert.Equal(0f, ResourceManager.instance.mood);
-        Assert.EndsWith("ic_man> 6/10", Screen("Stats/People/Value"));
+        Assert.EndsWith("ic_man> 6/10", GameStart.Screen("Stats/People/Value"));
         Assert.Empty(Engine.LoggedErrors);
     }
 
@@ -227,8 +190,8 @@ public class EconomyTests
 
         WorkerAgent bartender = WorkerAt(tavern);
         Assert.True(bartender.HaveCondition(Conditions.BARTENDER));
-        Assert.True(Until(() => tavern.workersInPlace.Contains(bartender), 400));
-        Assert.Equal(PrototypeType.man_bartender, Get(bartender, "m_prototypeType"));
+        Assert.True(GameStart.Until(() => tavern.workersInPlace.Contains(bartender), 400));
+        Assert.Equal(PrototypeType.man_bartender, GameStart.Get(bartender, "m_prototypeType"));
         Assert.Equal(1.5f, ResourceManager.instance.mood);
 
         GameHost.Click("Workers/Worker 1");
@@ -249,7 +212,7 @@ public class EconomyTests
         GameHost.Click("Workers/Worker 1");
         float wood = ResourceManager.instance.wood;
 
-        Assert.True(Until(() => ResourceManager.instance.wood > wood, 900));
+        Assert.True(GameStart.Until(() => ResourceManager.instance.wood > wood, 900));
         Assert.Equal(wood + GameSettings.TREE_PER_1_CART, ResourceManager.instance.wood);
         Assert.True(WorkerAt(sawmill).HaveCondition(Conditions.LUMBERJACK));
         Assert.Empty(Engine.LoggedErrors);
@@ -265,11 +228,11 @@ public class EconomyTests
         Agent knight = Game.instance.agents.First(a => a.faction == Factions.PLAYER && !a.isWorker);
         knight.TakeDamage(new DamageData(100000f));
         GameHost.Execute("frames 30");
-        Assert.EndsWith("ic_units>4 /<color=#ffcc00>1</color>", Screen("Stats/Army/Value"));
+        Assert.EndsWith("ic_units>4 /<color=#ffcc00>1</color>", GameStart.Screen("Stats/Army/Value"));
 
-        Assert.True(Until(() => Game.instance.deadPlayerWariors.Count == 0, 900));
+        Assert.True(GameStart.Until(() => Game.instance.deadPlayerWariors.Count == 0, 900));
         Assert.False(knight.dead);
-        Assert.EndsWith("ic_units>5 /<color=#ffcc00>0</color>", Screen("Stats/Army/Value"));
+        Assert.EndsWith("ic_units>5 /<color=#ffcc00>0</color>", GameStart.Screen("Stats/Army/Value"));
         Assert.Empty(Engine.LoggedErrors);
     }
 
@@ -306,7 +269,7 @@ public class EconomyTests
         List<WildAnimal> herd = forest.animalSpawner.animals.ToList();
         HunterHutResourceModifier meat = hut.GetComponent<HunterHutResourceModifier>();
 
-        Assert.True(Until(() => herd.Any(a => a == null || a.dead), 900));
+        Assert.True(GameStart.Until(() => herd.Any(a => a == null || a.dead), 900));
         Assert.True(meat.active);
         Assert.Equal(2 * 10f, meat.ammountPerMinute);
         float food = ResourceManager.instance.food;
@@ -327,14 +290,14 @@ public class EconomyTests
         Select(market);
         GameHost.Click("Workers/Worker 1");
 
-        Assert.True(Until(() => market.isWorking, 600));
+        Assert.True(GameStart.Until(() => market.isWorking, 600));
         Select(hut);
         Select(market);
         Assert.True(market.currentResourceType == SpecialResourcesType.LEAGHER_BOAR || market.currentResourceType == SpecialResourcesType.LEAGHER_DEER);
         Assert.False(ResourceManager.instance.HaveFreeSpecResource());
         Assert.Equal(6f, ResourceModifier.GetModificationsAmmount(ResourceType.GOLD, true));
         Assert.Equal(1f, ResourceManager.instance.mood);
-        Assert.EndsWith("ic_gold> 6", Screen("Market/Gold"));
+        Assert.EndsWith("ic_gold> 6", GameStart.Screen("Market/Gold"));
         Assert.Empty(Engine.LoggedErrors);
     }
 }

@@ -65,7 +65,7 @@ public static class GameStart
     public static BaseBuilding PlaceCastle()
     {
         GameHost.Execute("click Buildings/Castle");
-        ClickWorld(CentreCell().massCenter, 0, 2);
+        ClickWorld(CentreCell().massCenter);
         return Map.instance.GetBuildingsByType(BuildingType.CASTLE).Single();
     }
 

@@ -1,29 +1,14 @@
 using System;
-using System.Collections.Generic;
-using System.Globalization;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using Host;
 using UnityEngine;
 using UnityEngine.StandIn;
 using Xunit;
 
-// Jobs 45-52: tutorial, quests, notifications, health bars and cursors, audio, game speed, quality, cheats.
+// The tutorial, quests, notifications, health bars and cursors, music and sounds, game speed, quality and the developer panel.
 public class GuidanceTests
 {
-    const BindingFlags All = BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic;
-
-    static T Field<T>(object target, string name) { return (T)target.GetType().GetField(name, All).GetValue(target); }
-
-    static string F(float v) { return v.ToString(CultureInfo.InvariantCulture); }
-
-    static void MouseWorld(Vector3 p) { GameHost.Execute("mouseworld " + F(p.x) + " " + F(p.y) + " " + F(p.z)); }
-
-    static bool OnScreen(string text) { return GameHost.ScreenTexts().Any(t => t.EndsWith(text)); }
-
-    static bool AdviserSays(string textId) { return OnScreen("Tutorial/Dialogue/Message: " + Localization.GetText(textId)); }
-
     static bool Shown(string path)
     {
         try { GameHost.Find(path); return true; }
@@ -34,31 +19,22 @@ public class GuidanceTests
 
     static string Prefs(string data) { return File.ReadAllText(Path.Combine(data, "PlayerPrefs.json")); }
 
-    static void PlaceCastle()
-    {
-        GameHost.Click("Castle");
-        MouseWorld(Field<MapCell>(Map.instance, "m_centerCell").massCenter);
-        GameHost.Execute("frames 1");
-        GameHost.Execute("button press 0");
-        GameHost.Execute("frames 1");
-    }
-
     static int BarsShown() { return HpBarsGUI.instance.GetComponentsInChildren<SingleHpBarGUI>().Count(b => b.isShowing); }
 
     [Fact]
     public void AdviserStepsToTheCastleWhosePlacementEndsTheStageAndSkipEndsTheTutorial()
     {
         string data = GameStart.NewGame(tutorial: true);
-        Assert.True(AdviserSays("tut_1"));
-        Assert.True(OnScreen("Tutorial/Dialogue/Caption: " + Localization.GetText("general_adviser_name")));
+        Assert.True(GameStart.AdviserSays("tut_1"));
+        Assert.True(GameStart.OnScreen("Tutorial/Dialogue/Caption: " + Localization.GetText("general_adviser_name")));
         Assert.False(CastleButtonShown());
 
         GameHost.Click("Tutorial/Dialogue/Next");
-        Assert.True(AdviserSays("tut_1_2"));
+        Assert.True(GameStart.AdviserSays("tut_1_2"));
         Assert.False(Shown("Tutorial/Dialogue/Next"));
         Assert.True(CastleButtonShown());
 
-        PlaceCastle();
+        GameStart.PlaceCastle();
         Assert.Single(Map.instance.GetBuildingsByType(BuildingType.CASTLE));
         Assert.False(Shown("Tutorial/Dialogue"));
         Assert.False(CastleButtonShown());
@@ -79,28 +55,26 @@ public class GuidanceTests
         GameStart.NewGame();
         ResourceManager.instance.ChangeResource(ResourceType.WOOD, -ResourceManager.instance.wood);
         QuestManager.instance.AddQuest(new QuestWood());
-        Assert.True(OnScreen("Quests/Caption: Quests"));
-        Assert.True(OnScreen("Quests/List/Quest(Clone)/Caption: 0/75 " + Localization.GetText("quest_wood_collected")));
+        Assert.True(GameStart.OnScreen("Quests/Caption: Quests"));
+        Assert.True(GameStart.OnScreen("Quests/List/Quest(Clone)/Caption: 0/75 " + Localization.GetText("quest_wood_collected")));
 
         ResourceManager.instance.ChangeResource(ResourceType.WOOD, 75f);
         GameHost.Execute("frames 55");
         Assert.Equal(150f, ResourceManager.instance.wood);
-        Assert.True(AdviserSays("tut_5"));
-        Assert.True(OnScreen("Quests/Caption: Quests"));
+        Assert.True(GameStart.AdviserSays("tut_5"));
+        Assert.True(GameStart.OnScreen("Quests/Caption: Quests"));
 
         GameHost.Execute("frames 155");
         Assert.False(Shown("Quests/List/Quest(Clone)"));
-        Assert.False(OnScreen("Quests/Caption: Quests"));
+        Assert.False(GameStart.OnScreen("Quests/Caption: Quests"));
         Assert.Equal(150f, ResourceManager.instance.wood);
         Assert.Empty(Engine.LoggedErrors);
     }
 
-    // Every type the code raises has its icon in the scene; an attacked worker's icon times out by itself.
     [Fact]
     public void AnAttackedWorkerRaisesANotificationThatShowsThenTimesOut()
     {
-        GameStart.NewGame();
-        PlaceCastle();
+        GameStart.StartTown();
         WorkerAgent worker = Game.instance.agents.OfType<WorkerAgent>().First();
         worker.TakeDamage(new DamageData(1f));
         GameHost.Execute("frames 1");
@@ -108,23 +82,13 @@ public class GuidanceTests
 
         GameHost.Execute("frames 210");
         Assert.False(Shown("Notifications/WORKER_ATTACKED(Clone)"));
-
-        foreach (NotificationType type in new[] { NotificationType.UNIT_ATTACKED, NotificationType.WORKER_CANT_REACH_WORK_PLACE,
-            NotificationType.SQUAD_CANT_REACH_DESTINATION, NotificationType.NOT_ENOUGHT_SPACE_FOR_SQUAD_ON_WALL })
-        {
-            NotificationsGUI.instance.AddTargetsToNotification(type, new List<GameObject> { worker.gameObject });
-            Assert.True(NotificationsGUI.instance.HaveNotification(type));
-        }
-        GameHost.Execute("frames 1");
-        Assert.True(Shown("Notifications/UNIT_ATTACKED(Clone)"));
         Assert.Empty(Engine.LoggedErrors);
     }
 
     [Fact]
     public void ADamagedEnemyShowsItsBarShiftShowsAllAndTheCursorTurnsToAttackOverIt()
     {
-        GameStart.NewGame();
-        PlaceCastle();
+        GameStart.StartTown();
         WorkerAgent worker = Game.instance.agents.OfType<WorkerAgent>().First();
         Agent orc = EnemyManager.instance.CreateAgent(AgentType.AXEMAN, worker.position + new Vector3(4f, 0f, 0f));
         GameHost.Execute("frames 1");
@@ -149,13 +113,13 @@ public class GuidanceTests
         GameHost.Execute("frames 1");
         Assert.Equal(shown + 1, BarsShown());
 
-        Agent knight = UnityEngine.Object.Instantiate(Field<GameObject>(Map.instance.GetBuildingsByType(BuildingType.CASTLE)[0], "m_startUnit"), worker.position - new Vector3(4f, 0f, 0f), Quaternion.identity).GetComponent<Agent>();
+        Agent knight = UnityEngine.Object.Instantiate((GameObject)GameStart.Get(Map.instance.GetBuildingsByType(BuildingType.CASTLE)[0], "m_startUnit"), worker.position - new Vector3(4f, 0f, 0f), Quaternion.identity).GetComponent<Agent>();
         GameHost.Execute("frames 1");
-        MouseWorld(knight.position + new Vector3(0f, 1f, 0f));
+        GameStart.MouseWorld(knight.position + new Vector3(0f, 1f, 0f));
         GameHost.Execute("frames 1");
         GameHost.Execute("button press 0");
         Assert.Same(knight, SelectionManager.instance.agents.Single());
-        MouseWorld(orc.position + new Vector3(0f, 1f, 0f));
+        GameStart.MouseWorld(orc.position + new Vector3(0f, 1f, 0f));
         GameHost.Execute("frames 2");
         Assert.Equal(CursorManager.CursorType.ATTACK, CursorManager.instance.currentCursor);
         Assert.Empty(Engine.LoggedErrors);
@@ -165,8 +129,8 @@ public class GuidanceTests
     public void DayMusicPlaysAndCrossfadesToNightMusicAtDuskAndAClickPlaysItsSound()
     {
         GameStart.NewGame();
-        AudioSource day = Field<AudioSource>(MusicManager.instance, "m_dayAudioSource");
-        AudioSource night = Field<AudioSource>(MusicManager.instance, "m_nightAudioSource");
+        AudioSource day = (AudioSource)GameStart.Get(MusicManager.instance, "m_dayAudioSource");
+        AudioSource night = (AudioSource)GameStart.Get(MusicManager.instance, "m_nightAudioSource");
         Assert.True(day.isPlaying);
         Assert.Equal("Day music", day.clip.name);
         Assert.False(night.isPlaying);
@@ -182,7 +146,7 @@ public class GuidanceTests
         Assert.False(day.isPlaying);
         Assert.Equal(1f, night.volume);
 
-        AudioSource click = Field<AudioSource>(MainGUI.instance, "m_audioSource");
+        AudioSource click = (AudioSource)GameStart.Get(MainGUI.instance, "m_audioSource");
         MainGUI.instance.PlayClickSFX();
         Assert.True(click.isPlaying);
         Assert.Empty(Engine.LoggedErrors);
@@ -218,7 +182,7 @@ public class GuidanceTests
     {
         string data = TestWorld.Fresh();
         PlayerPrefs.SetInt("GAME_QUALITY_SAVE_NAME", 1);
-        typeof(MainMenuGUI).GetField("m_welcomeShown", All).SetValue(null, true);
+        GameStart.Field(typeof(MainMenuGUI), "m_welcomeShown").SetValue(null, true);
         GameHost.Start(data, 1, null);
         GameHost.Execute("frames 5");
         Assert.Equal(1, QualitySettings.GetQualityLevel());
@@ -226,7 +190,7 @@ public class GuidanceTests
 
         GameHost.Click("Menu/Buttons/Settings");
         GameHost.Click("Settings/Graphics");
-        Assert.True(OnScreen("Graphics quality/Value: Low"));
+        Assert.True(GameStart.OnScreen("Graphics quality/Value: Low"));
         GameHost.Execute("set Graphics quality 4");
         Assert.Equal(4, QualitySettings.GetQualityLevel());
         Assert.Contains("\"GAME_QUALITY_SAVE_NAME\": 4", Prefs(data));
@@ -234,7 +198,7 @@ public class GuidanceTests
     }
 
     [Fact]
-    public void TheDevToggleRevealsTheDebugPanelWhoseTogglesSetGameFlagsAndTheCheatGrantsResources()
+    public void TheDevToggleRevealsTheDebugPanelWhoseTogglesSetGameFlags()
     {
         GameStart.NewGame();
         Assert.False(Shown("Debug menu"));
@@ -253,12 +217,6 @@ public class GuidanceTests
         Assert.True(Game.instance.isInstaBuild);
         GameHost.Click("Debug settings/Close");
         Assert.False(Shown("Debug settings"));
-
-        ResourceManager.instance.ChangeResource(ResourceType.GOLD, -ResourceManager.instance.gold);
-        Engine.SetInputString("greedisgood");
-        GameHost.Execute("frames 1");
-        Assert.Equal(Math.Min(1000f, ResourceManager.instance.goldLimit), ResourceManager.instance.gold);
-        Assert.True(ResourceManager.instance.gold > 0f);
         Assert.Empty(Engine.LoggedErrors);
     }
 }

@@ -1,56 +1,42 @@
 using System;
-using System.Globalization;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using Host;
 using UnityEngine;
 using UnityEngine.StandIn;
 using UnityEngine.UI;
 using Xunit;
 
-// Jobs A2-A5: main menu, new-game settings, start/restart/game over, pause and the in-game menu stack.
+// The main menu, the new-game settings, start, restart and game over, pause and the in-game menu stack.
 public class MenuTests
 {
-    const BindingFlags All = BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic;
-
-    static object Field(object target, Type type, string name) { return type.GetField(name, All).GetValue(target); }
-    static void Field(object target, Type type, string name, object value) { type.GetField(name, All).SetValue(target, value); }
-
-    static bool OnScreen(string text) { return GameHost.ScreenTexts().Any(t => t.EndsWith(text)); }
-
-    static bool AdviserSays(string textId)
-    {
-        return OnScreen("Tutorial/Dialogue/Message: " + Localization.GetText(textId));
-    }
-
     [Fact]
     public void MainMenuShowsWelcomeOnceAboutLoadSettingsAndExitQuits()
     {
-        Field(null, typeof(MainMenuGUI), "m_welcomeShown", false);
+        GameStart.Field(typeof(MainMenuGUI), "m_welcomeShown").SetValue(null, false);
         GameStart.MainMenu();
-        Assert.True(OnScreen("Welcome/Title: Welcome!"));
+        Assert.True(GameStart.OnScreen("Welcome/Title: Welcome!"));
         GameHost.Click("Welcome/Continue");
-        Assert.False(OnScreen("Welcome/Title: Welcome!"));
+        Assert.False(GameStart.OnScreen("Welcome/Title: Welcome!"));
 
         GameHost.Click("Menu/Buttons/Load game");
-        Assert.True(OnScreen("Load/Close/Label: Close"));
+        Assert.True(GameStart.OnScreen("Load/Close/Label: Close"));
         GameHost.Click("Load/Close");
         GameHost.Click("Menu/Buttons/Settings");
-        Assert.True(OnScreen("Settings/General/Label: General"));
+        Assert.True(GameStart.OnScreen("Settings/General/Label: General"));
         GameHost.Click("Settings/Back");
-        Assert.False(OnScreen("Settings/General/Label: General"));
+        Assert.False(GameStart.OnScreen("Settings/General/Label: General"));
 
         GameHost.Click("Menu/Buttons/About");
-        Assert.True(OnScreen("About/Text: A city builder with night siege defence."));
-        Assert.False(OnScreen("New game/Label: New game"));
+        Assert.True(GameStart.OnScreen("About/Text: A city builder with night siege defence."));
+        Assert.False(GameStart.OnScreen("New game/Label: New game"));
         // Back to the menu from the HUD's main-menu handler: the scene reloads with the menu, no welcome twice.
         MainGUI.instance.ToMainMenu();
         GameHost.Execute("frames 5");
         Assert.True(Game.IN_MAIN_MENU);
-        Assert.True(OnScreen("New game/Label: New game"));
-        Assert.False(OnScreen("About/Text: A city builder with night siege defence."));
-        Assert.False(OnScreen("Welcome/Title: Welcome!"));
+        Assert.True(GameStart.OnScreen("New game/Label: New game"));
+        Assert.False(GameStart.OnScreen("About/Text: A city builder with night siege defence."));
+        Assert.False(GameStart.OnScreen("Welcome/Title: Welcome!"));
 
         GameHost.Click("Menu/Buttons/Exit");
         Assert.True(Engine.quitRequested);
@@ -62,11 +48,11 @@ public class MenuTests
     {
         string data = GameStart.MainMenu();
         GameHost.Click("New game");
-        Assert.True(OnScreen("Game duration/Value: 10 days"));
-        Assert.True(OnScreen("Map type/Value: Flatland"));
-        Assert.True(OnScreen("Combat difficulty/Value: Recruit"));
-        Assert.True(OnScreen("New game settings/Resources/Value: Standard"));
-        Assert.True(OnScreen("Neutrals/Value: Standard"));
+        Assert.True(GameStart.OnScreen("Game duration/Value: 10 days"));
+        Assert.True(GameStart.OnScreen("Map type/Value: Flatland"));
+        Assert.True(GameStart.OnScreen("Combat difficulty/Value: Recruit"));
+        Assert.True(GameStart.OnScreen("New game settings/Resources/Value: Standard"));
+        Assert.True(GameStart.OnScreen("Neutrals/Value: Standard"));
 
         GameHost.Execute("set Game duration 1");
         GameHost.Execute("set Combat difficulty 5");
@@ -81,9 +67,9 @@ public class MenuTests
 
         GameHost.Click("Start");
         GameHost.Execute("frames 30");
-        Assert.True(OnScreen("Stats/Day: Day 1/15"));
-        Assert.Equal(1.5f, (float)Field(EnemyManager.instance, typeof(EnemyManager), "m_dangerMul"));
-        Assert.False(OnScreen("Skip tutorial/Label: Skip tutorial"));
+        Assert.True(GameStart.OnScreen("Stats/Day: Day 1/15"));
+        Assert.Equal(1.5f, (float)GameStart.Get(EnemyManager.instance, "m_dangerMul"));
+        Assert.False(GameStart.OnScreen("Skip tutorial/Label: Skip tutorial"));
         Assert.Empty(Engine.LoggedErrors);
     }
 
@@ -100,8 +86,8 @@ public class MenuTests
         GameHost.Execute("frames 5");
 
         GameHost.Click("New game");
-        Assert.True(OnScreen("Game duration/Value: Unlimited"));
-        Assert.True(OnScreen("Combat difficulty/Value: Divinity"));
+        Assert.True(GameStart.OnScreen("Game duration/Value: Unlimited"));
+        Assert.True(GameStart.OnScreen("Combat difficulty/Value: Divinity"));
         Assert.False(GameHost.Find("New game settings/Tutorial").GetComponent<Toggle>().isOn);
         Assert.Equal(GameDurationSetting.GD_UNLIMITED_DAYS, NewGameSettings.s_currentGameSettings.duration);
     }
@@ -119,8 +105,8 @@ public class MenuTests
         Assert.True(Map.instance.cells.Count > 100);
         Assert.False(Game.IN_MAIN_MENU);
         Assert.Equal(1f, Time.timeScale);
-        Assert.False(OnScreen("Pause/Return/Label: Return"));
-        Assert.True(OnScreen("Stats/Day: Day 1/10"));
+        Assert.False(GameStart.OnScreen("Pause/Return/Label: Return"));
+        Assert.True(GameStart.OnScreen("Stats/Day: Day 1/10"));
         Assert.Empty(Engine.LoggedErrors);
     }
 
@@ -129,26 +115,20 @@ public class MenuTests
     {
         GameStart.NewGame();
         TutorialAssignWorkers.COMPLETED = true;
-        Vector3 c = ((MapCell)Field(Map.instance, typeof(Map), "m_centerCell")).massCenter;
-        GameHost.Click("Castle");
-        GameHost.Execute(string.Format(CultureInfo.InvariantCulture, "mouseworld {0} {1} {2}", c.x, c.y, c.z));
-        GameHost.Execute("frames 1");
-        GameHost.Execute("button press 0");
-        GameHost.Execute("frames 1");
-        Castle castle = (Castle)Map.instance.GetBuildingsByType(BuildingType.CASTLE)[0];
+        BaseBuilding castle = GameStart.PlaceCastle();
 
         castle.TakeDamage(new DamageData(castle.maxHealth));
         GameHost.Execute("frames 2");
-        Assert.True(OnScreen("Game over/Defeat: Defeat"));
-        Assert.False(OnScreen("Game over/Win: Victory!"));
-        Assert.True(AdviserSays("tut_25"));
-        Assert.False(OnScreen("Stats/Day: Day 1/10"));
+        Assert.True(GameStart.OnScreen("Game over/Defeat: Defeat"));
+        Assert.False(GameStart.OnScreen("Game over/Win: Victory!"));
+        Assert.True(GameStart.AdviserSays("tut_25"));
+        Assert.False(GameStart.OnScreen("Stats/Day: Day 1/10"));
 
         GameHost.Click("Tutorial/Dialogue/Next");
         GameHost.Execute("frames 5");
         Assert.True(Game.IN_MAIN_MENU);
-        Assert.True(OnScreen("New game/Label: New game"));
-        Assert.False(OnScreen("Game over/Defeat: Defeat"));
+        Assert.True(GameStart.OnScreen("New game/Label: New game"));
+        Assert.False(GameStart.OnScreen("Game over/Defeat: Defeat"));
         // Nothing of the lost game's lock or tutorial progress carries into the next game.
         Assert.False(SelectionManager.disabledInput);
         Assert.False(TutorialAssignWorkers.COMPLETED);
@@ -159,16 +139,16 @@ public class MenuTests
     public void DawnAfterTheLastWaveShowsVictory()
     {
         GameStart.NewGame();
-        Field(EnemyManager.instance, typeof(EnemyManager), "m_wave", EnemyManager.instance.maxWave);
+        GameStart.Set(EnemyManager.instance, "m_wave", EnemyManager.instance.maxWave);
         Game.instance.DBGNextPhase();
         GameHost.Execute("frames 1");
-        Assert.False(OnScreen("Game over/Win: Victory!"));
+        Assert.False(GameStart.OnScreen("Game over/Win: Victory!"));
         Game.instance.DBGNextPhase();
         GameHost.Execute("frames 1");
 
-        Assert.True(OnScreen("Game over/Win: Victory!"));
-        Assert.False(OnScreen("Game over/Defeat: Defeat"));
-        Assert.True(AdviserSays("tut_24"));
+        Assert.True(GameStart.OnScreen("Game over/Win: Victory!"));
+        Assert.False(GameStart.OnScreen("Game over/Defeat: Defeat"));
+        Assert.True(GameStart.AdviserSays("tut_24"));
         Assert.Empty(Engine.LoggedErrors);
     }
 
@@ -176,22 +156,22 @@ public class MenuTests
     public void EscapePausesStacksMenusCancelsAGhostAndLeavesWithoutSaving()
     {
         GameStart.NewGame();
-        Field(EnemyManager.instance, typeof(EnemyManager), "m_wave", 2);
+        GameStart.Set(EnemyManager.instance, "m_wave", 2);
         GameHost.Execute("key press Escape");
-        Assert.True(OnScreen("Pause/Return/Label: Return"));
-        Assert.False(OnScreen("Pause/Restart/Label: Restart"));
+        Assert.True(GameStart.OnScreen("Pause/Return/Label: Return"));
+        Assert.False(GameStart.OnScreen("Pause/Restart/Label: Restart"));
         Assert.Equal(0f, Time.timeScale);
         Assert.True(Game.instance.paused);
 
         GameHost.Click("Pause/Load game");
-        Assert.True(OnScreen("Load/Close/Label: Close"));
-        Assert.False(OnScreen("Pause/Return/Label: Return"));
+        Assert.True(GameStart.OnScreen("Load/Close/Label: Close"));
+        Assert.False(GameStart.OnScreen("Pause/Return/Label: Return"));
         GameHost.Execute("key press Escape");
-        Assert.False(OnScreen("Load/Close/Label: Close"));
-        Assert.True(OnScreen("Pause/Return/Label: Return"));
+        Assert.False(GameStart.OnScreen("Load/Close/Label: Close"));
+        Assert.True(GameStart.OnScreen("Pause/Return/Label: Return"));
         Assert.Equal(0f, Time.timeScale);
         GameHost.Click("Pause/Return");
-        Assert.False(OnScreen("Pause/Return/Label: Return"));
+        Assert.False(GameStart.OnScreen("Pause/Return/Label: Return"));
         Assert.Equal(1f, Time.timeScale);
         Assert.False(Game.instance.paused);
 
@@ -199,16 +179,16 @@ public class MenuTests
         Assert.NotNull(Map.instance.notPlacedBuilding);
         GameHost.Execute("key press Escape");
         Assert.Null(Map.instance.notPlacedBuilding);
-        Assert.False(OnScreen("Pause/Return/Label: Return"));
+        Assert.False(GameStart.OnScreen("Pause/Return/Label: Return"));
         Assert.Equal(1f, Time.timeScale);
 
         GameHost.Execute("key press Escape");
         GameHost.Click("Pause/Main menu");
-        Assert.True(OnScreen("No save message/Text: " + Localization.GetText("exit_to_menu")));
+        Assert.True(GameStart.OnScreen("No save message/Text: " + Localization.GetText("exit_to_menu")));
         GameHost.Click("No save message/No");
-        Assert.False(OnScreen("No save message/No/Label: No"));
+        Assert.False(GameStart.OnScreen("No save message/No/Label: No"));
         GameHost.Click("Pause/Exit");
-        Assert.True(OnScreen("No save message/Text: " + Localization.GetText("exit_game")));
+        Assert.True(GameStart.OnScreen("No save message/Text: " + Localization.GetText("exit_game")));
         GameHost.Click("No save message/Yes");
         Assert.True(Engine.quitRequested);
         Assert.Empty(Engine.LoggedErrors);

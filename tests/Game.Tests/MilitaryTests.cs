@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Globalization;
 using System.Linq;
 using System.Reflection;
 using Host;
@@ -8,34 +7,11 @@ using UnityEngine;
 using UnityEngine.StandIn;
 using Xunit;
 
-// Military and threats (jobs 38-44), each through a started game: castle placed, start units out.
+// Military and threats, each through a started game: castle placed, start units out.
 public class MilitaryTests : IDisposable
 {
     // The towns here run at 20 frames a second, so the long waits (construction, marches) take fewer frames.
     public void Dispose() { Engine.frameStep = 0.02f; }
-
-    static object Get(object target, string name)
-    {
-        for (Type t = target.GetType(); t != null; t = t.BaseType)
-        {
-            FieldInfo f = t.GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-            if (f != null) return f.GetValue(target);
-        }
-        throw new ArgumentException(name);
-    }
-
-    static void MouseAt(Vector3 p)
-    {
-        GameHost.Execute(string.Format(CultureInfo.InvariantCulture, "mouseworld {0} {1} {2}", p.x, p.y, p.z));
-        GameHost.Execute("frames 1");
-    }
-
-    static void LeftClickAt(Vector3 p)
-    {
-        MouseAt(p);
-        GameHost.Execute("button press 0");
-        GameHost.Execute("frames 1");
-    }
 
     // A left click on a UI button: press and release land on the button, whose handler reads the release.
     static void ClickUi(string path, int button = 0)
@@ -48,12 +24,6 @@ public class MilitaryTests : IDisposable
         GameHost.Click(path);
     }
 
-    static bool Wait(Func<bool> done, int frames)
-    {
-        for (int i = 0; i < frames && !done(); i += 10) GameHost.Execute("frames 10");
-        return done();
-    }
-
     // A new game without tutorial: the castle placed from the build menu on the centre cell and built.
     static BaseBuilding StartTown()
     {
@@ -64,10 +34,8 @@ public class MilitaryTests : IDisposable
     static BaseBuilding PlaceCastle()
     {
         Engine.frameStep = 0.05f;
-        GameHost.Execute("click Castle");
-        LeftClickAt(((MapCell)Get(Map.instance, "m_centerCell")).massCenter);
-        BaseBuilding castle = Map.instance.GetBuildingsByType(BuildingType.CASTLE).Single();
-        Assert.True(Wait(() => castle.isBuild && Soldiers().All(s => !s.HaveCondition(Conditions.STAND_IN_BUILDING)), 600));
+        BaseBuilding castle = GameStart.PlaceCastle();
+        Assert.True(GameStart.Until(() => castle.isBuild && Soldiers().All(s => !s.HaveCondition(Conditions.STAND_IN_BUILDING)), 600));
         return castle;
     }
 
@@ -80,7 +48,7 @@ public class MilitaryTests : IDisposable
     {
         MapCell cell = Map.instance.startCell.neighbors.Cast<MapCell>()
             .Where(c => !c.captured && !c.blocked && !c.occupiedNeutrals && c.resources.Count == 0).OrderByDescending(c => c.space).First();
-        LeftClickAt(cell.massCenter);
+        GameStart.ClickWorld(cell.massCenter);
         GameHost.Execute("click Cell info/Capture");
         Assert.True(cell.captured);
         return cell;
@@ -97,11 +65,12 @@ public class MilitaryTests : IDisposable
             for (int a = 0; a < 360; a += 30)
             {
                 BaseBuilding ghost = Map.instance.notPlacedBuilding;
-                MouseAt(cell.massCenter + Quaternion.Euler(0f, a, 0f) * new Vector3(0f, 0f, r));
+                GameStart.MouseWorld(cell.massCenter + Quaternion.Euler(0f, a, 0f) * new Vector3(0f, 0f, r));
+                GameHost.Execute("frames 1");
                 if (!(bool)canPlace.Invoke(Map.instance, new object[] { ghost, Map.instance.GetCell(ghost.position) })) continue;
                 GameHost.Execute("button press 0");
                 GameHost.Execute("frames 1");
-                Assert.True(Wait(() => ghost.isBuild, 1500));
+                Assert.True(GameStart.Until(() => ghost.isBuild, 1500));
                 return ghost;
             }
         }
@@ -113,7 +82,7 @@ public class MilitaryTests : IDisposable
     {
         StartTown();
         MilitaryBuilding barracks = (MilitaryBuilding)Build("Military", "Barracks", CaptureNeighbour());
-        LeftClickAt(barracks.position);
+        GameStart.ClickWorld(barracks.position);
         float gold = ResourceManager.instance.gold, price = barracks.GetUnitPrice(AgentType.KNIGHT).gold;
         int workers = WorkerManager.instance.workerCount, knights = Soldiers().Count;
         float upkeep = ResourceModifier.GetModificationsAmmount(ResourceType.GOLD, ResourceSourceCategory.MILITARY_TROOPS_SPENDING);
@@ -126,7 +95,7 @@ public class MilitaryTests : IDisposable
         Assert.Equal(1, barracks.recruitsInQueue);
         Assert.Equal(gold - price, ResourceManager.instance.gold, 1);
 
-        Assert.True(Wait(() => Soldiers().Count > knights, 1500));
+        Assert.True(GameStart.Until(() => Soldiers().Count > knights, 1500));
         Agent recruit = Soldiers().Last();
         Assert.Equal(AgentType.KNIGHT, recruit.agentType);
         Assert.True(Vector3.Distance(barracks.position, recruit.position) < 10f);
@@ -143,7 +112,7 @@ public class MilitaryTests : IDisposable
         List<Agent> knights = Soldiers();
         Agent orc = EnemyManager.instance.CreateAgent(AgentType.AXEMAN, knights[0].position + new Vector3(3f, 0f, 0f));
 
-        Assert.True(Wait(() => orc.dead, 400));
+        Assert.True(GameStart.Until(() => orc.dead, 400));
         Assert.All(knights, k => Assert.True(k.GetComponent<AgentLevelModifier>().currentExp > 0f));
         Assert.Contains(knights, k => k.health < k.maxHealth);
         Assert.NotNull(orc.ragdoll);
@@ -155,7 +124,7 @@ public class MilitaryTests : IDisposable
     {
         StartTown();
         SiegeWorkshop workshop = (SiegeWorkshop)Build("Military", "Siege workshop", CaptureNeighbour());
-        LeftClickAt(workshop.position);
+        GameStart.ClickWorld(workshop.position);
         GameHost.Click("Workers/Worker 1");
         float gold = ResourceManager.instance.gold, wood = ResourceManager.instance.wood;
         PriceData price = workshop.GetPrice(SiegeType.BALLISTA);
@@ -166,7 +135,7 @@ public class MilitaryTests : IDisposable
         SiegeBuildPlace place = workshop.places[0];
         Assert.True(place.inProgress);
         Assert.False(workshop.places[1].inProgress);
-        Assert.True(Wait(() => place.siegeBuilded, 600));
+        Assert.True(GameStart.Until(() => place.siegeBuilded, 600));
         Assert.Equal(SiegeType.BALLISTA, place.siegeType);
         Assert.True(WorkerManager.instance.workers.Single(w => w.workPlace == workshop).HaveCondition(Conditions.SIEGE_BUILDER));
         Assert.Empty(Engine.LoggedErrors);
@@ -176,13 +145,13 @@ public class MilitaryTests : IDisposable
     public void TheSummonSpellCallsFiveArchersWhereTheGroundIsClickedThenRechargesForTwentySeconds()
     {
         BaseBuilding castle = StartTown();
-        // The stage that hands the player the spell (nothing in the game starts it yet, [B16]).
+        // The stage that hands the player the spell (nothing in the game starts it yet).
         TutorialGUI.instance.SetStage(new TutorialMagic());
         int archers = Soldiers().Count(a => a.agentType == AgentType.ARCHER);
 
         ClickUi("Magic/Summon spell");
         Vector3 target = castle.position + new Vector3(0f, 0f, -10f);
-        LeftClickAt(target);
+        GameStart.ClickWorld(target);
         List<Agent> summoned = Soldiers().Where(a => a.agentType == AgentType.ARCHER).ToList();
         Assert.Equal(archers + 5, summoned.Count);
         Assert.All(summoned, a => Assert.True(Vector3.Distance(a.position, target) < 3f));
@@ -212,9 +181,9 @@ public class MilitaryTests : IDisposable
 
         // The day's end, as Game.UpdateDayTime calls it.
         Game.instance.NextPhase(true);
-        Assert.True(Wait(() => Orcs().Count > 0, 300));
+        Assert.True(GameStart.Until(() => Orcs().Count > 0, 300));
         Assert.All(Orcs(), o => Assert.True(Vector3.Distance(o.position, attackCell.massCenter) < 20f));
-        Assert.True(Wait(() => EnemyManager.instance.allArmiesSpawned, 600));
+        Assert.True(GameStart.Until(() => EnemyManager.instance.allArmiesSpawned, 600));
         float danger = EnemyManager.instance.waveDanger;
         Assert.Equal(3f * (Mathf.Sqrt(20f * 50f) + Mathf.Pow(20f, 1.55f) / 200f), danger, 2);
         List<Agent> orcs = Orcs();
@@ -225,7 +194,7 @@ public class MilitaryTests : IDisposable
         Assert.True(orcs.Average(o => Vector3.Distance(o.position, castle.position)) < before - 5f);
 
         // The night's timer ends the wave: the orcs left fall, dawn comes and the next wave is readied.
-        Assert.True(Wait(() => SunAndMoon.instance.isDay, 1200));
+        Assert.True(GameStart.Until(() => SunAndMoon.instance.isDay, 1200));
         Assert.Empty(Orcs());
         Assert.Equal(2, EnemyManager.instance.wave);
         Assert.Empty(Engine.LoggedErrors);
@@ -239,15 +208,15 @@ public class MilitaryTests : IDisposable
         EnemyArmyData army = ScriptableObject.CreateInstance<EnemyArmyData>();
         army.AddLine(AgentType.RAM, AgentType.AXEMAN, 80, 1f);
         EnemyManager.instance.SpawnEnemies(army);
-        Assert.True(Wait(() => Orcs().Count == 5, 100));
+        Assert.True(GameStart.Until(() => Orcs().Count == 5, 100));
         SiegeBase ram = (SiegeBase)Orcs().Single(o => o.agentType == AgentType.RAM);
         List<AliveObject> hit = new List<AliveObject>();
         ram.onDoDamage += (attacker, target) => hit.Add(target);
         float start = Vector3.Distance(ram.position, castle.position);
 
-        Assert.True(Wait(() => Orcs().Count(o => o.HaveCondition(Conditions.NEAR_SIEGE)) == 4, 200));
+        Assert.True(GameStart.Until(() => Orcs().Count(o => o.HaveCondition(Conditions.NEAR_SIEGE)) == 4, 200));
         Assert.False(ram.HaveCondition(Conditions.SIEGE_CANT_MOVE));
-        Assert.True(Wait(() => hit.Count > 0, 1200));
+        Assert.True(GameStart.Until(() => hit.Count > 0, 1200));
         Assert.True(Vector3.Distance(ram.position, castle.position) < start - 20f);
         Assert.True(hit[0].health < hit[0].maxHealth);
         Assert.Equal(Factions.PLAYER, hit[0].faction);
@@ -271,7 +240,7 @@ public class MilitaryTests : IDisposable
         // The hits the soldiers would land: first the den, which sinks and lets its wolves go, then the wolves.
         float gold = ResourceManager.instance.gold;
         den.TakeDamage(new DamageData(den.maxHealth));
-        Assert.True(Wait(() => wolves.All(w => w.spawner == null), 400));
+        Assert.True(GameStart.Until(() => wolves.All(w => w.spawner == null), 400));
         Assert.True(cell.occupiedNeutrals);
         foreach (Neutral wolf in wolves) wolf.TakeDamage(new DamageData(wolf.maxHealth));
         GameHost.Execute("frames 5");

@@ -1,28 +1,15 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using Host;
 using UnityEngine;
 using UnityEngine.StandIn;
 using Xunit;
 
-// Jobs 6-8: saving through the pause menu, loading and deleting through the saves list, and the autosave.
+// Saving through the pause menu, loading and deleting through the saves list, and the autosave.
 public class SaveLoadTests
 {
     static readonly string[] s_endings = { ".json", "_voronoi.bytes", ".terrain", "_settings.bytes" };
-
-    // The build menu's castle button, then a press and release on the centre cell.
-    static void PlaceCastle()
-    {
-        GameHost.Execute("click Buildings/Castle");
-        MapCell centre = (MapCell)typeof(Map).GetField("m_centerCell", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(Map.instance);
-        Vector3 p = centre.massCenter;
-        GameHost.Execute(FormattableString.Invariant($"mouseworld {p.x} {p.y} {p.z}"));
-        GameHost.Execute("frames 2");
-        GameHost.Execute("button press 0");
-        GameHost.Execute("frames 1");
-    }
 
     // A house on the start cell, bought from the build menu: tried toward its corners farthest from the castle.
     static void PlaceHouse()
@@ -34,10 +21,7 @@ public class SaveLoadTests
             if (Map.instance.GetBuildingsByType(BuildingType.HOUSE).Count > 0) break;
             GameHost.Execute("click General buildings/House");
             Vector3 p = Vector3.Lerp(castle, corner, 0.55f);
-            GameHost.Execute(FormattableString.Invariant($"mouseworld {p.x} {castle.y} {p.z}"));
-            GameHost.Execute("frames 2");
-            GameHost.Execute("button press 0");
-            GameHost.Execute("frames 1");
+            GameStart.ClickWorld(new Vector3(p.x, castle.y, p.z), 0, 2);
         }
     }
 
@@ -83,7 +67,7 @@ public class SaveLoadTests
     {
         string data = GameStart.NewGame();
         Assert.False(SaveButtonEnabled());
-        PlaceCastle();
+        GameStart.PlaceCastle();
         Assert.True(SaveButtonEnabled());
 
         Save("town");
@@ -109,13 +93,13 @@ public class SaveLoadTests
             + string.Join(";", new[] { ResourceType.GOLD, ResourceType.WOOD, ResourceType.STONE, ResourceType.FOOD }.Select(t => r.GetResource(t)));
     }
 
-    // The load restores the save's own map, not the menu backdrop [B3], and its settings [B4]; the house is not charged
-    // twice [B27]; the load flags are cleared, so a second load is not refused [B2].
+    // The load restores the save's own map, not the menu backdrop, and its settings; the house is not charged
+    // twice; the load flags are cleared, so a second load is not refused.
     [Fact]
     public void ASaveLoadsBackIntoTheSameWorldAndSettingsAndASecondLoadWorks()
     {
         GameStart.NewGame();
-        PlaceCastle();
+        GameStart.PlaceCastle();
         PlaceHouse();
         Assert.Single(Map.instance.GetBuildingsByType(BuildingType.HOUSE));
         NewGameSettings.s_currentGameSettings.combatDifficulty = CombatDifficulty.HERO;
@@ -149,7 +133,7 @@ public class SaveLoadTests
     public void TheMainMenuListsSavesNewestFirstShowsTheirSettingsDeletesOneAndLoadsTheOther()
     {
         string data = GameStart.NewGame();
-        PlaceCastle();
+        GameStart.PlaceCastle();
         NewGameSettings.s_currentGameSettings.combatDifficulty = CombatDifficulty.HERO;
         Save("first");
         Save("second");
@@ -183,7 +167,7 @@ public class SaveLoadTests
     {
         string data = GameStart.NewGame();
         Game.instance.isInstaBuild = true;
-        PlaceCastle();
+        GameStart.PlaceCastle();
         GameHost.Execute("frames 62");
         Assert.True(File.Exists(SavePath(data, "autosave_1", ".json")));
 

@@ -1,5 +1,4 @@
 using System.Linq;
-using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -16,7 +15,7 @@ public class VoronoiTests
         points.transform.SetParent(go.transform);
         points.SetActive(false);
         Voronoi voronoi = go.AddComponent<Voronoi>();
-        typeof(Voronoi).GetField("m_setType", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(voronoi, PointSetType.SQUARE);
+        GameStart.Set(voronoi, "m_setType", PointSetType.SQUARE);
 
         voronoi.GenerateCells();
 

@@ -6,8 +6,7 @@ using UnityEngine;
 using UnityEngine.StandIn;
 using Xunit;
 
-// Jobs 13-18 and 23: map generation, resources, grass and trees, day and night, lights, navigation graphs,
-// cell capture.
+// Map generation, resources, grass and trees, day and night, lights, navigation graphs and cell capture.
 public class WorldTests
 {
     // A new game with the given choices on the new-game panel (dropdown indices as the player picks them).
@@ -21,28 +20,6 @@ public class WorldTests
         GameHost.Execute("set New game settings/Tutorial false");
         GameHost.Execute("click Start");
         GameHost.Execute("frames 30");
-    }
-
-    // The castle button, the ghost moved onto the centre cell, a press and a release.
-    static BaseBuilding PlaceCastle()
-    {
-        Vector3 c = Map.instance.GetCell(new Vector3(120f, 0f, 120f), false).massCenter;
-        GameHost.Execute("click Buildings/Castle");
-        GameHost.Execute($"mouseworld {c.x} {c.y} {c.z}");
-        GameHost.Execute("frames 2");
-        GameHost.Execute("button down 0");
-        GameHost.Execute("frames 1");
-        GameHost.Execute("button up 0");
-        GameHost.Execute("frames 2");
-        return Map.instance.GetBuildingsByType(BuildingType.CASTLE).Single();
-    }
-
-    static void Click(Vector3 world)
-    {
-        GameHost.Execute($"mouseworld {world.x} {world.y} {world.z}");
-        GameHost.Execute("frames 2");
-        GameHost.Execute("button press 0");
-        GameHost.Execute("frames 1");
     }
 
     static List<BaseResource> Resources(ResourceType type)
@@ -69,11 +46,6 @@ public class WorldTests
         return na.ContainsConnection(AstarPath.active.data.graphs[4].GetNearest(b.massCenter).node);
     }
 
-    static string Screen(string path)
-    {
-        return GameHost.ScreenTexts().FirstOrDefault(t => t.Contains(path + ": "));
-    }
-
     [Fact]
     public void AHillMapRaisesCellsWithSlopesBetweenThemAndFlatlandKeepsOneLevel()
     {
@@ -93,7 +65,7 @@ public class WorldTests
     public void ResourcesSpreadInRingsAroundTheStartByTheChosenAmounts()
     {
         NewGame(MapType.FLATLAND, ResourcesAmmount.ABUNDANT, NeutralsAmmount.NONE);
-        MapCell center = Map.instance.GetCell(new Vector3(120f, 0f, 120f), false);
+        MapCell center = GameStart.CentreCell();
 
         // Abundant: one gold deposit in the second ring and three more farther out; a stone next to the start.
         Assert.Equal(4, Resources(ResourceType.GOLD).Count);
@@ -130,18 +102,18 @@ public class WorldTests
     public void TheDayTimerBringsNightThatClosesTheGatesAndDawnOpensThem()
     {
         NewGame(MapType.FLATLAND);
-        PlaceCastle();
+        GameStart.PlaceCastle();
         // The enemies' start cell is chosen from the paths each cell finds to the new captured area.
         GameHost.Execute("frames 75");
-        Assert.EndsWith("Time: 5:58", Screen("Day night/Time"));
-        Assert.NotNull(Screen("Buildings/Categories/General/Label"));
+        Assert.EndsWith("Time: 5:58", GameStart.Screen("Day night/Time"));
+        Assert.NotNull(GameStart.Screen("Buildings/Categories/General/Label"));
 
         // The debug jump to the last moment of the day; the timer itself turns the phase.
         Game.instance.DBGSetPhaseTimePrc(0.9999f);
         GameHost.Execute("frames 25");
         Assert.False(SunAndMoon.instance.isDay);
         Assert.Equal(DayNightGUI.AnimState.NIGHT, MainGUI.instance.dayNightGUI.animState);
-        Assert.Null(Screen("Buildings/Categories/General/Label"));
+        Assert.Null(GameStart.Screen("Buildings/Categories/General/Label"));
         Assert.True(Map.instance.gatesOpened);
         GameHost.Execute("frames 50");
         Assert.False(Map.instance.gatesOpened);
@@ -149,7 +121,7 @@ public class WorldTests
         // Once the gates are shut the wave comes, and the night's countdown runs; at its end the enemies fall.
         GameHost.Execute("frames 25");
         Assert.NotEmpty(Game.instance.GetAllEnemies());
-        Assert.Matches("Time: 0:[0-5][0-9]$", Screen("Day night/Time"));
+        Assert.Matches("Time: 0:[0-5][0-9]$", GameStart.Screen("Day night/Time"));
         Game.instance.DBGSetPhaseTimePrc(0.9999f);
         GameHost.Execute("frames 2");
         Assert.Empty(Game.instance.GetAllEnemies().Where(e => !e.dead));
@@ -157,10 +129,10 @@ public class WorldTests
         Assert.True(SunAndMoon.instance.isDay);
         Assert.True(Map.instance.gatesOpened);
         Assert.Equal(DayNightGUI.AnimState.DAY, MainGUI.instance.dayNightGUI.animState);
-        Assert.NotNull(Screen("Buildings/Categories/General/Label"));
+        Assert.NotNull(GameStart.Screen("Buildings/Categories/General/Label"));
         // The counter turns when the sun has risen (the stats redraw a second later).
         GameHost.Execute("frames 75");
-        Assert.EndsWith("Day 2/10", Screen("Stats/Day"));
+        Assert.EndsWith("Day 2/10", GameStart.Screen("Stats/Day"));
         Assert.Empty(Engine.LoggedErrors);
     }
 
@@ -168,7 +140,7 @@ public class WorldTests
     public void TorchesStandOnTheCapturedBorderAndLanternsBurnOnlyAtNight()
     {
         NewGame(MapType.FLATLAND);
-        BaseBuilding castle = PlaceCastle();
+        BaseBuilding castle = GameStart.PlaceCastle();
         Assert.Equal(Map.instance.startCell.mapPoints.Count, Torches());
         Assert.All(Map.instance.startCell.mapPoints, p => Assert.True(p.haveTorch));
 
@@ -194,7 +166,7 @@ public class WorldTests
         Assert.Contains(pairs, p => p.a.height != p.b.height && Linked(p.a, p.b));
         Assert.Contains(pairs, p => p.a.height != p.b.height && !Linked(p.a, p.b));
 
-        BaseBuilding castle = PlaceCastle();
+        BaseBuilding castle = GameStart.PlaceCastle();
         GameHost.Execute("frames 3");
         GraphNode under = AstarPath.active.data.graphs[0].GetNearest(castle.position).node;
         Assert.False(under.Walkable);
@@ -207,7 +179,7 @@ public class WorldTests
     public void CapturingANeighbourCellCostsWoodAndGrowsTheCapturedArea()
     {
         NewGame(MapType.FLATLAND);
-        PlaceCastle();
+        GameStart.PlaceCastle();
         // The start workers build the castle first; capture needs it.
         GameHost.Execute("frames 600");
         Assert.NotNull(Castle.instance);
@@ -215,8 +187,8 @@ public class WorldTests
         MapCell next = start.edgeNeighbors.Cast<MapCell>().First(c => !c.blocked && c.canBeExplored);
         Assert.False(Map.instance.IsPointInCapturedArea(next.massCenter));
 
-        Click(next.massCenter);
-        Assert.EndsWith("40", Screen("Cell info/Capture/Label"));
+        GameStart.ClickWorld(next.massCenter, 0, 2);
+        Assert.EndsWith("40", GameStart.Screen("Cell info/Capture/Label"));
         float wood = ResourceManager.instance.wood;
         int torches = Torches();
         GameHost.Execute("click Cell info/Capture");
@@ -231,8 +203,8 @@ public class WorldTests
         Assert.Equal(torches + next.mapPoints.Count - 2, Torches());
 
         // The next cell costs 40 more.
-        Click(next.edgeNeighbors.Cast<MapCell>().First(c => !c.blocked && !c.captured).massCenter);
-        Assert.EndsWith("80", Screen("Cell info/Capture/Label"));
+        GameStart.ClickWorld(next.edgeNeighbors.Cast<MapCell>().First(c => !c.blocked && !c.captured).massCenter, 0, 2);
+        Assert.EndsWith("80", GameStart.Screen("Cell info/Capture/Label"));
         Assert.Empty(Engine.LoggedErrors);
     }
 }
