@@ -14,6 +14,7 @@ namespace Host
     public static class GameHost
     {
         static TextWriter s_out = TextWriter.Null;
+        static GameObject s_hovered;
 
         public static void Start(string dataPath, int seed, TextWriter output)
         {
@@ -25,6 +26,8 @@ namespace Host
             Engine.SetSeed(seed);
             Engine.SetScreenSize(1920, 1080);
             Engine.SetMousePosition(new Vector3(960f, 540f, 0f));
+            s_hovered = null;
+            Engine.pointerOverUI = false;
             GameScene.Register();
             // The first scene of the build is the main menu: the game's own entry to it.
             Game.LoadMainMenu();
@@ -53,11 +56,14 @@ namespace Host
             {
                 case "frames": Engine.Step(a.Length > 1 ? int.Parse(a[1]) : 1); break;
                 case "key": Key(a[1], (KeyCode)Enum.Parse(typeof(KeyCode), a[2], true)); break;
-                case "mouse": Engine.SetMousePosition(new Vector3(F(a[1]), F(a[2]), 0f)); break;
+                case "mouse": Hover(null); Engine.SetMousePosition(new Vector3(F(a[1]), F(a[2]), 0f)); break;
                 case "mouseworld":
+                    Hover(null);
                     Engine.SetMousePosition(Camera.main.WorldToScreenPoint(new Vector3(F(a[1]), F(a[2]), F(a[3]))));
                     break;
                 case "button": Key(a[1], KeyCode.Mouse0 + int.Parse(a[2])); break;
+                case "scroll": Engine.SetScroll(F(a[1])); break;
+                case "hover": Hover(Find(string.Join(" ", a.Skip(1)))); Engine.Step(1); break;
                 case "click": Click(string.Join(" ", a.Skip(1))); break;
                 case "set": Set(string.Join(" ", a.Skip(1).Take(a.Length - 2)), a[a.Length - 1]); break;
                 case "print": PrintScreen(); break;
@@ -87,29 +93,56 @@ namespace Host
             throw new ArgumentException("no active UI control " + path);
         }
 
-        // Clicks a control as the EventSystem does: a button's onClick, a toggle flipped.
+        // Moves the pointer onto a control (null: off the controls) as the EventSystem sees it: pointer exit to the
+        // control it leaves, enter to the new one; the pointer is over the interface while on a control.
+        static void Hover(GameObject g)
+        {
+            if (g == s_hovered) return;
+            if (s_hovered != null) Engine.SendPointer(s_hovered, false);
+            s_hovered = g;
+            Engine.pointerOverUI = g != null;
+            if (g == null) return;
+            Engine.SetMousePosition(new Vector3(g.transform.position.x, g.transform.position.y, 0f));
+            Engine.SendPointer(g, true);
+        }
+
+        // Clicks a control as a mouse does: the pointer moves onto it a frame before, then, as the EventSystem does,
+        // a button's onClick, a toggle flipped.
         public static void Click(string path)
         {
             GameObject g = Find(path);
-            Engine.pointerOverUI = true;
+            Hover(g);
+            Engine.Step(1);
             Selectable s = g.GetComponent<Selectable>();
             if (s != null && !s.interactable) s_out.WriteLine("not interactable: " + path);
-            else if (g.GetComponent<UnityEngine.UI.Button>() is UnityEngine.UI.Button b) b.onClick.Invoke();
-            else if (g.GetComponent<Toggle>() is Toggle t) t.isOn = !t.isOn;
+            else if (g.GetComponent<UnityEngine.UI.Button>() is UnityEngine.UI.Button b) Handle(b.onClick.Invoke);
+            else if (g.GetComponent<Toggle>() is Toggle t) Handle(() => t.isOn = !t.isOn);
             Engine.Step(1);
-            Engine.pointerOverUI = false;
+        }
+
+        // An exception thrown by the control's handler is logged, as the EventSystem does, and the game goes on.
+        static void Handle(Action handler)
+        {
+            try
+            {
+                handler();
+            }
+            catch (Exception e)
+            {
+                Debug.LogException(e);
+            }
         }
 
         // Sets a dropdown (index), toggle (true/false), slider (number) or input field (text, then end of edit).
         public static void Set(string path, string value)
         {
             GameObject g = Find(path);
-            if (g.GetComponent<TMP_Dropdown>() is TMP_Dropdown td) td.value = int.Parse(value);
-            else if (g.GetComponent<Dropdown>() is Dropdown d) d.value = int.Parse(value);
-            else if (g.GetComponent<Toggle>() is Toggle t) t.isOn = bool.Parse(value);
-            else if (g.GetComponent<Slider>() is Slider s) s.value = F(value);
-            else if (g.GetComponent<TMP_InputField>() is TMP_InputField ti) { ti.text = value; ti.onEndEdit.Invoke(value); }
-            else if (g.GetComponent<InputField>() is InputField i) { i.text = value; i.onEndEdit.Invoke(value); }
+            if (g.GetComponent<TMP_Dropdown>() is TMP_Dropdown td) { int v = int.Parse(value); Handle(() => td.value = v); }
+            else if (g.GetComponent<Dropdown>() is Dropdown d) { int v = int.Parse(value); Handle(() => d.value = v); }
+            else if (g.GetComponent<Toggle>() is Toggle t) { bool v = bool.Parse(value); Handle(() => t.isOn = v); }
+            else if (g.GetComponent<Slider>() is Slider s) { float v = F(value); Handle(() => s.value = v); }
+            else if (g.GetComponent<TMP_InputField>() is TMP_InputField ti) Handle(() => { ti.text = value; ti.onEndEdit.Invoke(value); });
+            else if (g.GetComponent<InputField>() is InputField i) Handle(() => { i.text = value; i.onEndEdit.Invoke(value); });
             else throw new ArgumentException("not a settable control: " + path);
             Engine.Step(1);
         }

@@ -125,6 +125,8 @@ namespace Host
             Set(taxes, "m_none", Toggle(treasury, "No tax", taxes, "SetZeroTax", true), "m_min", Toggle(treasury, "Low tax", taxes, "SetMinTax", false),
                 "m_mid", Toggle(treasury, "Medium tax", taxes, "SetMidTax", false), "m_max", Toggle(treasury, "High tax", taxes, "SetMaxTax", false),
                 "m_normalColor", Color.white);
+            ToggleGroup taxGroup = Add<ToggleGroup>(treasury);
+            foreach (Toggle t in treasury.GetComponentsInChildren<Toggle>(true)) t.group = taxGroup;
 
             GameObject grid = Ui("Buttons", g);
             GridButton<BuildingLvlUpButton>(grid, "Level up", "lvl_up");

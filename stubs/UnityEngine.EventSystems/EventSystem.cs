@@ -1,5 +1,5 @@
 // Stand-in for UnityEngine.EventSystems (Unity UI): UIBehaviour, EventSystem, BaseEventData. The host decides
-// whether its pointer is over a UI control (Engine.pointerOverUI). Not Unity's code; written from the game's calls.
+// whether its pointer is over a UI control (Engine.pointerOverUI) and sends it pointer enter and exit (Engine.SendPointer). Not Unity's code; written from the game's calls.
 using System.Collections.Generic;
 
 namespace UnityEngine.EventSystems
@@ -43,5 +43,12 @@ namespace UnityEngine.StandIn
     public static partial class Engine
     {
         public static bool pointerOverUI;
+
+        // The pointer entering or leaving a control: the game's handlers for these (wired by the control's event
+        // trigger) are its methods MouseOver and MouseOut.
+        public static void SendPointer(GameObject control, bool enter)
+        {
+            control.SendUnityMessage(enter ? "MouseOver" : "MouseOut", null);
+        }
     }
 }

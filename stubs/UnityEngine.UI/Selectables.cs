@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.UI (Unity UI): Selectable, ColorBlock, Button, Toggle, Slider, Scrollbar, Dropdown,
+// Stand-in for UnityEngine.UI (Unity UI): Selectable, ColorBlock, Button, ToggleGroup, Toggle, Slider, Scrollbar, Dropdown,
 // InputField. Data components whose events fire when the host clicks or sets them, as the EventSystem does:
 // setting value/isOn/text invokes onValueChanged when the value changes. Not Unity's code; written from the game's calls.
 using System;
@@ -58,10 +58,28 @@ namespace UnityEngine.UI
         public UnityEvent onClick = new UnityEvent();
     }
 
+    // Toggles of one group: turning one on turns the others off, and the one that is on can't be turned off.
+    public class ToggleGroup : UIBehaviour
+    {
+        internal readonly List<Toggle> m_Toggles = new List<Toggle>();
+    }
+
     public class Toggle : Selectable
     {
         [SerializeField] bool m_IsOn;
+        ToggleGroup m_Group;
         public UnityEvent<bool> onValueChanged = new UnityEvent<bool>();
+
+        public ToggleGroup group
+        {
+            get { return m_Group; }
+            set
+            {
+                m_Group?.m_Toggles.Remove(this);
+                m_Group = value;
+                m_Group?.m_Toggles.Add(this);
+            }
+        }
 
         public bool isOn
         {
@@ -76,9 +94,20 @@ namespace UnityEngine.UI
 
         void Set(bool value, bool sendCallback)
         {
-            if (m_IsOn == value)
+            if (m_IsOn == value || !value && m_Group != null)
                 return;
             m_IsOn = value;
+            if (m_Group != null)
+            {
+                foreach (Toggle other in m_Group.m_Toggles.ToArray())
+                {
+                    if (other == this || !other.m_IsOn)
+                        continue;
+                    other.m_IsOn = false;
+                    if (sendCallback)
+                        other.onValueChanged.Invoke(false);
+                }
+            }
             if (sendCallback)
                 onValueChanged.Invoke(value);
         }

@@ -1,5 +1,7 @@
 // Stand-in for UnityEngine (Unity engine core): Application, Screen, SystemLanguage. Not Unity's code; written from the game's calls.
+using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using UnityEngine.StandIn;
 
 namespace UnityEngine
@@ -32,12 +34,24 @@ namespace UnityEngine
 
         public static int width { get { return s_width; } }
         public static int height { get { return s_height; } }
-        public static Resolution[] resolutions { get { return new[] { new Resolution { width = s_width, height = s_height } }; } }
+        static readonly int[] s_modes = { 1280, 720, 1366, 768, 1600, 900, 1920, 1080, 2560, 1440 };
+
+        // The display's modes: a few common sizes and the current one, smallest first.
+        public static Resolution[] resolutions
+        {
+            get
+            {
+                List<Resolution> modes = new List<Resolution> { new Resolution { width = s_width, height = s_height } };
+                for (int i = 0; i < s_modes.Length; i += 2) modes.Add(new Resolution { width = s_modes[i], height = s_modes[i + 1] });
+                return modes.Distinct().OrderBy(r => r.width).ThenBy(r => r.height).ToArray();
+            }
+        }
 
         public static void SetResolution(int width, int height, bool fullscreen)
         {
             s_width = width;
             s_height = height;
+            Engine.fullScreen = fullscreen;
         }
     }
 

@@ -12,6 +12,7 @@ namespace UnityEngine.StandIn
         public static readonly List<string> LoggedErrors = new List<string>();
         public static bool quitRequested;
         public static string openedURL;
+        public static bool fullScreen = true;
         public static TextWriter log;
 
         internal static bool s_inEndOfFrame;

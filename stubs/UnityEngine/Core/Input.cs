@@ -30,6 +30,8 @@ namespace UnityEngine
             {
                 s_held.Add(key);
                 s_pendingDown.Add(key);
+                // A character key also types its character (KeyCode's printable values are the characters).
+                if (key >= KeyCode.Space && key <= KeyCode.Tilde) s_pendingString += (char)key;
             }
             else
             {
