@@ -25,6 +25,7 @@ namespace Host
             Directory.CreateDirectory(Application.persistentDataPath);
             Engine.SetSeed(seed);
             Engine.SetScreenSize(1920, 1080);
+            Engine.fullScreen = true;
             Engine.SetMousePosition(new Vector3(960f, 540f, 0f));
             s_hovered = null;
             Engine.pointerOverUI = false;
