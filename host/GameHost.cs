@@ -98,22 +98,21 @@ namespace Host
         // control it leaves, enter to the new one; the pointer is over the interface while on a control.
         static void Hover(GameObject g)
         {
-            if (g == s_hovered) return;
+            Engine.pointerOverUI = g != null;
+            if (ReferenceEquals(g, s_hovered)) return;
             if (s_hovered != null) Engine.SendPointer(s_hovered, false);
             s_hovered = g;
-            Engine.pointerOverUI = g != null;
             if (g == null) return;
             Engine.SetMousePosition(new Vector3(g.transform.position.x, g.transform.position.y, 0f));
             Engine.SendPointer(g, true);
         }
 
-        // Clicks a control as a mouse does: the pointer moves onto it a frame before, then, as the EventSystem does,
+        // Clicks a control as a mouse does: the pointer moves onto it and hovers it, then, as the EventSystem does,
         // a button's onClick, a toggle flipped.
         public static void Click(string path)
         {
             GameObject g = Find(path);
             Hover(g);
-            Engine.Step(1);
             Selectable s = g.GetComponent<Selectable>();
             if (s != null && !s.interactable) s_out.WriteLine("not interactable: " + path);
             else if (g.GetComponent<UnityEngine.UI.Button>() is UnityEngine.UI.Button b) Handle(b.onClick.Invoke);
