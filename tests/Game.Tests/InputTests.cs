@@ -96,8 +96,8 @@ public class InputTests
         return building;
     }
 
-    // The pointer moves onto the build button before it is clicked, so the new ghost does not start on the house
-    // placed last, and that house is built.
+    // The pointer moves onto the build button to click it, so the new ghost stands under the pointer, not on the
+    // house placed last, and that house is built.
     [Fact]
     public void AGhostPickedAfterPlacingAHouseLeavesTheHouseToBeBuilt()
     {
