@@ -81,20 +81,6 @@ namespace Host
             Set(lockGate.GetComponent<LockDoorButton>(), "m_caption", lockGate.transform.Find("Label").GetComponent<TMPro.TMP_Text>());
         }
 
-        // The tooltips of panel buttons: a line of text, and one with a price that blinks when money is short.
-        static List<BaseInfoWindow> ButtonInfoWindows()
-        {
-            GameObject info = Prefab("Button info");
-            info.AddComponent<RectTransform>();
-            BaseInfoWindow plain = Add<BaseInfoWindow>(info, "m_type", InfoWindowType.MENU_BUTTON_INFO, "m_info", Text(info, "Text"));
-            GameObject priced = Prefab("Button price info");
-            priced.AddComponent<RectTransform>();
-            GameObject price = Ui("Price", priced);
-            Add<Animator>(price);
-            BuildingPriceGUI priceGUI = Add<BuildingPriceGUI>(price, "m_price", Text(price, "Value"));
-            return List(plain, Add<GridButtonInfoWindow>(priced, "m_type", InfoWindowType.MENU_BUTTON_INFO_PRICE, "m_info", Text(priced, "Text"), "m_priceGUI", priceGUI));
-        }
-
         static GameObject WallSegmentPrefab(WallDef def, GameObject nextType)
         {
             GameObject root = DefenceRoot(def.name);

@@ -145,8 +145,24 @@ namespace Host
             {
                 Set(stats, "m_" + stat.ToLowerInvariant() + "Text", Text(Ui(stat, g), "Value"));
             }
+            StatBreakdowns(g);
             Set(stats, "m_dayText", Text(g, "Day"));
             return stats;
+        }
+
+        // Hovered, a stat of the top bar (and the goods, which have no count there) shows its breakdown.
+        static void StatBreakdowns(GameObject stats)
+        {
+            Ui("Goods", stats);
+            string[] names = { "Gold", "Mood", "Food", "People", "Army", "Stone", "Wood", "Goods" };
+            InfoWindowType[] types = { InfoWindowType.STAT_GOLD_INFO, InfoWindowType.STAT_MOOD_INFO, InfoWindowType.STAT_FOOD_INFO, InfoWindowType.STAT_PEOPLE_INFO,
+                InfoWindowType.STAT_ARMY_INFO, InfoWindowType.STAT_STONE_INFO, InfoWindowType.STAT_WOOD_INFO, InfoWindowType.STAT_SPEC_INFO };
+            for (int i = 0; i < names.Length; i++)
+            {
+                GameObject stat = stats.transform.Find(names[i]).gameObject;
+                StatElemetGUI element = i == 0 ? Add<StatGoldElementGUI>(stat) : Add<StatElemetGUI>(stat);
+                Set(element, "m_statType", types[i], "m_shadow", Img(stat, "Shadow").gameObject);
+            }
         }
 
         static DayNightGUI BuildDayNight(GameObject ingame)
@@ -154,8 +170,26 @@ namespace Host
             GameObject g = Ui("Day night", ingame);
             GameObject warning = Ui("Attack warning", g);
             Label(warning, "Text", "Enemies are coming!");
-            return Add<DayNightGUI>(g, "m_dayIcon", Img(g, "Day icon"), "m_phasePrc", Img(g, "Phase"),
-                "m_sunAndMoon", s_sunAndMoon, "m_timerGO", warning, "m_anim", Add<Animator>(g), "m_timer", Text(g, "Time"));
+            Animator anim = Add<Animator>(g);
+            anim.runtimeAnimatorController = DayNightClips();
+            DayNightGUI dayNight = Add<DayNightGUI>(g, "m_dayIcon", Img(g, "Day icon"), "m_phasePrc", Img(g, "Phase"),
+                "m_sunAndMoon", s_sunAndMoon, "m_timerGO", warning, "m_anim", anim, "m_timer", Text(g, "Time"));
+            Btn(warning, "Go to attack", dayNight, "GoToAttackCell");
+            return dayNight;
+        }
+
+        // The panel's states by its "state" parameter: the day clip ends by letting the phase bar fill and showing the
+        // warning with the attack direction, the night clips hide them as they start.
+        static RuntimeAnimatorController DayNightClips()
+        {
+            AnimationClip day = new AnimationClip { name = "day", length = 1f, events = new[] { new AnimationEvent { time = 1f, functionName = "EnablePrcUpdate" },
+                new AnimationEvent { time = 1f, functionName = "ShowTimer", intParameter = 1 } } };
+            AnimationClip permaNight = new AnimationClip { name = "perma night", length = 1f, events = new[] { new AnimationEvent { functionName = "ShowTimer" } } };
+            AnimationClip night = new AnimationClip { name = "night", length = 1f, events = new[] { new AnimationEvent { functionName = "ShowTimer" } } };
+            return new RuntimeAnimatorController { animationClips = new[] { day, permaNight, night }, states = new[] {
+                new RuntimeAnimatorController.State { name = "Day", clip = day, parameter = "state", value = 0 },
+                new RuntimeAnimatorController.State { name = "Perma night", clip = permaNight, parameter = "state", value = 1 },
+                new RuntimeAnimatorController.State { name = "Night", clip = night, parameter = "state", value = 2 } } };
         }
 
         static TutorialGUI BuildTutorial(GameObject canvas)
@@ -205,7 +239,7 @@ namespace Host
         {
             BuildBuildingsGUI(ingame);
             Add<HpBarsGUI>(Ui("HP bars", ingame), "m_barPref", HpBarPrefab());
-            Add<InfoWindow>(Ui("Info window", ingame), "m_windows", ButtonInfoWindows());
+            Add<InfoWindow>(Ui("Info window", ingame), "m_windows", InfoWindows());
             GameObject workers = Ui("Workers", ingame);
             GameObject workersHolder = Ui("Workers list", workers);
             Btn(workers, "Workers", null, null);
@@ -279,9 +313,11 @@ namespace Host
                 if (type == NotificationType.NONE) continue;
                 GameObject g = Prefab(type.ToString());
                 g.AddComponent<RectTransform>();
-                Add<NotificationGUI>(g, "m_count", Text(g, "Count"), "m_type", type, "m_textId", "notification_" + type.ToString().ToLowerInvariant(),
+                NotificationGUI notification = Add<NotificationGUI>(g, "m_count", Text(g, "Count"), "m_type", type, "m_textId", "notification_" + type.ToString().ToLowerInvariant(),
                     "m_isSelfDestroyed", type == NotificationType.WORKER_CANT_REACH_WORK_PLACE_SELF_DESTROYED || type == NotificationType.SQUAD_CANT_REACH_DESTINATION
                         || type == NotificationType.NOT_ENOUGHT_SPACE_FOR_SQUAD_ON_WALL || type == NotificationType.WORKER_ATTACKED || type == NotificationType.UNIT_ATTACKED);
+                Add<Image>(g);
+                Engine.AddPersistentListener(Add<Button>(g).onClick, notification, "Click");
                 list.Add(g);
             }
             return list;

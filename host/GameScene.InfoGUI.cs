@@ -84,8 +84,10 @@ namespace Host
             GameObject newWorker = Ui("New worker", menus);
             Add<NewWorkerGUI>(newWorker, "m_text", (TextMeshProUGUI)Localized(newWorker, "Text", "new_worker"), "m_bar", Bar(newWorker, "Progress"));
             GameObject progress = Ui("Construction", menus);
+            GameObject dev = Ui("Dev", progress);
+            Add<DevFeatureGUI>(dev);
             Add<BuidlingProgressGUI>(progress, "m_text", (TextMeshProUGUI)Localized(progress, "Text", "construction"), "m_bar", Bar(progress, "Progress"),
-                "m_dbgFinishBuilding", Ui("Finish", progress, false), "m_dbgBuildingPercent", Add<Scrollbar>(Ui("Percent", progress, false)));
+                "m_dbgFinishBuilding", Btn(dev, "Finish", info, "DBGFinishBuilding", null, false), "m_dbgBuildingPercent", Add<Scrollbar>(Ui("Percent", progress, false)));
             GameObject health = Ui("Health", menus);
             GameObject doors = Ui("Doors", menus, false);
             GameObject doorTemplate = Ui("Door", doors, false);
@@ -170,11 +172,18 @@ namespace Host
             Img(icon, "icon").material = Mat("Icon");
             GameObject damage = Ui("Damage", g);
             GameObject armor = Ui("Armor", g);
-            GameObject dismiss = Btn(g, "Dismiss", null, null);
+            GameObject dismiss = Btn(g, "Dismiss", info, "DismissWorker");
+            GameObject dev = Ui("Dev", g);
+            Add<DevFeatureGUI>(dev);
+            Btn(dev, "Die", info, "Die");
+            Btn(dev, "Damage", info, "Damage");
+            Btn(dev, "Resurrect", info, "Resurrect");
+            Btn(dev, "+50 XP", info, "DbgAddExp");
             Set(info, "m_name", Localized(g, "Name", ""), "m_healthVal", Text(g, "Health"), "m_healtProgressBar", Bar(g, "Health bar"),
                 "m_icon3D", Add<Button3D>(icon, "renderOnMouseOver", false), "m_levelGUI", LevelPanel(g),
                 "m_damageStatsGUI", Add<DamageStatGUI>(damage, "m_text", Text(damage, "Value")), "m_armorStatsGUI", Add<ArmorStatGUI>(armor, "m_text", Text(armor, "Value")),
-                "m_dismissWorker", dismiss, "m_killSiegeAgentsButton", Ui("Destroy siege", g, false), "m_killOneSiegeAgentButton", Ui("Remove crew", g, false));
+                "m_dismissWorker", dismiss, "m_killSiegeAgentsButton", Btn(dev, "Kill crew", info, "KillSiegeAgents", null, false),
+                "m_killOneSiegeAgentButton", Btn(dev, "Kill one of crew", info, "KillOneSiegeAgent", null, false));
             return info;
         }
 
@@ -191,6 +200,93 @@ namespace Host
             Add<MUIItem>(item, "selection", Img(item, "Selection"), "text", Text(item, "Count"), "icon", Img(item, "Icon"), "icons", portraits);
             GameObject list = Ui("List", g);
             return Add<MultiplyUnitsInfoGUI>(g, "m_itemPrefab", item, "m_vlg", Add<VerticalLayoutGroup>(list), "m_iconContaner", list.transform, "m_itemHeight", 40f);
+        }
+
+        // ---- tooltips ----
+
+        // The windows InfoWindow copies for a tooltip, one of each type the game shows.
+        static List<BaseInfoWindow> InfoWindows()
+        {
+            GridButtonInfoWindow priced = Tip<GridButtonInfoWindow>("Button price info", InfoWindowType.MENU_BUTTON_INFO_PRICE);
+            Set(priced, "m_priceGUI", Price(priced.gameObject));
+            MenuButtonInfoHelpWindow keys = Tip<MenuButtonInfoHelpWindow>("Button keys info", InfoWindowType.MENU_BUTTON_INFO_HELP);
+            Set(keys, "m_help", Keys(keys.gameObject));
+            BuildingInfoWindow building = Tip<BuildingInfoWindow>("Building button info", InfoWindowType.BUILDING_INFO);
+            Set(building, "m_name", Text(building.gameObject, "Name"), "m_priceGUI", Price(building.gameObject));
+            UnitInfoWindow unit = Tip<UnitInfoWindow>("Unit button info", InfoWindowType.UNIT_INFO);
+            GameObject stats = Ui("Stats", unit.gameObject);
+            Set(unit, "m_name", Text(unit.gameObject, "Name"), "m_priceGUI", Price(unit.gameObject), "m_help", Keys(unit.gameObject),
+                "m_stats", Add<InfoWindowStatsComponent>(stats, "m_damage", Text(stats, "Damage"), "m_armor", Text(stats, "Armor"), "m_health", Text(stats, "Health")));
+            ResurrectionUnitInfoWindow fallen = Tip<ResurrectionUnitInfoWindow>("Fallen unit info", InfoWindowType.RESURRECTION_UNIT_INFO);
+            Set(fallen, "m_unitInfo", UnitInfo(fallen.gameObject));
+            List<BaseInfoWindow> windows = List(Tip<BaseInfoWindow>("Button info", InfoWindowType.MENU_BUTTON_INFO), priced, keys, building, unit, fallen,
+                Tip<NotificationInfoWindow>("Notification info", InfoWindowType.NOTIFICATION_INFO));
+
+            StatGoldDetailsInfoWindow gold = StatTip<StatGoldDetailsInfoWindow>("Gold", InfoWindowType.STAT_GOLD_INFO);
+            Set(gold, "m_total", Row(gold, "Total"), "m_income", Row(gold, "Income"), "m_army", Row(gold, "Army"), "m_siege", Row(gold, "Siege"),
+                "m_limit", Row(gold, "Stock"), "m_noGoldMsg", Label(gold.gameObject, "No gold", "The treasury is empty!"));
+            StatFoodDetailsInfoWindow food = StatTip<StatFoodDetailsInfoWindow>("Food", InfoWindowType.STAT_FOOD_INFO);
+            Set(food, "m_total", Row(food, "Total"), "m_produced", Row(food, "Produced"), "m_eaten", Row(food, "Eaten"), "m_limit", Row(food, "Stock"),
+                "m_noFoodMsg", Label(food.gameObject, "No food", "There is no food!"));
+            StatStoneDetailsInfoWindow stone = StatTip<StatStoneDetailsInfoWindow>("Stone", InfoWindowType.STAT_STONE_INFO);
+            Set(stone, "m_produced", Row(stone, "Produced"), "m_limit", Row(stone, "Stock"));
+            StatWoodDetailsInfoWindow wood = StatTip<StatWoodDetailsInfoWindow>("Wood", InfoWindowType.STAT_WOOD_INFO);
+            Set(wood, "m_produced", Row(wood, "Produced"), "m_limit", Row(wood, "Stock"));
+            StatPopulationDetailsInfoWindow people = StatTip<StatPopulationDetailsInfoWindow>("People", InfoWindowType.STAT_PEOPLE_INFO);
+            Set(people, "m_populationCount", Row(people, "Places"));
+            StatArmyDetailsInfoWindow army = StatTip<StatArmyDetailsInfoWindow>("Army", InfoWindowType.STAT_ARMY_INFO);
+            Set(army, "m_canBeResurrectedCount", Row(army, "Fallen"));
+            StatMoodDetailsInfoWindow mood = StatTip<StatMoodDetailsInfoWindow>("Mood", InfoWindowType.STAT_MOOD_INFO, true);
+            Set(mood, "m_moodBuildings", Row(mood, "Buildings"), "m_moodCellAttraction", Row(mood, "Cells"), "m_moodPeople", Row(mood, "People"),
+                "m_moodHungry", Row(mood, "Hungry"), "m_moodMarkets", Row(mood, "Markets"), "m_moodTax", Row(mood, "Taxes"), "m_moodNoHome", Row(mood, "Homeless"),
+                "m_workerSpawnRate", Row(mood, "New villagers"));
+            StatSpecResInfoWindow goods = StatTip<StatSpecResInfoWindow>("Goods", InfoWindowType.STAT_SPEC_INFO, true);
+            foreach (SpecialResourcesType type in System.Enum.GetValues(typeof(SpecialResourcesType)))
+            {
+                if (type == SpecialResourcesType.NONE) continue;
+                TextMeshProUGUI value = Row(goods, type.ToString());
+                Add<SpecResTypeGUI>(value.transform.parent.parent.gameObject, "m_type", type, "m_val", value);
+            }
+            windows.AddRange(new BaseInfoWindow[] { gold, food, stone, wood, people, army, mood, goods });
+            return windows;
+        }
+
+        // A tooltip window of a type with its text.
+        static T Tip<T>(string name, InfoWindowType type) where T : BaseInfoWindow
+        {
+            GameObject g = Prefab(name);
+            g.AddComponent<RectTransform>();
+            return Add<T>(g, "m_type", type, "m_info", Text(g, "Text"));
+        }
+
+        // A breakdown of the top bar: header, rows of values (rowsChange: rows come and go) and a description.
+        static T StatTip<T>(string name, InfoWindowType type, bool rowsChange = false) where T : BaseStatDetailsInfoWindow
+        {
+            GameObject g = Prefab(name + " info");
+            g.AddComponent<RectTransform>();
+            return Add<T>(g, "m_type", type, "m_header", Text(g, "Header", name), "m_elements", (RectTransform)Ui("Rows", g).transform,
+                "m_desc", Text(g, "Description"), "m_updatebleElement", rowsChange);
+        }
+
+        // A row of a breakdown: its name and its value's text, whose parent's parent is the row the window hides.
+        static TextMeshProUGUI Row(BaseStatDetailsInfoWindow window, string name)
+        {
+            GameObject row = Ui(name, ((RectTransform)Get(window, "m_elements")).gameObject);
+            Label(row, "Name", name);
+            return Text(Ui("Value", row), "Text");
+        }
+
+        static BuildingPriceGUI Price(GameObject parent)
+        {
+            GameObject price = Ui("Price", parent);
+            Add<Animator>(price);
+            return Add<BuildingPriceGUI>(price, "m_price", Text(price, "Value"));
+        }
+
+        static InfoWindowHelpComponent Keys(GameObject parent)
+        {
+            GameObject keys = Ui("Keys", parent);
+            return Add<InfoWindowHelpComponent>(keys, "m_text", Text(keys, "Text"));
         }
     }
 }

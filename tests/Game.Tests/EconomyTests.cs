@@ -337,4 +337,29 @@ public class EconomyTests
         Assert.EndsWith("ic_gold> 6", Screen("Market/Gold"));
         Assert.Empty(Engine.LoggedErrors);
     }
+    [Fact]
+    public void DismissInTheUnitPanelSendsAWorkerFromHisWorkplaceBackToTheFreeWorkers()
+    {
+        StartTown();
+        BaseBuilding tavern = Built(Place("General", "Tavern", Capture(Roomy)));
+        Select(tavern);
+        GameHost.Click("Workers/Worker 1");
+        WorkerAgent bartender = WorkerAt(tavern);
+
+        // Clicked on his way there, the bartender shows his panel with Dismiss.
+        Time.timeScale = 1f;
+        CameraHolder.instance.GoTo(bartender.position, 100f);
+        GameHost.Execute("frames 10");
+        Mouse(bartender.position + Vector3.up);
+        GameHost.Execute("frames 1");
+        GameHost.Execute("button press 0");
+        GameHost.Execute("frames 1");
+        System.IO.File.WriteAllLines("/tmp/panels-explore2.txt", GameHost.ScreenTexts().Concat(Engine.LoggedErrors));
+        GameHost.Click("Unit info/Dismiss");
+
+        Assert.Null(bartender.workPlace);
+        Assert.True(bartender.HaveCondition(Conditions.WORKER));
+        Assert.DoesNotContain(GameHost.ScreenTexts(), t => t.Contains("Unit info/Dismiss"));
+        Assert.Empty(Engine.LoggedErrors);
+    }
 }

@@ -1,8 +1,10 @@
-// Stand-in for UnityEngine (Unity animation module): Animator keeping its parameters and current state and
-// firing the current clip's events (no poses are evaluated), AnimationClip, AnimationEvent, Motion, RuntimeAnimatorController, AnimatorClipInfo and
-// AnimationCurve. Not Unity's code; written from the game's calls.
+// Stand-in for UnityEngine (Unity animation module): Animator keeping its parameters and current state, entering
+// the controller's states as their parameters are set and firing the current clip's events (no poses are evaluated),
+// AnimationClip, AnimationEvent, Motion, RuntimeAnimatorController, AnimatorClipInfo and AnimationCurve.
+// Not Unity's code; written from the game's calls.
 using System;
 using System.Collections.Generic;
+using System.Reflection;
 
 namespace UnityEngine
 {
@@ -17,16 +19,30 @@ namespace UnityEngine
         public AnimationEvent[] events { get; set; } = new AnimationEvent[0];
     }
 
-    // A call the clip makes on its animator's object when its time passes.
+    // A call the clip makes on its animator's object when its time passes; a method of one parameter gets intParameter
+    // (as a bool: not 0).
     public sealed class AnimationEvent
     {
         public float time { get; set; }
         public string functionName { get; set; }
+        public int intParameter { get; set; }
     }
 
     public class RuntimeAnimatorController : Object
     {
         public AnimationClip[] animationClips { get; set; } = new AnimationClip[0];
+
+        // The controller's states as the host lays them out: the first is the default state, and a state is entered
+        // (from any state) when its integer parameter is set to its value.
+        public State[] states { get; set; } = new State[0];
+
+        public sealed class State
+        {
+            public string name { get; set; }
+            public AnimationClip clip { get; set; }
+            public string parameter { get; set; }
+            public int value { get; set; }
+        }
     }
 
     public struct AnimatorClipInfo
@@ -70,6 +86,8 @@ namespace UnityEngine
         public void SetInteger(string name, int value)
         {
             m_parameters[name] = value;
+            RuntimeAnimatorController.State state = m_controller != null ? Array.Find(m_controller.states, s => s.parameter == name && s.value == value) : null;
+            if (state != null && state.name != m_state) Play(state.name, -1, 0f);
         }
 
         // Without a state machine, a trigger starts the controller clip of the same name, if there is one.
@@ -79,7 +97,14 @@ namespace UnityEngine
             if (m_controller != null && Array.Exists(m_controller.animationClips, c => c != null && c.name == name)) Play(name, -1, 0f);
         }
 
-        // Each frame the current clip plays on and fires the events whose time it passes, once (clips do not loop).
+        // Enabled, the animator starts over in the controller's default state.
+        void OnEnable()
+        {
+            if (m_controller != null && m_controller.states.Length > 0) Play(m_controller.states[0].name, -1, 0f);
+        }
+
+        // Each frame the current clip plays on and fires the events whose time it passes (those at 0 as it starts),
+        // once (clips do not loop).
         void Update()
         {
             AnimationClip clip = m_state != null ? CurrentClip() : null;
@@ -88,7 +113,18 @@ namespace UnityEngine
             m_normalizedTime = Math.Min(1f, m_normalizedTime + Time.deltaTime / clip.length);
             foreach (AnimationEvent e in clip.events)
             {
-                if (e.time > from && e.time <= m_normalizedTime * clip.length) gameObject.SendUnityMessage(e.functionName, null);
+                if ((e.time > from || e.time == 0f && from == 0f) && e.time <= m_normalizedTime * clip.length) Fire(e);
+            }
+        }
+
+        void Fire(AnimationEvent e)
+        {
+            foreach (MonoBehaviour mb in GetComponents<MonoBehaviour>())
+            {
+                MethodInfo m = mb.enabled ? mb.GetType().GetMethod(e.functionName, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic) : null;
+                if (m == null) continue;
+                ParameterInfo[] p = m.GetParameters();
+                StandIn.Messages.Call(mb, m, p.Length == 0 ? null : new[] { p[0].ParameterType == typeof(bool) ? e.intParameter != 0 : (object)e.intParameter });
             }
         }
 
@@ -116,7 +152,7 @@ namespace UnityEngine
                 m_normalizedTime += deltaTime / clip.length;
         }
 
-        // The clip of the current state: the controller clip named like it, else the controller's first clip.
+        // The clip of the current state: the state's own clip, the controller clip named like it, else the controller's first clip.
         public AnimatorClipInfo[] GetCurrentAnimatorClipInfo(int layerIndex)
         {
             AnimationClip clip = CurrentClip();
@@ -125,6 +161,8 @@ namespace UnityEngine
 
         AnimationClip CurrentClip()
         {
+            RuntimeAnimatorController.State state = m_controller != null ? Array.Find(m_controller.states, s => s.name == m_state) : null;
+            if (state != null) return state.clip;
             AnimationClip[] clips = m_controller != null ? m_controller.animationClips : new AnimationClip[0];
             AnimationClip clip = Array.Find(clips, c => c != null && c.name == m_state);
             return clip != null || m_state != null || clips.Length == 0 ? clip : clips[0];
