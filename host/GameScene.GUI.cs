@@ -178,14 +178,14 @@ namespace Host
             return dayNight;
         }
 
-        // The panel's states by its "state" parameter: the day clip ends by letting the phase bar fill and showing the
-        // warning with the attack direction, the night clips hide them as they start.
+        // The panel's states by its "state" parameter, their clips looping: the day clip ends by letting the phase bar fill
+        // and showing the warning with the attack direction, the night clips hide them as they start.
         static RuntimeAnimatorController DayNightClips()
         {
-            AnimationClip day = new AnimationClip { name = "day", length = 1f, events = new[] { new AnimationEvent { time = 1f, functionName = "EnablePrcUpdate" },
+            AnimationClip day = new AnimationClip { name = "day", length = 1f, isLooping = true, events = new[] { new AnimationEvent { time = 1f, functionName = "EnablePrcUpdate" },
                 new AnimationEvent { time = 1f, functionName = "ShowTimer", intParameter = 1 } } };
-            AnimationClip permaNight = new AnimationClip { name = "perma night", length = 1f, events = new[] { new AnimationEvent { functionName = "ShowTimer" } } };
-            AnimationClip night = new AnimationClip { name = "night", length = 1f, events = new[] { new AnimationEvent { functionName = "ShowTimer" } } };
+            AnimationClip permaNight = new AnimationClip { name = "perma night", length = 1f, isLooping = true, events = new[] { new AnimationEvent { functionName = "ShowTimer" } } };
+            AnimationClip night = new AnimationClip { name = "night", length = 1f, isLooping = true, events = new[] { new AnimationEvent { functionName = "ShowTimer" } } };
             return new RuntimeAnimatorController { animationClips = new[] { day, permaNight, night }, states = new[] {
                 new RuntimeAnimatorController.State { name = "Day", clip = day, parameter = "state", value = 0 },
                 new RuntimeAnimatorController.State { name = "Perma night", clip = permaNight, parameter = "state", value = 1 },

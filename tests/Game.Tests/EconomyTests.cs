@@ -354,7 +354,6 @@ public class EconomyTests
         GameHost.Execute("frames 1");
         GameHost.Execute("button press 0");
         GameHost.Execute("frames 1");
-        System.IO.File.WriteAllLines("/tmp/panels-explore2.txt", GameHost.ScreenTexts().Concat(Engine.LoggedErrors));
         GameHost.Click("Unit info/Dismiss");
 
         Assert.Null(bartender.workPlace);

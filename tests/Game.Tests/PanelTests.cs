@@ -37,15 +37,62 @@ public class PanelTests
         return (Castle)Map.instance.GetBuildingsByType(BuildingType.CASTLE)[0];
     }
 
+    static string Screen(string path) { return GameHost.ScreenTexts().Single(t => t.Contains(path + ": ")); }
+
     [Fact]
-    public void Explore()
+    public void HoveringABuildButtonShowsItsNameAndPriceAndHoveringAStatShowsItsBreakdown()
+    {
+        NewGameWithCastle();
+        GameHost.Execute("click Categories/General");
+        GameHost.Find("General buildings/House").GetComponent<Button3D>().MouseOver();
+        GameHost.Execute("frames 1");
+        Assert.EndsWith("Name: House", Screen("Info window/Building button info(Clone)/Name"));
+        Assert.EndsWith("ic_wood> 30", Screen("Info window/Building button info(Clone)/Price/Value"));
+
+        GameHost.Find("General buildings/House").GetComponent<Button3D>().MouseOut();
+        GameHost.Find("Stats/Gold").GetComponent<StatElemetGUI>().MouseOver();
+        GameHost.Execute("frames 1");
+        Assert.EndsWith(": 500/500", Screen("Info window/Gold info(Clone)/Rows/Stock/Value/Text"));
+        Assert.DoesNotContain(GameHost.ScreenTexts(), t => t.Contains("Building button info"));
+        Assert.Empty(Engine.LoggedErrors);
+    }
+
+    [Fact]
+    public void DevFinishBuildsTheCastleDevDamageHurtsAKnightAndItsNotificationFliesTheCameraToHim()
     {
         Castle castle = NewGameWithCastle();
-        GameHost.Execute("frames 60");
         ClickWorld(castle.position + Vector3.up * 2f);
-        System.IO.File.WriteAllLines("/tmp/panels-explore0.txt", GameHost.ScreenTexts().Concat(Engine.LoggedErrors));
         GameHost.Execute("click Construction/Dev/Finish");
-        GameHost.Execute("frames 100");
-        System.IO.File.WriteAllLines("/tmp/panels-explore.txt", GameHost.ScreenTexts().Concat(Engine.LoggedErrors).Append("built " + castle.isBuild + " dev " + Game.instance.devFeatures));
+        Assert.True(castle.isBuild);
+
+        Agent knight = Game.instance.agents.First(a => a.agentType == AgentType.KNIGHT);
+        ClickWorld(knight.position + Vector3.up);
+        GameHost.Execute("click Unit info/Dev/Damage");
+        Assert.EndsWith(": 130/150", Screen("Unit info/Health"));
+
+        // The camera is moved off, then the notification of the attack brings it back over the knight.
+        GameHost.Execute("key down UpArrow");
+        GameHost.Execute("frames 30");
+        GameHost.Execute("key up UpArrow");
+        Transform holder = CameraHolder.instance.transform;
+        Assert.True(Vector3.Distance(holder.position, knight.position) > 10f);
+        GameHost.Execute("click Notifications/" + NotificationType.UNIT_ATTACKED + "(Clone)");
+        GameHost.Execute("frames 60");
+        Assert.True(new Vector2(holder.position.x - knight.position.x, holder.position.z - knight.position.z).magnitude < 3f);
+        Assert.Empty(Engine.LoggedErrors);
+    }
+
+    [Fact]
+    public void ByDayTheAttackArrowAndTheGoToAttackButtonShowAndTheButtonFliesTheCameraThere()
+    {
+        NewGameWithCastle();
+        // The day clip shows them on each round once the castle has given the enemies a start cell.
+        for (int i = 0; i < 30 && !AttackArrow.instance.gameObject.activeSelf; i++) GameHost.Execute("frames 10");
+        Assert.True(AttackArrow.instance.gameObject.activeSelf);
+        GameHost.Execute("click Attack warning/Go to attack");
+        GameHost.Execute("frames 60");
+        Vector3 cell = EnemyManager.instance.startCell.position;
+        Assert.Equal(new Vector2(cell.x, cell.z), new Vector2(CameraHolder.instance.transform.position.x, CameraHolder.instance.transform.position.z));
+        Assert.Empty(Engine.LoggedErrors);
     }
 }

@@ -14,8 +14,9 @@ namespace UnityEngine
 
     public sealed class AnimationClip : Motion
     {
-        // Settable so the host can give its clips a length and events.
+        // Settable so the host can give its clips a length, looping and events.
         public float length { get; set; }
+        public bool isLooping { get; set; }
         public AnimationEvent[] events { get; set; } = new AnimationEvent[0];
     }
 
@@ -103,17 +104,22 @@ namespace UnityEngine
             if (m_controller != null && m_controller.states.Length > 0) Play(m_controller.states[0].name, -1, 0f);
         }
 
-        // Each frame the current clip plays on and fires the events whose time it passes (those at 0 as it starts),
-        // once (clips do not loop).
+        // Each frame the current clip plays on and fires the events whose time it passes (those at 0 as it starts): a
+        // clip that does not loop once, a looping one on each round.
         void Update()
         {
             AnimationClip clip = m_state != null ? CurrentClip() : null;
-            if (clip == null || clip.length <= 0f || clip.events.Length == 0 || m_normalizedTime >= 1f) return;
+            if (clip == null || clip.length <= 0f || clip.events.Length == 0 || m_normalizedTime >= 1f && !clip.isLooping) return;
             float from = m_normalizedTime * clip.length;
-            m_normalizedTime = Math.Min(1f, m_normalizedTime + Time.deltaTime / clip.length);
-            foreach (AnimationEvent e in clip.events)
+            m_normalizedTime = clip.isLooping ? m_normalizedTime + Time.deltaTime / clip.length : Math.Min(1f, m_normalizedTime + Time.deltaTime / clip.length);
+            float to = m_normalizedTime * clip.length;
+            for (float round = (float)Math.Floor(from / clip.length) * clip.length; round <= to; round += clip.length)
             {
-                if ((e.time > from || e.time == 0f && from == 0f) && e.time <= m_normalizedTime * clip.length) Fire(e);
+                foreach (AnimationEvent e in clip.events)
+                {
+                    float t = round + e.time;
+                    if ((t > from || t == 0f && from == 0f) && t <= to) Fire(e);
+                }
             }
         }
 
