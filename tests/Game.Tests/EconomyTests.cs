@@ -346,8 +346,9 @@ public class EconomyTests
         GameHost.Click("Workers/Worker 1");
         WorkerAgent bartender = WorkerAt(tavern);
 
-        // Clicked on his way there, the bartender shows his panel with Dismiss.
+        // Clicked on his way there, clear of the others, the bartender shows his panel with Dismiss.
         Time.timeScale = 1f;
+        Assert.True(Until(() => Game.instance.agents.All(a => a == bartender || Vector3.Distance(a.position, bartender.position) > 4f), 400, 5));
         CameraHolder.instance.GoTo(bartender.position, 100f);
         GameHost.Execute("frames 10");
         Mouse(bartender.position + Vector3.up);
