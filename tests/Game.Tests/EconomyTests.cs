@@ -300,4 +300,29 @@ public class EconomyTests
         Assert.EndsWith("ic_gold> 6", GameStart.Screen("Market/Gold"));
         Assert.Empty(Engine.LoggedErrors);
     }
+    [Fact]
+    public void DismissInTheUnitPanelSendsAWorkerFromHisWorkplaceBackToTheFreeWorkers()
+    {
+        StartTown();
+        BaseBuilding tavern = Built(Place("General", "Tavern", Capture(Roomy)));
+        Select(tavern);
+        GameHost.Click("Workers/Worker 1");
+        WorkerAgent bartender = WorkerAt(tavern);
+
+        // Clicked on his way there, clear of the others, the bartender shows his panel with Dismiss.
+        Time.timeScale = 1f;
+        Assert.True(Until(() => Game.instance.agents.All(a => a == bartender || Vector3.Distance(a.position, bartender.position) > 4f), 400, 5));
+        CameraHolder.instance.GoTo(bartender.position, 100f);
+        GameHost.Execute("frames 10");
+        Mouse(bartender.position + Vector3.up);
+        GameHost.Execute("frames 1");
+        GameHost.Execute("button press 0");
+        GameHost.Execute("frames 1");
+        GameHost.Click("Unit info/Dismiss");
+
+        Assert.Null(bartender.workPlace);
+        Assert.True(bartender.HaveCondition(Conditions.WORKER));
+        Assert.DoesNotContain(GameHost.ScreenTexts(), t => t.Contains("Unit info/Dismiss"));
+        Assert.Empty(Engine.LoggedErrors);
+    }
 }
