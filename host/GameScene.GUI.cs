@@ -337,12 +337,14 @@ namespace Host
             Btn(g, "General", s, "ShowGeneralSettings");
             Btn(g, "Graphics", s, "ShowGraphicsSettings");
             Btn(g, "Sound", s, "ShowSoundSettings");
+            Btn(g, "Keys", s, "ShowKeyBindingsSettings");
+            BuildKeysPage(g);
             GameObject general = SettingsPage(g, "General settings", SettingsGUIElementType.GENERAL);
             GameObject graphics = SettingsPage(g, "Graphics settings", SettingsGUIElementType.GRAPHICS);
             GameObject sound = SettingsPage(g, "Sound settings", SettingsGUIElementType.SOUND);
             Set(s, "m_musicSlider", Slider(sound, "Music volume", s, "SetMusicVolume", 0.0001f, 1f),
                 "m_sfxSlider", Slider(sound, "Sound volume", s, "SetSFXVolume", 0.0001f, 1f),
-                "m_selectLanguage", DropdownSelf(general, "Language", s, "SetLanguage", System.Enum.GetNames(typeof(Language))[1..]),
+                "m_selectLanguage", DropdownSelf(general, "Language", s, "SetLanguage", "EN", "ES"),
                 "m_showDamagedHP", Toggle(general, "Show damaged units health", s, "ToggleDamagedHP", false),
                 "m_devCheats", Toggle(general, "Developer features", s, "ToggleDevFeatures", false),
                 "m_resolutions", DropdownSelf(graphics, "Resolution", s, "SetResolution"),
@@ -352,6 +354,19 @@ namespace Host
             Add<LocalizedText>(general.transform.Find("Language/Name").gameObject, "m_id", "language", "m_buildType", global::BuildSettings.buildType);
             Btn(g, "Back", s, "HideMenu");
             return g;
+        }
+
+        // The Keys page: a row per action whose button waits for the next key pressed and binds it.
+        static void BuildKeysPage(GameObject settings)
+        {
+            GameObject g = SettingsPage(settings, "Keys settings", SettingsGUIElementType.KEY_BINDINGS);
+            Add<KeyBindingsGUI>(g);
+            foreach (InputAction action in System.Enum.GetValues(typeof(InputAction)))
+            {
+                GameObject row = Ui(action.ToString(), g);
+                KeyBindingElementGUI element = Add<KeyBindingElementGUI>(row, "m_actionType", action);
+                Set(element, "m_buttonText", Btn(row, "Key", element, "OnClick").transform.Find("Label").GetComponent<TMP_Text>());
+            }
         }
 
         static GameObject SettingsPage(GameObject settings, string name, SettingsGUIElementType type)

@@ -92,4 +92,32 @@ public class SettingsTests
         Assert.Equal("https://www.gog.com/game/becastled", Engine.openedURL);
         Assert.Empty(Engine.LoggedErrors);
     }
+    [Fact]
+    public void TheKeysPageRebindsForwardAndTheNewKeyMovesTheCamera()
+    {
+        GameStart.MainMenu();
+        GameHost.Execute("click Menu/Buttons/Settings");
+        GameHost.Execute("click Settings/Keys");
+        GameHost.Execute("click Keys settings/CAMERA_FORWARD/Key");
+        Assert.Contains("MainGUI/Settings/Keys settings/CAMERA_FORWARD/Key/Label: Press any key", GameHost.ScreenTexts());
+        GameHost.Execute("key press K");
+        Assert.Contains("MainGUI/Settings/Keys settings/CAMERA_FORWARD/Key/Label: K", GameHost.ScreenTexts());
+        GameHost.Execute("click Settings/Back");
+
+        GameHost.Execute("click New game");
+        GameHost.Execute("set New game settings/Tutorial false");
+        GameHost.Execute("click Start");
+        GameHost.Execute("frames 30");
+        Transform holder = CameraHolder.instance.transform;
+        float z = holder.position.z;
+        GameHost.Execute("key down W");
+        GameHost.Execute("frames 10");
+        GameHost.Execute("key up W");
+        Assert.Equal(z, holder.position.z, 3);
+        GameHost.Execute("key down K");
+        GameHost.Execute("frames 10");
+        GameHost.Execute("key up K");
+        Assert.True(holder.position.z - z > 3f, "K " + holder.position);
+        Assert.Empty(Engine.LoggedErrors);
+    }
 }
