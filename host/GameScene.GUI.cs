@@ -50,7 +50,7 @@ namespace Host
 
             Set(mainGUI, "m_ingameGUI", ingame, "m_mainMenuGUI", mainMenu, "m_gameOverGUI", gameOverGUI,
                 "m_statsGUI", stats, "m_settingsGUI", settings, "m_pauseGUI", pause, "m_saveIndicatorGUI", saveIndicator,
-                "m_cameraSettingsGUI", Ui("Camera settings", canvas, false), "m_debugGameSettingsGUI", BuildDebugSettings(canvas, ingame, mainGUI),
+                "m_cameraSettingsGUI", BuildCameraSettings(canvas, ingame, mainGUI), "m_debugGameSettingsGUI", BuildDebugSettings(canvas, ingame, mainGUI),
                 "m_dayNightGUI", dayNight, "loadingGUI", loading, "m_tutorialGUI", tutorial,
                 "m_versionInfo", Label(canvas, "Version", "").GetComponent<TMP_Text>(), "m_audioSource", Add<AudioSource>(canvas));
             s_statsGUI = stats;
@@ -190,7 +190,105 @@ namespace Host
                 "m_sunMoonCustonAngleTitleText", Text(sunMoon, "Title"));
             Btn(g, "Close", d, "Close");
             Add<DevFeatureGUI>(Btn(ingame, "Debug menu", mainGUI, "ShowHideDebugGameSettings"));
+            Set(mainGUI, "m_createEnemyGUI", BuildCreateEnemy(ingame));
+            // The ragdoll the Insert key drops, and where its push comes from.
+            Set(s_game, "m_testRagdoll", s_ragdollPrefab, "m_ragdollDamagePosition", Go("Ragdoll damage position", s_game.gameObject, new Vector3(120f, 7f, 118f)).transform);
             return g;
+        }
+
+        // The developer's enemy panel: a count per enemy type spawned around a point at an angle and distance, or an army of lines.
+        static CreateEnemyGUI BuildCreateEnemy(GameObject ingame)
+        {
+            GameObject g = Ui("Create enemy", ingame);
+            CreateEnemyGUI gui = Add<CreateEnemyGUI>(g);
+            Add<DevFeatureGUI>(Btn(g, "Enemies", gui, "Show"));
+            GameObject window = Ui("Window", g);
+            Btn(window, "Random", gui, "ShowRandom");
+            Btn(window, "Lines", gui, "ShowLines");
+            GameObject random = Ui("Random", window);
+            foreach (GameObject enemy in s_enemyPrefabs)
+            {
+                GameObject row = Ui(enemy.name, random);
+                Label(row, "Name", enemy.name);
+                Add<DebugAgentTypeGUI>(row, "agentType", enemy.GetComponent<Agent>().agentType);
+                Add<InputField>(Ui("Count", row));
+            }
+            GameObject lines = Ui("Lines", window);
+            GameObject list = Ui("List", lines);
+            GameObject template = EnemyLineTemplate(list);
+            Btn(lines, "Add line", gui, "AddLine");
+            GameObject allDanger = Ui("All danger", lines);
+            UnityEngine.UI.Text allDangerText = Add<UnityEngine.UI.Text>(Ui("Text", allDanger));
+            Engine.AddPersistentListener(Add<InputField>(allDanger).onValueChanged, allDangerText, "set_text");
+            Slider distance = Slider(window, "Spawn distance", gui, "OnSpawnDistanceSliderChanged", 0f, 1f);
+            Slider angle = Slider(window, "Spawn angle", gui, "OnSpawnAngleSliderChanged", 0f, 1f);
+            Set(gui, "m_window", window, "m_random", random, "m_lines", lines, "m_linesContaner", list, "m_lineTemplate", template,
+                "m_allDangerText", allDangerText, "m_spawnDistanceSlider", distance, "m_spawnAngleSlider", angle,
+                "m_spawnRadiusText", Add<UnityEngine.UI.Text>(Ui("Value", distance.gameObject)), "m_spawnAngleText", Add<UnityEngine.UI.Text>(Ui("Value", angle.gameObject)));
+            Btn(window, "Create", gui, "Create");
+            Btn(window, "Kill all enemies", gui, "KillAllEnemies");
+            Btn(window, "Kill all workers", gui, "KillAllWorkers");
+            return gui;
+        }
+
+        // A line of the custom army: its main type, danger and distance to the line before, and a second row for a siege machine's escort.
+        static GameObject EnemyLineTemplate(GameObject list)
+        {
+            GameObject g = Ui("Line", list);
+            CreateEnemyLineGUI line = Add<CreateEnemyLineGUI>(g);
+            GameObject main = Ui("Main", g);
+            ((RectTransform)main.transform).sizeDelta = new Vector2(400f, 30f);
+            GameObject add = Ui("Escort", g);
+            Set(line, "m_addLine", add, "m_danger", Add<InputField>(Ui("Danger", main)), "m_distToPrevLine", Add<InputField>(Ui("Distance", main)),
+                "m_mainDropdown", LineDropdown(main, line, "MainAgentChanged", "Axeman", "Shield axeman", "Enemy archer", "Enemy two-handed knight", "Troll", "Ram", "Catapult", "Ladder", "Siege tower"),
+                "m_addDropdown", LineDropdown(add, line, "AddAgentChanged", "Axeman", "Shield axeman", "Enemy archer", "Enemy two-handed knight"),
+                "m_mainLineIndex", Add<UnityEngine.UI.Text>(Ui("Index", main)), "m_addLineIndex", Add<UnityEngine.UI.Text>(Ui("Index", add)));
+            Btn(main, "Delete", line, "Delete");
+            return g;
+        }
+
+        static UnityEngine.UI.Dropdown LineDropdown(GameObject parent, CreateEnemyLineGUI line, string method, params string[] options)
+        {
+            UnityEngine.UI.Dropdown d = Add<UnityEngine.UI.Dropdown>(Ui("Type", parent));
+            foreach (string o in options) d.options.Add(new UnityEngine.UI.Dropdown.OptionData(o));
+            Engine.AddPersistentListener(d.onValueChanged, line, method);
+            return d;
+        }
+
+        // The developer's camera panel: two presets of the camera's speeds with their fields, and the camera's effect toggles.
+        static GameObject BuildCameraSettings(GameObject canvas, GameObject ingame, MainGUI mainGUI)
+        {
+            GameObject g = Ui("Camera settings", canvas, false);
+            CameraSettingsGUI gui = Add<CameraSettingsGUI>(g, "m_cameraHolder", s_cameraHolder.GetComponent<CameraHolder>(),
+                "m_cameraTarget", s_cameraHolder.transform.Find("Target"));
+            foreach (string preset in new[] { "Preset 1", "Preset 2" })
+            {
+                Button button = Btn(g, preset, null, null).GetComponent<Button>();
+                Engine.AddPersistentListener(button.onClick, gui, "OnButtonPress", button);
+                ((List<Button>)Get(gui, "m_settingsButtons")).Add(button);
+            }
+            Set(gui, "m_moveSpeed", CameraField(g, "Move speed", gui, "UpdateMoveSpeed"), "m_rotationSpeed", CameraField(g, "Rotation speed", gui, "UpdateRotationSpeed"),
+                "m_targetYPosition", CameraField(g, "Target height", gui, "UpdateCameraTargetY"), "m_zScrollStep", CameraField(g, "Zoom step", gui, "UpdateZScrollStep"),
+                "m_zScrollSpeed", CameraField(g, "Zoom speed", gui, "UpdateZScrollSpeed"));
+            MyCamera cam = s_camera.GetComponent<MyCamera>();
+            Toggle(g, "SSAO", cam, "TogleSSAO", true);
+            Toggle(g, "Bloom", cam, "TogleBloom", true);
+            Toggle(g, "Scanner", cam, "TogleScaner", false);
+            Toggle(g, "Outline", cam, "TogleOutline", true);
+            Toggle(g, "Antialiasing", cam, "TogleAntialiasing", true);
+            Toggle(g, "Fog", cam, "TogleFog", true);
+            Btn(g, "Close", mainGUI, "ShowHideCameraSettings");
+            Add<DevFeatureGUI>(Btn(ingame, "Camera menu", mainGUI, "ShowHideCameraSettings"));
+            return g;
+        }
+
+        static TMP_InputField CameraField(GameObject panel, string name, CameraSettingsGUI gui, string method)
+        {
+            GameObject g = Ui(name, panel);
+            Label(g, "Label", name);
+            TMP_InputField field = Add<TMP_InputField>(g);
+            Engine.AddPersistentListener(field.onEndEdit, gui, method);
+            return field;
         }
 
         static LoadingGUI BuildLoading(GameObject canvas)
@@ -307,6 +405,8 @@ namespace Host
             Btn(buttons, "About", menu, "ShowAbout");
             Btn(buttons, "Wishlist", menu, "AddToWishlist");
             Btn(buttons, "Exit", menu, "ExitGame");
+            GameObject version = Label(panel, "Game version", "");
+            Add<GameVersionGUI>(version, "m_text", version.GetComponent<TMP_Text>());
 
             GameObject about = Ui("About", g, false);
             Label(about, "Text", "A city builder with night siege defence.");

@@ -106,7 +106,12 @@ namespace Host
             s_camera.farClipPlane = 1000f;
             cam.transform.LookAt(target.transform);
             MyScannerEffect scanner = Add<MyScannerEffect>(cam, "material", Mat("Scanner"), "scanerCenter", target.transform);
-            Add<MyCamera>(cam, "m_scannerEffect", scanner, "m_outlineCombinerMaterial", Mat("Outline combiner"));
+            Add<UnityStandardAssets.ImageEffects.ScreenSpaceAmbientOcclusion>(cam);
+            Add<UnityStandardAssets.ImageEffects.Bloom>(cam);
+            Add<UnityStandardAssets.ImageEffects.Antialiasing>(cam);
+            Material outline = Mat("Outline combiner");
+            Add<SingleMaterialImageEffect>(cam, "m_material", outline);
+            Add<MyCamera>(cam, "m_scannerEffect", scanner, "m_outlineCombinerMaterial", outline);
             Add<CameraHolder>(holder, "m_target", target.transform, "m_cam", cam.transform);
             s_cameraHolder = holder;
         }

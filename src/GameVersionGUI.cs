@@ -6,6 +6,7 @@ using TMPro;
 /// </summary>
 public class GameVersionGUI : MonoBehaviour
 {
+    [SerializeField]
     TMP_Text m_text;
 	void Start ()
     {
