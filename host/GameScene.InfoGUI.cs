@@ -132,6 +132,7 @@ namespace Host
             GridButton<RepairBuildingButton>(grid, "Repair", "repair");
             GridButton<DisassembleBuildingButton>(grid, "Disassemble", "disassemble");
             DefenceGridButtons(grid);
+            TowerSiegeGridButtons(grid);
 
             Set(info, "m_name", Localized(g, "Name", ""), "m_workersCountGUI", count, "m_newWorkerGUI", newWorker.GetComponent<NewWorkerGUI>(),
                 "m_buidlingProgressGUI", progress.GetComponent<BuidlingProgressGUI>(), "m_healthVal", Text(health, "Value"), "m_healtProgressBar", Bar(health, "Bar"),

@@ -58,6 +58,67 @@ namespace Host
             BuildNeutralsSpawn();
             BuildSpawnEffect();
             s_siegeKits = new List<GameObject> { SiegeKit("Trebuchet", SiegeType.TREBUCHET, 100f, 100f, 20f), SiegeKit("Ballista", SiegeType.BALLISTA, 60f, 60f, 0f) };
+            BuildTowerSieges();
+        }
+
+        // The engines a tower carries: the model's "shot" clip lets the shell go half-way and loads the next one at its end;
+        // the engine costs the kit's price, and a tenth of its gold a minute while it stands.
+        static void BuildTowerSieges()
+        {
+            GameObject stone = Prefab("Trebuchet stone");
+            Sphere(stone, 0.3f);
+            Add<Rigidbody>(stone);
+            Add<TrebuchetShell>(stone, "m_damageDataSO", Asset<DamageDataSO>("Trebuchet damage", "baseDamage", 80f, "damageType", DamageType.SIEGE, "radius", 3f), "m_hitSFX", s_silence);
+            GameObject bolt = Prefab("Ballista bolt");
+            Sphere(bolt, 0.2f);
+            Add<Rigidbody>(bolt);
+            GameObject trail = Go("trail", bolt);
+            Add<TrailRenderer>(trail);
+            Add<TrailDestroyer>(trail).enabled = false;
+            Add<BallistaShell>(bolt, "m_damageDataSO", Asset<DamageDataSO>("Ballista damage", "baseDamage", 60f, "damageType", DamageType.PIERCING, "radius", 0.5f),
+                "m_hitSFX", s_silence, "m_trailDestroyer", trail.GetComponent<TrailDestroyer>());
+            s_towerSiegePrefabs.Add(TowerSiegePrefab(s_siegeKits[0], typeof(TowerTrebuchet), 8f, 35f, 5f, 20f, stone));
+            s_towerSiegePrefabs.Add(TowerSiegePrefab(s_siegeKits[1], typeof(TowerBallista), 3f, 30f, 3f, 30f, bolt));
+        }
+
+        static GameObject TowerSiegePrefab(GameObject kit, System.Type component, float minRadius, float maxRadius, float reload, float speed, GameObject shell)
+        {
+            SiegeType type = kit.GetComponent<NotBuildedSiege>().type;
+            GameObject g = Prefab("Tower " + type.ToString().ToLowerInvariant());
+            g.layer = Layer(Consts.LAYER_PLAYER);
+            g.tag = Consts.TAG_PLAYER;
+            Add<AudioSource>(Go("audio_source", g));
+            Go("agent_selection", g);
+            CapsuleCollider capsule = Add<CapsuleCollider>(g);
+            capsule.radius = 1f;
+            capsule.height = 2f;
+            capsule.center = new Vector3(0f, 1f, 0f);
+            Add<Seeker>(g).graphMask = Consts.LAYERED_GRID_GRAPH;
+            Add<Pathfinding.RVO.RVOController>(g);
+            Add<NavAI>(g);
+            Add<AgentAnimator>(g);
+            Add<cakeslice.MaterialSwitcher>(g);
+            Add<PriceHolder>(g, "m_price", kit.GetComponent<PriceHolder>().price);
+            GameObject model = Go("model", g);
+            Add<MeshRenderer>(model).sharedMaterial = Mat(type + " engine");
+            AnimationClip shot = new AnimationClip { name = "shot", length = 1f };
+            shot.events = new[] { new AnimationEvent { time = 0.5f, functionName = "Shot" }, new AnimationEvent { time = 1f, functionName = "IdleAnim" } };
+            Animator animator = Add<Animator>(model);
+            animator.runtimeAnimatorController = new RuntimeAnimatorController { animationClips = new[] { shot } };
+            Add<TowerSiegeAnim>(model);
+            GameObject arm = Go("base", model, new Vector3(0f, 1.5f, 0f));
+            TowerSiege siege = (TowerSiege)g.AddComponent(component);
+            FillSerialized(siege, 0);
+            Set(siege, "m_useGPUI", false, "m_unityAnimator", animator, "m_faction", Factions.PLAYER, "m_type", type, "m_minRadius", minRadius,
+                "m_maxRadius", maxRadius, "m_reloadTime", reload, "m_speed", speed, "m_angularSpeed", 90f, "m_stonePref", shell,
+                "m_stone", Go("shell", arm, new Vector3(0f, 1.5f, 0f)), "m_cogwheel", Go("cogwheel", model), "m_shotSFX", s_silence,
+                "m_baseHealth", 800f, "m_armorType", ArmorType.FORTIFIED, "m_nameLocalizationId", type.ToString().ToLowerInvariant(),
+                "m_onSelectedSFX", s_silence,
+                "m_hpBarYOffset", 3f, "m_hpBarWidth", 1.5f, "m_combatSizeX", 2f, "m_combatSizeZ", 2f);
+            if (siege is TowerBallista)
+                Set(siege, "m_base", arm, "m_shotPos", arm.transform.Find("shell"), "m_smallCogwheel", Go("small cogwheel", arm));
+            Add<TrebuchetResourceModifier>(g, "m_resourceType", ResourceType.GOLD, "m_sourceCatergory", ResourceSourceCategory.MILITARY_SIEGE_SPENDING);
+            return g;
         }
 
         static List<GameObject> s_siegeKits;
@@ -95,6 +156,15 @@ namespace Host
                 Add<Button3D>(engine, "renderOnMouseOver", false);
                 Add<SiegePlaceGUI>(g, "m_icon", engine, "m_empty", Ui("Empty", g), "m_emptyBorder", Ui("Border", g, false), "m_progress", Ui("Progress", g).transform);
             }
+        }
+
+        // The tower panel's buttons: mount a trebuchet or a ballista the workshops have built, or take the engine off.
+        static void TowerSiegeGridButtons(GameObject grid)
+        {
+            GridButton<AddTowerSiegeButton>(grid, "Mount trebuchet", "tower_trebuchet");
+            Set(grid.transform.Find("Mount trebuchet").GetComponent<AddTowerSiegeButton>(), "m_type", SiegeType.TREBUCHET);
+            GridButton<AddTowerSiegeButton>(grid, "Mount ballista", "tower_ballista");
+            GridButton<RemoveTowerSiegeButton>(grid, "Remove engine", "remove_tower_siege");
         }
 
         static GameObject Soldier(string name, AgentType type, PrototypeType model, float health, float damage, CombatType combat, float gold, ArmorType armor)

@@ -52,6 +52,9 @@ public class TutorialGUI : MonoBehaviour
 
             if (EnemyManager.instance.wave == 3 && !TutorialArmy.STARTED && !inProgress)
                 SetStage(new TutorialArmy());
+
+            if (TutorialArmy.STARTED && !TutorialMagic.STARTED && !inProgress)
+                SetStage(new TutorialMagic());
         }
 
         // This re-shows the skip button after it was hidden, unless the game is over; the early

@@ -285,4 +285,46 @@ public class MilitaryTests : IDisposable
         Assert.Contains(Game.instance.agents.OfType<Neutral>(), n => n.isBoss && n.spawner == other && !n.dead);
         Assert.Empty(Engine.LoggedErrors);
     }
+
+    [Fact]
+    public void ATrebuchetBoughtAtTheWorkshopIsMountedOnATowerShellsAnOrcInRangeCostsUpkeepAndIsTakenOff()
+    {
+        StartTown();
+        SiegeWorkshop workshop = (SiegeWorkshop)Build("Military", "Siege workshop", CaptureNeighbour());
+        LeftClickAt(workshop.position);
+        GameHost.Click("Workers/Worker 1");
+        ClickUi("Siege/Trebuchet");
+        Assert.True(Wait(() => workshop.HaveBuildedSiege(SiegeType.TREBUCHET), 900));
+
+        // A wood tower on a corner of the town, then its panel's mount button.
+        GameHost.Execute("click Wood tower");
+        foreach (GameObject corner in Map.instance.startCell.cellPoints)
+        {
+            LeftClickAt(corner.transform.position);
+            if (Map.instance.GetBuildingsByType(BuildingType.TOWER_WOOD).Count > 0) break;
+        }
+        Tower tower = (Tower)Map.instance.GetBuildingsByType(BuildingType.TOWER_WOOD).Single();
+        Assert.True(Wait(() => tower.isBuild, 1500));
+        LeftClickAt(tower.position + Vector3.up * tower.height * 0.9f);
+        float gold = ResourceManager.instance.gold;
+        ClickUi("Buttons/Mount trebuchet");
+        TowerSiege trebuchet = tower.GetComponentInChildren<TowerSiege>();
+        Assert.True(tower.haveTowerSiege);
+        Assert.False(workshop.HaveBuildedSiege(SiegeType.TREBUCHET));
+        PriceData price = trebuchet.GetComponent<PriceHolder>().price;
+        Assert.Equal(-price.gold / 10f, ResourceModifier.GetModificationsAmmount(ResourceType.GOLD, ResourceSourceCategory.MILITARY_SIEGE_SPENDING), 2);
+
+        // An orc between the engine's rings is shelled.
+        Vector3 away = (tower.position - Map.instance.startCell.massCenter).normalized;
+        Agent orc = EnemyManager.instance.CreateAgent(AgentType.AXEMAN, tower.position + new Vector3(away.x, 0f, away.z) * 20f);
+        Assert.True(Wait(() => orc.health < orc.maxHealth, 600));
+
+        gold = ResourceManager.instance.gold;
+        ClickUi("Buttons/Remove engine");
+        GameHost.Execute("frames 1");
+        Assert.False(tower.haveTowerSiege);
+        Assert.True(trebuchet == null);
+        Assert.Equal(gold + price.gold / 2f, ResourceManager.instance.gold, 0);
+        Assert.Empty(Engine.LoggedErrors);
+    }
 }
