@@ -307,6 +307,8 @@ public class EconomyTests
         HunterHutResourceModifier meat = hut.GetComponent<HunterHutResourceModifier>();
 
         Assert.True(Until(() => herd.Any(a => a == null || a.dead), 900));
+        // A hunter picks up the meat of the animal he shot and carries it to the hut.
+        Assert.True(Until(() => WorkerManager.instance.workers.Any(w => w.workPlace == hut && w.HaveCondition(Conditions.HUNTER_WITH_MEAT)), 600));
         Assert.True(meat.active);
         Assert.Equal(2 * 10f, meat.ammountPerMinute);
         float food = ResourceManager.instance.food;

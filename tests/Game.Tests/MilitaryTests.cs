@@ -175,9 +175,19 @@ public class MilitaryTests : IDisposable
     [Fact]
     public void TheSummonSpellCallsFiveArchersWhereTheGroundIsClickedThenRechargesForTwentySeconds()
     {
-        BaseBuilding castle = StartTown();
-        // The stage that hands the player the spell (nothing in the game starts it yet, [B16]).
-        TutorialGUI.instance.SetStage(new TutorialMagic());
+        // The tutorial hands the player the spell after its army stage, which comes on the third day.
+        GameStart.NewGame(tutorial: true);
+        GameHost.Click("Tutorial/Dialogue/Next");
+        BaseBuilding castle = PlaceCastle();
+        for (int i = 0; i < 10 && TutorialGUI.instance.inProgress; i++) GameHost.Click("Tutorial/Dialogue/Next");
+        // The day a save of the third day loads.
+        EnemyManager.instance.wave = 3;
+        GameHost.Execute("frames 1");
+        Assert.True(TutorialArmy.STARTED);
+        Assert.False(GameHost.Find("Magic").transform.Find("Summon spell").gameObject.activeSelf);
+        for (int i = 0; i < 10 && !TutorialMagic.STARTED; i++) GameHost.Click("Tutorial/Dialogue/Next");
+        GameHost.Execute("frames 1");
+        Assert.True(TutorialMagic.STARTED);
         int archers = Soldiers().Count(a => a.agentType == AgentType.ARCHER);
 
         ClickUi("Magic/Summon spell");
@@ -188,11 +198,14 @@ public class MilitaryTests : IDisposable
         Assert.All(summoned, a => Assert.True(Vector3.Distance(a.position, target) < 3f));
         UnityEngine.UI.Button button = GameHost.Find("Magic/Summon spell").GetComponent<UnityEngine.UI.Button>();
         Assert.False(button.interactable);
+        // The summoned archers shoot an orc that comes near (the tutorial town has no other soldiers).
+        Agent orc = EnemyManager.instance.CreateAgent(AgentType.AXEMAN, target + new Vector3(10f, 0f, 0f));
 
         GameHost.Execute("frames 390");
         Assert.False(button.interactable);
         GameHost.Execute("frames 20");
         Assert.True(button.interactable);
+        Assert.True(orc.dead);
         Assert.Empty(Engine.LoggedErrors);
     }
 
