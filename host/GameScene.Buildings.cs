@@ -85,7 +85,7 @@ namespace Host
             BuildingDef windmill = Workers(Def(BuildingType.WINDMILL, typeof(Windmill), "Windmill", resources, 4f, 8f, 60f, 20f, 0f, 250, SetupWindmill, BuildingLevelType.WINDMILL_1, BuildingLevelType.WINDMILL_2), 1, 0f);
             windmill.button = typeof(WindmillButtonGUI);
             s_buildings.Add(windmill);
-            s_buildings.Add(Produces(Workers(Def(BuildingType.HUNTER_HUT, typeof(HunterHut), "Hunter hut", resources, 3f, 4f, 40f, 0f, 0f, 200, SetupHunterHut, BuildingLevelType.HUNTER_HUT_1, BuildingLevelType.HUNTER_HUT_2), 2, 0f), ResourceType.WHEAT, 10f));
+            s_buildings.Add(Produces(Workers(Def(BuildingType.HUNTER_HUT, typeof(HunterHut), "Hunter hut", resources, 3f, 4f, 40f, 0f, 0f, 200, SetupHunterHut, BuildingLevelType.HUNTER_HUT_1, BuildingLevelType.HUNTER_HUT_2), 2, 0f), ResourceType.FOOD, 10f));
             s_buildings.Add(Produces(Workers(Def(BuildingType.FISH_HOUSE, typeof(FishingHouse), "Fishing house", resources, 4f, 4f, 40f, 0f, 0f, 200, SetupFishingHouse, BuildingLevelType.FISHING_HOUSE_1, BuildingLevelType.FISHING_HOUSE_2), 2, 0f), ResourceType.WHEAT, 10f));
 
             s_buildings.Add(Workers(Def(BuildingType.BARRACK_MELLEE, typeof(MilitaryBuilding), "Barracks", military, 6f, 5f, 80f, 40f, 0f, 500, SetupMilitary, BuildingLevelType.BARRACK_MELLEE_1, BuildingLevelType.BARRACK_MELLEE_2), 3, 0f));
