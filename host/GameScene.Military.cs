@@ -113,8 +113,7 @@ namespace Host
                 "m_maxRadius", maxRadius, "m_reloadTime", reload, "m_speed", speed, "m_angularSpeed", 90f, "m_stonePref", shell,
                 "m_stone", Go("shell", arm, new Vector3(0f, 1.5f, 0f)), "m_cogwheel", Go("cogwheel", model), "m_shotSFX", s_silence,
                 "m_baseHealth", 800f, "m_armorType", ArmorType.FORTIFIED, "m_nameLocalizationId", type.ToString().ToLowerInvariant(),
-                "m_onSelectedSFX", s_silence,
-                "m_hpBarYOffset", 3f, "m_hpBarWidth", 1.5f, "m_combatSizeX", 2f, "m_combatSizeZ", 2f);
+                "m_onSelectedSFX", s_silence, "m_hpBarYOffset", 3f, "m_hpBarWidth", 1.5f, "m_combatSizeX", 2f, "m_combatSizeZ", 2f);
             if (siege is TowerBallista)
                 Set(siege, "m_base", arm, "m_shotPos", arm.transform.Find("shell"), "m_smallCogwheel", Go("small cogwheel", arm));
             Add<TrebuchetResourceModifier>(g, "m_resourceType", ResourceType.GOLD, "m_sourceCatergory", ResourceSourceCategory.MILITARY_SIEGE_SPENDING);
