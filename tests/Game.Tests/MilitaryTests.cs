@@ -144,9 +144,19 @@ public class MilitaryTests : IDisposable
     [Fact]
     public void TheSummonSpellCallsFiveArchersWhereTheGroundIsClickedThenRechargesForTwentySeconds()
     {
-        BaseBuilding castle = StartTown();
-        // The stage that hands the player the spell (nothing in the game starts it yet).
-        TutorialGUI.instance.SetStage(new TutorialMagic());
+        // The tutorial hands the player the spell after its army stage, which comes on the third day.
+        GameStart.NewGame(tutorial: true);
+        GameHost.Click("Tutorial/Dialogue/Next");
+        BaseBuilding castle = PlaceCastle();
+        for (int i = 0; i < 10 && TutorialGUI.instance.inProgress; i++) GameHost.Click("Tutorial/Dialogue/Next");
+        // The day a save of the third day loads.
+        EnemyManager.instance.wave = 3;
+        GameHost.Execute("frames 1");
+        Assert.True(TutorialArmy.STARTED);
+        Assert.False(GameHost.Find("Magic").transform.Find("Summon spell").gameObject.activeSelf);
+        for (int i = 0; i < 10 && !TutorialMagic.STARTED; i++) GameHost.Click("Tutorial/Dialogue/Next");
+        GameHost.Execute("frames 1");
+        Assert.True(TutorialMagic.STARTED);
         int archers = Soldiers().Count(a => a.agentType == AgentType.ARCHER);
 
         ClickUi("Magic/Summon spell");
@@ -157,11 +167,14 @@ public class MilitaryTests : IDisposable
         Assert.All(summoned, a => Assert.True(Vector3.Distance(a.position, target) < 3f));
         UnityEngine.UI.Button button = GameHost.Find("Magic/Summon spell").GetComponent<UnityEngine.UI.Button>();
         Assert.False(button.interactable);
+        // The summoned archers shoot an orc that comes near (the tutorial town has no other soldiers).
+        Agent orc = EnemyManager.instance.CreateAgent(AgentType.AXEMAN, target + new Vector3(10f, 0f, 0f));
 
         GameHost.Execute("frames 390");
         Assert.False(button.interactable);
         GameHost.Execute("frames 20");
         Assert.True(button.interactable);
+        Assert.True(orc.dead);
         Assert.Empty(Engine.LoggedErrors);
     }
 
@@ -252,6 +265,48 @@ public class MilitaryTests : IDisposable
         Game.instance.NextPhase(false);
         other.TakeDamage(new DamageData(other.maxHealth));
         Assert.Contains(Game.instance.agents.OfType<Neutral>(), n => n.isBoss && n.spawner == other && !n.dead);
+        Assert.Empty(Engine.LoggedErrors);
+    }
+
+    [Fact]
+    public void ATrebuchetBoughtAtTheWorkshopIsMountedOnATowerShellsAnOrcInRangeCostsUpkeepAndIsTakenOff()
+    {
+        StartTown();
+        SiegeWorkshop workshop = (SiegeWorkshop)Build("Military", "Siege workshop", CaptureNeighbour());
+        LeftClickAt(workshop.position);
+        GameHost.Click("Workers/Worker 1");
+        ClickUi("Siege/Trebuchet");
+        Assert.True(Wait(() => workshop.HaveBuildedSiege(SiegeType.TREBUCHET), 900));
+
+        // A wood tower on a corner of the town, then its panel's mount button.
+        GameHost.Execute("click Wood tower");
+        foreach (GameObject corner in Map.instance.startCell.cellPoints)
+        {
+            LeftClickAt(corner.transform.position);
+            if (Map.instance.GetBuildingsByType(BuildingType.TOWER_WOOD).Count > 0) break;
+        }
+        Tower tower = (Tower)Map.instance.GetBuildingsByType(BuildingType.TOWER_WOOD).Single();
+        Assert.True(Wait(() => tower.isBuild, 1500));
+        LeftClickAt(tower.position + Vector3.up * tower.height * 0.9f);
+        float gold = ResourceManager.instance.gold;
+        ClickUi("Buttons/Mount trebuchet");
+        TowerSiege trebuchet = tower.GetComponentInChildren<TowerSiege>();
+        Assert.True(tower.haveTowerSiege);
+        Assert.False(workshop.HaveBuildedSiege(SiegeType.TREBUCHET));
+        PriceData price = trebuchet.GetComponent<PriceHolder>().price;
+        Assert.Equal(-price.gold / 10f, ResourceModifier.GetModificationsAmmount(ResourceType.GOLD, ResourceSourceCategory.MILITARY_SIEGE_SPENDING), 2);
+
+        // An orc between the engine's rings is shelled.
+        Vector3 away = (tower.position - Map.instance.startCell.massCenter).normalized;
+        Agent orc = EnemyManager.instance.CreateAgent(AgentType.AXEMAN, tower.position + new Vector3(away.x, 0f, away.z) * 20f);
+        Assert.True(Wait(() => orc.health < orc.maxHealth, 600));
+
+        gold = ResourceManager.instance.gold;
+        ClickUi("Buttons/Remove engine");
+        GameHost.Execute("frames 1");
+        Assert.False(tower.haveTowerSiege);
+        Assert.True(trebuchet == null);
+        Assert.Equal(gold + price.gold / 2f, ResourceManager.instance.gold, 0);
         Assert.Empty(Engine.LoggedErrors);
     }
 }
