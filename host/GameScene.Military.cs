@@ -44,6 +44,9 @@ namespace Host
                 Enemy("Enemy two-handed knight", AgentType.ENEMY_KNIGHT2H, PrototypeType.enemy_knight2h, 180f, 25f, CombatType.MELEE, ArmorType.HEAVY),
                 Enemy("Troll", AgentType.TROLL, PrototypeType.troll, 600f, 40f, CombatType.MELEE, ArmorType.FORTIFIED),
                 RamPrefab(),
+                CatapultPrefab(),
+                LadderPrefab("Siege ladder", typeof(SiegeLadder), AgentType.LADDER, 150f, 2, 3f),
+                LadderPrefab("Siege tower", typeof(SiegeTower), AgentType.SIEGE_TOWER, 800f, 4, 4f),
             };
             s_enemyLines = new List<EnemyLineData>();
             s_enemyRules = new List<EnemySpawnRules>();
@@ -54,6 +57,12 @@ namespace Host
             EnemyData(AgentType.TROLL, 80, 300, 1, 1);
             EnemyData(AgentType.RAM, 40, 200, 1, 2);
             Set(s_enemyLines[s_enemyLines.Count - 1], "m_maxSquadLineCount", 1, "m_canHaveFormation", true, "m_formationSize", new Vector2Int(4, 1));
+            EnemyData(AgentType.CATAPULT, 50, 250, 1, 2);
+            Set(s_enemyLines[s_enemyLines.Count - 1], "m_maxSquadLineCount", 1, "m_canHaveFormation", true, "m_formationSize", new Vector2Int(4, 1));
+            EnemyData(AgentType.LADDER, 20, 100, 1, 3);
+            Set(s_enemyLines[s_enemyLines.Count - 1], "m_maxSquadLineCount", 1, "m_canHaveFormation", true, "m_formationSize", new Vector2Int(4, 1));
+            EnemyData(AgentType.SIEGE_TOWER, 60, 300, 1, 1);
+            Set(s_enemyLines[s_enemyLines.Count - 1], "m_maxSquadLineCount", 1, "m_canHaveFormation", true, "m_formationSize", new Vector2Int(4, 2));
 
             BuildNeutralsSpawn();
             BuildSpawnEffect();
@@ -119,22 +128,94 @@ namespace Host
         // The battering ram: four orcs push it from their places at its sides; its "attack" clip strikes half-way and ends the blow.
         static GameObject RamPrefab()
         {
-            GameObject g = AgentPrefab(new AgentDef { name = "Ram", component = typeof(Ram), type = AgentType.RAM, model = PrototypeType.troll, faction = Factions.ORCS,
-                health = 400f, damage = 60f, armor = ArmorType.FORTIFIED, speed = 1.5f, attackRadius = 2f });
-            g.GetComponent<Seeker>().graphMask = Consts.TERRAIN_GRAPH;
-            AnimationClip attack = new AnimationClip { name = "attack", length = 2f };
-            attack.events = new[] { new AnimationEvent { time = 1f, functionName = "DoMeleeDamage" }, new AnimationEvent { time = 2f, functionName = "StopAttack" } };
-            Animator animator = Add<Animator>(g);
-            animator.runtimeAnimatorController = new RuntimeAnimatorController { animationClips = new[] { attack } };
-            List<SiegeAgentPlace> places = new List<SiegeAgentPlace>();
-            for (int i = 0; i < 4; i++)
-            {
-                places.Add(Add<SiegeAgentPlace>(Go("crew place " + (i + 1), g, new Vector3(i < 2 ? -1f : 1f, 0f, i % 2 == 0 ? 0.8f : -0.8f))));
-            }
-            Set(g.GetComponent<Ram>(), "m_useGPUI", false, "m_unityAnimator", animator, "m_places", places, "m_ramModel", Go("ram", g).transform,
-                "m_slopePos1", Go("front", g, new Vector3(0f, 0f, 1.5f)).transform, "m_slopePos2", Go("back", g, new Vector3(0f, 0f, -1.5f)).transform,
-                "m_wheels1", new List<Transform>(), "m_wheels2", new List<Transform>(), "m_combatSizeX", 2f, "m_combatSizeZ", 3f);
+            Ram ram = (Ram)SiegeEngine(new AgentDef { name = "Ram", component = typeof(Ram), type = AgentType.RAM, model = PrototypeType.troll, faction = Factions.ORCS,
+                health = 400f, damage = 60f, armor = ArmorType.FORTIFIED, speed = 1.5f, attackRadius = 2f }, 4, AnimClip("attack", 2f, 1f, "DoMeleeDamage", 2f, "StopAttack"));
+            Set(ram, "m_ramModel", Go("ram", ram.gameObject).transform,
+                "m_slopePos1", Go("front", ram.gameObject, new Vector3(0f, 0f, 1.5f)).transform, "m_slopePos2", Go("back", ram.gameObject, new Vector3(0f, 0f, -1.5f)).transform);
+            return ram.gameObject;
+        }
+
+        // The catapult: its "attack" clip throws the stone half-way (DoRangeAttack) and reloads at the end; the shell hurts what it lands on.
+        static GameObject CatapultPrefab()
+        {
+            Catapult catapult = (Catapult)SiegeEngine(new AgentDef { name = "Catapult", component = typeof(Catapult), type = AgentType.CATAPULT, model = PrototypeType.troll,
+                faction = Factions.ORCS, health = 300f, damage = 50f, combat = CombatType.RANGED, damageType = DamageType.SIEGE, armor = ArmorType.FORTIFIED, speed = 1.5f,
+                attackRadius = 30f }, 4, AnimClip("attack", 2f, 1f, "DoRangeAttack", 2f, "StopAttack"));
+            GameObject shell = Prefab("Catapult shell");
+            Sphere(shell, 0.3f, false);
+            Add<Rigidbody>(shell);
+            GameObject trail = Go("trail", shell);
+            Add<TrailRenderer>(trail);
+            Add<TrailDestroyer>(trail).enabled = false;
+            Add<CatapultaShell>(shell, "m_hitSFX", s_silence, "m_trailDestroyer", trail.GetComponent<TrailDestroyer>(),
+                "m_damageDataSO", Asset<DamageDataSO>("Catapult shell damage", "baseDamage", 50f, "damageType", DamageType.SIEGE, "radius", 3f));
+            Set(catapult, "m_stone", Go("stone", catapult.gameObject, new Vector3(0f, 3f, -1f)), "m_shotSFX", s_silence, "m_arrowPrefab", shell);
+            catapult.m_damageRadius = 3f;
+            return catapult.gameObject;
+        }
+
+        // Ladders and siege towers: pushed to a wall, the "nearWall" clip leans them on it and its end rebuilds the graph around them,
+        // so the link from their foot to their top and their climbing positions join the wall walk.
+        static GameObject LadderPrefab(string name, System.Type component, AgentType type, float health, int crew, float height)
+        {
+            SiegeLadderBase ladder = (SiegeLadderBase)SiegeEngine(new AgentDef { name = name, component = component, type = type, model = PrototypeType.troll,
+                faction = Factions.ORCS, health = health, damage = 0f, armor = ArmorType.FORTIFIED, speed = 1.5f, attackRadius = 2f }, crew, AnimClip("nearWall", 1f, 1f, "NearWallAnimationEnded"));
+            GameObject g = ladder.gameObject;
+            GameObject updater = Prefab(name + " graph updater");
+            Add<GraphUpdater>(updater);
+            GameObject walkable = Go("graph_walkable", g);
+            walkable.layer = Layer(Consts.LAYER_GRAPH_WALKABLE);
+            BoxCollider slope = Add<BoxCollider>(walkable);
+            slope.size = new Vector3(1f, 0.2f, 2f);
+            slope.center = new Vector3(0f, height / 2f, 1f);
+            GameObject agentWalkable = Go("agent_walkable", g);
+            agentWalkable.layer = Layer(Consts.LAYER_AGENT_WALKABLE);
+            BoxCollider step = Add<BoxCollider>(agentWalkable);
+            step.size = slope.size;
+            step.center = slope.center;
+            GameObject top = Go("top", g, new Vector3(0f, height, 2f));
+            NodeLinkSiegeLadder link = Add<NodeLinkSiegeLadder>(Go("link", g, new Vector3(0f, 0f, -0.5f)));
+            link.end = top.transform;
+            CharacterWallPosition foot = LadderPosition(g, "foot position", new Vector3(0f, 0f, -0.5f));
+            CharacterWallPosition upper = LadderPosition(g, "top position", top.transform.localPosition);
+            Set(foot, "m_connections", List(upper));
+            Set(upper, "m_connections", List(foot));
+            Set(ladder, "m_graphUpdater_prefab", updater, "m_graphWalkable", walkable, "m_agentWalkable", agentWalkable, "m_links", List(link),
+                "m_positions", List(foot, upper), "m_positionsConnectedWithWall", List(upper),
+                "m_graphRebuildSize", new Vector3(3f, height + 2f, 5f), "m_graphRebuildOffset", new Vector3(0f, 0f, 1f));
             return g;
+        }
+
+        static CharacterWallPosition LadderPosition(GameObject ladder, string name, Vector3 at)
+        {
+            return Add<CharacterWallPosition>(Go(name, ladder, at), "m_indicator", Add<MeshRenderer>(Go("indicator", ladder.transform.Find(name).gameObject)),
+                "materialCanReach", Mat("Can reach"), "materialCanNotReach", Mat("Can not reach"), "m_isOnLadder", true, "m_canBeUsedByPlayer", false);
+        }
+
+        // An engine the orcs push: it runs on the terrain graph, its Unity animator plays the given clips, its crew stands at places on its sides.
+        static SiegeBase SiegeEngine(AgentDef def, int crew, params AnimationClip[] clips)
+        {
+            GameObject g = AgentPrefab(def);
+            g.GetComponent<Seeker>().graphMask = Consts.TERRAIN_GRAPH;
+            Animator animator = Add<Animator>(g);
+            animator.runtimeAnimatorController = new RuntimeAnimatorController { animationClips = clips };
+            List<SiegeAgentPlace> places = new List<SiegeAgentPlace>();
+            for (int i = 0; i < crew; i++)
+            {
+                places.Add(Add<SiegeAgentPlace>(Go("crew place " + (i + 1), g, new Vector3(i % 2 == 0 ? -1f : 1f, 0f, i < 2 ? 0.8f : -0.8f))));
+            }
+            SiegeBase siege = g.GetComponent<SiegeBase>();
+            Set(siege, "m_useGPUI", false, "m_unityAnimator", animator, "m_places", places,
+                "m_wheels1", new List<Transform>(), "m_wheels2", new List<Transform>(), "m_combatSizeX", 2f, "m_combatSizeZ", 3f);
+            return siege;
+        }
+
+        // A clip of the given length with events: pairs of time and method name.
+        static AnimationClip AnimClip(string name, float length, params object[] events)
+        {
+            AnimationEvent[] list = new AnimationEvent[events.Length / 2];
+            for (int i = 0; i < list.Length; i++) list[i] = new AnimationEvent { time = (float)events[2 * i], functionName = (string)events[2 * i + 1] };
+            return new AnimationClip { name = name, length = length, events = list };
         }
 
         static void EnemyData(AgentType type, int cost, int minDanger, int lineSize, int squads)

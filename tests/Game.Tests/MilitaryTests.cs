@@ -285,4 +285,22 @@ public class MilitaryTests : IDisposable
         Assert.Contains(Game.instance.agents.OfType<Neutral>(), n => n.isBoss && n.spawner == other && !n.dead);
         Assert.Empty(Engine.LoggedErrors);
     }
+
+    [Fact]
+    public void ACatapultRollsInRangeOfTheCastleAndItsStonesLandThereAndHurt()
+    {
+        BaseBuilding castle = StartTown();
+        EnemyArmyData army = ScriptableObject.CreateInstance<EnemyArmyData>();
+        army.AddLine(AgentType.CATAPULT, AgentType.AXEMAN, 100, 1f);
+        EnemyManager.instance.SpawnEnemies(army);
+        Assert.True(Wait(() => Orcs().Any(o => o.agentType == AgentType.CATAPULT), 100));
+        SiegeBase catapult = (SiegeBase)Orcs().Single(o => o.agentType == AgentType.CATAPULT);
+        List<AliveObject> hit = new List<AliveObject>();
+        catapult.onDoDamage += (attacker, target) => hit.Add(target);
+        float health = castle.health;
+
+        Assert.True(Wait(() => hit.Count > 0 || castle.health < health, 2400));
+        Assert.True(Vector3.Distance(catapult.position, castle.position) < 35f);
+        Assert.Empty(Engine.LoggedErrors);
+    }
 }
