@@ -144,6 +144,7 @@ namespace Host
                 "m_destroyedObject", root.transform.Find("destroyed").gameObject, "m_destroyedDebrisPrefab", Prefab("Debris"), "m_nameLocalizationId", Id(type),
                 "m_baseHealth", (float)health, "m_faction", Factions.PLAYER, "m_onSelectedSFX", s_silence, "m_hpBarWidth", 1f);
             Add<NearBuildingPositionsManager>(Go("near_building_positions", root), "m_nearBuildingPosition_prefab", s_nearPositionPrefab);
+            foreach (BaseBuildingLineSegmentInCellSide side in Enum.GetValues(typeof(BaseBuildingLineSegmentInCellSide))) Add<BaseBuildingLineSegmentInCell>(root, "m_side", side);
             return root;
         }
 

@@ -55,13 +55,13 @@ namespace Host
             EnemyData(AgentType.ENEMY_ARCHER, 12, 40, 3, 5);
             EnemyData(AgentType.ENEMY_KNIGHT2H, 25, 120, 2, 4);
             EnemyData(AgentType.TROLL, 80, 300, 1, 1);
-            EnemyData(AgentType.RAM, 40, 200, 1, 2);
+            EnemyData(AgentType.RAM, 25, 130, 1, 2);
             Set(s_enemyLines[s_enemyLines.Count - 1], "m_maxSquadLineCount", 1, "m_canHaveFormation", true, "m_formationSize", new Vector2Int(4, 1));
-            EnemyData(AgentType.CATAPULT, 50, 250, 1, 2);
+            EnemyData(AgentType.CATAPULT, 30, 130, 1, 2);
             Set(s_enemyLines[s_enemyLines.Count - 1], "m_maxSquadLineCount", 1, "m_canHaveFormation", true, "m_formationSize", new Vector2Int(4, 1));
-            EnemyData(AgentType.LADDER, 20, 100, 1, 3);
+            EnemyData(AgentType.LADDER, 10, 60, 1, 3);
             Set(s_enemyLines[s_enemyLines.Count - 1], "m_maxSquadLineCount", 1, "m_canHaveFormation", true, "m_formationSize", new Vector2Int(4, 1));
-            EnemyData(AgentType.SIEGE_TOWER, 60, 300, 1, 1);
+            EnemyData(AgentType.SIEGE_TOWER, 30, 130, 1, 1);
             Set(s_enemyLines[s_enemyLines.Count - 1], "m_maxSquadLineCount", 1, "m_canHaveFormation", true, "m_formationSize", new Vector2Int(4, 2));
 
             BuildNeutralsSpawn();
@@ -129,7 +129,7 @@ namespace Host
         static GameObject RamPrefab()
         {
             Ram ram = (Ram)SiegeEngine(new AgentDef { name = "Ram", component = typeof(Ram), type = AgentType.RAM, model = PrototypeType.troll, faction = Factions.ORCS,
-                health = 400f, damage = 60f, armor = ArmorType.FORTIFIED, speed = 1.5f, attackRadius = 2f }, 4, AnimClip("attack", 2f, 1f, "DoMeleeDamage", 2f, "StopAttack"));
+                health = 400f, damage = 60f, armor = ArmorType.FORTIFIED, speed = 2f, attackRadius = 2f }, 4, AnimClip("attack", 2f, 1f, "DoMeleeDamage", 2f, "StopAttack"));
             Set(ram, "m_ramModel", Go("ram", ram.gameObject).transform,
                 "m_slopePos1", Go("front", ram.gameObject, new Vector3(0f, 0f, 1.5f)).transform, "m_slopePos2", Go("back", ram.gameObject, new Vector3(0f, 0f, -1.5f)).transform);
             return ram.gameObject;
@@ -139,7 +139,7 @@ namespace Host
         static GameObject CatapultPrefab()
         {
             Catapult catapult = (Catapult)SiegeEngine(new AgentDef { name = "Catapult", component = typeof(Catapult), type = AgentType.CATAPULT, model = PrototypeType.troll,
-                faction = Factions.ORCS, health = 300f, damage = 50f, combat = CombatType.RANGED, damageType = DamageType.SIEGE, armor = ArmorType.FORTIFIED, speed = 1.5f,
+                faction = Factions.ORCS, health = 300f, damage = 50f, combat = CombatType.RANGED, damageType = DamageType.SIEGE, armor = ArmorType.FORTIFIED, speed = 2f,
                 attackRadius = 30f }, 4, AnimClip("attack", 2f, 1f, "DoRangeAttack", 2f, "StopAttack"));
             GameObject shell = Prefab("Catapult shell");
             Sphere(shell, 0.3f, false);
@@ -159,7 +159,7 @@ namespace Host
         static GameObject LadderPrefab(string name, System.Type component, AgentType type, float health, int crew, float height)
         {
             SiegeLadderBase ladder = (SiegeLadderBase)SiegeEngine(new AgentDef { name = name, component = component, type = type, model = PrototypeType.troll,
-                faction = Factions.ORCS, health = health, damage = 0f, armor = ArmorType.FORTIFIED, speed = 1.5f, attackRadius = 2f }, crew, AnimClip("nearWall", 1f, 1f, "NearWallAnimationEnded"));
+                faction = Factions.ORCS, health = health, damage = 0f, armor = ArmorType.FORTIFIED, speed = 2f, attackRadius = 2f }, crew, AnimClip("nearWall", 1f, 1f, "NearWallAnimationEnded"));
             GameObject g = ladder.gameObject;
             GameObject updater = Prefab(name + " graph updater");
             Add<GraphUpdater>(updater);

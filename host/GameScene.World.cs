@@ -47,7 +47,7 @@ namespace Host
             Add<EnemyManager>(enemies,
                 "m_enemyDirrection", Go("Enemy direction", enemies, false),
                 "m_helperTransform", Go("Enemy helper", enemies).transform, "m_targetForAttack", Go("Target for attack", enemies),
-                "m_borderFogMaterial", Mat("Border fog"), "m_spawnEnemy", true, "m_linesData", s_enemyLines, "m_enemyRules", s_enemyRules, "m_enemyAgents", s_enemyPrefabs);
+                "m_borderFogMaterial", Mat("Border fog"), "m_spawnEnemy", true, "m_armySpeedWithSiege", 2f, "m_linesData", s_enemyLines, "m_enemyRules", s_enemyRules, "m_enemyAgents", s_enemyPrefabs);
             BuildHiddenSiegeAgents(enemies);
             GameObject animationEvents = Root("AnimationEvents", roots);
             Add<AnimationEvents>(animationEvents);
