@@ -152,7 +152,6 @@ namespace Host
         static GameObject WallLevel(WallDef def, GameObject level, GameObject nextType)
         {
             DefenceLevel<BuildingLevel>(level, def.name, def.type, def.level, def.height, def.health, def.wood, def.stone, nextType, Vector3.one);
-            Add<BoxCollider>(level.transform.Find("graph_walkable").gameObject, "m_center", new Vector3(0f, def.height, 0f), "m_size", new Vector3(1f, 0.1f, 1f));
             GameObject physics = Go("physics", level);
             physics.layer = Layer(Consts.LAYER_WALLS);
             Add<BoxCollider>(physics);

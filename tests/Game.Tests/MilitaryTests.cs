@@ -4,6 +4,7 @@ using System.Globalization;
 using System.Linq;
 using System.Reflection;
 using Host;
+using Pathfinding;
 using UnityEngine;
 using UnityEngine.StandIn;
 using Xunit;
@@ -291,7 +292,7 @@ public class MilitaryTests : IDisposable
     {
         BaseBuilding castle = StartTown();
         EnemyArmyData army = ScriptableObject.CreateInstance<EnemyArmyData>();
-        army.AddLine(AgentType.CATAPULT, AgentType.AXEMAN, 100, 1f);
+        army.AddLine(AgentType.CATAPULT, AgentType.AXEMAN, 70, 1f);
         EnemyManager.instance.SpawnEnemies(army);
         Assert.True(Wait(() => Orcs().Any(o => o.agentType == AgentType.CATAPULT), 100));
         SiegeBase catapult = (SiegeBase)Orcs().Single(o => o.agentType == AgentType.CATAPULT);
@@ -301,6 +302,48 @@ public class MilitaryTests : IDisposable
 
         Assert.True(Wait(() => hit.Count > 0 || castle.health < health, 2400));
         Assert.True(Vector3.Distance(catapult.position, castle.position) < 35f);
+        Assert.Empty(Engine.LoggedErrors);
+    }
+
+    // Wall mode from the military menu on every edge of the castle's cell: the castle is walled in.
+    static List<BaseWallSegment> WallInTheCastle()
+    {
+        MapCell start = Map.instance.startCell;
+        var points = start.cellPoints;
+        GameHost.Execute("click Categories/Military");
+        for (int e = 0; e < points.Count; e++)
+        {
+            GameHost.Execute("click Wood wall");
+            MouseAt(Vector3.Lerp(points[e].transform.position, points[(e + 1) % points.Count].transform.position, 0.5f));
+            GameHost.Execute("button press 0");
+            GameHost.Execute("button press 1");
+            GameHost.Execute("frames 1");
+        }
+        Assert.True(Wait(() => start.m_aliveWalls.All(w => w.isBuild), 600));
+        return start.m_aliveWalls;
+    }
+
+    [Fact]
+    public void ASiegeLadderIsPushedToAWallLeansOnItAndJoinsTheWallWalk()
+    {
+        StartTown();
+        List<BaseWallSegment> walls = WallInTheCastle();
+        EnemyArmyData army = ScriptableObject.CreateInstance<EnemyArmyData>();
+        army.AddLine(AgentType.LADDER, AgentType.AXEMAN, 50, 1f);
+        EnemyManager.instance.SpawnEnemies(army);
+        Assert.True(Wait(() => Orcs().Any(o => o is SiegeLadder), 100));
+        SiegeLadder ladder = Orcs().OfType<SiegeLadder>().Single();
+
+        Assert.True(Wait(() => ladder.HaveCondition(Conditions.SIEGE_GRAPH_UPDATED), 1200));
+        BaseWallSegment wall = (BaseWallSegment)ladder.enemy;
+        Assert.Contains(wall, walls);
+        Assert.True(ladder.HaveCondition(Conditions.SIEGE_STAND_NEAR_WALL));
+        Assert.True(ladder.GetComponentInChildren<NodeLinkSiegeLadder>().isActiveAndEnabled);
+        // The ladder's top is joined both ways to the wall's nearest place on its walk.
+        CharacterWallPosition top = ladder.GetComponentsInChildren<CharacterWallPosition>().Last();
+        CharacterWallPosition onWall = wall.GetClosestCharacterWallPositoin(top.position);
+        Assert.Contains(onWall, top.connections);
+        Assert.Contains(top, onWall.connections);
         Assert.Empty(Engine.LoggedErrors);
     }
 }
