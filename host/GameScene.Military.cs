@@ -148,9 +148,9 @@ namespace Host
             Add<TrailRenderer>(trail);
             Add<TrailDestroyer>(trail).enabled = false;
             Add<CatapultaShell>(shell, "m_hitSFX", s_silence, "m_trailDestroyer", trail.GetComponent<TrailDestroyer>(),
-                "m_damageDataSO", Asset<DamageDataSO>("Catapult shell damage", "baseDamage", 50f, "damageType", DamageType.SIEGE, "radius", 3f));
+                "m_damageDataSO", Asset<DamageDataSO>("Catapult shell damage", "baseDamage", 50f, "damageType", DamageType.SIEGE, "radius", 5f));
             Set(catapult, "m_stone", Go("stone", catapult.gameObject, new Vector3(0f, 3f, -1f)), "m_shotSFX", s_silence, "m_arrowPrefab", shell);
-            catapult.m_damageRadius = 3f;
+            catapult.m_damageRadius = 5f;
             return catapult.gameObject;
         }
 

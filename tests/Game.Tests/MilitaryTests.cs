@@ -288,20 +288,18 @@ public class MilitaryTests : IDisposable
     }
 
     [Fact]
-    public void ACatapultRollsInRangeOfTheCastleAndItsStonesLandThereAndHurt()
+    public void ACatapultStopsInRangeAndItsStonesHurtTheDefendersAroundWhereTheyLand()
     {
-        BaseBuilding castle = StartTown();
+        StartTown();
         EnemyArmyData army = ScriptableObject.CreateInstance<EnemyArmyData>();
         army.AddLine(AgentType.CATAPULT, AgentType.AXEMAN, 70, 1f);
         EnemyManager.instance.SpawnEnemies(army);
         Assert.True(Wait(() => Orcs().Any(o => o.agentType == AgentType.CATAPULT), 100));
         SiegeBase catapult = (SiegeBase)Orcs().Single(o => o.agentType == AgentType.CATAPULT);
-        List<AliveObject> hit = new List<AliveObject>();
-        catapult.onDoDamage += (attacker, target) => hit.Add(target);
-        float health = castle.health;
 
-        Assert.True(Wait(() => hit.Count > 0 || castle.health < health, 2400));
-        Assert.True(Vector3.Distance(catapult.position, castle.position) < 35f);
+        // One stone hurts several knights, standing well away from the catapult.
+        Assert.True(Wait(() => Soldiers().Count(k => k.health < k.maxHealth - 5f) >= 2, 600));
+        Assert.All(Soldiers(), k => Assert.True(Vector3.Distance(k.position, catapult.position) > 10f));
         Assert.Empty(Engine.LoggedErrors);
     }
 
