@@ -187,10 +187,12 @@ namespace Host
             return g;
         }
 
+        // A place on the ladder for the wall walk's paths; only orcs use it.
         static CharacterWallPosition LadderPosition(GameObject ladder, string name, Vector3 at)
         {
-            return Add<CharacterWallPosition>(Go(name, ladder, at), "m_indicator", Add<MeshRenderer>(Go("indicator", ladder.transform.Find(name).gameObject)),
-                "materialCanReach", Mat("Can reach"), "materialCanNotReach", Mat("Can not reach"), "m_isOnLadder", true, "m_canBeUsedByPlayer", false);
+            GameObject g = Go(name, ladder, at);
+            return Add<CharacterWallPosition>(g, "m_indicator", Add<MeshRenderer>(Go("indicator", g)), "materialCanReach", Mat("Can reach"),
+                "materialCanNotReach", Mat("Can not reach"), "m_isOnLadder", true, "m_canBeUsedByPlayer", false);
         }
 
         // An engine the orcs push: it runs on the terrain graph, its Unity animator plays the given clips, its crew stands at places on its sides.
