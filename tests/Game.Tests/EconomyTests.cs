@@ -313,13 +313,10 @@ public class EconomyTests
 
         // Clicked on his way there, clear of the others, the bartender shows his panel with Dismiss.
         Time.timeScale = 1f;
-        Assert.True(Until(() => Game.instance.agents.All(a => a == bartender || Vector3.Distance(a.position, bartender.position) > 4f), 400, 5));
+        Assert.True(GameStart.Until(() => Game.instance.agents.All(a => a == bartender || Vector3.Distance(a.position, bartender.position) > 4f), 400, 5));
         CameraHolder.instance.GoTo(bartender.position, 100f);
         GameHost.Execute("frames 10");
-        Mouse(bartender.position + Vector3.up);
-        GameHost.Execute("frames 1");
-        GameHost.Execute("button press 0");
-        GameHost.Execute("frames 1");
+        GameStart.ClickWorld(bartender.position + Vector3.up);
         GameHost.Click("Unit info/Dismiss");
 
         Assert.Null(bartender.workPlace);

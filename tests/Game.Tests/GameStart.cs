@@ -76,10 +76,10 @@ public static class GameStart
         return PlaceCastle();
     }
 
-    // Runs ten frames at a time until done or the frames are up; tells whether it is done.
-    public static bool Until(Func<bool> done, int frames)
+    // Runs some frames (ten) at a time until done or the frames are up; tells whether it is done.
+    public static bool Until(Func<bool> done, int frames, int step = 10)
     {
-        for (int i = 0; i < frames && !done(); i += 10) GameHost.Execute("frames 10");
+        for (int i = 0; i < frames && !done(); i += step) GameHost.Execute("frames " + step);
         return done();
     }
 

@@ -274,21 +274,21 @@ public class MilitaryTests : IDisposable
     {
         StartTown();
         SiegeWorkshop workshop = (SiegeWorkshop)Build("Military", "Siege workshop", CaptureNeighbour());
-        LeftClickAt(workshop.position);
+        GameStart.ClickWorld(workshop.position);
         GameHost.Click("Workers/Worker 1");
         ClickUi("Siege/Trebuchet");
-        Assert.True(Wait(() => workshop.HaveBuildedSiege(SiegeType.TREBUCHET), 900));
+        Assert.True(GameStart.Until(() => workshop.HaveBuildedSiege(SiegeType.TREBUCHET), 900));
 
         // A wood tower on a corner of the town, then its panel's mount button.
         GameHost.Execute("click Wood tower");
         foreach (GameObject corner in Map.instance.startCell.cellPoints)
         {
-            LeftClickAt(corner.transform.position);
+            GameStart.ClickWorld(corner.transform.position);
             if (Map.instance.GetBuildingsByType(BuildingType.TOWER_WOOD).Count > 0) break;
         }
         Tower tower = (Tower)Map.instance.GetBuildingsByType(BuildingType.TOWER_WOOD).Single();
-        Assert.True(Wait(() => tower.isBuild, 1500));
-        LeftClickAt(tower.position + Vector3.up * tower.height * 0.9f);
+        Assert.True(GameStart.Until(() => tower.isBuild, 1500));
+        GameStart.ClickWorld(tower.position + Vector3.up * tower.height * 0.9f);
         float gold = ResourceManager.instance.gold;
         ClickUi("Buttons/Mount trebuchet");
         TowerSiege trebuchet = tower.GetComponentInChildren<TowerSiege>();
@@ -300,7 +300,7 @@ public class MilitaryTests : IDisposable
         // An orc between the engine's rings is shelled.
         Vector3 away = (tower.position - Map.instance.startCell.massCenter).normalized;
         Agent orc = EnemyManager.instance.CreateAgent(AgentType.AXEMAN, tower.position + new Vector3(away.x, 0f, away.z) * 20f);
-        Assert.True(Wait(() => orc.health < orc.maxHealth, 600));
+        Assert.True(GameStart.Until(() => orc.health < orc.maxHealth, 600));
 
         gold = ResourceManager.instance.gold;
         ClickUi("Buttons/Remove engine");
@@ -318,11 +318,11 @@ public class MilitaryTests : IDisposable
         EnemyArmyData army = ScriptableObject.CreateInstance<EnemyArmyData>();
         army.AddLine(AgentType.CATAPULT, AgentType.AXEMAN, 70, 1f);
         EnemyManager.instance.SpawnEnemies(army);
-        Assert.True(Wait(() => Orcs().Any(o => o.agentType == AgentType.CATAPULT), 100));
+        Assert.True(GameStart.Until(() => Orcs().Any(o => o.agentType == AgentType.CATAPULT), 100));
         SiegeBase catapult = (SiegeBase)Orcs().Single(o => o.agentType == AgentType.CATAPULT);
 
         // One stone hurts several knights, standing well away from the catapult.
-        Assert.True(Wait(() => Soldiers().Count(k => k.health < k.maxHealth - 5f) >= 2, 600));
+        Assert.True(GameStart.Until(() => Soldiers().Count(k => k.health < k.maxHealth - 5f) >= 2, 600));
         Assert.All(Soldiers(), k => Assert.True(Vector3.Distance(k.position, catapult.position) > 10f));
         Assert.Empty(Engine.LoggedErrors);
     }
@@ -336,12 +336,13 @@ public class MilitaryTests : IDisposable
         for (int e = 0; e < points.Count; e++)
         {
             GameHost.Execute("click Wood wall");
-            MouseAt(Vector3.Lerp(points[e].transform.position, points[(e + 1) % points.Count].transform.position, 0.5f));
+            GameStart.MouseWorld(Vector3.Lerp(points[e].transform.position, points[(e + 1) % points.Count].transform.position, 0.5f));
+            GameHost.Execute("frames 1");
             GameHost.Execute("button press 0");
             GameHost.Execute("button press 1");
             GameHost.Execute("frames 1");
         }
-        Assert.True(Wait(() => start.m_aliveWalls.All(w => w.isBuild), 600));
+        Assert.True(GameStart.Until(() => start.m_aliveWalls.All(w => w.isBuild), 600));
         return start.m_aliveWalls;
     }
 
@@ -353,10 +354,10 @@ public class MilitaryTests : IDisposable
         EnemyArmyData army = ScriptableObject.CreateInstance<EnemyArmyData>();
         army.AddLine(AgentType.LADDER, AgentType.AXEMAN, 50, 1f);
         EnemyManager.instance.SpawnEnemies(army);
-        Assert.True(Wait(() => Orcs().Any(o => o is SiegeLadder), 100));
+        Assert.True(GameStart.Until(() => Orcs().Any(o => o is SiegeLadder), 100));
         SiegeLadder ladder = Orcs().OfType<SiegeLadder>().Single();
 
-        Assert.True(Wait(() => ladder.HaveCondition(Conditions.SIEGE_GRAPH_UPDATED), 1200));
+        Assert.True(GameStart.Until(() => ladder.HaveCondition(Conditions.SIEGE_GRAPH_UPDATED), 1200));
         BaseWallSegment wall = (BaseWallSegment)ladder.enemy;
         Assert.Contains(wall, walls);
         Assert.True(ladder.HaveCondition(Conditions.SIEGE_STAND_NEAR_WALL));
