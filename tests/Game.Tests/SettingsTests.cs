@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using Host;
 using UnityEngine;
 using UnityEngine.Audio;
@@ -24,14 +23,6 @@ public class SettingsTests
         foreach (string field in new[] { "m_instance", "m_locDict" }) GameStart.Field(typeof(Localization), field).SetValue(null, null);
         GameStart.Field(typeof(Localization), "m_createInstance").SetValue(null, false);
         GameStart.Field(typeof(Localization), "m_currentLanguage").SetValue(null, Language.EN);
-    }
-
-    // The string constants the method's code loads (its ldstr operands), read from the game's assembly.
-    static string[] Literals(MethodInfo method)
-    {
-        byte[] code = method.GetMethodBody().GetILAsByteArray();
-        return Enumerable.Range(0, code.Length - 4).Where(i => code[i] == 0x72 && code[i + 4] == 0x70)
-            .Select(i => method.Module.ResolveString(BitConverter.ToInt32(code, i + 1))).ToArray();
     }
 
     [Fact]
@@ -95,9 +86,15 @@ public class SettingsTests
     {
         GameStart.MainMenu();
         GameHost.Execute("click Menu/Buttons/Wishlist");
-        Assert.Contains(Engine.openedURL, Literals(typeof(MainMenuGUI).GetMethod("AddToWishlistStatic")));
+        string opened = Engine.openedURL;
+        // The page the game's own wishlist call opens.
+        Engine.openedURL = null;
+        MainMenuGUI.AddToWishlistStatic();
+        Assert.NotNull(opened);
+        Assert.Equal(Engine.openedURL, opened);
         Assert.Empty(Engine.LoggedErrors);
     }
+
     [Fact]
     public void TheKeysPageRebindsForwardAndTheNewKeyMovesTheCamera()
     {
