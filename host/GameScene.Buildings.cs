@@ -39,6 +39,13 @@ namespace Host
             };
         }
 
+        // The resource of its cell each producer claims when placed; the special good for the markets comes from it.
+        static readonly Dictionary<BuildingType, ResourceType> s_claims = new Dictionary<BuildingType, ResourceType>
+        {
+            { BuildingType.MINING_STONE, ResourceType.STONE }, { BuildingType.MINING_GOLD, ResourceType.GOLD }, { BuildingType.FARM, ResourceType.FARM_ANIMAL },
+            { BuildingType.FARM_WHEAT, ResourceType.WHEAT }, { BuildingType.FISH_HOUSE, ResourceType.FISH }, { BuildingType.HUNTER_HUT, ResourceType.WILD_ANIMAL },
+        };
+
         static readonly List<BuildingDef> s_buildings = new List<BuildingDef>();
         static readonly Dictionary<BuildingType, GameObject> s_buildingPrefabs = new Dictionary<BuildingType, GameObject>();
 
@@ -85,7 +92,7 @@ namespace Host
             BuildingDef windmill = Workers(Def(BuildingType.WINDMILL, typeof(Windmill), "Windmill", resources, 4f, 8f, 60f, 20f, 0f, 250, SetupWindmill, BuildingLevelType.WINDMILL_1, BuildingLevelType.WINDMILL_2), 1, 0f);
             windmill.button = typeof(WindmillButtonGUI);
             s_buildings.Add(windmill);
-            s_buildings.Add(Produces(Workers(Def(BuildingType.HUNTER_HUT, typeof(HunterHut), "Hunter hut", resources, 3f, 4f, 40f, 0f, 0f, 200, SetupHunterHut, BuildingLevelType.HUNTER_HUT_1, BuildingLevelType.HUNTER_HUT_2), 2, 0f), ResourceType.WHEAT, 10f));
+            s_buildings.Add(Produces(Workers(Def(BuildingType.HUNTER_HUT, typeof(HunterHut), "Hunter hut", resources, 3f, 4f, 40f, 0f, 0f, 200, null, BuildingLevelType.HUNTER_HUT_1, BuildingLevelType.HUNTER_HUT_2), 2, 0f), ResourceType.WHEAT, 10f));
             s_buildings.Add(Produces(Workers(Def(BuildingType.FISH_HOUSE, typeof(FishingHouse), "Fishing house", resources, 4f, 4f, 40f, 0f, 0f, 200, SetupFishingHouse, BuildingLevelType.FISHING_HOUSE_1, BuildingLevelType.FISHING_HOUSE_2), 2, 0f), ResourceType.WHEAT, 10f));
 
             s_buildings.Add(Workers(Def(BuildingType.BARRACK_MELLEE, typeof(MilitaryBuilding), "Barracks", military, 6f, 5f, 80f, 40f, 0f, 500, SetupMilitary, BuildingLevelType.BARRACK_MELLEE_1, BuildingLevelType.BARRACK_MELLEE_2), 3, 0f));
@@ -168,12 +175,14 @@ namespace Host
             Set(building, "m_currentLvlContaner", container, "m_currentLvl", level, "m_forCollision", forCollision, "m_grassRemover", grassRemover,
                 "m_nameLocalizationId", Id(def.type), "m_baseHealth", (float)def.health, "m_combatSizeX", def.sizeX, "m_combatSizeZ", def.sizeZ,
                 "m_faction", Factions.PLAYER, "m_exitBuildingPosition", new Vector3(0f, 0f, -def.sizeZ / 2f - 1f),
-                "m_workerLoadPosition", new Vector3(0f, 0f, -def.sizeZ / 2f - 1f), "m_onSelectedSFX", s_silence, "m_hpBarWidth", 1f);
+                "m_workerLoadPosition", new Vector3(0f, 0f, -def.sizeZ / 2f - 1f), "m_onSelectedSFX", s_silence, "m_hpBarWidth", 1f,
+                "m_meshRebuildSize", new Vector3(def.sizeX, def.height, def.sizeZ));
             if (def.produce != ResourceType.NONE)
             {
                 BuildingResourceModifier production = def.type == BuildingType.HUNTER_HUT ? Add<HunterHutResourceModifier>(root) : Add<BuildingResourceModifier>(root);
                 Set(production, "m_resourceType", def.produce, "m_ammountPerWorker", def.perWorker);
             }
+            if (s_claims.ContainsKey(def.type)) Add<ResourceBuilding>(root, "m_type", s_claims[def.type]);
             if (def.storage != null)
             {
                 List<MaxResourcesModifier.ResourceData> room = new List<MaxResourcesModifier.ResourceData>();
@@ -198,7 +207,11 @@ namespace Host
             float k = 1f + 0.5f * i;
             BuildingStats stats = Asset<BuildingStats>(def.name + " stats " + (i + 1), "health", (int)(def.health * k), "mood", def.mood * k,
                 "attraction", def.attraction, "people", def.people * k, "maxWorker", def.maxWorker > 0 ? def.maxWorker + i : 0);
-            Set(def.type == BuildingType.MARKET ? MarketLooks(level) : Add<BuildingLevel>(level), "m_localizationId", Id(def.type), "m_type", def.type,
+            BuildingLevel kind = def.type == BuildingType.MARKET ? MarketLooks(level)
+                : def.type == BuildingType.WINDMILL ? Add<WindmillLevel>(level, "m_rotor", Go("rotor", level))
+                : def.type == BuildingType.FARM ? Add<FarmLevel>(level, "m_anim", Add<Animator>(level), "m_gate", Go("gate", level))
+                : Add<BuildingLevel>(level);
+            Set(kind, "m_localizationId", Id(def.type), "m_type", def.type,
                 "m_lvlType", def.levels[i], "m_height", def.height, "m_stats", stats, "m_nextLvl", next);
             Add<PriceHolder>(level, "m_price", Asset<PriceData>(def.name + " price " + (i + 1), "m_gold", def.gold * k, "m_wood", def.wood * k, "m_stone", def.stone * k));
             Add<BuildingLevelView>(level);
@@ -291,18 +304,23 @@ namespace Host
 
         static void SetupWindmill(GameObject root, BaseBuilding building)
         {
-            Set(building, "m_rotationAudioSource", Add<AudioSource>(Go("rotation audio", root)), "m_wheatBonusPercent", 20f, "m_rotationSpeed", 30f);
+            Set(building, "m_rotationAudioSource", Add<AudioSource>(Go("rotation audio", root)), "m_wheatBonusPercent", 0.2f, "m_rotationSpeed", 30f);
         }
 
         static void SetupFishingHouse(GameObject root, BaseBuilding building)
         {
-            Set(building, "m_fish", Go("fish", root, false), "m_pointsCount", 4, "m_checkWaterRadius", 10f);
-        }
-
-        // The hut claims its cell's herd, whose leather is a special good for the markets.
-        static void SetupHunterHut(GameObject root, BaseBuilding building)
-        {
-            Add<ResourceBuilding>(root, "m_type", ResourceType.WILD_ANIMAL);
+            List<Transform> water = new List<Transform>(), ground = new List<Transform>();
+            List<GameObject> chairs = new List<GameObject>();
+            for (int i = 0; i < 2; i++)
+            {
+                water.Add(Go("in water " + i, root, new Vector3(-1f + 2f * i, 0f, -3.5f)).transform);
+                ground.Add(Go("on ground " + i, root, new Vector3(-1.5f + 3f * i, 0f, 1.5f)).transform);
+                GameObject chair = Go("chair " + i, root, new Vector3(-1f + 2f * i, 0f, -2.5f));
+                chair.transform.localEulerAngles = new Vector3(0f, 180f, 0f);
+                chairs.Add(chair);
+            }
+            Set(building, "m_fish", Go("fish", root, false), "m_pointsInWater", water, "m_pointsOnGround", ground, "m_chairs", chairs,
+                "m_pointsCount", 16, "m_checkWaterRadius", 3.5f);
         }
 
         // The sawmill ranks its trees by path length with its own seeker.

@@ -172,10 +172,12 @@ namespace Host
             }
             else
             {
-                GameObject cylinder = WallPart("Stone wall top cylinder", 1f);
+                // The joins of two stone walls' tops have their outline turned off.
+                GameObject top = WallPart("Stone wall top", 1f), cylinder = WallPart("Stone wall top cylinder", 1f);
+                Add<cakeslice.Outline>(top);
                 Add<cakeslice.Outline>(cylinder);
                 Set(view, "m_wallPartPrefab", WallPart("Stone wall part", 1f), "m_wallBrickPrefab", WallPart("Stone brick", 0.5f),
-                    "m_topBoxPrefab", WallPart("Stone wall top", 1f), "m_topBoxCylinderPrefab", cylinder, "m_box", Go("box", level).transform);
+                    "m_topBoxPrefab", top, "m_topBoxCylinderPrefab", cylinder, "m_box", Go("box", level).transform);
             }
             return level;
         }
@@ -232,7 +234,7 @@ namespace Host
             forCollision.center = new Vector3(0f, def.height / 2f, 0f);
             GameObject level = TowerLook(def, Go(def.name + " 1", root.transform.Find("level").gameObject), nextType);
             Tower tower = Add<Tower>(root, "m_siegePosition", Go("siege position", root).transform, "m_combatSizeX", def.sizeX, "m_combatSizeZ", def.sizeZ,
-                def.gate ? "m_isGate" : "m_isTower", true);
+                "m_meshRebuildSize", forCollision.size, def.gate ? "m_isGate" : "m_isTower", true);
             if (def.gate)
             {
                 GameObject price = Go("price", root, new Vector3(0f, def.height + 2f, 0f));

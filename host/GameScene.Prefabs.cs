@@ -54,6 +54,7 @@ namespace Host
             }
             s_cylinderPrefab = Prefab("Cylinder");
             Add<MeshRenderer>(s_cylinderPrefab);
+            Go("part", s_cylinderPrefab, false);
             s_torchPrefab = Prefab("Torch");
             Add<Torch>(s_torchPrefab, "m_partSystem", Add<ParticleSystem>(Go("fire", s_torchPrefab)),
                 "m_normalColor", List(new Color(1f, 0.8f, 0.3f), new Color(1f, 0.4f, 0.1f)), "m_attackColor", List(new Color(1f, 0.2f, 0.1f), new Color(0.6f, 0f, 0f)),

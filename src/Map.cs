@@ -846,6 +846,11 @@ public class Map : MonoBehaviour
         {
             return false;
         }
+        // The building is shown the resource colliders it overlaps (a fishing house finds its lake).
+        foreach (BaseResource res in cell.GetResources(ResourceType.ALL_RES))
+        {
+            res.colliders.FindAll(c => c.bounds.Intersects(building.GetColliderForCollision().bounds)).ForEach(c => building.CanCollideWithThisCollider(c));
+        }
         if (!cell.IsColliderInBuildingArea(building.GetColliderForCollision()) || !building.CanBeBuildOnThisSurface(cell) || !building.SpecialBuildCheck())
         {
             return false;
