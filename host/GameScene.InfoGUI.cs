@@ -109,10 +109,24 @@ namespace Host
             Add<ResUnitsGUI>(resurrect, "m_buttonTemplate", resButton, "m_iconsHolder", Ui("Fallen", resurrect).transform, "m_caption", Label(resurrect, "Caption", "Fallen soldiers"));
 
             GameObject market = Ui("Market", menus, false);
-            Add<MarketResourcesGUI>(market, "m_goldText", Text(market, "Gold"), "m_moodText", Text(market, "Mood"),
-                "m_productsMenu", Add<SpecialResMarketMenu>(Ui("Products", market, false)), "m_productPlaceBorder", Ui("Product border", market, false),
-                "m_productPlaceEmpty", Ui("Product empty", market), "m_productPlaceIcon", Img(market, "Product icon", false),
+            SpecialResMarketMenu products = Add<SpecialResMarketMenu>(Ui("Products", market, false));
+            MarketResourcesGUI trade = Add<MarketResourcesGUI>(market);
+            // The goods slot: a click opens the list of the goods the market can trade (and "none").
+            GameObject slot = Btn(market, "Goods", trade, "ProductPlaceClick");
+            Set(trade, "m_goldText", Text(market, "Gold"), "m_moodText", Text(market, "Mood"), "m_productsMenu", products,
+                "m_productPlaceBorder", Ui("Border", slot, false), "m_productPlaceEmpty", Ui("Empty", slot), "m_productPlaceIcon", Img(slot, "Icon", false),
                 "m_info", Ui("Info", market, false), "m_noSpecResInfo", Ui("No goods", market, false));
+            List<ProductMenuElement> goods = new List<ProductMenuElement>();
+            foreach (SpecialResourcesType type in System.Enum.GetValues(typeof(SpecialResourcesType)))
+            {
+                GameObject entry = Btn(products.gameObject, type.ToString(), null, null);
+                Image icon = type == SpecialResourcesType.NONE ? null : Img(entry, "Icon");
+                if (icon != null) icon.sprite = Sprite(type + " icon");
+                ProductMenuElement element = Add<ProductMenuElement>(entry, "m_type", type, "m_selection", Ui("Selection", entry, false), "m_icon", icon, "m_resMenu", products);
+                Engine.AddPersistentListener(entry.GetComponent<Button>().onClick, element, "Click");
+                goods.Add(element);
+            }
+            Set(products, "m_products", goods);
 
             GameObject den = Ui("Wolf den", menus, false);
             Add<NeutralDenGUI>(den, "m_regularContaner", Ui("Wolves", den), "m_button3DPref", Prefab("Wolf icon"));

@@ -175,11 +175,12 @@ namespace UnityEngine
             foreach (Transform child in transform.m_children) child.gameObject.CollectInChildren(list, includeInactive);
         }
 
+        // Only active objects are searched: an inactive object finds the component on an active parent.
         public T GetComponentInParent<T>()
         {
-            if (!ActiveChain) return default(T);
             for (Transform t = transform; t != null; t = t.m_parent)
             {
+                if (!t.gameObject.ActiveChain) continue;
                 T found = t.gameObject.GetComponent<T>();
                 if (found != null) return found;
             }
