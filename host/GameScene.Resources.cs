@@ -119,7 +119,6 @@ namespace Host
         {
             GameObject g = Prefab("Lake");
             GameObject circle = Prefab("Lake circle");
-            circle.layer = Layer(Consts.LAYER_FLOOR);
             SphereCollider sphere = Sphere(circle, 3f);
             Add<CapsuleCollider>(Go("water", circle)).isTrigger = true;
             GameObject grass = Go("grass remover", circle);

@@ -337,4 +337,63 @@ public class EconomyTests
         Assert.EndsWith("ic_gold> 6", Screen("Market/Gold"));
         Assert.Empty(Engine.LoggedErrors);
     }
+
+    // Two markets near each other share a bonus area; the trader takes a free good and the player picks the other one
+    // from the panel's goods slot: the market trades it for gold and mood.
+    [Fact]
+    public void TwoMarketsShareABonusAndTheGoodPickedInThePanelTradesForGoldAndMood()
+    {
+        StartTown();
+        BaseBuilding hut = Built(Place("Resources", "Hunter hut", Capture(WildHerd)));
+        BaseBuilding farm = Built(Place("Resources", "Farm", Capture(c => Roomy(c, 3f) && c.animalSpawner != null && (c.animalSpawner.type & ResourceType.FARM_ANIMAL) > 0)));
+        // The wood cheat typed, for the markets' cells.
+        Engine.SetInputString("greedisgood");
+        GameHost.Execute("frames 2");
+        Market first = (Market)Built(Place("General", "Market", Capture(c => Roomy(c, 2.5f))));
+        Market second = (Market)Built(Place("General", "Market", Capture(c => Roomy(c, 2.5f))));
+        Select(farm);
+        GameHost.Click("Workers/Worker 1");
+        Select(hut);
+        GameHost.Click("Workers/Worker 1");
+        Assert.True(Until(() => farm.workersInPlace.Count == 1 && hut.workersInPlace.Count == 1, 900));
+        Select(first);
+        GameHost.Click("Workers/Worker 1");
+        Assert.True(Until(() => first.isWorking, 600));
+        Assert.Equal(new[] { 0.1f, 0.1f }, new[] { first.currentBonus, second.currentBonus });
+
+        SpecialResourcesType leather = hut.GetComponent<ResourceBuilding>().specialResourcesType;
+        SpecialResourcesType other = first.currentResourceType == SpecialResourcesType.WOOL ? leather : SpecialResourcesType.WOOL;
+        Select(first);
+        GameHost.Click("Market/Goods");
+        GameHost.Click("Products/" + other);
+
+        Assert.Equal(other, first.currentResourceType);
+        Assert.True(first.isWorking);
+        Assert.Equal(6.6f, ResourceModifier.GetModificationsAmmount(ResourceType.GOLD, true), 3);
+        Assert.EndsWith("ic_gold> 6.6000004", Screen("Market/Gold"));
+        Assert.Empty(Engine.LoggedErrors);
+    }
+
+    // A fishing house is refused in the lake and goes on its shore; its fisher walks to a chair there and fishes.
+    [Fact]
+    public void AFishingHouseGoesOnTheLakeShoreAndItsFisherFishes()
+    {
+        StartTown();
+        MapCell cell = Capture(c => c.HaveResource(ResourceType.FISH) != null);
+        Vector3 lake = cell.HaveResource(ResourceType.FISH).transform.position;
+        GameHost.Click("Categories/Resources");
+        GameHost.Click("Resources buildings/Fishing house");
+        ClickWorld(lake);
+        Assert.NotNull(Map.instance.notPlacedBuilding);
+        for (float d = 3f; d < 6f && Map.instance.notPlacedBuilding != null; d += 1f) ClickWorld(lake + new Vector3(0f, 0f, d));
+        BaseBuilding house = Built(Map.instance.GetBuildingsByType(BuildingType.FISH_HOUSE).Single());
+        Select(house);
+        GameHost.Click("Workers/Worker 1");
+
+        WorkerAgent fisher = WorkerAt(house);
+        Assert.True(Until(() => house.workersInPlace.Contains(fisher), 900));
+        Assert.True(fisher.HaveCondition(Conditions.FISHER));
+        Assert.True(ResourceManager.instance.HaveFreeSpecResource());
+        Assert.Empty(Engine.LoggedErrors);
+    }
 }
