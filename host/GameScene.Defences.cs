@@ -234,7 +234,7 @@ namespace Host
             forCollision.center = new Vector3(0f, def.height / 2f, 0f);
             GameObject level = TowerLook(def, Go(def.name + " 1", root.transform.Find("level").gameObject), nextType);
             Tower tower = Add<Tower>(root, "m_siegePosition", Go("siege position", root).transform, "m_combatSizeX", def.sizeX, "m_combatSizeZ", def.sizeZ,
-                "m_meshRebuildSize", forCollision.size, def.gate ? "m_isGate" : "m_isTower", true);
+                def.gate ? "m_isGate" : "m_isTower", true);
             if (def.gate)
             {
                 GameObject price = Go("price", root, new Vector3(0f, def.height + 2f, 0f));

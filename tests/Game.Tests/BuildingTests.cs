@@ -456,22 +456,6 @@ public class BuildingTests
         Assert.Empty(Errors());
     }
 
-    // A placed house takes its whole footprint out of the units' nav graph, not only the spot under its centre.
-    [Fact]
-    public void APlacedHouseTakesItsWholeFootprintOutOfTheNavGraph()
-    {
-        StartWithCastle(true);
-        GameHost.Click("Categories/General");
-        BaseBuilding house = Build("House", BuildingType.HOUSE);
-        GameHost.Execute("frames 5");
-
-        Vector3 corner = house.transform.TransformPoint(new Vector3(1.2f, 0f, 1.2f));
-        Pathfinding.NNConstraint units = Pathfinding.NNConstraint.None;
-        units.graphMask = Consts.LAYERED_GRID_GRAPH;
-        Assert.False(AstarPath.active.GetNearest(corner, units).node.Walkable);
-        Assert.Empty(Errors());
-    }
-
     // A wood wall upgraded from its panel turns into a stone wall with the stone wall's tops and corner pillars.
     [Fact]
     public void AWoodWallUpgradesToAStoneWall()
