@@ -159,10 +159,12 @@ namespace Host
             }
             else
             {
-                GameObject cylinder = WallPart("Stone wall top cylinder", 1f);
+                // The joins of two stone walls' tops have their outline turned off.
+                GameObject top = WallPart("Stone wall top", 1f), cylinder = WallPart("Stone wall top cylinder", 1f);
+                Add<cakeslice.Outline>(top);
                 Add<cakeslice.Outline>(cylinder);
                 Set(view, "m_wallPartPrefab", WallPart("Stone wall part", 1f), "m_wallBrickPrefab", WallPart("Stone brick", 0.5f),
-                    "m_topBoxPrefab", WallPart("Stone wall top", 1f), "m_topBoxCylinderPrefab", cylinder, "m_box", Go("box", level).transform);
+                    "m_topBoxPrefab", top, "m_topBoxCylinderPrefab", cylinder, "m_box", Go("box", level).transform);
             }
             return level;
         }

@@ -423,4 +423,19 @@ public class BuildingTests
         Assert.True(gate.doorOpend);
         Assert.Empty(Engine.LoggedErrors);
     }
+
+    // A wood wall upgraded from its panel turns into a stone wall with the stone wall's tops and corner pillars.
+    [Fact]
+    public void AWoodWallUpgradesToAStoneWall()
+    {
+        StartWithCastle(true);
+        int price;
+        var walls = WallEdge("Wood wall", out price);
+        Select(walls[0]);
+        GameHost.Click("Buttons/Upgrade");
+
+        Assert.All(walls, w => Assert.Equal(BuildingType.STONE_WALL, w.type));
+        Assert.All(walls, w => Assert.Equal(600f, w.maxHealth));
+        Assert.Empty(Errors());
+    }
 }
