@@ -436,6 +436,6 @@ public class BuildingTests
 
         Assert.All(walls, w => Assert.Equal(BuildingType.STONE_WALL, w.type));
         Assert.All(walls, w => Assert.Equal(600f, w.maxHealth));
-        Assert.Empty(Errors());
+        Assert.Empty(Engine.LoggedErrors);
     }
 }

@@ -342,10 +342,10 @@ public class EconomyTests
         GameHost.Click("Workers/Worker 1");
         Select(hut);
         GameHost.Click("Workers/Worker 1");
-        Assert.True(Until(() => farm.workersInPlace.Count == 1 && hut.workersInPlace.Count == 1, 900));
+        Assert.True(GameStart.Until(() => farm.workersInPlace.Count == 1 && hut.workersInPlace.Count == 1, 900));
         Select(first);
         GameHost.Click("Workers/Worker 1");
-        Assert.True(Until(() => first.isWorking, 600));
+        Assert.True(GameStart.Until(() => first.isWorking, 600));
         Assert.Equal(new[] { 0.1f, 0.1f }, new[] { first.currentBonus, second.currentBonus });
 
         SpecialResourcesType leather = hut.GetComponent<ResourceBuilding>().specialResourcesType;
@@ -357,7 +357,7 @@ public class EconomyTests
         Assert.Equal(other, first.currentResourceType);
         Assert.True(first.isWorking);
         Assert.Equal(6.6f, ResourceModifier.GetModificationsAmmount(ResourceType.GOLD, true), 3);
-        Assert.EndsWith("ic_gold> 6.6000004", Screen("Market/Gold"));
+        Assert.EndsWith("ic_gold> 6.6000004", GameStart.Screen("Market/Gold"));
         Assert.Empty(Engine.LoggedErrors);
     }
 
@@ -370,15 +370,15 @@ public class EconomyTests
         Vector3 lake = cell.HaveResource(ResourceType.FISH).transform.position;
         GameHost.Click("Categories/Resources");
         GameHost.Click("Resources buildings/Fishing house");
-        ClickWorld(lake);
+        ClickInView(lake);
         Assert.NotNull(Map.instance.notPlacedBuilding);
-        for (float d = 3f; d < 6f && Map.instance.notPlacedBuilding != null; d += 1f) ClickWorld(lake + new Vector3(0f, 0f, d));
+        for (float d = 3f; d < 6f && Map.instance.notPlacedBuilding != null; d += 1f) ClickInView(lake + new Vector3(0f, 0f, d));
         BaseBuilding house = Built(Map.instance.GetBuildingsByType(BuildingType.FISH_HOUSE).Single());
         Select(house);
         GameHost.Click("Workers/Worker 1");
 
         WorkerAgent fisher = WorkerAt(house);
-        Assert.True(Until(() => house.workersInPlace.Contains(fisher), 900));
+        Assert.True(GameStart.Until(() => house.workersInPlace.Contains(fisher), 900));
         Assert.True(fisher.HaveCondition(Conditions.FISHER));
         Assert.True(ResourceManager.instance.HaveFreeSpecResource());
         Assert.Empty(Engine.LoggedErrors);
