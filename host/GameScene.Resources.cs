@@ -29,31 +29,12 @@ namespace Host
         // Forest along the map's rim and in a few groves inside: red is the chance of a tree per texel.
         static Texture2D TreesDensity(int size)
         {
-            System.Random random = new System.Random(7);
-            float[,] grid = new float[5, 5];
-            for (int y = 0; y < 5; y++)
+            return LatticeNoise(size, 4, 7, (x, y, noise) =>
             {
-                for (int x = 0; x < 5; x++) grid[y, x] = (float)random.NextDouble();
-            }
-            Texture2D t = new Texture2D(size, size);
-            Color[] pixels = new Color[size * size];
-            for (int y = 0; y < size; y++)
-            {
-                for (int x = 0; x < size; x++)
-                {
-                    float gx = x * 4f / (size - 1), gy = y * 4f / (size - 1);
-                    int x0 = Math.Min((int)gx, 3), y0 = Math.Min((int)gy, 3);
-                    float tx = gx - x0, ty = gy - y0;
-                    float noise = Mathf.Lerp(Mathf.Lerp(grid[y0, x0], grid[y0, x0 + 1], tx), Mathf.Lerp(grid[y0 + 1, x0], grid[y0 + 1, x0 + 1], tx), ty);
-                    float rim = Mathf.Clamp01(1f - Math.Min(Math.Min(x, y), Math.Min(size - 1 - x, size - 1 - y)) / (size * 0.12f));
-                    float grove = Mathf.Clamp01((noise - 0.55f) * 2.5f);
-                    float value = Mathf.Clamp01(Math.Max(rim, grove)) * 0.9f;
-                    pixels[y * size + x] = new Color(value, value, value, 1f);
-                }
-            }
-            t.SetPixels(pixels);
-            t.Apply();
-            return t;
+                float rim = Mathf.Clamp01(1f - Math.Min(Math.Min(x, y), Math.Min(size - 1 - x, size - 1 - y)) / (size * 0.12f));
+                float grove = Mathf.Clamp01((noise - 0.55f) * 2.5f);
+                return Mathf.Clamp01(Math.Max(rim, grove)) * 0.9f;
+            });
         }
 
         static void SetResourcePrefabs(ResourcesSpawner spawner)

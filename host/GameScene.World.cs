@@ -86,6 +86,7 @@ namespace Host
             BuildTerrainCams(roots);
             BuildPathfinding(roots);
             BuildTrees(roots);
+            BuildAmbient(roots);
             BuildManagers(roots);
             GameObject icons = Root("IconRenderer", roots);
             icons.transform.position = new Vector3(0f, -500f, 0f);
@@ -163,15 +164,18 @@ namespace Host
                 "m_helperMaterial", helper, "m_terrainEditorHeightRemover_prefab", s_heightRemoverPrefab, "m_removers", Go("Removers", hills).transform);
             hillsCreator.m_highGroundSmoothEdgeRatio = Range(0.2f, 0.4f);
             hillsCreator.m_lowGroundSmoothEdgeRatio = Range(0.2f, 0.4f);
-            Texture2D hillsNoise = HillsNoise(64);
-            List<MapHillsCreatorSettings> hillSettings = List(Asset<MapHillsCreatorSettings>("Hills",
-                "m_noiseTexture", hillsNoise, "tiling", 1f, "edge1", 0.2f, "edge2", 0.4f));
-            // Every texel in the lowest band: all open cells at the base ground.
-            List<MapHillsCreatorSettings> flatSettings = List(Asset<MapHillsCreatorSettings>("Flatland",
-                "m_noiseTexture", hillsNoise, "tiling", 1f, "edge1", 1f, "edge2", 1f));
+            // Each map type its own noise and bands. The creator reads the red channel as linear (a grey of 0.5 reads
+            // about 0.21): the castle types lift a disc around the centre cell above the top edge, small hills cut a fine
+            // lattice, big hills a coarse one, fractal sums two (its edges are drawn at random under 0.31), and flatland
+            // puts every texel in the lowest band.
+            Texture2D fine = LatticeNoise(64, 12, 5, null);
             MapHillsCreatorSettingsLibrary hillsLibrary = Add<MapHillsCreatorSettingsLibrary>(hills, "m_mapHillsCreator", hillsCreator,
-                "m_castleOnASmallHill", hillSettings, "m_castleOnABigHill", hillSettings, "m_smallHills", hillSettings,
-                "m_bigHills", hillSettings, "m_fractal", hillSettings, "m_flatland", flatSettings);
+                "m_castleOnASmallHill", HillSettings("Castle on a small hill", CentreHill(6f), 0.3f, 0.6f),
+                "m_castleOnABigHill", HillSettings("Castle on a big hill", CentreHill(14f), 0.3f, 0.6f),
+                "m_smallHills", HillSettings("Small hills", fine, 0.2f, 0.4f),
+                "m_bigHills", HillSettings("Big hills", LatticeNoise(64, 3, 11, null), 0.2f, 0.4f),
+                "m_fractal", HillSettings("Fractal", LatticeNoise(64, 3, 17, (x, y, v) => (v + fine.GetPixel(x, y).r) * 0.5f), 0f, 0f),
+                "m_flatland", HillSettings("Flatland", LatticeNoise(64, 5, 3, null), 1f, 1f));
 
             GameObject spawnerGo = Root("ResourcesSpawner", roots);
             ResourcesSpawner spawner = Add<ResourcesSpawner>(spawnerGo);
@@ -187,23 +191,36 @@ namespace Host
                 "m_cylinderPrefab", s_cylinderPrefab, "m_torchPrefab", s_torchPrefab, "m_forestPrefab", s_forestPrefab, "m_agentPrefabs", s_agentPrefabs);
         }
 
-        // Smooth grey noise (bilinear over a 6x6 lattice) that the hill bands cut into hills and hollows.
-        static Texture2D HillsNoise(int size)
+        static List<MapHillsCreatorSettings> HillSettings(string name, Texture2D noise, float edge1, float edge2)
         {
-            System.Random random = new System.Random(3);
-            float[,] grid = new float[6, 6];
-            for (int y = 0; y < 6; y++)
+            return List(Asset<MapHillsCreatorSettings>(name, "m_noiseTexture", noise, "tiling", 1f, "edge1", edge1, "edge2", edge2));
+        }
+
+        // The lattice noise with a disc of full height, radius in texels, around the centre (the centre cell's texel).
+        static Texture2D CentreHill(float radius)
+        {
+            return LatticeNoise(64, 5, 3, (x, y, v) => (x - 32) * (x - 32) + (y - 32) * (y - 32) < radius * radius ? 1f : v * 0.7f);
+        }
+
+        // Smooth grey noise: random values on a (cells + 1)² lattice, bilinear between them; shape, if given, turns
+        // each texel's (x, y, noise) into its value.
+        static Texture2D LatticeNoise(int size, int cells, int seed, System.Func<int, int, float, float> shape)
+        {
+            System.Random random = new System.Random(seed);
+            float[,] grid = new float[cells + 1, cells + 1];
+            for (int y = 0; y <= cells; y++)
             {
-                for (int x = 0; x < 6; x++) grid[y, x] = (float)random.NextDouble();
+                for (int x = 0; x <= cells; x++) grid[y, x] = (float)random.NextDouble();
             }
             Color[] pixels = new Color[size * size];
             for (int y = 0; y < size; y++)
             {
                 for (int x = 0; x < size; x++)
                 {
-                    float gx = x * 5f / (size - 1), gy = y * 5f / (size - 1);
-                    int x0 = System.Math.Min((int)gx, 4), y0 = System.Math.Min((int)gy, 4);
+                    float gx = x * (float)cells / (size - 1), gy = y * (float)cells / (size - 1);
+                    int x0 = System.Math.Min((int)gx, cells - 1), y0 = System.Math.Min((int)gy, cells - 1);
                     float v = Mathf.Lerp(Mathf.Lerp(grid[y0, x0], grid[y0, x0 + 1], gx - x0), Mathf.Lerp(grid[y0 + 1, x0], grid[y0 + 1, x0 + 1], gx - x0), gy - y0);
+                    if (shape != null) v = shape(x, y, v);
                     pixels[y * size + x] = new Color(v, v, v, 1f);
                 }
             }
@@ -292,10 +309,55 @@ namespace Host
                 "randPower", 2f, "noiseOffset", 0f, "m_maxHeight", 100f);
             GPUICrowdManager crowd = Add<GPUICrowdManager>(Root("GPUI Crowd Manager", roots));
             crowd.prototypeList.AddRange(s_crowdPrototypes);
-            GPUInstancerDetailManager details = Add<GPUInstancerDetailManager>(Root("GPUI Detail Manager", roots));
+            GPUInstancerDetailManager details = Add<GPUInstancerDetailManager>(Root("GPUI Detail Manager", roots), "terrain", s_terrain);
             s_terrain.terrainData.SetDetailResolution(256, 16);
-            Add<GrassSpawner>(Root("GrassSpawner", roots), "m_terrain", s_terrain, "m_grassDensityMap", HillsNoise(64), "m_detailmanager", details);
+            Add<GrassSpawner>(Root("GrassSpawner", roots), "m_terrain", s_terrain, "m_grassDensityMap", LatticeNoise(64, 5, 3, null), "m_detailmanager", details);
             Set(s_game, "m_prefabManager", manager, "m_crowdManager", crowd, "m_detailManager", details);
+        }
+
+        // The dressing around the map (blank art): a ring of border trees beyond the corners and the fog image effect on the
+        // main camera, canes at the boat's landing, a boat sailing its path along the south rim and back to its landing,
+        // and the Christmas tree (it switches itself off outside December). Fish swim in each lake (the lake prefab).
+        static void BuildAmbient(List<GameObject> roots)
+        {
+            Vector3 centre = new Vector3(MapSize / 2f, GroundHeight, MapSize / 2f);
+            GameObject tree = Prefab("Border tree");
+            Add<MeshRenderer>(tree);
+            GameObject forest = Root("Border forest", roots);
+            forest.transform.position = centre;
+            Add<BorderForestSpawner>(forest, "m_radius", MapSize * 0.72f, "m_offset", 10f, "m_maxTreeCount", 200f, "m_tree", tree);
+            GameObject fogCentre = Go("Border fog centre", forest);
+            Add<BorderTreesFog>(s_camera.gameObject, "material", Mat("Border trees fog"), "scannerRadius", MapSize / 2f, "scanerCenter", fogCentre.transform);
+
+            GameObject path = Root("Boat path", roots);
+            List<Transform> nodes = new List<Transform>();
+            foreach (float x in new[] { 20f, 120f, 220f })
+            {
+                GameObject node = Go("node", path);
+                node.transform.position = new Vector3(x, GroundHeight, 8f);
+                Add<BoatPathNode>(node);
+                nodes.Add(node.transform);
+            }
+            Add<BoatPath>(path, "m_nodes", nodes);
+            GameObject parking = Go("Boat parking", path);
+            parking.transform.position = new Vector3(14f, GroundHeight, 8f);
+            GameObject boat = Root("Boat", roots);
+            boat.transform.position = nodes[0].position;
+            Add<MeshRenderer>(boat);
+            Add<Seeker>(boat).graphMask = Consts.TERRAIN_GRAPH;
+            Add<RichAI>(boat);
+            Add<SimpleBoat>(boat, "m_boatPath", path.GetComponent<BoatPath>(), "m_boatParkingPosition", parking.transform);
+
+            GameObject cane = Prefab("Cane");
+            Add<MeshRenderer>(cane);
+            GameObject canes = Root("Canes", roots);
+            canes.transform.position = new Vector3(14f, GroundHeight, 14f);
+            Add<CaneSpawner>(canes, "m_spawnAtStart", true, "m_size", 10f, "m_grassDensity", 20, "m_prefabs", List(cane), "m_terrain", s_terrain, "m_ignoreYPos", true);
+
+            GameObject christmas = Root("Christmas tree", roots);
+            christmas.transform.position = centre + new Vector3(12f, 0f, 12f);
+            Add<MeshRenderer>(christmas);
+            Add<ChristmasTree>(christmas);
         }
 
         static void BuildManagers(List<GameObject> roots)

@@ -140,7 +140,7 @@ public class MainGUI : MonoBehaviour
 
     public void ToMainMenu()
     {
-        Game.LoadMainMenu();
+        SceneManager.LoadScene("MainMenu");
     }
 
     public void ShowHideSettings()

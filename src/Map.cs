@@ -124,14 +124,8 @@ public class Map : MonoBehaviour
             GenerateMap();
         }
 
-        if (GrassSpawner.instance != null)
-        {
-            GrassSpawner.instance.GenerateGrass();
-        }
-        if (MusicManager.instance != null)
-        {
-            MusicManager.instance.StartMusic();
-        }
+        GrassSpawner.instance.GenerateGrass();
+        MusicManager.instance.StartMusic();
         MainGUI.instance.ShowMainMenuGUI(Game.IN_MAIN_MENU);
         LoadingGUI.instance.Show(false);
     }
@@ -175,13 +169,10 @@ public class Map : MonoBehaviour
 
         UpdateAllGraphs();
 
-        if (CameraHolder.instance != null)
-        {
-            Vector3 cameraPosition = CameraHolder.instance.transform.position;
-            cameraPosition.x = m_centerCell.massCenter.x;
-            cameraPosition.z = m_centerCell.massCenter.z;
-            CameraHolder.instance.Load(cameraPosition, CameraHolder.instance.targetRotation);
-        }
+        Vector3 cameraPosition = CameraHolder.instance.transform.position;
+        cameraPosition.x = m_centerCell.massCenter.x;
+        cameraPosition.z = m_centerCell.massCenter.z;
+        CameraHolder.instance.Load(cameraPosition, CameraHolder.instance.targetRotation);
 
         onNewMapGenerated?.Invoke();
 
@@ -718,10 +709,7 @@ public class Map : MonoBehaviour
             onNewBuildingDestroyed?.Invoke();
         }
         m_rotatingGhost = false;
-        if (m_rotationIndicator != null)
-        {
-            m_rotationIndicator.Hide();
-        }
+        m_rotationIndicator.Hide();
 
         if (m_wallMode)
         {
@@ -803,10 +791,7 @@ public class Map : MonoBehaviour
         if (Input.GetMouseButtonDown(0) && canPlace && !MainGUI.instance.IsOverGUI())
         {
             m_rotatingGhost = true;
-            if (m_rotationIndicator != null)
-            {
-                m_rotationIndicator.Show(building);
-            }
+            m_rotationIndicator.Show(building);
         }
 
         if (m_rotatingGhost)
@@ -816,18 +801,12 @@ public class Map : MonoBehaviour
             if (aim.magnitude > 1f)
             {
                 building.forward = aim;
-                if (m_rotationIndicator != null)
-                {
-                    m_rotationIndicator.ShowDirrection(aim);
-                }
+                m_rotationIndicator.ShowDirrection(aim);
             }
             if (Input.GetMouseButtonUp(0))
             {
                 m_rotatingGhost = false;
-                if (m_rotationIndicator != null)
-                {
-                    m_rotationIndicator.Hide();
-                }
+                m_rotationIndicator.Hide();
                 if (CanPlace(building, cell))
                 {
                     PlaceNotPlacedBuilding(cell);

@@ -1,6 +1,6 @@
 // Stand-in for GPUInstancer (GPU Instancer asset): managers, prototypes, prefab instances, GPUInstancerAPI.
 // Managers hold their prototypes and registered prefab instances; rendering is not rebuilt, so matrix buffers,
-// variation buffers, cameras and detail (grass) instances are not kept. The game's own enums and interfaces of
+// variation buffers and cameras are not kept. A terrain manager's detail (grass) instances are its terrain's detail layers. The game's own enums and interfaces of
 // this namespace are in src/GPUInstancer. Not GPU Instancer's code; written from the game's calls.
 using System;
 using System.Collections.Generic;
@@ -69,6 +69,7 @@ namespace GPUInstancer
 
     public abstract class GPUInstancerTerrainManager : GPUInstancerManager
     {
+        public Terrain terrain;
     }
 
     public class GPUInstancerDetailManager : GPUInstancerTerrainManager
@@ -140,10 +141,29 @@ namespace GPUInstancer
         {
         }
 
-        // The game passes a Vector3 offset (the published API takes a float). Only detail managers are passed,
-        // and their grass instances are not held here.
+        // The game passes a Vector3 offset (the published API takes a float); it moves the collider's bounds. Grass lies
+        // on the terrain, so a detail cell goes when its centre is inside the bounds seen from above (x and z).
         public static void RemoveInstancesInsideCollider(GPUInstancerManager manager, Collider collider, Vector3 offset)
         {
+            Terrain terrain = ((GPUInstancerTerrainManager)manager).terrain;
+            TerrainData data = terrain.terrainData;
+            Bounds bounds = collider.bounds;
+            Vector3 min = bounds.min + offset - terrain.transform.position, max = bounds.max + offset - terrain.transform.position;
+            float cellX = data.size.x / data.detailWidth, cellZ = data.size.z / data.detailHeight;
+            for (int layer = 0; layer < data.detailLayerCount; layer++)
+            {
+                int[,] details = data.GetDetailLayer(0, 0, data.detailWidth, data.detailHeight, layer);
+                for (int z = 0; z < data.detailHeight; z++)
+                {
+                    for (int x = 0; x < data.detailWidth; x++)
+                    {
+                        float px = (x + 0.5f) * cellX, pz = (z + 0.5f) * cellZ;
+                        if (px >= min.x && px <= max.x && pz >= min.z && pz <= max.z)
+                            details[z, x] = 0;
+                    }
+                }
+                data.SetDetailLayer(0, 0, layer, details);
+            }
         }
 
         public static void SetCamera(Camera camera)

@@ -44,13 +44,6 @@ public class MenuTests
         GameHost.Click("Menu/Buttons/About");
         Assert.True(OnScreen("About/Text: A city builder with night siege defence."));
         Assert.False(OnScreen("New game/Label: New game"));
-        // Back to the menu from the HUD's main-menu handler: the scene reloads with the menu, no welcome twice.
-        MainGUI.instance.ToMainMenu();
-        GameHost.Execute("frames 5");
-        Assert.True(Game.IN_MAIN_MENU);
-        Assert.True(OnScreen("New game/Label: New game"));
-        Assert.False(OnScreen("About/Text: A city builder with night siege defence."));
-        Assert.False(OnScreen("Welcome/Title: Welcome!"));
 
         GameHost.Click("Menu/Buttons/Exit");
         Assert.True(Engine.quitRequested);

@@ -151,6 +151,12 @@ namespace UnityEngine
             m_details.Clear();
         }
 
+        // The layers written so far (for the GPU Instancer stand-in's detail manager).
+        internal int detailLayerCount
+        {
+            get { return m_details.Count; }
+        }
+
         int[,] DetailLayer(int layer)
         {
             while (m_details.Count <= layer)
