@@ -309,9 +309,10 @@ namespace Host
                 "randPower", 2f, "noiseOffset", 0f, "m_maxHeight", 100f);
             GPUICrowdManager crowd = Add<GPUICrowdManager>(Root("GPUI Crowd Manager", roots));
             crowd.prototypeList.AddRange(s_crowdPrototypes);
+            // Grass grows thickest where the flatland noise is lowest (around the start cell).
             GPUInstancerDetailManager details = Add<GPUInstancerDetailManager>(Root("GPUI Detail Manager", roots), "terrain", s_terrain);
             s_terrain.terrainData.SetDetailResolution(256, 16);
-            Add<GrassSpawner>(Root("GrassSpawner", roots), "m_terrain", s_terrain, "m_grassDensityMap", LatticeNoise(64, 5, 3, null), "m_detailmanager", details);
+            Add<GrassSpawner>(Root("GrassSpawner", roots), "m_terrain", s_terrain, "m_grassDensityMap", LatticeNoise(64, 5, 3, (x, y, v) => 1f - v), "m_detailmanager", details);
             Set(s_game, "m_prefabManager", manager, "m_crowdManager", crowd, "m_detailManager", details);
         }
 

@@ -235,4 +235,79 @@ public class WorldTests
         Assert.EndsWith("80", Screen("Cell info/Capture/Label"));
         Assert.Empty(Engine.LoggedErrors);
     }
+
+    [Fact]
+    public void EachHillMapTypeGivesItsOwnHeightsAndTheCastleTypesRaiseTheCentre()
+    {
+        List<string> maps = new List<string>();
+        foreach (MapType type in new[] { MapType.CASTLE_ON_A_SMALL_HILL, MapType.CASTLE_ON_A_BIG_HILL, MapType.SMALL_HILLS, MapType.BIG_HILLS, MapType.FRACTAL })
+        {
+            NewGame(type);
+            maps.Add(string.Join(",", Map.instance.cells.Select(c => c.height)));
+            MapCell centre = Map.instance.GetCell(new Vector3(120f, 0f, 120f), false);
+            if (type == MapType.CASTLE_ON_A_SMALL_HILL || type == MapType.CASTLE_ON_A_BIG_HILL)
+                Assert.Equal(Map.instance.cells.Max(c => c.height), centre.height);
+        }
+        Assert.Equal(5, maps.Distinct().Count());
+        Assert.Empty(Engine.LoggedErrors);
+    }
+
+    [Fact]
+    public void APlacedBuildingRemovesTheGrassUnderIt()
+    {
+        NewGame(MapType.FLATLAND);
+        GameHost.Execute("key press Escape");
+        GameHost.Execute("click Pause/Settings");
+        GameHost.Execute("click Settings/Graphics");
+        GameHost.Execute("set Graphics settings/Grass quality 2");
+        GameHost.Execute("click Settings/Back");
+        GameHost.Execute("key press Escape");
+        Vector3 c = Map.instance.GetCell(new Vector3(120f, 0f, 120f), false).massCenter;
+        Assert.True(GrassAround(c) > 0);
+        int all = Grass();
+
+        // Only the grass under the castle goes.
+        Vector3 castle = PlaceCastle().position;
+        GameHost.Execute("frames 5");
+        Assert.Equal(0, GrassAround(castle));
+        Assert.InRange(Grass(), all / 2, all - 1);
+        Assert.Empty(Engine.LoggedErrors);
+    }
+
+    // Grass cells within 2 m (x and z) of a point.
+    static int GrassAround(Vector3 p)
+    {
+        TerrainData data = Map.instance.terrain.terrainData;
+        float cell = data.size.x / data.detailWidth;
+        int count = 0;
+        int[,] layer = data.GetDetailLayer(0, 0, data.detailWidth, data.detailHeight, 0);
+        for (int z = 0; z < data.detailHeight; z++)
+        {
+            for (int x = 0; x < data.detailWidth; x++)
+            {
+                if (System.Math.Abs((x + 0.5f) * cell - p.x) < 2f && System.Math.Abs((z + 0.5f) * cell - p.z) < 2f) count += layer[z, x];
+            }
+        }
+        return count;
+    }
+
+    [Fact]
+    public void TheBorderForestCanesFishBoatAndChristmasTreeLiveAroundTheMap()
+    {
+        NewGame(MapType.FLATLAND);
+        Assert.Equal(200, GameObject.Find("Border forest").transform.childCount - 1);
+        Assert.True(GameObject.Find("Canes").transform.childCount > 0);
+        Assert.Equal(System.DateTime.Now.Month == 12, GameObject.Find("Christmas tree") != null);
+        Transform boat = GameObject.Find("Boat").transform;
+        List<Transform> fish = Resources(ResourceType.FISH).SelectMany(l => l.GetComponentsInChildren<Fish>()).Select(f => f.transform).ToList();
+        Assert.NotEmpty(fish);
+        Vector3 fishAt = fish[0].position;
+        float boatX = boat.position.x;
+
+        // The boat sails east along its path; the fish swim.
+        GameHost.Execute("frames 100");
+        Assert.True(boat.position.x > boatX + 1f);
+        Assert.NotEqual(fishAt, fish[0].position);
+        Assert.Empty(Engine.LoggedErrors);
+    }
 }
