@@ -99,7 +99,6 @@ namespace UnityEngine.StandIn
         public static void SetDataPath(string path) { Application.s_dataPath = Path.GetFullPath(path); }
         // Input set between frames is seen from the next Step: GetKeyDown/GetKeyUp for that one frame, GetKey while held.
         public static void SetKey(KeyCode key, bool down) { Input.SetKey(key, down); }
-        public static void SetMouseButton(int button, bool down) { Input.SetKey(KeyCode.Mouse0 + button, down); }
         public static void SetMousePosition(Vector3 position) { Input.SetMousePosition(position); }
         public static void SetScroll(float delta) { Input.SetScroll(delta); }
         public static void SetInputString(string text) { Input.SetString(text); }

@@ -6,69 +6,31 @@ namespace UnityEngine
     [Serializable]
     public struct Bounds : IEquatable<Bounds>
     {
-        private Vector3 m_Center;
-        private Vector3 m_Extents;
+        private Vector3 m_middle;
+        private Vector3 m_half;
 
         public Bounds(Vector3 center, Vector3 size)
         {
-            m_Center = center;
-            m_Extents = size * 0.5f;
+            m_middle = center;
+            m_half = size * 0.5f;
         }
 
-        public Vector3 center { readonly get { return m_Center; } set { m_Center = value; } }
-        public Vector3 extents { readonly get { return m_Extents; } set { m_Extents = value; } }
-        public Vector3 size { readonly get { return m_Extents * 2f; } set { m_Extents = value * 0.5f; } }
-        public Vector3 min { readonly get { return m_Center - m_Extents; } set { SetMinMax(value, max); } }
-        public Vector3 max { readonly get { return m_Center + m_Extents; } set { SetMinMax(min, value); } }
+        public Vector3 center { readonly get { return m_middle; } set { m_middle = value; } }
+        public Vector3 extents { readonly get { return m_half; } set { m_half = value; } }
+        public Vector3 size { readonly get { return m_half * 2f; } set { m_half = value * 0.5f; } }
+        public Vector3 min { readonly get { return m_middle - m_half; } set { SetMinMax(value, max); } }
+        public Vector3 max { readonly get { return m_middle + m_half; } set { SetMinMax(min, value); } }
 
         public void SetMinMax(Vector3 min, Vector3 max)
         {
-            m_Extents = (max - min) * 0.5f;
-            m_Center = min + m_Extents;
-        }
-
-        public void Encapsulate(Vector3 point)
-        {
-            SetMinMax(Vector3.Min(min, point), Vector3.Max(max, point));
-        }
-
-        public void Encapsulate(Bounds bounds)
-        {
-            Encapsulate(bounds.m_Center - bounds.m_Extents);
-            Encapsulate(bounds.m_Center + bounds.m_Extents);
-        }
-
-        public void Expand(float amount)
-        {
-            amount *= 0.5f;
-            m_Extents += new Vector3(amount, amount, amount);
-        }
-
-        public void Expand(Vector3 amount)
-        {
-            m_Extents += amount * 0.5f;
+            m_half = (max - min) * 0.5f;
+            m_middle = min + m_half;
         }
 
         public readonly bool Contains(Vector3 point)
         {
             Vector3 lo = min, hi = max;
             return point.x >= lo.x && point.x <= hi.x && point.y >= lo.y && point.y <= hi.y && point.z >= lo.z && point.z <= hi.z;
-        }
-
-        public readonly bool Intersects(Bounds bounds)
-        {
-            Vector3 lo = min, hi = max, olo = bounds.min, ohi = bounds.max;
-            return lo.x <= ohi.x && hi.x >= olo.x && lo.y <= ohi.y && hi.y >= olo.y && lo.z <= ohi.z && hi.z >= olo.z;
-        }
-
-        public readonly Vector3 ClosestPoint(Vector3 point)
-        {
-            return Vector3.Min(Vector3.Max(point, min), max);
-        }
-
-        public readonly float SqrDistance(Vector3 point)
-        {
-            return (ClosestPoint(point) - point).sqrMagnitude;
         }
 
         public readonly bool IntersectRay(Ray ray)
@@ -113,12 +75,12 @@ namespace UnityEngine
             return true;
         }
 
-        public static bool operator ==(Bounds lhs, Bounds rhs) { return lhs.m_Center == rhs.m_Center && lhs.m_Extents == rhs.m_Extents; }
+        public static bool operator ==(Bounds lhs, Bounds rhs) { return lhs.m_middle == rhs.m_middle && lhs.m_half == rhs.m_half; }
         public static bool operator !=(Bounds lhs, Bounds rhs) { return !(lhs == rhs); }
 
-        public readonly bool Equals(Bounds other) { return m_Center.Equals(other.m_Center) && m_Extents.Equals(other.m_Extents); }
+        public readonly bool Equals(Bounds other) { return m_middle.Equals(other.m_middle) && m_half.Equals(other.m_half); }
         public override readonly bool Equals(object other) { return other is Bounds b && Equals(b); }
-        public override readonly int GetHashCode() { return m_Center.GetHashCode() ^ (m_Extents.GetHashCode() << 2); }
-        public override readonly string ToString() { return "Center: " + m_Center + ", Extents: " + m_Extents; }
+        public override readonly int GetHashCode() { return HashCode.Combine(m_middle, m_half); }
+        public override readonly string ToString() { return "Center: " + m_middle + ", Extents: " + m_half; }
     }
 }

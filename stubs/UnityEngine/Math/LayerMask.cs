@@ -30,16 +30,16 @@ namespace UnityEngine
             return layers;
         }
 
-        private int m_Mask;
+        private int m_bits;
 
-        public int value { readonly get { return m_Mask; } set { m_Mask = value; } }
+        public int value { readonly get { return m_bits; } set { m_bits = value; } }
 
-        public static implicit operator int(LayerMask mask) { return mask.m_Mask; }
+        public static implicit operator int(LayerMask mask) { return mask.m_bits; }
 
         public static implicit operator LayerMask(int intVal)
         {
             LayerMask mask;
-            mask.m_Mask = intVal;
+            mask.m_bits = intVal;
             return mask;
         }
 
@@ -50,11 +50,6 @@ namespace UnityEngine
                 return -1;
             }
             return Array.IndexOf(s_layers, layerName);
-        }
-
-        public static string LayerToName(int layer)
-        {
-            return layer >= 0 && layer < 32 ? (s_layers[layer] ?? "") : "";
         }
 
         public static int GetMask(params string[] layerNames)

@@ -40,106 +40,27 @@ namespace UnityEngine
         public static int Clamp(int value, int min, int max) { return value < min ? min : (value > max ? max : value); }
         public static float Clamp01(float value) { return value < 0f ? 0f : (value > 1f ? 1f : value); }
         public static float Lerp(float a, float b, float t) { return a + (b - a) * Clamp01(t); }
-        public static float LerpUnclamped(float a, float b, float t) { return a + (b - a) * t; }
-        public static float InverseLerp(float a, float b, float value) { return a != b ? Clamp01((value - a) / (b - a)) : 0f; }
 
+        // Towards target by at most maxDelta, never past it; a negative step moves away.
         public static float MoveTowards(float current, float target, float maxDelta)
         {
-            if (Abs(target - current) <= maxDelta)
-            {
-                return target;
-            }
-            return current + Sign(target - current) * maxDelta;
+            float gap = target - current;
+            return Math.Abs(gap) <= maxDelta ? target : current + (gap < 0f ? -maxDelta : maxDelta);
         }
 
-        public static float Repeat(float t, float length) { return Clamp(t - Floor(t / length) * length, 0f, length); }
-
-        public static float PingPong(float t, float length)
-        {
-            t = Repeat(t, length * 2f);
-            return length - Abs(t - length);
-        }
-
+        // The shortest turn in degrees from current to target, in (-180, 180].
         public static float DeltaAngle(float current, float target)
         {
-            float delta = Repeat(target - current, 360f);
-            return delta > 180f ? delta - 360f : delta;
+            float turn = (target - current) % 360f;
+            if (turn > 180f) turn -= 360f;
+            else if (turn <= -180f) turn += 360f;
+            return turn;
         }
 
-        public static float LerpAngle(float a, float b, float t)
-        {
-            return a + DeltaAngle(a, b) * Clamp01(t);
-        }
-
-        public static float MoveTowardsAngle(float current, float target, float maxDelta)
-        {
-            float delta = DeltaAngle(current, target);
-            if (-maxDelta < delta && delta < maxDelta)
-            {
-                return target;
-            }
-            return MoveTowards(current, current + delta, maxDelta);
-        }
-
+        // True when the two differ by less than a millionth of the larger one's size (or are equal).
         public static bool Approximately(float a, float b)
         {
-            return Abs(b - a) < Max(1E-06f * Max(Abs(a), Abs(b)), Epsilon * 8f);
-        }
-
-        private static readonly int[] s_perm = BuildPermutation();
-
-        private static int[] BuildPermutation()
-        {
-            int[] p = new int[512];
-            System.Random rng = new System.Random(1234567);
-            for (int i = 0; i < 256; i++)
-            {
-                p[i] = i;
-            }
-            for (int i = 255; i > 0; i--)
-            {
-                int j = rng.Next(i + 1);
-                int t = p[i];
-                p[i] = p[j];
-                p[j] = t;
-            }
-            for (int i = 0; i < 256; i++)
-            {
-                p[i + 256] = p[i];
-            }
-            return p;
-        }
-
-        private static double Fade(double t) { return t * t * t * (t * (t * 6 - 15) + 10); }
-
-        private static double Grad(int hash, double x, double y)
-        {
-            switch (hash & 7)
-            {
-                case 0: return x + y;
-                case 1: return -x + y;
-                case 2: return x - y;
-                case 3: return -x - y;
-                case 4: return x;
-                case 5: return -x;
-                case 6: return y;
-                default: return -y;
-            }
-        }
-
-        // Gradient (Perlin) noise, mapped to [0, 1].
-        public static float PerlinNoise(float x, float y)
-        {
-            double fx = Math.Floor(x), fy = Math.Floor(y);
-            int xi = (int)((long)fx & 255), yi = (int)((long)fy & 255);
-            double dx = x - fx, dy = y - fy;
-            double u = Fade(dx), v = Fade(dy);
-            int[] p = s_perm;
-            int aa = p[p[xi] + yi], ab = p[p[xi] + yi + 1], ba = p[p[xi + 1] + yi], bb = p[p[xi + 1] + yi + 1];
-            double x1 = Grad(aa, dx, dy) + u * (Grad(ba, dx - 1, dy) - Grad(aa, dx, dy));
-            double x2 = Grad(ab, dx, dy - 1) + u * (Grad(bb, dx - 1, dy - 1) - Grad(ab, dx, dy - 1));
-            double n = x1 + v * (x2 - x1);
-            return Clamp01((float)(n * 0.5 + 0.5));
+            return a == b || Math.Abs(a - b) < Math.Max(Math.Abs(a), Math.Abs(b)) * 1E-06f;
         }
     }
 }

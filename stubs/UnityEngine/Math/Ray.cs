@@ -6,20 +6,18 @@ namespace UnityEngine
     [Serializable]
     public struct Ray
     {
-        private Vector3 m_Origin;
-        private Vector3 m_Direction;
+        private Vector3 m_start;
+        private Vector3 m_heading;
 
         public Ray(Vector3 origin, Vector3 direction)
         {
-            m_Origin = origin;
-            m_Direction = direction.normalized;
+            m_start = origin;
+            m_heading = direction.normalized;
         }
 
-        public Vector3 origin { readonly get { return m_Origin; } set { m_Origin = value; } }
-        public Vector3 direction { readonly get { return m_Direction; } set { m_Direction = value.normalized; } }
+        public Vector3 origin { readonly get { return m_start; } set { m_start = value; } }
+        public Vector3 direction { readonly get { return m_heading; } set { m_heading = value.normalized; } }
 
-        public readonly Vector3 GetPoint(float distance) { return m_Origin + m_Direction * distance; }
-
-        public override readonly string ToString() { return "Origin: " + m_Origin + ", Dir: " + m_Direction; }
+        public override readonly string ToString() { return "Origin: " + m_start + ", Dir: " + m_heading; }
     }
 }

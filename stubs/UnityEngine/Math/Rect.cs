@@ -7,91 +7,86 @@ namespace UnityEngine
     [Serializable]
     public struct Rect : IEquatable<Rect>
     {
-        private float m_XMin;
-        private float m_YMin;
-        private float m_Width;
-        private float m_Height;
+        private float m_left;
+        private float m_bottom;
+        private float m_across;
+        private float m_up;
 
         public Rect(float x, float y, float width, float height)
         {
-            m_XMin = x;
-            m_YMin = y;
-            m_Width = width;
-            m_Height = height;
+            m_left = x;
+            m_bottom = y;
+            m_across = width;
+            m_up = height;
         }
 
         public Rect(Vector2 position, Vector2 size) : this(position.x, position.y, size.x, size.y)
         {
         }
 
-        public Rect(Rect source) : this(source.m_XMin, source.m_YMin, source.m_Width, source.m_Height)
+        public Rect(Rect source) : this(source.m_left, source.m_bottom, source.m_across, source.m_up)
         {
         }
 
-        public static Rect MinMaxRect(float xmin, float ymin, float xmax, float ymax)
-        {
-            return new Rect(xmin, ymin, xmax - xmin, ymax - ymin);
-        }
-
-        public float x { readonly get { return m_XMin; } set { m_XMin = value; } }
-        public float y { readonly get { return m_YMin; } set { m_YMin = value; } }
-        public float width { readonly get { return m_Width; } set { m_Width = value; } }
-        public float height { readonly get { return m_Height; } set { m_Height = value; } }
+        public float x { readonly get { return m_left; } set { m_left = value; } }
+        public float y { readonly get { return m_bottom; } set { m_bottom = value; } }
+        public float width { readonly get { return m_across; } set { m_across = value; } }
+        public float height { readonly get { return m_up; } set { m_up = value; } }
 
         public Vector2 position
         {
-            readonly get { return new Vector2(m_XMin, m_YMin); }
+            readonly get { return new Vector2(m_left, m_bottom); }
             set
             {
-                m_XMin = value.x;
-                m_YMin = value.y;
+                m_left = value.x;
+                m_bottom = value.y;
             }
         }
 
         public Vector2 size
         {
-            readonly get { return new Vector2(m_Width, m_Height); }
+            readonly get { return new Vector2(m_across, m_up); }
             set
             {
-                m_Width = value.x;
-                m_Height = value.y;
+                m_across = value.x;
+                m_up = value.y;
             }
         }
 
-        public readonly Vector2 center { get { return new Vector2(m_XMin + m_Width / 2f, m_YMin + m_Height / 2f); } }
+        public readonly Vector2 center { get { return new Vector2(m_left + m_across / 2f, m_bottom + m_up / 2f); } }
 
         public float xMin
         {
-            readonly get { return m_XMin; }
+            readonly get { return m_left; }
             set
             {
                 float oldXMax = xMax;
-                m_XMin = value;
-                m_Width = oldXMax - m_XMin;
+                m_left = value;
+                m_across = oldXMax - m_left;
             }
         }
 
         public float yMin
         {
-            readonly get { return m_YMin; }
+            readonly get { return m_bottom; }
             set
             {
                 float oldYMax = yMax;
-                m_YMin = value;
-                m_Height = oldYMax - m_YMin;
+                m_bottom = value;
+                m_up = oldYMax - m_bottom;
             }
         }
 
         public float xMax
         {
-            readonly get { return m_XMin + m_Width; }
-            set { m_Width = value - m_XMin; }
+            readonly get { return m_left + m_across; }
+            set { m_across = value - m_left; }
         }
 
         public float yMax
         {
-            readonly get { return m_YMin + m_Height; }
-            set { m_Height = value - m_YMin; }
+            readonly get { return m_bottom + m_up; }
+            set { m_up = value - m_bottom; }
         }
 
         public Vector2 min
@@ -131,27 +126,27 @@ namespace UnityEngine
 
         public static bool operator ==(Rect lhs, Rect rhs)
         {
-            return lhs.m_XMin == rhs.m_XMin && lhs.m_YMin == rhs.m_YMin && lhs.m_Width == rhs.m_Width && lhs.m_Height == rhs.m_Height;
+            return lhs.m_left == rhs.m_left && lhs.m_bottom == rhs.m_bottom && lhs.m_across == rhs.m_across && lhs.m_up == rhs.m_up;
         }
 
         public static bool operator !=(Rect lhs, Rect rhs) { return !(lhs == rhs); }
 
         public readonly bool Equals(Rect other)
         {
-            return m_XMin.Equals(other.m_XMin) && m_YMin.Equals(other.m_YMin) && m_Width.Equals(other.m_Width) && m_Height.Equals(other.m_Height);
+            return m_left.Equals(other.m_left) && m_bottom.Equals(other.m_bottom) && m_across.Equals(other.m_across) && m_up.Equals(other.m_up);
         }
 
         public override readonly bool Equals(object other) { return other is Rect r && Equals(r); }
 
         public override readonly int GetHashCode()
         {
-            return m_XMin.GetHashCode() ^ (m_Width.GetHashCode() << 2) ^ (m_YMin.GetHashCode() >> 2) ^ (m_Height.GetHashCode() >> 1);
+            return HashCode.Combine(m_left, m_bottom, m_across, m_up);
         }
 
         public override readonly string ToString()
         {
             CultureInfo c = CultureInfo.InvariantCulture;
-            return "(x:" + m_XMin.ToString("F2", c) + ", y:" + m_YMin.ToString("F2", c) + ", width:" + m_Width.ToString("F2", c) + ", height:" + m_Height.ToString("F2", c) + ")";
+            return "(x:" + m_left.ToString("F2", c) + ", y:" + m_bottom.ToString("F2", c) + ", width:" + m_across.ToString("F2", c) + ", height:" + m_up.ToString("F2", c) + ")";
         }
     }
 }

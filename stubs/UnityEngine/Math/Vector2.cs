@@ -7,8 +7,8 @@ namespace UnityEngine
     [Serializable]
     public struct Vector2 : IEquatable<Vector2>
     {
-        public const float kEpsilon = 1E-05f;
-        public const float kEpsilonNormalSqrt = 1E-15f;
+        // Lengths and distances under this count as zero.
+        const float Tiny = 1E-05f;
 
         public float x;
         public float y;
@@ -50,7 +50,7 @@ namespace UnityEngine
         public void Normalize()
         {
             float mag = magnitude;
-            this = mag > kEpsilon ? this / mag : zero;
+            this = mag > Tiny ? this / mag : zero;
         }
 
         public static float SqrMagnitude(Vector2 a) { return a.sqrMagnitude; }
@@ -59,21 +59,10 @@ namespace UnityEngine
         public static Vector2 Min(Vector2 lhs, Vector2 rhs) { return new Vector2(Math.Min(lhs.x, rhs.x), Math.Min(lhs.y, rhs.y)); }
         public static Vector2 Max(Vector2 lhs, Vector2 rhs) { return new Vector2(Math.Max(lhs.x, rhs.x), Math.Max(lhs.y, rhs.y)); }
 
-        public static Vector2 Lerp(Vector2 a, Vector2 b, float t)
-        {
-            t = Mathf.Clamp01(t);
-            return new Vector2(a.x + (b.x - a.x) * t, a.y + (b.y - a.y) * t);
-        }
-
+        // The unsigned angle in degrees (0 to 180) between the two directions; 0 when either is zero.
         public static float Angle(Vector2 from, Vector2 to)
         {
-            float denominator = (float)Math.Sqrt(from.sqrMagnitude * to.sqrMagnitude);
-            if (denominator < kEpsilonNormalSqrt)
-            {
-                return 0f;
-            }
-            float dot = Mathf.Clamp(Dot(from, to) / denominator, -1f, 1f);
-            return (float)Math.Acos(dot) * Mathf.Rad2Deg;
+            return (float)Math.Abs(Math.Atan2(from.x * to.y - from.y * to.x, Dot(from, to))) * Mathf.Rad2Deg;
         }
 
         public static Vector2 operator +(Vector2 a, Vector2 b) { return new Vector2(a.x + b.x, a.y + b.y); }
@@ -83,11 +72,7 @@ namespace UnityEngine
         public static Vector2 operator *(float d, Vector2 a) { return new Vector2(a.x * d, a.y * d); }
         public static Vector2 operator /(Vector2 a, float d) { return new Vector2(a.x / d, a.y / d); }
 
-        public static bool operator ==(Vector2 lhs, Vector2 rhs)
-        {
-            float dx = lhs.x - rhs.x, dy = lhs.y - rhs.y;
-            return dx * dx + dy * dy < kEpsilon * kEpsilon;
-        }
+        public static bool operator ==(Vector2 lhs, Vector2 rhs) { return (lhs - rhs).sqrMagnitude < Tiny * Tiny; }
 
         public static bool operator !=(Vector2 lhs, Vector2 rhs) { return !(lhs == rhs); }
 
@@ -96,7 +81,7 @@ namespace UnityEngine
 
         public readonly bool Equals(Vector2 other) { return x.Equals(other.x) && y.Equals(other.y); }
         public override readonly bool Equals(object other) { return other is Vector2 v && Equals(v); }
-        public override readonly int GetHashCode() { return x.GetHashCode() ^ (y.GetHashCode() << 2); }
+        public override readonly int GetHashCode() { return HashCode.Combine(x, y); }
 
         public override readonly string ToString()
         {

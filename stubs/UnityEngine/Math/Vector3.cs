@@ -7,8 +7,9 @@ namespace UnityEngine
     [Serializable]
     public struct Vector3 : IEquatable<Vector3>
     {
-        public const float kEpsilon = 1E-05f;
-        public const float kEpsilonNormalSqrt = 1E-15f;
+        // Lengths and distances under this count as zero (documented: normalizing a shorter vector gives zero, and
+        // == holds for vectors closer than this).
+        const float Tiny = 1E-05f;
 
         public float x;
         public float y;
@@ -37,7 +38,7 @@ namespace UnityEngine
                     case 0: return x;
                     case 1: return y;
                     case 2: return z;
-                    default: throw new IndexOutOfRangeException("Invalid Vector3 index!");
+                    default: throw new IndexOutOfRangeException("Vector3 components are numbered 0 to 2");
                 }
             }
             set
@@ -47,7 +48,7 @@ namespace UnityEngine
                     case 0: x = value; break;
                     case 1: y = value; break;
                     case 2: z = value; break;
-                    default: throw new IndexOutOfRangeException("Invalid Vector3 index!");
+                    default: throw new IndexOutOfRangeException("Vector3 components are numbered 0 to 2");
                 }
             }
         }
@@ -82,11 +83,10 @@ namespace UnityEngine
         public static Vector3 Normalize(Vector3 value)
         {
             float mag = Magnitude(value);
-            return mag > kEpsilon ? value / mag : zero;
+            return mag > Tiny ? value / mag : zero;
         }
 
         public static float Magnitude(Vector3 vector) { return vector.magnitude; }
-        public static float SqrMagnitude(Vector3 vector) { return vector.sqrMagnitude; }
         public static float Distance(Vector3 a, Vector3 b) { return (a - b).magnitude; }
         public static float Dot(Vector3 lhs, Vector3 rhs) { return lhs.x * rhs.x + lhs.y * rhs.y + lhs.z * rhs.z; }
 
@@ -98,105 +98,52 @@ namespace UnityEngine
         public static Vector3 Scale(Vector3 a, Vector3 b) { return new Vector3(a.x * b.x, a.y * b.y, a.z * b.z); }
         public static Vector3 Min(Vector3 lhs, Vector3 rhs) { return new Vector3(Math.Min(lhs.x, rhs.x), Math.Min(lhs.y, rhs.y), Math.Min(lhs.z, rhs.z)); }
         public static Vector3 Max(Vector3 lhs, Vector3 rhs) { return new Vector3(Math.Max(lhs.x, rhs.x), Math.Max(lhs.y, rhs.y), Math.Max(lhs.z, rhs.z)); }
-        public static Vector3 Lerp(Vector3 a, Vector3 b, float t) { return LerpUnclamped(a, b, Mathf.Clamp01(t)); }
-        public static Vector3 LerpUnclamped(Vector3 a, Vector3 b, float t) { return new Vector3(a.x + (b.x - a.x) * t, a.y + (b.y - a.y) * t, a.z + (b.z - a.z) * t); }
+        public static Vector3 Lerp(Vector3 a, Vector3 b, float t) { return a + (b - a) * Mathf.Clamp01(t); }
 
+        // Straight towards target by at most maxDistanceDelta, never past it; a negative step moves away.
         public static Vector3 MoveTowards(Vector3 current, Vector3 target, float maxDistanceDelta)
         {
-            Vector3 d = target - current;
-            float sqr = d.sqrMagnitude;
-            if (sqr == 0f || (maxDistanceDelta >= 0f && sqr <= maxDistanceDelta * maxDistanceDelta))
+            Vector3 way = target - current;
+            float left = way.magnitude;
+            if (left == 0f || left <= maxDistanceDelta)
             {
                 return target;
             }
-            return current + d / (float)Math.Sqrt(sqr) * maxDistanceDelta;
+            return current + way * (maxDistanceDelta / left);
         }
 
-        public static Vector3 ProjectOnPlane(Vector3 vector, Vector3 planeNormal)
-        {
-            float sqr = Dot(planeNormal, planeNormal);
-            return sqr < Mathf.Epsilon ? vector : vector - planeNormal * (Dot(vector, planeNormal) / sqr);
-        }
-
+        // The unsigned angle in degrees (0 to 180) between the two directions; 0 when either is zero.
         public static float Angle(Vector3 from, Vector3 to)
         {
-            float denominator = (float)Math.Sqrt(from.sqrMagnitude * to.sqrMagnitude);
-            if (denominator < kEpsilonNormalSqrt)
-            {
-                return 0f;
-            }
-            float dot = Mathf.Clamp(Dot(from, to) / denominator, -1f, 1f);
-            return (float)Math.Acos(dot) * Mathf.Rad2Deg;
+            return (float)Math.Atan2(Cross(from, to).magnitude, Dot(from, to)) * Mathf.Rad2Deg;
         }
 
+        // Angle, negative when the turn from 'from' to 'to' runs clockwise seen from the tip of axis.
         public static float SignedAngle(Vector3 from, Vector3 to, Vector3 axis)
         {
-            return Angle(from, to) * Mathf.Sign(Dot(axis, Cross(from, to)));
+            return Dot(axis, Cross(from, to)) < 0f ? -Angle(from, to) : Angle(from, to);
         }
 
-        private static float ClampedMove(float lhs, float rhs, float clampedDelta)
-        {
-            float delta = rhs - lhs;
-            return delta > 0f ? lhs + Math.Min(delta, clampedDelta) : lhs - Math.Min(-delta, clampedDelta);
-        }
-
-        private static Vector3 AnyOrthogonal(Vector3 n)
-        {
-            Vector3 o = Math.Abs(n.x) < 0.9f ? Cross(n, right) : Cross(n, up);
-            return Normalize(o);
-        }
-
+        // Turns current's direction towards target's by at most maxRadiansDelta (a negative value turns away, as far as
+        // the opposite direction) and brings its length towards target's by at most maxMagnitudeDelta.
         public static Vector3 RotateTowards(Vector3 current, Vector3 target, float maxRadiansDelta, float maxMagnitudeDelta)
         {
-            float lhsMag = current.magnitude;
-            float rhsMag = target.magnitude;
-            if (lhsMag > kEpsilon && rhsMag > kEpsilon)
+            float fromLength = current.magnitude, toLength = target.magnitude;
+            if (fromLength <= Tiny || toLength <= Tiny)
             {
-                Vector3 lhsNorm = current / lhsMag;
-                Vector3 rhsNorm = target / rhsMag;
-                float dot = Dot(lhsNorm, rhsNorm);
-                if (dot > 1f - kEpsilon)
-                {
-                    return MoveTowards(current, target, maxMagnitudeDelta);
-                }
-                Vector3 axis;
-                float angle;
-                if (dot < -1f + kEpsilon)
-                {
-                    axis = AnyOrthogonal(lhsNorm);
-                    angle = (float)Math.PI;
-                }
-                else
-                {
-                    axis = Normalize(Cross(lhsNorm, rhsNorm));
-                    angle = (float)Math.Acos(dot);
-                }
-                Quaternion q = Quaternion.AngleAxis(Math.Min(maxRadiansDelta, angle) * Mathf.Rad2Deg, axis);
-                return q * lhsNorm * ClampedMove(lhsMag, rhsMag, maxMagnitudeDelta);
+                return MoveTowards(current, target, maxMagnitudeDelta);
             }
-            return MoveTowards(current, target, maxMagnitudeDelta);
-        }
-
-        public static Vector3 Slerp(Vector3 a, Vector3 b, float t)
-        {
-            t = Mathf.Clamp01(t);
-            float aMag = a.magnitude;
-            float bMag = b.magnitude;
-            if (aMag < kEpsilon || bMag < kEpsilon)
+            Vector3 heading = current / fromLength;
+            float apart = Angle(current, target) * Mathf.Deg2Rad;
+            float turn = Mathf.Clamp(maxRadiansDelta, apart - Mathf.PI, apart);
+            // The unit direction at right angles to heading in the plane of both vectors, towards target.
+            Vector3 side = Normalize(target / toLength - heading * Dot(heading, target / toLength));
+            if (side == zero)
             {
-                return LerpUnclamped(a, b, t);
+                side = Normalize(Cross(heading, Math.Abs(heading.y) < 0.9f ? up : right));
             }
-            Vector3 aNorm = a / aMag;
-            Vector3 bNorm = b / bMag;
-            float mag = aMag + (bMag - aMag) * t;
-            float dot = Mathf.Clamp(Dot(aNorm, bNorm), -1f, 1f);
-            if (dot > 1f - kEpsilon)
-            {
-                return Normalize(LerpUnclamped(aNorm, bNorm, t)) * mag;
-            }
-            Vector3 axis = dot < -1f + kEpsilon ? AnyOrthogonal(aNorm) : Normalize(Cross(aNorm, bNorm));
-            float angle = (float)Math.Acos(dot) * t * Mathf.Rad2Deg;
-            return Quaternion.AngleAxis(angle, axis) * aNorm * mag;
+            Vector3 turned = heading * (float)Math.Cos(turn) + side * (float)Math.Sin(turn);
+            return turned * Mathf.MoveTowards(fromLength, toLength, maxMagnitudeDelta);
         }
 
         public static Vector3 operator +(Vector3 a, Vector3 b) { return new Vector3(a.x + b.x, a.y + b.y, a.z + b.z); }
@@ -206,17 +153,13 @@ namespace UnityEngine
         public static Vector3 operator *(float d, Vector3 a) { return new Vector3(a.x * d, a.y * d, a.z * d); }
         public static Vector3 operator /(Vector3 a, float d) { return new Vector3(a.x / d, a.y / d, a.z / d); }
 
-        public static bool operator ==(Vector3 lhs, Vector3 rhs)
-        {
-            float dx = lhs.x - rhs.x, dy = lhs.y - rhs.y, dz = lhs.z - rhs.z;
-            return dx * dx + dy * dy + dz * dz < kEpsilon * kEpsilon;
-        }
+        public static bool operator ==(Vector3 lhs, Vector3 rhs) { return (lhs - rhs).sqrMagnitude < Tiny * Tiny; }
 
         public static bool operator !=(Vector3 lhs, Vector3 rhs) { return !(lhs == rhs); }
 
         public readonly bool Equals(Vector3 other) { return x.Equals(other.x) && y.Equals(other.y) && z.Equals(other.z); }
         public override readonly bool Equals(object other) { return other is Vector3 v && Equals(v); }
-        public override readonly int GetHashCode() { return x.GetHashCode() ^ (y.GetHashCode() << 2) ^ (z.GetHashCode() >> 2); }
+        public override readonly int GetHashCode() { return HashCode.Combine(x, y, z); }
 
         public override readonly string ToString() { return ToString("F2"); }
 

@@ -7,8 +7,6 @@ namespace UnityEngine
     [Serializable]
     public struct Vector4 : IEquatable<Vector4>
     {
-        public const float kEpsilon = 1E-05f;
-
         public float x;
         public float y;
         public float z;
@@ -40,7 +38,7 @@ namespace UnityEngine
                     case 1: return y;
                     case 2: return z;
                     case 3: return w;
-                    default: throw new IndexOutOfRangeException("Invalid Vector4 index!");
+                    default: throw new IndexOutOfRangeException("Vector4 components are numbered 0 to 3");
                 }
             }
             set
@@ -51,14 +49,12 @@ namespace UnityEngine
                     case 1: y = value; break;
                     case 2: z = value; break;
                     case 3: w = value; break;
-                    default: throw new IndexOutOfRangeException("Invalid Vector4 index!");
+                    default: throw new IndexOutOfRangeException("Vector4 components are numbered 0 to 3");
                 }
             }
         }
 
         public static Vector4 zero { get { return new Vector4(0f, 0f, 0f, 0f); } }
-
-        public static float Dot(Vector4 a, Vector4 b) { return a.x * b.x + a.y * b.y + a.z * b.z + a.w * b.w; }
 
         public static Vector4 operator +(Vector4 a, Vector4 b) { return new Vector4(a.x + b.x, a.y + b.y, a.z + b.z, a.w + b.w); }
         public static Vector4 operator -(Vector4 a, Vector4 b) { return new Vector4(a.x - b.x, a.y - b.y, a.z - b.z, a.w - b.w); }
@@ -67,10 +63,11 @@ namespace UnityEngine
         public static Vector4 operator *(float d, Vector4 a) { return new Vector4(a.x * d, a.y * d, a.z * d, a.w * d); }
         public static Vector4 operator /(Vector4 a, float d) { return new Vector4(a.x / d, a.y / d, a.z / d, a.w / d); }
 
+        // Equal when closer than 1e-5 apart.
         public static bool operator ==(Vector4 lhs, Vector4 rhs)
         {
             Vector4 d = lhs - rhs;
-            return Dot(d, d) < kEpsilon * kEpsilon;
+            return d.x * d.x + d.y * d.y + d.z * d.z + d.w * d.w < 1E-10f;
         }
 
         public static bool operator !=(Vector4 lhs, Vector4 rhs) { return !(lhs == rhs); }
@@ -80,7 +77,7 @@ namespace UnityEngine
 
         public readonly bool Equals(Vector4 other) { return x.Equals(other.x) && y.Equals(other.y) && z.Equals(other.z) && w.Equals(other.w); }
         public override readonly bool Equals(object other) { return other is Vector4 v && Equals(v); }
-        public override readonly int GetHashCode() { return x.GetHashCode() ^ (y.GetHashCode() << 2) ^ (z.GetHashCode() >> 2) ^ (w.GetHashCode() >> 1); }
+        public override readonly int GetHashCode() { return HashCode.Combine(x, y, z, w); }
 
         public override readonly string ToString()
         {
