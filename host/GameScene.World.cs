@@ -316,18 +316,15 @@ namespace Host
             Set(s_game, "m_prefabManager", manager, "m_crowdManager", crowd, "m_detailManager", details);
         }
 
-        // The dressing around the map (blank art): a ring of border trees beyond the corners and the fog image effect on the
-        // main camera, canes at the boat's landing, a boat sailing its path along the south rim and back to its landing,
-        // and the Christmas tree (it switches itself off outside December). Fish swim in each lake (the lake prefab).
+        // The dressing around the map (blank art): the border fog image effect on the main camera, a boat sailing its path
+        // along the south rim and back to its landing, and the Christmas tree (it switches itself off outside December).
+        // Fish swim in each lake (the lake prefab). The border forest and cane spawners are left out: their random draws
+        // at Start would change every seed's map.
         static void BuildAmbient(List<GameObject> roots)
         {
             Vector3 centre = new Vector3(MapSize / 2f, GroundHeight, MapSize / 2f);
-            GameObject tree = Prefab("Border tree");
-            Add<MeshRenderer>(tree);
-            GameObject forest = Root("Border forest", roots);
-            forest.transform.position = centre;
-            Add<BorderForestSpawner>(forest, "m_radius", MapSize * 0.72f, "m_offset", 10f, "m_maxTreeCount", 200f, "m_tree", tree);
-            GameObject fogCentre = Go("Border fog centre", forest);
+            GameObject fogCentre = Root("Border fog centre", roots);
+            fogCentre.transform.position = centre;
             Add<BorderTreesFog>(s_camera.gameObject, "material", Mat("Border trees fog"), "scannerRadius", MapSize / 2f, "scanerCenter", fogCentre.transform);
 
             GameObject path = Root("Boat path", roots);
@@ -348,12 +345,6 @@ namespace Host
             Add<Seeker>(boat).graphMask = Consts.TERRAIN_GRAPH;
             Add<RichAI>(boat);
             Add<SimpleBoat>(boat, "m_boatPath", path.GetComponent<BoatPath>(), "m_boatParkingPosition", parking.transform);
-
-            GameObject cane = Prefab("Cane");
-            Add<MeshRenderer>(cane);
-            GameObject canes = Root("Canes", roots);
-            canes.transform.position = new Vector3(14f, GroundHeight, 14f);
-            Add<CaneSpawner>(canes, "m_spawnAtStart", true, "m_size", 10f, "m_grassDensity", 20, "m_prefabs", List(cane), "m_terrain", s_terrain, "m_ignoreYPos", true);
 
             GameObject christmas = Root("Christmas tree", roots);
             christmas.transform.position = centre + new Vector3(12f, 0f, 12f);

@@ -31,10 +31,10 @@ public class BuildingMaxResourceModifier : MaxResourcesModifier
         base.OnDisable();
         
         m_building.onBuilt -= OnBuilt;
-        // On death, level 1 removes 1x and higher levels 1.5x.
+        // On death, takes back what the levels added: 1x for the first and 0.5x for each later one.
         if(m_building.dead)
         {
-            RemoveResource(m_building.lvl == 1 ? 1.0f : 1.5f);
+            RemoveResource(1.0f + 0.5f * (m_building.lvl - 1));
         }
     }
 }

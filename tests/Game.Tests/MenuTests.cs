@@ -44,6 +44,8 @@ public class MenuTests
         GameHost.Click("Menu/Buttons/About");
         Assert.True(OnScreen("About/Text: A city builder with night siege defence."));
         Assert.False(OnScreen("New game/Label: New game"));
+        GameHost.Click("About/Back");
+        Assert.True(OnScreen("New game/Label: New game"));
 
         GameHost.Click("Menu/Buttons/Exit");
         Assert.True(Engine.quitRequested);

@@ -292,11 +292,9 @@ public class WorldTests
     }
 
     [Fact]
-    public void TheBorderForestCanesFishBoatAndChristmasTreeLiveAroundTheMap()
+    public void TheFishBoatAndChristmasTreeLiveAroundTheMap()
     {
         NewGame(MapType.FLATLAND);
-        Assert.Equal(200, GameObject.Find("Border forest").transform.childCount - 1);
-        Assert.True(GameObject.Find("Canes").transform.childCount > 0);
         Assert.Equal(System.DateTime.Now.Month == 12, GameObject.Find("Christmas tree") != null);
         Transform boat = GameObject.Find("Boat").transform;
         List<Transform> fish = Resources(ResourceType.FISH).SelectMany(l => l.GetComponentsInChildren<Fish>()).Select(f => f.transform).ToList();
