@@ -31,7 +31,6 @@ public class BuildingMaxResourceModifier : MaxResourcesModifier
         base.OnDisable();
         
         m_building.onBuilt -= OnBuilt;
-        m_building.onPostLevelChange -= OnPostLevelChange;
         // On death, takes back what the levels added: 1x for the first and 0.5x for each later one.
         if(m_building.dead)
         {

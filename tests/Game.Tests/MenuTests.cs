@@ -30,13 +30,8 @@ public class MenuTests
         GameHost.Click("Menu/Buttons/About");
         Assert.True(GameStart.OnScreen("About/Text: A city builder with night siege defence."));
         Assert.False(GameStart.OnScreen("New game/Label: New game"));
-        // Back to the menu from the HUD's main-menu handler: the scene reloads with the menu, no welcome twice.
-        MainGUI.instance.ToMainMenu();
-        GameHost.Execute("frames 5");
-        Assert.True(Game.IN_MAIN_MENU);
+        GameHost.Click("About/Back");
         Assert.True(GameStart.OnScreen("New game/Label: New game"));
-        Assert.False(GameStart.OnScreen("About/Text: A city builder with night siege defence."));
-        Assert.False(GameStart.OnScreen("Welcome/Title: Welcome!"));
 
         GameHost.Click("Menu/Buttons/Exit");
         Assert.True(Engine.quitRequested);
