@@ -239,7 +239,7 @@ public class WorldTests
         int all = Grass();
 
         // Only the grass under the castle goes.
-        Vector3 castle = PlaceCastle().position;
+        Vector3 castle = GameStart.PlaceCastle().position;
         GameHost.Execute("frames 5");
         Assert.Equal(0, GrassAround(castle));
         Assert.InRange(Grass(), all / 2, all - 1);

@@ -33,6 +33,13 @@ namespace UnityEngine
             return point.x >= lo.x && point.x <= hi.x && point.y >= lo.y && point.y <= hi.y && point.z >= lo.z && point.z <= hi.z;
         }
 
+        // Two boxes overlap when their ranges overlap on every axis (touching counts).
+        public readonly bool Intersects(Bounds other)
+        {
+            Vector3 lo = min, hi = max, otherLo = other.min, otherHi = other.max;
+            return lo.x <= otherHi.x && hi.x >= otherLo.x && lo.y <= otherHi.y && hi.y >= otherLo.y && lo.z <= otherHi.z && hi.z >= otherLo.z;
+        }
+
         public readonly bool IntersectRay(Ray ray)
         {
             float distance;
