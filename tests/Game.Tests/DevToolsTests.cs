@@ -1,6 +1,4 @@
-using System.Globalization;
 using System.Linq;
-using System.Reflection;
 using Host;
 using UnityEngine;
 using UnityEngine.StandIn;
@@ -26,12 +24,8 @@ public class DevToolsTests
     {
         DevGame();
         Game.instance.isInstaBuild = true;
-        GameHost.Execute("click Buildings/Castle");
-        Vector3 centre = ((MapCell)typeof(Map).GetField("m_centerCell", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(Map.instance)).massCenter;
-        GameHost.Execute(string.Format(CultureInfo.InvariantCulture, "mouseworld {0} {1} {2}", centre.x, centre.y, centre.z));
-        GameHost.Execute("frames 2");
-        GameHost.Execute("button press 0");
-        GameHost.Execute("frames 2");
+        GameStart.PlaceCastle();
+        GameHost.Execute("frames 1");
 
         GameHost.Execute("click Create enemy/Enemies");
         GameHost.Execute("set Random/Axeman/Count 4");

@@ -1,7 +1,5 @@
 using System;
-using System.Globalization;
 using System.Linq;
-using System.Reflection;
 using Host;
 using TMPro;
 using UnityEngine;
@@ -12,21 +10,12 @@ using Xunit;
 // handlers, the tax toggles as one group and the display's modes.
 public class InputTests
 {
-    static void ClickWorld(Vector3 p)
-    {
-        GameHost.Execute(string.Format(CultureInfo.InvariantCulture, "mouseworld {0} {1} {2}", p.x, p.y, p.z));
-        GameHost.Execute("frames 1");
-        GameHost.Execute("button press 0");
-        GameHost.Execute("frames 1");
-    }
-
     // A new game whose castle, placed from the build menu on the centre cell, is finished at once.
     static void Town()
     {
         GameStart.NewGame();
         Game.instance.isInstaBuild = true;
-        GameHost.Execute("click Castle");
-        ClickWorld(((MapCell)typeof(Map).GetField("m_centerCell", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Map.instance)).massCenter);
+        GameStart.PlaceCastle();
         GameHost.Execute("frames 5");
     }
 
@@ -81,7 +70,7 @@ public class InputTests
         Vector3[] corners = { new Vector3(4f, 0f, 4f), new Vector3(4f, 0f, -4f), new Vector3(-4f, 0f, 4f), new Vector3(-4f, 0f, -4f) };
         MapCell next = Map.instance.cells.Where(c => c.canBeExplored && !c.captured && corners.All(d => c.IsPointInCell(c.massCenter + d, MapCell.CellAreaType.INSIDE_ROUNDED)))
             .OrderBy(c => Vector3.Distance(c.massCenter, Map.instance.startCell.massCenter)).First();
-        ClickWorld(next.massCenter);
+        GameStart.ClickWorld(next.massCenter);
         GameHost.Click("Cell info/Capture");
         Assert.True(next.captured);
         return next;
@@ -91,7 +80,7 @@ public class InputTests
     {
         GameHost.Click("General buildings/" + name);
         BaseBuilding building = Map.instance.notPlacedBuilding;
-        ClickWorld(p);
+        GameStart.ClickWorld(p);
         Assert.Null(Map.instance.notPlacedBuilding);
         return building;
     }
@@ -122,7 +111,7 @@ public class InputTests
         GameHost.Click("Categories/General");
         BaseBuilding treasury = Place("Treasury", CaptureNext().massCenter);
         GameHost.Execute("frames 5");
-        ClickWorld(treasury.position + Vector3.up * treasury.height * 0.5f);
+        GameStart.ClickWorld(treasury.position + Vector3.up * treasury.height * 0.5f);
         GameHost.Click("Treasury/High tax");
         Assert.Equal(TaxType.MAX, TaxManager.instance.currentTax.type);
         Assert.False(GameHost.Find("Treasury/No tax").GetComponent<UnityEngine.UI.Toggle>().isOn);

@@ -1,6 +1,4 @@
-using System.Globalization;
 using System.Linq;
-using System.Reflection;
 using Host;
 using UnityEngine;
 using UnityEngine.StandIn;
@@ -10,16 +8,6 @@ using Xunit;
 // the day/night panel.
 public class PanelTests
 {
-    static string F(float v) { return v.ToString(CultureInfo.InvariantCulture); }
-
-    static void ClickWorld(Vector3 p)
-    {
-        GameHost.Execute("mouseworld " + F(p.x) + " " + F(p.y) + " " + F(p.z));
-        GameHost.Execute("frames 1");
-        GameHost.Execute("button press 0");
-        GameHost.Execute("frames 1");
-    }
-
     static bool OnScreen(string text) { return GameHost.ScreenTexts().Any(t => t.Contains(text)); }
 
     // A new game with the developer features turned on in the settings and the castle placed on the centre cell.
@@ -31,28 +19,20 @@ public class PanelTests
         GameHost.Execute("click Developer features");
         GameHost.Execute("click Settings/Back");
         GameHost.Execute("click Return");
-        MapCell centre = (MapCell)typeof(Map).GetField("m_centerCell", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Map.instance);
-        GameHost.Execute("click Castle");
-        ClickWorld(centre.massCenter);
-        return (Castle)Map.instance.GetBuildingsByType(BuildingType.CASTLE)[0];
+        return (Castle)GameStart.PlaceCastle();
     }
-
-    static string Screen(string path) { return GameHost.ScreenTexts().Single(t => t.Contains(path + ": ")); }
 
     [Fact]
     public void HoveringABuildButtonShowsItsNameAndPriceAndHoveringAStatShowsItsBreakdown()
     {
         NewGameWithCastle();
         GameHost.Execute("click Categories/General");
-        GameHost.Find("General buildings/House").GetComponent<Button3D>().MouseOver();
-        GameHost.Execute("frames 1");
-        Assert.EndsWith("Name: House", Screen("Info window/Building button info(Clone)/Name"));
-        Assert.EndsWith("ic_wood> 30", Screen("Info window/Building button info(Clone)/Price/Value"));
+        GameHost.Execute("hover General buildings/House");
+        Assert.EndsWith("Name: House", GameStart.Screen("Info window/Building button info(Clone)/Name"));
+        Assert.EndsWith("ic_wood> 30", GameStart.Screen("Info window/Building button info(Clone)/Price/Value"));
 
-        GameHost.Find("General buildings/House").GetComponent<Button3D>().MouseOut();
-        GameHost.Find("Stats/Gold").GetComponent<StatElemetGUI>().MouseOver();
-        GameHost.Execute("frames 1");
-        Assert.EndsWith(": 500/500", Screen("Info window/Gold info(Clone)/Rows/Stock/Value/Text"));
+        GameHost.Execute("hover Stats/Gold");
+        Assert.EndsWith(": 500/500", GameStart.Screen("Info window/Gold info(Clone)/Rows/Stock/Value/Text"));
         Assert.DoesNotContain(GameHost.ScreenTexts(), t => t.Contains("Building button info"));
         Assert.Empty(Engine.LoggedErrors);
     }
@@ -61,14 +41,14 @@ public class PanelTests
     public void DevFinishBuildsTheCastleDevDamageHurtsAKnightAndItsNotificationFliesTheCameraToHim()
     {
         Castle castle = NewGameWithCastle();
-        ClickWorld(castle.position + Vector3.up * 2f);
+        GameStart.ClickWorld(castle.position + Vector3.up * 2f);
         GameHost.Execute("click Construction/Dev/Finish");
         Assert.True(castle.isBuild);
 
         Agent knight = Game.instance.agents.First(a => a.agentType == AgentType.KNIGHT);
-        ClickWorld(knight.position + Vector3.up);
+        GameStart.ClickWorld(knight.position + Vector3.up);
         GameHost.Execute("click Unit info/Dev/Damage");
-        Assert.EndsWith(": 130/150", Screen("Unit info/Health"));
+        Assert.EndsWith(": 130/150", GameStart.Screen("Unit info/Health"));
 
         // The camera is moved off, then the notification of the attack brings it back over the knight.
         GameHost.Execute("key down UpArrow");
