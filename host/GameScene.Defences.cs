@@ -143,9 +143,19 @@ namespace Host
             Add<BoxCollider>(physics);
             GameObject parts = Go("parts", level);
             Add<BuildingProcess>(parts);
+            GameObject arrows = Go("arrows 1", level);
+            if (def.type != BuildingType.WOOD_FENCE)
+            {
+                // The walk on the top (BaseWallSegment stretches graph_walkable along the segment) and a ladder up to it from the
+                // ground on the inner side (arrows 1 turns round with the defended side).
+                BoxCollider top = Add<BoxCollider>(level.transform.Find("graph_walkable").gameObject);
+                top.center = new Vector3(0f, def.height, 0f);
+                top.size = new Vector3(1f, 0.1f, 1f);
+                Add<Pathfinding.NodeLink2>(Go("ladder", arrows, new Vector3(1.5f, 0f, 0f)), "end", Go("ladder top", arrows, new Vector3(0f, def.height, 0f)).transform);
+            }
             WallView view = (WallView)level.AddComponent(def.view);
             FillSerialized(view, 0);
-            Set(view, "m_physics", physics.transform, "m_wallParts", parts.transform, "m_arrowsDeffence1", Go("arrows 1", level),
+            Set(view, "m_physics", physics.transform, "m_wallParts", parts.transform, "m_arrowsDeffence1", arrows,
                 "m_arrowsDeffence2", Go("arrows 2", level), "m_graphObstacleCollider", Go("obstacle", level, false), "m_wallHeight", def.height);
             if (def.view == typeof(WoodFenceSegment))
             {

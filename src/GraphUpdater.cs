@@ -224,6 +224,8 @@ public class GraphUpdater : GraphModifier
         OnGraphUpdated?.Invoke();
 
         m_lastGuo = null;
+        // A tag pass asked for by another graph update that ran before this one completed has nothing left to tag.
+        m_canUpdateTags = false;
         updateCompleted = true;
         m_updateStarted = false;
 

@@ -151,7 +151,8 @@ namespace Pathfinding
 
     /// <summary>
     /// While enabled, connects the walkable node nearest to this transform with the one nearest to
-    /// end (both ways unless oneWay), at the straight-line cost times costFactor.
+    /// end (both ways unless oneWay), at the straight-line cost times costFactor; after every graph
+    /// update it links the nodes nearest then (a surface made since may be nearer).
     /// </summary>
     public class NodeLink2 : GraphModifier
     {
@@ -181,7 +182,7 @@ namespace Pathfinding
 
         public override void OnGraphsPostUpdate()
         {
-            if (m_start == null || m_start.Destroyed || m_end.Destroyed) Link();
+            Link();
         }
 
         void Link()

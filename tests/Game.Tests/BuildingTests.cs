@@ -438,4 +438,25 @@ public class BuildingTests
         Assert.All(walls, w => Assert.Equal(600f, w.maxHealth));
         Assert.Empty(Engine.LoggedErrors);
     }
+
+    // A knight right-clicked onto a built wall climbs it from the inner side and stands on its slot on the top.
+    [Fact]
+    public void AKnightOrderedOntoABuiltWallClimbsItAndStandsOnItsTop()
+    {
+        StartWithCastle(true);
+        GameHost.Execute("frames 5");
+        int price;
+        List<BaseWallSegment> walls = WallEdge("Wood wall", out price);
+        Assert.True(GameStart.Until(() => walls.All(w => w.isBuild), 300));
+        GameHost.Execute("frames 10");
+        Agent knight = Game.instance.agents.First(a => a.agentType == AgentType.KNIGHT);
+        GameStart.ClickWorld(knight.position + Vector3.up, 0);
+        GameStart.ClickWorld(walls[walls.Count / 2].position + Vector3.up * 2f, 1);
+        CharacterWallPosition slot = knight.finalTargetWallPosition;
+        Assert.Contains(slot.building, walls);
+
+        Assert.True(GameStart.Until(() => Vector3.Distance(knight.position, slot.position) < 0.5f, 1500), "knight at " + knight.position + " slot " + slot.position);
+        Assert.True(knight.position.y > walls[0].position.y + 2.5f);
+        Assert.Empty(Engine.LoggedErrors);
+    }
 }

@@ -369,4 +369,25 @@ public class MilitaryTests : IDisposable
         Assert.Contains(top, onWall.connections);
         Assert.Empty(Engine.LoggedErrors);
     }
+
+    // The castle walled in on the highest difficulty: the night's wave brings ladders, and orcs climb one onto a wall's top.
+    [Fact]
+    public void ANightWaveBringsLaddersAndItsOrcsClimbOntoAWall()
+    {
+        GameStart.MainMenu();
+        GameHost.Execute("click New game");
+        GameHost.Execute("set New game settings/Combat difficulty " + (int)CombatDifficulty.DIVINITY);
+        GameHost.Execute("set New game settings/Tutorial false");
+        GameHost.Execute("click Start");
+        GameHost.Execute("frames 30");
+        PlaceCastle();
+        List<BaseWallSegment> walls = WallInTheCastle();
+
+        Game.instance.NextPhase(true);
+        Assert.True(GameStart.Until(() => Orcs().Any(o => o is SiegeLadder), 1500));
+        // Up at the height of the walls' top (the ground around the castle is flat).
+        float top = walls[0].position.y + walls[0].height;
+        Assert.True(GameStart.Until(() => Orcs().Any(o => !(o is SiegeBase) && o.position.y > top - 0.5f), 3000));
+        Assert.Empty(Engine.LoggedErrors);
+    }
 }
