@@ -213,20 +213,26 @@ namespace Host
             Set(kind, "m_localizationId", Id(def.type), "m_type", def.type,
                 "m_lvlType", def.levels[i], "m_height", def.height, "m_stats", stats, "m_nextLvl", next);
             Add<PriceHolder>(level, "m_price", Asset<PriceData>(def.name + " price " + (i + 1), "m_gold", def.gold * k, "m_wood", def.wood * k, "m_stone", def.stone * k));
+            LevelLook(level, new Vector3(def.sizeX, def.height, def.sizeZ));
+            return level;
+        }
+
+        // A level's view, its walkable surfaces, the box the graphs avoid and the box a click selects, of the given size.
+        static void LevelLook(GameObject level, Vector3 size)
+        {
             Add<BuildingLevelView>(level);
             Go("graph_walkable", level).layer = Layer(Consts.LAYER_GRAPH_WALKABLE);
             Go("agent_walkable", level).layer = Layer(Consts.LAYER_AGENT_WALKABLE);
             GameObject obstacle = Go("graph_obstacle", level);
             obstacle.layer = Layer(Consts.LAYER_GRAPH_OBSTACLE);
             BoxCollider box = Add<BoxCollider>(obstacle);
-            box.size = new Vector3(def.sizeX, def.height, def.sizeZ);
-            box.center = new Vector3(0f, def.height / 2f, 0f);
+            box.size = size;
+            box.center = new Vector3(0f, size.y / 2f, 0f);
             GameObject selection = Go("buildings_collision", level, false);
             selection.layer = Layer(Consts.LAYER_BUILDINGS_COLLISIONS);
             BoxCollider select = Add<BoxCollider>(selection);
             select.size = box.size;
             select.center = box.center;
-            return level;
         }
 
         // Where agents stand to work at or enter the building: one position in front of each side.

@@ -187,19 +187,7 @@ namespace Host
             T buildingLevel = Add<T>(level, "m_localizationId", Id(type), "m_type", type, "m_lvlType", lvlType, "m_height", height,
                 "m_stats", stats, "m_nextType", nextType);
             Add<PriceHolder>(level, "m_price", Asset<PriceData>(name + " price", "m_wood", wood, "m_stone", stone));
-            Add<BuildingLevelView>(level);
-            Go("graph_walkable", level).layer = Layer(Consts.LAYER_GRAPH_WALKABLE);
-            Go("agent_walkable", level).layer = Layer(Consts.LAYER_AGENT_WALKABLE);
-            GameObject obstacle = Go("graph_obstacle", level);
-            obstacle.layer = Layer(Consts.LAYER_GRAPH_OBSTACLE);
-            BoxCollider box = Add<BoxCollider>(obstacle);
-            box.size = size;
-            box.center = new Vector3(0f, size.y / 2f, 0f);
-            GameObject selection = Go("buildings_collision", level, false);
-            selection.layer = Layer(Consts.LAYER_BUILDINGS_COLLISIONS);
-            BoxCollider select = Add<BoxCollider>(selection);
-            select.size = box.size;
-            select.center = box.center;
+            LevelLook(level, size);
             return buildingLevel;
         }
 
