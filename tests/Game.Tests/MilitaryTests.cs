@@ -40,6 +40,17 @@ public class MilitaryTests : IDisposable
         return castle;
     }
 
+    // A new game without tutorial on the highest combat difficulty, chosen in the new-game settings.
+    static void NewGameOnTheHighestDifficulty()
+    {
+        GameStart.MainMenu();
+        GameHost.Execute("click New game");
+        GameHost.Execute("set New game settings/Combat difficulty " + (int)CombatDifficulty.DIVINITY);
+        GameHost.Execute("set New game settings/Tutorial false");
+        GameHost.Execute("click Start");
+        GameHost.Execute("frames 30");
+    }
+
     static List<Agent> Soldiers() { return Game.instance.agents.Where(a => a.faction == Factions.PLAYER && !(a is WorkerAgent)).ToList(); }
 
     static List<Agent> Orcs() { return Game.instance.GetAllEnemies(); }
@@ -182,12 +193,7 @@ public class MilitaryTests : IDisposable
     [Fact]
     public void AtNightTheFirstWaveSpawnsWithTheDangerOfTheChosenDifficultyMarchesOnTheCastleAndIsGoneAtDawn()
     {
-        GameStart.MainMenu();
-        GameHost.Execute("click New game");
-        GameHost.Execute("set New game settings/Combat difficulty " + (int)CombatDifficulty.DIVINITY);
-        GameHost.Execute("set New game settings/Tutorial false");
-        GameHost.Execute("click Start");
-        GameHost.Execute("frames 30");
+        NewGameOnTheHighestDifficulty();
         BaseBuilding castle = PlaceCastle();
         MapCell attackCell = EnemyManager.instance.startCell;
         Assert.NotNull(attackCell);
@@ -374,12 +380,7 @@ public class MilitaryTests : IDisposable
     [Fact]
     public void ANightWaveBringsLaddersAndItsOrcsClimbOntoAWall()
     {
-        GameStart.MainMenu();
-        GameHost.Execute("click New game");
-        GameHost.Execute("set New game settings/Combat difficulty " + (int)CombatDifficulty.DIVINITY);
-        GameHost.Execute("set New game settings/Tutorial false");
-        GameHost.Execute("click Start");
-        GameHost.Execute("frames 30");
+        NewGameOnTheHighestDifficulty();
         PlaceCastle();
         List<BaseWallSegment> walls = WallInTheCastle();
 
