@@ -174,7 +174,7 @@ namespace Host
             FillSerialized(building, 0);
             Set(building, "m_currentLvlContaner", container, "m_currentLvl", level, "m_forCollision", forCollision, "m_grassRemover", grassRemover,
                 "m_nameLocalizationId", Id(def.type), "m_baseHealth", (float)def.health, "m_combatSizeX", def.sizeX, "m_combatSizeZ", def.sizeZ,
-                "m_faction", Factions.PLAYER, "m_exitBuildingPosition", new Vector3(0f, 0f, -def.sizeZ / 2f - 1f),
+                "m_meshRebuildSize", new Vector3(def.sizeX, def.height, def.sizeZ), "m_faction", Factions.PLAYER, "m_exitBuildingPosition", new Vector3(0f, 0f, -def.sizeZ / 2f - 1f),
                 "m_workerLoadPosition", new Vector3(0f, 0f, -def.sizeZ / 2f - 1f), "m_onSelectedSFX", s_silence, "m_hpBarWidth", 1f);
             if (def.produce != ResourceType.NONE)
             {

@@ -219,7 +219,7 @@ namespace Host
             forCollision.center = new Vector3(0f, def.height / 2f, 0f);
             GameObject level = TowerLook(def, Go(def.name + " 1", root.transform.Find("level").gameObject), nextType);
             Tower tower = Add<Tower>(root, "m_siegePosition", Go("siege position", root, new Vector3(0f, def.height, 0f)).transform, "m_combatSizeX", def.sizeX, "m_combatSizeZ", def.sizeZ,
-                def.gate ? "m_isGate" : "m_isTower", true);
+                "m_meshRebuildSize", new Vector3(def.sizeX, def.height, def.sizeZ), def.gate ? "m_isGate" : "m_isTower", true);
             if (def.gate)
             {
                 GameObject price = Go("price", root, new Vector3(0f, def.height + 2f, 0f));

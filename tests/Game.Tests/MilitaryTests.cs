@@ -209,9 +209,9 @@ public class MilitaryTests : IDisposable
         List<Agent> orcs = Orcs();
         Assert.InRange(orcs.Sum(o => EnemyManager.instance.GetRule(o.agentType).dangerCost), danger / 2f, danger);
 
-        float before = orcs.Average(o => Vector3.Distance(o.position, castle.position));
-        GameHost.Execute("frames 100");
-        Assert.True(orcs.Average(o => Vector3.Distance(o.position, castle.position)) < before - 5f);
+        // They march on the castle: from over 10 m out, the first reaches its 6 m footprint within 100 frames (archers stop in range).
+        Assert.All(orcs, o => Assert.True(Vector3.Distance(o.position, castle.position) > 10f));
+        Assert.True(GameStart.Until(() => orcs.Any(o => Vector3.Distance(o.position, castle.position) < 6f), 100, 1));
 
         // The night's timer ends the wave: the orcs left fall, dawn comes and the next wave is readied.
         Assert.True(GameStart.Until(() => SunAndMoon.instance.isDay, 1200));
@@ -258,14 +258,14 @@ public class MilitaryTests : IDisposable
         Assert.All(wolves, w => Assert.Equal(cell, Map.instance.GetCell(w.position)));
 
         // The hits the soldiers would land: first the den, which sinks and lets its wolves go, then the wolves.
-        float gold = ResourceManager.instance.gold;
         den.TakeDamage(new DamageData(den.maxHealth));
         Assert.True(GameStart.Until(() => wolves.All(w => w.spawner == null), 400));
         Assert.True(cell.occupiedNeutrals);
+        float gold = ResourceManager.instance.gold;
         foreach (Neutral wolf in wolves) wolf.TakeDamage(new DamageData(wolf.maxHealth));
         GameHost.Execute("frames 5");
         Assert.False(cell.occupiedNeutrals);
-        Assert.Equal(gold + 300f, ResourceManager.instance.gold, 0);
+        Assert.Equal(gold + 300f, ResourceManager.instance.gold, 0.5);
 
         // A den destroyed at night lets its boss out.
         NeutralsSpawn other = Map.instance.buildings.OfType<NeutralsSpawn>().Single(d => d != den);

@@ -171,6 +171,9 @@ public class WorldTests
         GraphNode under = AstarPath.active.data.graphs[0].GetNearest(castle.position).node;
         Assert.False(under.Walkable);
         Assert.Equal((uint)Consts.NavTags.BUILDING_MESH, under.Tag);
+        // Its whole 6 m footprint is blocked: a node near a corner is, one beyond a side is not.
+        Assert.False(AstarPath.active.data.graphs[0].GetNearest(castle.transform.TransformPoint(new Vector3(2.7f, 0f, 2.7f))).node.Walkable);
+        Assert.True(AstarPath.active.data.graphs[0].GetNearest(castle.transform.TransformPoint(new Vector3(3.5f, 0f, 0f))).node.Walkable);
         Assert.True(GraphUpdater.allUpdatesCompleted);
         Assert.Empty(Engine.LoggedErrors);
     }

@@ -490,6 +490,8 @@ namespace UnityEngine
             Vector3 margin = new Vector3(ContactOffset, ContactOffset, ContactOffset);
             List<Collider> near = colliders.Count == 0 ? new List<Collider>() : Near(swept.min - margin, swept.max + margin);
             near.RemoveAll(o => !o.Active || !PhysicsShape.AabbOverlap(swept, o.Shape(), ContactOffset) || o.Body() == rb);
+            // A solid the body already overlaps (other than the ground) does not stop it: it moves out as Unity's depenetration would let it.
+            near.RemoveAll(o => !o.isTrigger && o.m_shape.kind != PhysicsShape.Ground && colliders.Exists(c => !c.isTrigger && PhysicsShape.Overlap(c.Shape(), o.m_shape, 0f)));
             int steps = near.Count == 0 ? 1 : Mathf.Clamp(Mathf.CeilToInt(delta.magnitude / Mathf.Max(thickness, 0.01f)), 1, 64);
             Vector3 done = Vector3.zero;
             for (int k = 1; k <= steps; k++)
