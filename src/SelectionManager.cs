@@ -1082,7 +1082,7 @@ public class SelectionManager : MonoBehaviour
 		for (int i = 0; i < hits.Length; i++)
 		{
 			SelectableObject componentInParent = hits[i].transform.GetComponentInParent<SelectableObject>();
-			if (componentInParent != null && !list.Contains(componentInParent))
+			if (componentInParent != null && componentInParent.enabled && !list.Contains(componentInParent))
 			{
 				list.Add(componentInParent);
 			}

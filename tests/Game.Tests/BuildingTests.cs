@@ -405,12 +405,13 @@ public class BuildingTests
         Tower gate = (Tower)Map.instance.GetBuildingsByType(BuildingType.GATE_WOOD).Single();
         Assert.Equal(wood - BuildingManager.instance.GetPrice(BuildingType.GATE_WOOD).wood, ResourceManager.instance.wood);
         Assert.True(gate.doorOpend);
+        // The ghost under the placing click is not selectable, so that click leaves the gate unselected and one click opens its panel.
+        Select(gate);
+        Assert.NotNull(GameStart.Screen("Building info/Buttons/Lock gate/Label"));
 
         Game.instance.NextPhase(false);
         GameHost.Execute("frames 60");
         Assert.False(gate.doorOpend);
-        Deselect();
-        Select(gate);
         GameHost.Click("Buttons/Open gate");
         Assert.True(gate.doorOpend);
 
