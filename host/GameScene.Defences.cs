@@ -236,6 +236,15 @@ namespace Host
             if (def.gate)
             {
                 GateLevel gate = DefenceLevel<GateLevel>(level, def.name, def.type, def.level, def.height, def.health, def.wood, def.stone, nextType, size);
+                // The graphs avoid the gate's two posts; the passage between them only while the door is shut.
+                BoxCollider post = level.transform.Find("graph_obstacle").GetComponent<BoxCollider>();
+                post.size = new Vector3(0.5f, def.height, def.sizeZ);
+                post.center = new Vector3(0.25f - def.sizeX / 2f, def.height / 2f, 0f);
+                GameObject otherPost = Go("other post", post.gameObject);
+                otherPost.layer = post.gameObject.layer;
+                BoxCollider other = Add<BoxCollider>(otherPost);
+                other.size = post.size;
+                other.center = new Vector3(-post.center.x, post.center.y, 0f);
                 GameObject obstacle = Go("door obstacle", level, false);
                 obstacle.layer = Layer(Consts.LAYER_GRAPH_OBSTACLE);
                 Add<BoxCollider>(obstacle).size = size;

@@ -412,8 +412,12 @@ public class BuildingTests
         Game.instance.NextPhase(false);
         GameHost.Execute("frames 60");
         Assert.False(gate.doorOpend);
+        Assert.False(AstarPath.active.data.graphs[0].GetNearest(gate.position).node.Walkable);
         GameHost.Click("Buttons/Open gate");
         Assert.True(gate.doorOpend);
+        // Units pass the open gate between its posts.
+        GameHost.Execute("frames 3");
+        Assert.True(AstarPath.active.data.graphs[0].GetNearest(gate.position).node.Walkable);
 
         Game.instance.NextPhase(false);
         Deselect();
