@@ -3,7 +3,8 @@ using Pathfinding;
 
 /// <summary>
 /// Graph link from the foot of a siege ladder (this transform) to the wall top (end). While too many
-/// agents crowd its foot the link is switched off, so further agents path to other ladders.
+/// agents crowd its foot the link costs far more, so further agents path to other ladders while the
+/// ones at its foot, with no other way up, still climb.
 /// </summary>
 public class NodeLinkSiegeLadder : NodeLink2
 {
@@ -11,9 +12,11 @@ public class NodeLinkSiegeLadder : NodeLink2
     private int m_maxQueueSize = 4;
     [SerializeField]
     private float m_queueRadius = 2f;
+    [SerializeField]
+    private float m_fullQueueCostFactor = 100f;
 
     /// <summary>
-    /// Runs inside an A* work item, so switching the link changes the graph safely.
+    /// Runs inside an A* work item, so relinking at a new cost changes the graph safely.
     /// </summary>
     public void CheckQueueSize()
     {
@@ -27,6 +30,12 @@ public class NodeLinkSiegeLadder : NodeLink2
             }
         }
 
-        enabled = queueSize < m_maxQueueSize;
+        float factor = queueSize < m_maxQueueSize ? 1f : m_fullQueueCostFactor;
+        if (factor != costFactor)
+        {
+            costFactor = factor;
+            // Relinks the nodes at the new cost.
+            OnGraphsPostUpdate();
+        }
     }
 }
