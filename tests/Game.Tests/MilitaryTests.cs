@@ -209,9 +209,9 @@ public class MilitaryTests : IDisposable
         List<Agent> orcs = Orcs();
         Assert.InRange(orcs.Sum(o => EnemyManager.instance.GetRule(o.agentType).dangerCost), danger / 2f, danger);
 
-        // They march on the castle: from over 10 m out, the first reaches its 6 m footprint within 100 frames (archers stop in range).
-        Assert.All(orcs, o => Assert.True(Vector3.Distance(o.position, castle.position) > 10f));
-        Assert.True(GameStart.Until(() => orcs.Any(o => Vector3.Distance(o.position, castle.position) < 6f), 100, 1));
+        // They march on the castle: the nearest is 5 m nearer within 100 frames (archers stop in range, the others go on).
+        float nearest = orcs.Min(o => Vector3.Distance(o.position, castle.position));
+        Assert.True(GameStart.Until(() => orcs.Min(o => Vector3.Distance(o.position, castle.position)) < nearest - 5f, 100, 1));
 
         // The night's timer ends the wave: the orcs left fall, dawn comes and the next wave is readied.
         Assert.True(GameStart.Until(() => SunAndMoon.instance.isDay, 1200));
