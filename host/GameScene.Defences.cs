@@ -248,6 +248,10 @@ namespace Host
                 GameObject obstacle = Go("door obstacle", level, false);
                 obstacle.layer = Layer(Consts.LAYER_GRAPH_OBSTACLE);
                 Add<BoxCollider>(obstacle).size = size;
+                // The shut door also stops siege engines: the terrain graph is blocked by the walls layer.
+                GameObject doorWall = Go("door wall", obstacle);
+                doorWall.layer = Layer(Consts.LAYER_WALLS);
+                Add<BoxCollider>(doorWall).size = size;
                 GameObject door = Go("door", level);
                 Set(gate, "m_doorObstacle", obstacle, "m_gateDoor", Add<WoodenGateDoor>(door, "m_door", Go("leaf", door)),
                     "m_oneSide", Go("one side", level), "m_twoSide", Go("two sides", level, false));

@@ -290,7 +290,11 @@ namespace Host
             units.SetDimensions(480, 480, MapSize / 480);
             Grid((GridGraph)astar.data.AddGraph(typeof(GridGraph)), LayerMask.GetMask(Consts.LAYER_FLOOR), 0);
             astar.data.AddGraph(typeof(PointGraph));
-            Grid((GridGraph)astar.data.AddGraph(typeof(GridGraph)), LayerMask.GetMask(Consts.LAYER_FLOOR), 0);
+            // The siege engines' graph: the ground and the walks on built walls (cut off from the ground), blocked by built walls
+            // and shut gates (the walls layer); nodes 0.5 apart, so a 1 m wall leaves no gap.
+            GridGraph terrain = (GridGraph)astar.data.AddGraph(typeof(GridGraph));
+            Grid(terrain, LayerMask.GetMask(Consts.LAYER_FLOOR, Consts.LAYER_GRAPH_WALKABLE), LayerMask.GetMask(Consts.LAYER_WALLS));
+            terrain.SetDimensions(480, 480, MapSize / 480);
             astar.data.AddGraph(typeof(PointGraph));
         }
 

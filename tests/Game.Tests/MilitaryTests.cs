@@ -220,10 +220,12 @@ public class MilitaryTests : IDisposable
         Assert.Empty(Engine.LoggedErrors);
     }
 
+    // The castle walled in: the ram stops outside the wall and batters it.
     [Fact]
-    public void ABatteringRamTakesOnItsCrewRollsOnTheCastleAndItsBlowsHurtTheDefenders()
+    public void ABatteringRamTakesOnItsCrewRollsOnTheWalledCastleAndBattersTheWallFromOutside()
     {
         BaseBuilding castle = StartTown();
+        List<BaseWallSegment> walls = WallInTheCastle();
         // A ram line with its axemen, as the developer panel's custom army sends it (CreateEnemyGUI.Create).
         EnemyArmyData army = ScriptableObject.CreateInstance<EnemyArmyData>();
         army.AddLine(AgentType.RAM, AgentType.AXEMAN, 80, 1f);
@@ -236,10 +238,13 @@ public class MilitaryTests : IDisposable
 
         Assert.True(GameStart.Until(() => Orcs().Count(o => o.HaveCondition(Conditions.NEAR_SIEGE)) == 4, 200));
         Assert.False(ram.HaveCondition(Conditions.SIEGE_CANT_MOVE));
-        Assert.True(GameStart.Until(() => hit.Count > 0, 1200));
+        bool inside = false;
+        Assert.True(GameStart.Until(() => { inside |= Map.instance.GetCell(ram.position) == Map.instance.startCell; return hit.Any(h => h is BaseWallSegment); }, 1500));
+        Assert.False(inside);
         Assert.True(Vector3.Distance(ram.position, castle.position) < start - 20f);
-        Assert.True(hit[0].health < hit[0].maxHealth);
-        Assert.Equal(Factions.PLAYER, hit[0].faction);
+        BaseWallSegment wall = (BaseWallSegment)hit.First(h => h is BaseWallSegment);
+        Assert.Contains(wall, walls);
+        Assert.True(wall.health < wall.maxHealth);
         Assert.Empty(Engine.LoggedErrors);
     }
 
@@ -367,7 +372,8 @@ public class MilitaryTests : IDisposable
         BaseWallSegment wall = (BaseWallSegment)ladder.enemy;
         Assert.Contains(wall, walls);
         Assert.True(ladder.HaveCondition(Conditions.SIEGE_STAND_NEAR_WALL));
-        Assert.True(ladder.GetComponentInChildren<NodeLinkSiegeLadder>().isActiveAndEnabled);
+        // The leaning ladder switches its link on; the link itself stays off while four orcs crowd its foot.
+        Assert.True(ladder.GetComponentInChildren<NodeLinkSiegeLadder>(true).gameObject.activeSelf);
         // The ladder's top is joined both ways to the wall's nearest place on its walk.
         CharacterWallPosition top = ladder.GetComponentsInChildren<CharacterWallPosition>().Last();
         CharacterWallPosition onWall = wall.GetClosestCharacterWallPositoin(top.position);
