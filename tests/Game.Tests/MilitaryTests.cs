@@ -372,8 +372,7 @@ public class MilitaryTests : IDisposable
         BaseWallSegment wall = (BaseWallSegment)ladder.enemy;
         Assert.Contains(wall, walls);
         Assert.True(ladder.HaveCondition(Conditions.SIEGE_STAND_NEAR_WALL));
-        // The leaning ladder switches its link on; the link itself stays off while four orcs crowd its foot.
-        Assert.True(ladder.GetComponentInChildren<NodeLinkSiegeLadder>(true).gameObject.activeSelf);
+        Assert.True(ladder.GetComponentInChildren<NodeLinkSiegeLadder>().isActiveAndEnabled);
         // The ladder's top is joined both ways to the wall's nearest place on its walk.
         CharacterWallPosition top = ladder.GetComponentsInChildren<CharacterWallPosition>().Last();
         CharacterWallPosition onWall = wall.GetClosestCharacterWallPositoin(top.position);
