@@ -195,10 +195,11 @@ namespace Host
         }
 
         // The battering ram: four orcs push it from their places at its sides; its "attack" clip strikes half-way and ends the blow.
+        // Its reach (3 m) covers the 1.5 m from its spot beside a building's near positions to the building's side.
         static GameObject RamPrefab()
         {
             Ram ram = (Ram)SiegeEngine(new AgentDef { name = "Ram", component = typeof(Ram), type = AgentType.RAM, model = PrototypeType.troll, faction = Factions.ORCS,
-                health = 400f, damage = 60f, armor = ArmorType.FORTIFIED, speed = 2f, attackRadius = 2f }, 4, AnimClip("attack", 2f, 1f, "DoMeleeDamage", 2f, "StopAttack"));
+                health = 400f, damage = 60f, armor = ArmorType.FORTIFIED, speed = 2f, attackRadius = 3f }, 4, AnimClip("attack", 2f, 1f, "DoMeleeDamage", 2f, "StopAttack"));
             Set(ram, "m_ramModel", Go("ram", ram.gameObject).transform,
                 "m_slopePos1", Go("front", ram.gameObject, new Vector3(0f, 0f, 1.5f)).transform, "m_slopePos2", Go("back", ram.gameObject, new Vector3(0f, 0f, -1.5f)).transform);
             return ram.gameObject;
