@@ -201,13 +201,15 @@ namespace Host
             public int health;
         }
 
+        // A gate is wider than a wall segment (an edge is cut into segments of at most 5 m), so the segments under a gate
+        // always end inside it and are cut (Map.CutWallsWithTower); gate points lie only on edges of 7 m or more.
         static readonly TowerDef[] s_towers =
         {
             new TowerDef { type = BuildingType.TOWER_WOOD, level = BuildingLevelType.WOOD_TOWER_1, name = "Wood tower", wood = 40f, sizeX = 3f, sizeZ = 3f, height = 6f, health = 600 },
             new TowerDef { type = BuildingType.TOWER_STONE, level = BuildingLevelType.STONE_TOWER_1, name = "Stone tower", stone = 60f, sizeX = 3f, sizeZ = 3f, height = 7f, health = 1200 },
-            new TowerDef { type = BuildingType.GATE_FENCE, level = BuildingLevelType.FENCE_GATE_1, name = "Fence gate", gate = true, wood = 10f, sizeX = 4f, sizeZ = 1.5f, height = 2f, health = 150 },
-            new TowerDef { type = BuildingType.GATE_WOOD, level = BuildingLevelType.WOOD_GATE_1, name = "Wood gate", gate = true, wood = 30f, sizeX = 4f, sizeZ = 1.5f, height = 4f, health = 400 },
-            new TowerDef { type = BuildingType.GATE_STONE, level = BuildingLevelType.STONE_GATE_1, name = "Stone gate", gate = true, stone = 40f, sizeX = 4f, sizeZ = 1.5f, height = 4.5f, health = 900 },
+            new TowerDef { type = BuildingType.GATE_FENCE, level = BuildingLevelType.FENCE_GATE_1, name = "Fence gate", gate = true, wood = 10f, sizeX = 6f, sizeZ = 1.5f, height = 2f, health = 150 },
+            new TowerDef { type = BuildingType.GATE_WOOD, level = BuildingLevelType.WOOD_GATE_1, name = "Wood gate", gate = true, wood = 30f, sizeX = 6f, sizeZ = 1.5f, height = 4f, health = 400 },
+            new TowerDef { type = BuildingType.GATE_STONE, level = BuildingLevelType.STONE_GATE_1, name = "Stone gate", gate = true, stone = 40f, sizeX = 6f, sizeZ = 1.5f, height = 4.5f, health = 900 },
         };
 
         // A tower stands on a corner of the captured area, a gate on a walled edge; both are Towers.

@@ -170,7 +170,7 @@ public class CameraSelectionTests
 
         Neutral wolf = Game.instance.neutrals.OrderBy(n => Vector3.Distance(n.position, target)).First();
         CameraHolder.instance.GoTo(wolf.position, 100f);
-        GameHost.Execute("frames 30");
+        GameStart.Until(() => !(bool)GameStart.Get(CameraHolder.instance, "m_inGoToMovement"), 300, 1);
         GameStart.ClickWorld(wolf.position + Vector3.up * 0.5f, 1);
         float before = Vector3.Distance(knights[0].position, wolf.position);
         GameHost.Execute("frames 100");

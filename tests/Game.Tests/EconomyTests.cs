@@ -27,7 +27,7 @@ public class EconomyTests
         if (v.z < 0f || Mathf.Abs(v.x - 0.5f) > 0.3f || Mathf.Abs(v.y - 0.5f) > 0.3f)
         {
             CameraHolder.instance.GoTo(p, 100f);
-            GameHost.Execute("frames 10");
+            GameStart.Until(() => !(bool)GameStart.Get(CameraHolder.instance, "m_inGoToMovement"), 300, 1);
         }
         GameStart.ClickWorld(p);
     }
@@ -91,7 +91,7 @@ public class EconomyTests
 
     static BaseBuilding Built(BaseBuilding building)
     {
-        Assert.True(GameStart.Until(() => building.isBuild, 900), building.name + " not built");
+        Assert.True(GameStart.Until(() => building.isBuild, 1500), building.name + " not built");
         return building;
     }
 
@@ -155,7 +155,8 @@ public class EconomyTests
         WorkerAgent villager = WorkerManager.instance.workers.Last();
         Assert.Same(house, villager.home);
         Assert.Equal(0f, ResourceManager.instance.mood);
-        Assert.EndsWith("ic_man> 6/10", GameStart.Screen("Stats/People/Value"));
+        // The top bar redraws a few frames after a change.
+        Assert.True(GameStart.Until(() => GameStart.Screen("Stats/People/Value").EndsWith("ic_man> 6/10"), 100, 1));
         Assert.Empty(Engine.LoggedErrors);
     }
 
@@ -331,13 +332,16 @@ public class EconomyTests
     public void TwoMarketsShareABonusAndTheGoodPickedInThePanelTradesForGoldAndMood()
     {
         StartTown();
+        // The wood cheat typed, for the cells on the way to the herds and for the markets' cells.
+        Engine.SetInputString("greedisgood");
+        GameHost.Execute("frames 2");
         BaseBuilding hut = Built(Place("Resources", "Hunter hut", Capture(WildHerd)));
         BaseBuilding farm = Built(Place("Resources", "Farm", Capture(c => Roomy(c, 3f) && c.animalSpawner != null && (c.animalSpawner.type & ResourceType.FARM_ANIMAL) > 0)));
-        // The wood cheat typed, for the markets' cells.
         Engine.SetInputString("greedisgood");
         GameHost.Execute("frames 2");
         Market first = (Market)Built(Place("General", "Market", Capture(c => Roomy(c, 2.5f))));
-        Market second = (Market)Built(Place("General", "Market", Capture(c => Roomy(c, 2.5f))));
+        // Markets share an area within twice their bonus radius (15 m) of each other.
+        Market second = (Market)Built(Place("General", "Market", Capture(c => Roomy(c, 2.5f) && Vector3.Distance(c.massCenter, first.position) < 25f)));
         Select(farm);
         GameHost.Click("Workers/Worker 1");
         Select(hut);

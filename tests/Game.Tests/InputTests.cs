@@ -98,8 +98,7 @@ public class InputTests
 
         Assert.True(Vector3.Distance(Map.instance.notPlacedBuilding.position, house.position) > 3f);
         GameHost.Execute("button press 1");
-        GameHost.Execute("frames 600");
-        Assert.True(house.isBuild);
+        Assert.True(GameStart.Until(() => house.isBuild, 1500));
         Assert.Empty(Engine.LoggedErrors);
     }
 

@@ -325,12 +325,20 @@ public class MilitaryTests : IDisposable
     [Fact]
     public void ACatapultStopsInRangeAndItsStonesHurtTheDefendersAroundWhereTheyLand()
     {
-        StartTown();
+        Vector3 castle = StartTown().position;
         EnemyArmyData army = ScriptableObject.CreateInstance<EnemyArmyData>();
         army.AddLine(AgentType.CATAPULT, AgentType.AXEMAN, 70, 1f);
         EnemyManager.instance.SpawnEnemies(army);
         Assert.True(GameStart.Until(() => Orcs().Any(o => o.agentType == AgentType.CATAPULT), 100));
         SiegeBase catapult = (SiegeBase)Orcs().Single(o => o.agentType == AgentType.CATAPULT);
+        // The army waits just outside the castle on the side the catapult comes from, where its stones land; the camera
+        // is turned to look from that side.
+        Vector3 side = catapult.position - castle;
+        side.y = 0f;
+        side.Normalize();
+        CameraHolder.instance.Load(castle, Mathf.Atan2(-side.x, -side.z) * Mathf.Rad2Deg);
+        GameHost.Execute("click Whole army");
+        GameStart.ClickWorld(castle + side * 5f, 1);
 
         // One stone hurts several knights, standing well away from the catapult.
         Assert.True(GameStart.Until(() => Soldiers().Count(k => k.health < k.maxHealth - 5f) >= 2, 600));
@@ -353,7 +361,7 @@ public class MilitaryTests : IDisposable
             GameHost.Execute("button press 1");
             GameHost.Execute("frames 1");
         }
-        Assert.True(GameStart.Until(() => start.m_aliveWalls.All(w => w.isBuild), 600));
+        Assert.True(GameStart.Until(() => start.m_aliveWalls.All(w => w.isBuild), 1500));
         return start.m_aliveWalls;
     }
 

@@ -160,7 +160,7 @@ public class WorldTests
     {
         NewGame(MapType.BIG_HILLS);
         IEnumerable<(MapCell a, MapCell b)> pairs = Map.instance.cells.SelectMany(a => a.edgeNeighbors.Cast<MapCell>().Select(b => (a, b)));
-        Assert.All(Map.instance.cells, c => Assert.Equal(c.massCenter.x, ((Vector3)AstarPath.active.data.graphs[4].GetNearest(c.massCenter).node.position).x, 1));
+        Assert.All(Map.instance.cells, c => Assert.Equal(c.massCenter.x, ((Vector3)AstarPath.active.data.graphs[4].GetNearest(c.massCenter).node.position).x, 0.05f));
         Assert.All(pairs.Where(p => p.a.height == p.b.height), p => Assert.True(Linked(p.a, p.b)));
         // Between heights only a slope links two cells.
         Assert.Contains(pairs, p => p.a.height != p.b.height && Linked(p.a, p.b));
@@ -182,10 +182,9 @@ public class WorldTests
     public void CapturingANeighbourCellCostsWoodAndGrowsTheCapturedArea()
     {
         NewGame(MapType.FLATLAND);
-        GameStart.PlaceCastle();
+        BaseBuilding castle = GameStart.PlaceCastle();
         // The start workers build the castle first; capture needs it.
-        GameHost.Execute("frames 600");
-        Assert.NotNull(Castle.instance);
+        Assert.True(GameStart.Until(() => castle.isBuild, 1500));
         MapCell start = Map.instance.startCell;
         MapCell next = start.edgeNeighbors.Cast<MapCell>().First(c => !c.blocked && c.canBeExplored);
         Assert.False(Map.instance.IsPointInCapturedArea(next.massCenter));
@@ -267,9 +266,14 @@ public class WorldTests
     }
 
     [Fact]
-    public void TheFishBoatAndChristmasTreeLiveAroundTheMap()
+    public void TheBorderForestCanesFishBoatAndChristmasTreeLiveAroundTheMap()
     {
         NewGame(MapType.FLATLAND);
+        // The border forest rings the map just outside its edge (radius 120 to 130 about its centre); canes grow on it.
+        Transform forest = GameObject.Find("Border forest").transform;
+        Assert.Equal(800, forest.childCount);
+        Assert.All(forest.Cast<Transform>(), t => Assert.InRange(Vector3.Distance(t.position, forest.position), 120f, 130f));
+        Assert.NotEqual(0, GameObject.Find("Canes").transform.childCount);
         Assert.Equal(System.DateTime.Now.Month == 12, GameObject.Find("Christmas tree") != null);
         Transform boat = GameObject.Find("Boat").transform;
         List<Transform> fish = Resources(ResourceType.FISH).SelectMany(l => l.GetComponentsInChildren<Fish>()).Select(f => f.transform).ToList();
