@@ -169,8 +169,7 @@ public class CameraSelectionTests
         Assert.Equal(knights.Count, slots.Distinct().Count());
 
         Neutral wolf = Game.instance.neutrals.OrderBy(n => Vector3.Distance(n.position, target)).First();
-        CameraHolder.instance.GoTo(wolf.position, 100f);
-        GameStart.Until(() => !(bool)GameStart.Get(CameraHolder.instance, "m_inGoToMovement"), 300, 1);
+        GameStart.CameraTo(wolf.position);
         GameStart.ClickWorld(wolf.position + Vector3.up * 0.5f, 1);
         float before = Vector3.Distance(knights[0].position, wolf.position);
         GameHost.Execute("frames 100");

@@ -26,8 +26,7 @@ public class EconomyTests
         Vector3 v = Camera.main.WorldToViewportPoint(p);
         if (v.z < 0f || Mathf.Abs(v.x - 0.5f) > 0.3f || Mathf.Abs(v.y - 0.5f) > 0.3f)
         {
-            CameraHolder.instance.GoTo(p, 100f);
-            GameStart.Until(() => !(bool)GameStart.Get(CameraHolder.instance, "m_inGoToMovement"), 300, 1);
+            GameStart.CameraTo(p);
         }
         GameStart.ClickWorld(p);
     }

@@ -52,6 +52,13 @@ public static class GameStart
         GameHost.Execute(string.Format(CultureInfo.InvariantCulture, "mouseworld {0} {1} {2}", p.x, p.y, p.z));
     }
 
+    // Flies the camera to the point, as a notification's fly-to does, and waits until it is there.
+    public static void CameraTo(Vector3 p)
+    {
+        CameraHolder.instance.GoTo(p, 100f);
+        Until(() => !(bool)Get(CameraHolder.instance, "m_inGoToMovement"), 300, 1);
+    }
+
     // Points at the spot for some frames (the hover a click acts on), then presses and releases the button there.
     public static void ClickWorld(Vector3 p, int button = 0, int frames = 1)
     {
