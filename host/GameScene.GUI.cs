@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Xml.Linq;
 using TMPro;
 using UnityEngine;
 using UnityEngine.Audio;
@@ -65,11 +66,33 @@ namespace Host
             return g;
         }
 
+        // A text; where the localization sheet holds it, it carries a LocalizedText with the sheet's id.
         static GameObject Label(GameObject parent, string name, string text, bool active = true)
         {
             GameObject g = Ui(name, parent, active);
             Add<TextMeshProUGUI>(g).text = text;
+            string id = SheetId(text);
+            if (id != null) Add<LocalizedText>(g, "m_id", id, "m_buildType", global::BuildSettings.buildType);
             return g;
+        }
+
+        static Dictionary<string, string> s_sheetIds;
+
+        // The id of the sheet's row whose English text is this (the first such row), or null.
+        static string SheetId(string english)
+        {
+            if (s_sheetIds == null)
+            {
+                s_sheetIds = new Dictionary<string, string>();
+                XNamespace ss = "urn:schemas-microsoft-com:office:spreadsheet";
+                foreach (XElement row in XDocument.Load(DataPath("xmlLocalization.xml")).Descendants(ss + "Row"))
+                {
+                    List<XElement> cells = new List<XElement>(row.Elements(ss + "Cell"));
+                    s_sheetIds.TryAdd(cells[1].Value, cells[0].Value);
+                }
+            }
+            string id;
+            return s_sheetIds.TryGetValue(english, out id) ? id : null;
         }
 
         static TextMeshProUGUI Text(GameObject parent, string name, string text = "")
@@ -367,7 +390,7 @@ namespace Host
             for (int i = 0; i < names.Length; i++)
             {
                 GameObject g = Btn(army, names[i], null, null);
-                SelectAllUnitsByTypeGUI all = Add<SelectAllUnitsByTypeGUI>(g, "m_agentType", types[i], "m_selection", Img(g, "Highlight"));
+                SelectAllUnitsByTypeGUI all = Add<SelectAllUnitsByTypeGUI>(g, "m_agentType", types[i], "m_localizationId", SheetId(names[i]), "m_selection", Img(g, "Highlight"));
                 Engine.AddPersistentListener(g.GetComponent<Button>().onClick, all, "SelectAllAgents");
             }
             GameObject free = Btn(ingame, "Free workers", null, null);
@@ -487,7 +510,6 @@ namespace Host
                 "m_graphicsQuality", DropdownSelf(graphics, "Graphics quality", s, "SetGraphicsSetting", "Very low", "Low", "Medium", "High", "Very high", "Ultra"),
                 "m_grassQuality", DropdownSelf(graphics, "Grass quality", s, "SetGrassSetting", "Off", "Low", "High"));
             Toggle(graphics, "Fullscreen", s, "ToggleFullscreen", true);
-            Add<LocalizedText>(general.transform.Find("Language/Name").gameObject, "m_id", "language", "m_buildType", global::BuildSettings.buildType);
             Btn(g, "Back", s, "HideMenu");
             return g;
         }

@@ -67,16 +67,27 @@ public class SettingsTests
 
             GameHost.Execute("set General settings/Language 1");
             Assert.Contains("MainGUI/Settings/General settings/Language/Name: Idioma", GameHost.ScreenTexts());
+            Assert.Contains("MainGUI/Settings/General settings/Show damaged units health/Label: Mostrar la salud de las unidades heridas", GameHost.ScreenTexts());
 
             ForgetLocalization();
             GameHost.Start(data, 1, null);
             GameHost.Execute("frames 5");
             Assert.Equal(Language.ES, Localization.currentLanguage);
             Assert.Equal("Día", Localization.GetText("day"));
+            Assert.Contains("MainGUI/Main menu/Menu/Buttons/New game/Label: Nueva partida", GameHost.ScreenTexts());
+            // In the town the tutorial's buttons and the army bar's tooltip are Spanish too.
+            GameHost.Execute("click New game");
+            GameHost.Execute("click Start");
+            GameHost.Execute("frames 30");
+            Assert.Contains("MainGUI/Tutorial/Skip tutorial/Label: Saltar el tutorial", GameHost.ScreenTexts());
+            GameHost.Execute("hover Army/Knights");
+            Assert.Contains("MainGUI/Ingame/Info window/Button info(Clone)/Text: Caballeros", GameHost.ScreenTexts());
             Assert.Empty(Engine.LoggedErrors);
         }
         finally
         {
+            // English saved back: the next start's teardown disables this scene's texts, which reads the language again.
+            Localization.currentLanguage = Language.EN;
             ForgetLocalization();
         }
     }
