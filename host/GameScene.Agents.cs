@@ -146,7 +146,7 @@ namespace Host
             s_ragdollPrefab = RagdollPrefab();
             s_workerPrefab = AgentPrefab(new AgentDef { name = "Worker", component = typeof(WorkerAgent), type = AgentType.WORKER, model = PrototypeType.man_worker, faction = Factions.PLAYER, health = 50f, damage = 5f });
             Set(s_workerPrefab.GetComponent<WorkerAgent>(), "m_hammerHitSFX", s_silence);
-            Add<WorkerResourceModifier>(s_workerPrefab, "m_resourceType", ResourceType.WHEAT, "m_sourceCatergory", ResourceSourceCategory.WORKERS_EATING,
+            Add<WorkerResourceModifier>(s_workerPrefab, "m_resourceType", ResourceType.FOOD, "m_sourceCatergory", ResourceSourceCategory.WORKERS_EATING,
                 "m_baseAmmountPerMinute", -1f);
             Add<HungryMoodModifier>(s_workerPrefab, "m_moodType", MoodType.HUNGRY);
             Add<NoHomeMoodModifier>(s_workerPrefab, "m_moodType", MoodType.NO_HOME);

@@ -87,13 +87,13 @@ namespace Host
             s_buildings.Add(Workers(Def(BuildingType.SAWMILL, typeof(Sawmill), "Sawmill", resources, 4f, 4f, 40f, 0f, 0f, 250, SetupSawmill, BuildingLevelType.SAWMIL_1, BuildingLevelType.SAWMIL_2), 3, 0f));
             s_buildings.Add(Produces(Workers(Def(BuildingType.MINING_STONE, typeof(MiningBuilding), "Stone mine", resources, 4f, 4f, 60f, 0f, 0f, 250, null, BuildingLevelType.STONE_QUARRY_1, BuildingLevelType.STONE_QUARRY_2), 3, 0f), ResourceType.STONE, 10f));
             s_buildings.Add(Produces(Workers(Def(BuildingType.MINING_GOLD, typeof(MiningBuilding), "Gold mine", resources, 4f, 4f, 60f, 20f, 0f, 250, null, BuildingLevelType.SUNSTONE_WORKSHOP_1, BuildingLevelType.SUNSTONE_WORKSHOP_2), 3, 0f), ResourceType.GOLD, 8f));
-            s_buildings.Add(Produces(Workers(Def(BuildingType.FARM, typeof(Farm), "Farm", resources, 6f, 3f, 60f, 0f, 0f, 250, SetupFarm, BuildingLevelType.FARM_1, BuildingLevelType.FARM_2), 2, 0f), ResourceType.WHEAT, 12f));
-            s_buildings.Add(Produces(Workers(Def(BuildingType.FARM_WHEAT, typeof(FarmWheat), "Wheat farm", resources, 6f, 3f, 40f, 0f, 0f, 200, SetupWheatFarm, BuildingLevelType.FARM_WHEAT_1, BuildingLevelType.FARM_WHEAT_2), 2, 0f), ResourceType.WHEAT, 10f));
+            s_buildings.Add(Produces(Workers(Def(BuildingType.FARM, typeof(Farm), "Farm", resources, 6f, 3f, 60f, 0f, 0f, 250, SetupFarm, BuildingLevelType.FARM_1, BuildingLevelType.FARM_2), 2, 0f), ResourceType.FOOD, 12f));
+            s_buildings.Add(Produces(Workers(Def(BuildingType.FARM_WHEAT, typeof(FarmWheat), "Wheat farm", resources, 6f, 3f, 40f, 0f, 0f, 200, SetupWheatFarm, BuildingLevelType.FARM_WHEAT_1, BuildingLevelType.FARM_WHEAT_2), 2, 0f), ResourceType.FOOD, 10f));
             BuildingDef windmill = Workers(Def(BuildingType.WINDMILL, typeof(Windmill), "Windmill", resources, 4f, 8f, 60f, 20f, 0f, 250, SetupWindmill, BuildingLevelType.WINDMILL_1, BuildingLevelType.WINDMILL_2), 1, 0f);
             windmill.button = typeof(WindmillButtonGUI);
             s_buildings.Add(windmill);
             s_buildings.Add(Produces(Workers(Def(BuildingType.HUNTER_HUT, typeof(HunterHut), "Hunter hut", resources, 3f, 4f, 40f, 0f, 0f, 200, null, BuildingLevelType.HUNTER_HUT_1, BuildingLevelType.HUNTER_HUT_2), 2, 0f), ResourceType.FOOD, 10f));
-            s_buildings.Add(Produces(Workers(Def(BuildingType.FISH_HOUSE, typeof(FishingHouse), "Fishing house", resources, 4f, 4f, 40f, 0f, 0f, 200, SetupFishingHouse, BuildingLevelType.FISHING_HOUSE_1, BuildingLevelType.FISHING_HOUSE_2), 2, 0f), ResourceType.WHEAT, 10f));
+            s_buildings.Add(Produces(Workers(Def(BuildingType.FISH_HOUSE, typeof(FishingHouse), "Fishing house", resources, 4f, 4f, 40f, 0f, 0f, 200, SetupFishingHouse, BuildingLevelType.FISHING_HOUSE_1, BuildingLevelType.FISHING_HOUSE_2), 2, 0f), ResourceType.FOOD, 10f));
 
             s_buildings.Add(Workers(Def(BuildingType.BARRACK_MELLEE, typeof(MilitaryBuilding), "Barracks", military, 6f, 5f, 80f, 40f, 0f, 500, SetupMilitary, BuildingLevelType.BARRACK_MELLEE_1, BuildingLevelType.BARRACK_MELLEE_2), 3, 0f));
             s_buildings.Add(Workers(Def(BuildingType.BARRACK_RANGED, typeof(MilitaryBuilding), "Archery range", military, 6f, 5f, 80f, 20f, 0f, 500, SetupMilitary, BuildingLevelType.ARCHERY_1, BuildingLevelType.ARCHERY_2), 3, 0f));

@@ -364,7 +364,8 @@ public class EconomyTests
         Assert.Empty(Engine.LoggedErrors);
     }
 
-    // A fishing house is refused in the lake and goes on its shore; its fisher walks to a chair there and fishes.
+    // A fishing house is refused in the lake and goes on its shore; its fisher walks to a chair there and fishes, and the town's
+    // food counts his catch.
     [Fact]
     public void AFishingHouseGoesOnTheLakeShoreAndItsFisherFishes()
     {
@@ -384,6 +385,10 @@ public class EconomyTests
         Assert.True(GameStart.Until(() => house.workersInPlace.Contains(fisher), 900));
         Assert.True(fisher.HaveCondition(Conditions.FISHER));
         Assert.True(ResourceManager.instance.HaveFreeSpecResource());
+        // The food window counts the fish as food, and what the villagers eat.
+        GameHost.Execute("hover Stats/Food");
+        Assert.EndsWith("ic_food\">10 / min", GameStart.Screen("Food info(Clone)/Rows/Produced/Value/Text"));
+        Assert.EndsWith("ic_food\">-" + WorkerManager.instance.workerCount + " / min", GameStart.Screen("Food info(Clone)/Rows/Eaten/Value/Text"));
         Assert.Empty(Engine.LoggedErrors);
     }
 }
