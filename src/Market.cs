@@ -211,7 +211,6 @@ public class Market : BaseBuilding
                     m_workersInPlace.Add(worker);
                     // forceAdd registers the trade again even if the type is unchanged.
                     SetTradingRes(specType, true);
-                    MainGUI.instance.UpdateCurrentInfoGUI();
                 }
                 else
                 {
@@ -227,11 +226,12 @@ public class Market : BaseBuilding
                 // Trading is released only by day; a worker leaving at night keeps the type.
                 if (SunAndMoon.instance.isDay)
                     ResetTradingRes();
-                MainGUI.instance.UpdateCurrentInfoGUI();
             }
         }
 
         OnWorkerInPlaceGovnoObhod();
+        // The panel is refreshed after the rate and mood modifiers have counted the workers in place.
+        MainGUI.instance.UpdateCurrentInfoGUI();
     }
 
     /// <summary>

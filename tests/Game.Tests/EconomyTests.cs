@@ -293,13 +293,13 @@ public class EconomyTests
         GameHost.Click("Workers/Worker 1");
 
         Assert.True(GameStart.Until(() => market.isWorking, 600));
-        Select(hut);
-        Select(market);
         Assert.True(market.currentResourceType == SpecialResourcesType.LEAGHER_BOAR || market.currentResourceType == SpecialResourcesType.LEAGHER_DEER);
         Assert.False(ResourceManager.instance.HaveFreeSpecResource());
         Assert.Equal(6f, ResourceModifier.GetModificationsAmmount(ResourceType.GOLD, true));
         Assert.Equal(1f, ResourceManager.instance.mood);
+        // The panel, open since the trader was called, shows what he earns.
         Assert.EndsWith("ic_gold> 6", GameStart.Screen("Market/Gold"));
+        Assert.EndsWith("mood_ok> 1", GameStart.Screen("Market/Mood"));
         Assert.Empty(Engine.LoggedErrors);
     }
     [Fact]
