@@ -293,13 +293,13 @@ public class EconomyTests
         GameHost.Click("Workers/Worker 1");
 
         Assert.True(GameStart.Until(() => market.isWorking, 600));
-        Select(hut);
-        Select(market);
         Assert.True(market.currentResourceType == SpecialResourcesType.LEAGHER_BOAR || market.currentResourceType == SpecialResourcesType.LEAGHER_DEER);
         Assert.False(ResourceManager.instance.HaveFreeSpecResource());
         Assert.Equal(6f, ResourceModifier.GetModificationsAmmount(ResourceType.GOLD, true));
         Assert.Equal(1f, ResourceManager.instance.mood);
+        // The panel, open since the trader was called, shows what he earns.
         Assert.EndsWith("ic_gold> 6", GameStart.Screen("Market/Gold"));
+        Assert.EndsWith("mood_ok> 1", GameStart.Screen("Market/Mood"));
         Assert.Empty(Engine.LoggedErrors);
     }
     [Fact]
@@ -364,7 +364,8 @@ public class EconomyTests
         Assert.Empty(Engine.LoggedErrors);
     }
 
-    // A fishing house is refused in the lake and goes on its shore; its fisher walks to a chair there and fishes.
+    // A fishing house is refused in the lake and goes on its shore; its fisher walks to a chair there and fishes, and the town's
+    // food counts his catch.
     [Fact]
     public void AFishingHouseGoesOnTheLakeShoreAndItsFisherFishes()
     {
@@ -384,6 +385,10 @@ public class EconomyTests
         Assert.True(GameStart.Until(() => house.workersInPlace.Contains(fisher), 900));
         Assert.True(fisher.HaveCondition(Conditions.FISHER));
         Assert.True(ResourceManager.instance.HaveFreeSpecResource());
+        // The food window counts the fish as food, and what the villagers eat.
+        GameHost.Execute("hover Stats/Food");
+        Assert.EndsWith("ic_food\">10 / min", GameStart.Screen("Food info(Clone)/Rows/Produced/Value/Text"));
+        Assert.EndsWith("ic_food\">-" + WorkerManager.instance.workerCount + " / min", GameStart.Screen("Food info(Clone)/Rows/Eaten/Value/Text"));
         Assert.Empty(Engine.LoggedErrors);
     }
 }
