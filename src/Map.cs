@@ -695,8 +695,18 @@ public class Map : MonoBehaviour
     {
         BaseBuilding building = BuildingManager.instance.GetBuilding(type).GetComponent<BaseBuilding>();
         building.position = m_mousePosition;
+        SetGhostLayer(building, true);
         onNewBuildingCreated?.Invoke(building);
         return building;
+    }
+
+    /// <summary>
+    /// A ghost's collision box lies off the selection's ray mask (it still finds the buildings it
+    /// overlaps), so the pick under the mouse never takes a ghost; placing puts it back.
+    /// </summary>
+    private static void SetGhostLayer(BaseBuilding building, bool ghost)
+    {
+        building.GetColliderForCollision().gameObject.layer = ghost ? Consts.LAYER_ONLY_BUILDINGS_COLLISIONS_INT : Consts.LAYER_BUILDINGS_COLLISIONS_INT;
     }
 
     public void DestroyNotPlacedBuilding()
@@ -887,6 +897,7 @@ public class Map : MonoBehaviour
             cell.Capture();
         }
 
+        SetGhostLayer(building, false);
         building.Place(cell);
         onNewBuildingPlaced?.Invoke(building);
 
@@ -997,6 +1008,7 @@ public class Map : MonoBehaviour
         m_capturedArea.HideTowerPoints();
         m_capturedArea.ShowGatePoints(false);
 
+        SetGhostLayer(tower, false);
         tower.Place(cell);
 
         List<BaseWallSegment> walls;
@@ -1045,7 +1057,9 @@ public class Map : MonoBehaviour
             if (hovered != null)
             {
                 m_wallPreviewCollider = hovered;
-                m_wallPriceGUI.Show(hovered.mapCell.ShowEdgeWallPreview(hovered.A, hovered.B, m_wallType, true));
+                List<BaseWallSegment> preview = hovered.mapCell.ShowEdgeWallPreview(hovered.A, hovered.B, m_wallType, true);
+                preview.ForEach(x => SetGhostLayer(x, true));
+                m_wallPriceGUI.Show(preview);
             }
         }
 
@@ -1053,6 +1067,7 @@ public class Map : MonoBehaviour
         {
             MapCell cell = m_wallPreviewCollider.mapCell;
             List<BaseWallSegment> walls = cell.BuildEdgeWall(m_wallPreviewCollider);
+            walls.ForEach(x => SetGhostLayer(x, false));
             m_wallPreviewCollider = null;
             m_wallPriceGUI.Hide();
 

@@ -1082,7 +1082,7 @@ public class SelectionManager : MonoBehaviour
 		for (int i = 0; i < hits.Length; i++)
 		{
 			SelectableObject componentInParent = hits[i].transform.GetComponentInParent<SelectableObject>();
-			if (componentInParent != null && componentInParent.enabled && !list.Contains(componentInParent))
+			if (componentInParent != null && !list.Contains(componentInParent))
 			{
 				list.Add(componentInParent);
 			}
@@ -1201,7 +1201,10 @@ public class SelectionManager : MonoBehaviour
 
 	public void RemoveObject(SelectableObject obj)
 	{
-		m_selectedObjects.Remove(obj);
+		if (m_selectedObjects.Remove(obj))
+		{
+			obj.Deselect();
+		}
 	}
 
 	private void ResetCellSelection()

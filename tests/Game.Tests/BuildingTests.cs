@@ -400,12 +400,14 @@ public class BuildingTests
         Pick("Military", "Gate");
         GameStart.MouseWorld(gatePoint.position);
         GameHost.Execute("frames 1");
+        // The pick under the mouse passes through the ghost to the wall, which the placing click selects and the gate then cuts away.
+        Assert.NotEqual(Map.instance.newTowerOrGate.selectableObject, GameStart.Get(SelectionManager.instance, "m_highlightedObject"));
         GameHost.Execute("button press 0");
         GameHost.Execute("frames 2");
         Tower gate = (Tower)Map.instance.GetBuildingsByType(BuildingType.GATE_WOOD).Single();
         Assert.Equal(wood - BuildingManager.instance.GetPrice(BuildingType.GATE_WOOD).wood, ResourceManager.instance.wood);
         Assert.True(gate.doorOpend);
-        // The ghost under the placing click is not selectable, so that click leaves the gate unselected and one click opens its panel.
+        Assert.Null(GameStart.Screen("Building info/Name"));
         Select(gate);
         Assert.NotNull(GameStart.Screen("Building info/Buttons/Lock gate/Label"));
 
