@@ -120,7 +120,7 @@ namespace Host
                     "m_startMoveSFX", s_silence, "m_baseRvoRadius", 0.4f, "m_rvoRadiusInCombat", 0.5f,
                     "m_levelStats", Asset<AgentLvLStats>(def.name + " levels", "healthLvl1", (int)def.health, "healthMaxLvl", (int)(def.health * 2f),
                         "stunHealthLvl1", 50, "stunHealthMaxLvl", 100, "maxLvl", 5, "attackDelay", 1f));
-                if (def.combat == CombatType.RANGED) Set(agent, "m_arrowPrefab", s_arrowPrefab);
+                if (def.combat == CombatType.RANGED) Set(agent, "m_arrowPrefab", enemy ? s_enemyArrowPrefab : s_arrowPrefab);
             }
             return root;
         }

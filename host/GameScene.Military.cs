@@ -14,11 +14,16 @@ namespace Host
         static List<GameObject> s_enemyPrefabs;
         static List<EnemyLineData> s_enemyLines;
         static List<EnemySpawnRules> s_enemyRules;
-        static GameObject s_spawnEffectPrefab;
+        static GameObject s_spawnEffectPrefab, s_enemyArrowPrefab;
 
         static void BuildMilitaryAssets()
         {
-            s_arrowPrefab = ArrowPrefab();
+            // Each side's arrows fly on its units' layer, which the project's physics keep from touching itself:
+            // an arrow passes through its own side's units.
+            Engine.IgnoreLayerCollision(Layer(Consts.LAYER_PLAYER), Layer(Consts.LAYER_PLAYER));
+            Engine.IgnoreLayerCollision(Layer(Consts.LAYER_ENEMY), Layer(Consts.LAYER_ENEMY));
+            s_arrowPrefab = ArrowPrefab("Arrow", Consts.LAYER_PLAYER);
+            s_enemyArrowPrefab = ArrowPrefab("Enemy arrow", Consts.LAYER_ENEMY);
             s_formationPrefab = Prefab("Formation");
             Add<Seeker>(s_formationPrefab).graphMask = Consts.LAYERED_GRID_GRAPH;
             Add<NavAI>(s_formationPrefab);
@@ -298,15 +303,16 @@ namespace Host
                 "m_maxSquadLineCount", 2, "m_maxSquadsInLine", squads, "m_distBetweenSquads", 2f, "m_distBetweenAgents", 1f, "m_formationType", AgentType.AXEMAN));
         }
 
-        static GameObject ArrowPrefab()
+        static GameObject ArrowPrefab(string name, string layer)
         {
-            GameObject g = Prefab("Arrow");
+            GameObject g = Prefab(name);
+            g.layer = Layer(layer);
             Sphere(g, 0.1f);
             GameObject holder = Go("arrow_holder", g);
             Add<TrailRenderer>(Go("fire_trail", holder, false));
             Add<ParticleSystem>(Go("fire", holder, false));
             Add<Arrow>(g, "m_trail", Add<TrailRenderer>(Go("trail", g)), "m_audioSource", Add<AudioSource>(g), "m_rotateToSpeed", holder.transform,
-                "m_damageDataSO", Asset<DamageDataSO>("Arrow damage", "baseDamage", 10f, "damageType", DamageType.ARROW, "radius", 0.3f));
+                "m_damageDataSO", Asset<DamageDataSO>(name + " damage", "baseDamage", 10f, "damageType", DamageType.ARROW, "radius", 0.3f));
             return g;
         }
 

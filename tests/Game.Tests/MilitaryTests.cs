@@ -132,6 +132,37 @@ public class MilitaryTests : IDisposable
     }
 
     [Fact]
+    public void ArchersOrderedBehindTheKnightsShootPastThemAndKillAnOrc()
+    {
+        BaseBuilding castle = StartTown();
+        List<Agent> knights = Soldiers();
+        GameStart.ClickWorld(Build("Military", "Archery range", CaptureNeighbour()).position);
+        ClickUi("Recruit/Ranged units/Archer");
+        ClickUi("Recruit/Ranged units/Archer");
+        Assert.True(GameStart.Until(() => Soldiers().Count == knights.Count + 2, 1500));
+        List<Agent> archers = Soldiers().Except(knights).ToList();
+        // The knights a line in front of the castle, the archers 3 m behind them; an orc comes at them.
+        Vector3 dir = knights[0].position - castle.position;
+        dir.y = 0f;
+        Vector3 front = castle.position + dir.normalized * 10f;
+        GameHost.Click("Army/Knights");
+        GameStart.ClickWorld(front, 1);
+        GameHost.Click("Army/Archers");
+        Vector3 behind = front - dir.normalized * 3f;
+        GameStart.ClickWorld(behind, 1);
+        Assert.True(GameStart.Until(() => archers.All(a => Vector3.Distance(a.position, behind) < 2f), 1000));
+        List<AliveObject> hits = new List<AliveObject>();
+        archers.ForEach(a => a.onDoDamage += (archer, target) => hits.Add(target));
+        Agent orc = EnemyManager.instance.CreateAgent(AgentType.AXEMAN, front + dir.normalized * 16f);
+
+        Assert.True(GameStart.Until(() => orc.dead, 400));
+        Assert.NotEmpty(hits);
+        Assert.All(hits, target => Assert.Same(orc, target));
+        Assert.All(archers, a => Assert.Equal(a.maxHealth, a.health));
+        Assert.Empty(Engine.LoggedErrors);
+    }
+
+    [Fact]
     public void ASiegeWorkshopSellsABallistaThatItsSiegeBuilderAssemblesOnAFreeSlot()
     {
         StartTown();

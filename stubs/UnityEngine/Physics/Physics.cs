@@ -1,6 +1,7 @@
 // Stand-in for UnityEngine (Unity physics module): Physics queries (ray, sphere and box casts) against
 // the enabled colliders of active scene objects, and the fixed-step simulation of rigidbodies with
-// collision and trigger messages. Not Unity's code; written from the game's calls and Unity's documentation.
+// collision and trigger messages; the project's layer collision matrix (set by the host, UnityEngine.StandIn.Engine)
+// keeps pairs of layers out of the simulation, not out of queries. Not Unity's code; written from the game's calls and Unity's documentation.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -73,6 +74,9 @@ namespace UnityEngine
             internal Collider a, b;
             internal bool trigger;
         }
+
+        // Per layer, the bits of the layers the simulation lets it pass through without contact.
+        internal static readonly int[] s_ignoredLayers = new int[32];
 
         public static Vector3 gravity { get; set; } = new Vector3(0f, -9.81f, 0f);
 
@@ -434,7 +438,7 @@ namespace UnityEngine
                     Vector3 margin = new Vector3(ContactOffset, ContactOffset, ContactOffset);
                     foreach (Collider o in Near(s.min - margin, s.max + margin))
                     {
-                        if (o == c || !o.enabled)
+                        if (o == c || !o.enabled || Ignored(c, o))
                             continue;
                         ref PhysicsShape os = ref o.Shape();
                         if (!PhysicsShape.AabbOverlap(s, os, ContactOffset))
@@ -539,7 +543,7 @@ namespace UnityEngine
                 foreach (Collider o in near)
                 {
                     Rigidbody ob = o.Body();
-                    if (o.isTrigger || ob != null && !ob.isKinematic || !PhysicsShape.Overlap(s, o.m_shape, 0f))
+                    if (o.isTrigger || ob != null && !ob.isKinematic || Ignored(c, o) || !PhysicsShape.Overlap(s, o.m_shape, 0f))
                         continue;
                     blocked = true;
                     if (report == null)
@@ -559,10 +563,15 @@ namespace UnityEngine
                 PhysicsShape s = c.Shape().Moved(offset);
                 foreach (Collider o in near)
                 {
-                    if ((c.isTrigger || o.isTrigger) && PhysicsShape.Overlap(s, o.m_shape, 0f))
+                    if ((c.isTrigger || o.isTrigger) && !Ignored(c, o) && PhysicsShape.Overlap(s, o.m_shape, 0f))
                         touching[Key(c, o)] = new Contact { a = c, b = o, trigger = true };
                 }
             }
+        }
+
+        static bool Ignored(Collider a, Collider b)
+        {
+            return (s_ignoredLayers[a.gameObject.layer] & (1 << b.gameObject.layer)) != 0;
         }
 
         static long Key(Collider a, Collider b)
@@ -590,6 +599,19 @@ namespace UnityEngine
             Rigidbody rb = self.Body();
             if (rb != null && rb.gameObject != go)
                 rb.gameObject.SendUnityMessage(message, arg);
+        }
+    }
+}
+
+namespace UnityEngine.StandIn
+{
+    public static partial class Engine
+    {
+        // The project's physics settings: colliders on these two layers never touch in the simulation.
+        public static void IgnoreLayerCollision(int layer1, int layer2)
+        {
+            Physics.s_ignoredLayers[layer1] |= 1 << layer2;
+            Physics.s_ignoredLayers[layer2] |= 1 << layer1;
         }
     }
 }
