@@ -9,120 +9,6 @@ using Xunit;
 // The build menu and placement, builders, levels, repair and ruins, walls, towers and gates.
 public class BuildingTests
 {
-    // A click on the building's top, in front of what stands around it.
-    static void Select(BaseBuilding building)
-    {
-        GameStart.ClickWorld(building.position + Vector3.up * building.height * 0.9f, 0, 2);
-    }
-
-    // A click on open ground away from the town drops the selection.
-    static void Deselect()
-    {
-        GameStart.ClickWorld(Map.instance.startCell.edgeNeighbors.Cast<MapCell>().First(c => !c.captured).massCenter);
-    }
-
-    // A new game whose castle stands on the centre cell; with instaBuild it is finished at once.
-    static BaseBuilding StartWithCastle(bool instaBuild)
-    {
-        GameStart.NewGame();
-        Game.instance.isInstaBuild = instaBuild;
-        return GameStart.PlaceCastle();
-    }
-
-    // The free spot of a cell nearest its centre where a building of this type fits, clear of the others.
-    static Vector3 FreeSpot(MapCell cell, BuildingType type)
-    {
-        BaseBuilding prefab = BuildingManager.instance.GetBuildingPrefab(type).GetComponent<BaseBuilding>();
-        float hx = prefab.m_combatSizeX / 2f + 0.5f, hz = prefab.m_combatSizeZ / 2f + 0.5f;
-        Vector3 best = Vector3.zero;
-        float bestDistance = float.MaxValue;
-        foreach (MapPoint a in cell.mapPoints)
-        {
-            foreach (MapPoint b in cell.mapPoints)
-            {
-                for (float f = 0.05f; f < 1f; f += 0.05f)
-                {
-                    Vector3 p = Vector3.Lerp(cell.massCenter, Vector3.Lerp(a.transform.position, b.transform.position, 0.5f), f);
-                    bool fits = true;
-                    for (int k = 0; k < 4; k++)
-                    {
-                        fits &= cell.IsPointInCell(p + new Vector3(k < 2 ? -hx : hx, 0f, k % 2 == 0 ? -hz : hz), MapCell.CellAreaType.INSIDE_ROUNDED);
-                    }
-                    foreach (BaseBuilding o in cell.buildings)
-                    {
-                        fits &= Mathf.Abs(p.x - o.position.x) > hx + o.m_combatSizeX / 2f + 0.5f || Mathf.Abs(p.z - o.position.z) > hz + o.m_combatSizeZ / 2f + 0.5f;
-                    }
-                    float d = Vector3.Distance(p, cell.massCenter);
-                    if (fits && d < bestDistance)
-                    {
-                        best = p;
-                        bestDistance = d;
-                    }
-                }
-            }
-        }
-        return best;
-    }
-
-    // Picks the building on the open build menu and places it on a free spot of a captured cell, nearest the start.
-    static BaseBuilding Build(string button, BuildingType type)
-    {
-        int before = Map.instance.GetBuildingsByType(type).Count;
-        GameHost.Click(button);
-        Vector3 start = Map.instance.startCell.massCenter;
-        foreach (MapCell cell in Map.instance.capturedArea.cells.Where(c => !c.blocked).OrderBy(c => Vector3.Distance(c.massCenter, start)))
-        {
-            Vector3 spot = FreeSpot(cell, type);
-            if (spot == Vector3.zero) continue;
-            GameStart.ClickWorld(spot, 0, 2);
-            if (Map.instance.GetBuildingsByType(type).Count > before) return Map.instance.GetBuildingsByType(type).Last();
-        }
-        return null;
-    }
-
-    // Room for more buildings: the start cell's neighbours, explored and captured.
-    static void CaptureAround(MapCell cell)
-    {
-        foreach (MapCell n in cell.edgeNeighbors.Cast<MapCell>().ToList())
-        {
-            n.Explore();
-            n.Capture();
-        }
-    }
-
-    // Opens the build menu's category unless the button already shows, then clicks the button.
-    static void Pick(string category, string button)
-    {
-        try { GameHost.Find(button); }
-        catch (ArgumentException) { GameHost.Click("Categories/" + category); }
-        GameHost.Click(button);
-    }
-
-    // The start cell's longest edge, long enough for a gate.
-    static int LongestEdge(MapCell cell)
-    {
-        var points = cell.cellPoints;
-        return Enumerable.Range(0, points.Count).OrderByDescending(i => Vector3.Distance(points[i].transform.position, points[(i + 1) % points.Count].transform.position)).First();
-    }
-
-    // Wall mode from the military menu: hovering the middle of the start cell's longest edge shows the wall ghost and its
-    // price; a click builds the edge. Returns the edge's walls and the price read off the label.
-    static List<BaseWallSegment> WallEdge(string button, out int price)
-    {
-        MapCell start = Map.instance.startCell;
-        int edge = LongestEdge(start);
-        var points = start.cellPoints;
-        Pick("Military", button);
-        GameStart.MouseWorld(Vector3.Lerp(points[edge].transform.position, points[(edge + 1) % points.Count].transform.position, 0.5f));
-        GameHost.Execute("frames 2");
-        string label = GameHost.ScreenTexts().Single(t => t.Contains("Wall price/Price"));
-        price = int.Parse(System.Text.RegularExpressions.Regex.Match(label, @"<#ffffff>(\d+)</color>").Groups[1].Value);
-        GameHost.Execute("button press 0");
-        GameHost.Execute("button press 1");
-        GameHost.Execute("frames 2");
-        return start.m_aliveWalls.Where(w => w.edgeId == edge).ToList();
-    }
-
     [Fact]
     public void TheCastleGoesOnTheCentreCellThenAHouseIsBoughtFromTheBuildMenu()
     {
@@ -135,8 +21,7 @@ public class BuildingTests
         Assert.True(centre.captured);
 
         float wood = ResourceManager.instance.wood;
-        GameHost.Click("Categories/General");
-        BaseBuilding house = Build("House", BuildingType.HOUSE);
+        BaseBuilding house = GameStart.Place("General", "House");
         Assert.NotNull(house);
         Assert.True(house.cell.captured);
         Assert.Equal(wood - BuildingManager.instance.GetPrice(BuildingType.HOUSE).wood, ResourceManager.instance.wood);
@@ -165,7 +50,7 @@ public class BuildingTests
         BaseBuilding ghost = Map.instance.notPlacedBuilding;
         float yaw = ghost.transform.eulerAngles.y;
         GameHost.Execute("key press " + KeyBindings.GetKeyCode(InputAction.ROTATE_BUILDING_R));
-        Assert.Equal(45f, Mathf.DeltaAngle(yaw, ghost.transform.eulerAngles.y), 2);
+        Assert.Equal(45f, (ghost.transform.eulerAngles.y - yaw + 360f) % 360f, 2);
         GameHost.Execute("button press 1");
         GameHost.Execute("frames 1");
 
@@ -178,11 +63,10 @@ public class BuildingTests
     [Fact]
     public void WorkersBuildAPlacedHouseStepByStepAndItThenHousesMorePeople()
     {
-        StartWithCastle(true);
+        GameStart.StartTown();
         Game.instance.isInstaBuild = false;
         int places = ResourceManager.instance.workerPlaces;
-        GameHost.Click("Categories/General");
-        BaseBuilding house = Build("House", BuildingType.HOUSE);
+        BaseBuilding house = GameStart.Place("General", "House");
 
         bool underway = false;
         for (int i = 0; i < 30 && !house.isBuild; i++)
@@ -199,14 +83,13 @@ public class BuildingTests
     [Fact]
     public void LevelUpAndUpgradeSwapInTheNextLevelForItsPrice()
     {
-        StartWithCastle(true);
-        GameHost.Click("Categories/General");
-        BaseBuilding house = Build("House", BuildingType.HOUSE);
+        GameStart.StartTown();
+        BaseBuilding house = GameStart.Place("General", "House");
         GameHost.Execute("frames 2");
         float wood = ResourceManager.instance.wood - house.nextLvlPrice.wood;
         int places = ResourceManager.instance.workerPlaces;
 
-        Select(house);
+        GameStart.Select(house);
         GameHost.Click("Buttons/Level up");
 
         Assert.Equal(BuildingLevelType.HOUSE_2, house.buildingLevel.lvlType);
@@ -215,9 +98,9 @@ public class BuildingTests
         Assert.Equal(places + 2, ResourceManager.instance.workerPlaces);
 
         int price;
-        var walls = WallEdge("Wood fence", out price);
+        var walls = GameStart.Wall("Wood fence", out price);
         wood = ResourceManager.instance.wood - walls.Count * BuildingManager.instance.GetPrice(BuildingType.WOOD_WALL).wood;
-        Select(walls[0]);
+        GameStart.Select(walls[0]);
         GameHost.Click("Buttons/Upgrade");
 
         Assert.All(walls, w => Assert.Equal(BuildingType.WOOD_WALL, w.type));
@@ -229,13 +112,12 @@ public class BuildingTests
     [Fact]
     public void BuildingsRaiseTheirCellsLevelAndTheCellLevelRaisesTheMood()
     {
-        StartWithCastle(true);
+        GameStart.StartTown();
         CellLevelModifier cell = Map.instance.startCell.GetComponent<CellLevelModifier>();
         Assert.Equal(1, cell.currentLvl);
         float mood = ResourceManager.instance.mood;
 
-        GameHost.Click("Categories/Decorations");
-        BaseBuilding statue = Build("Statue", BuildingType.STATUE);
+        BaseBuilding statue = GameStart.Place("Decorations", "Statue");
         GameHost.Execute("frames 2");
 
         Assert.Same(Map.instance.startCell, statue.cell);
@@ -247,12 +129,11 @@ public class BuildingTests
     [Fact]
     public void GuildBuildersRepairADamagedBuilding()
     {
-        BaseBuilding castle = StartWithCastle(true);
-        CaptureAround(Map.instance.startCell);
-        GameHost.Click("Categories/General");
-        BaseBuilding guild = Build("Builders guild", BuildingType.BUILDERS_GUILD);
+        BaseBuilding castle = GameStart.StartTown();
+        GameStart.Capture();
+        BaseBuilding guild = GameStart.Place("General", "Builders guild");
         Game.instance.isInstaBuild = false;
-        Select(guild);
+        GameStart.Select(guild);
         GameHost.Click("Worker 1");
         GameHost.Execute("frames 50");
 
@@ -266,9 +147,8 @@ public class BuildingTests
     [Fact]
     public void ABuildingBelowAFifthOfItsHealthBurnsDown()
     {
-        StartWithCastle(true);
-        GameHost.Click("Categories/General");
-        BaseBuilding house = Build("House", BuildingType.HOUSE);
+        GameStart.StartTown();
+        BaseBuilding house = GameStart.Place("General", "House");
         GameHost.Execute("frames 2");
         int places = ResourceManager.instance.workerPlaces;
 
@@ -286,14 +166,13 @@ public class BuildingTests
     [Fact]
     public void DisassemblingALevelTwoWarehouseRefundsHalfItsPriceAndTakesBackItsRoom()
     {
-        StartWithCastle(true);
-        CaptureAround(Map.instance.startCell);
+        GameStart.StartTown();
+        GameStart.Capture();
         float limit = ResourceManager.instance.woodLimit;
-        GameHost.Click("Categories/General");
-        BaseBuilding warehouse = Build("Warehouse", BuildingType.STORAGE);
+        BaseBuilding warehouse = GameStart.Place("General", "Warehouse");
         GameHost.Execute("frames 2");
         Assert.Equal(limit + 400f, ResourceManager.instance.woodLimit);
-        Select(warehouse);
+        GameStart.Select(warehouse);
         GameHost.Click("Buttons/Level up");
         Assert.Equal(limit + 600f, ResourceManager.instance.woodLimit);
         float wood = ResourceManager.instance.wood + warehouse.buildingLevel.GetComponent<PriceHolder>().price.wood / 2f;
@@ -311,10 +190,10 @@ public class BuildingTests
     [Fact]
     public void AWallIsBuiltOnACapturedEdgeForItsShownPriceThenDefendsBothSidesAndFlips()
     {
-        StartWithCastle(true);
+        GameStart.StartTown();
         float wood = ResourceManager.instance.wood;
         int price;
-        var walls = WallEdge("Wood wall", out price);
+        var walls = GameStart.Wall("Wood wall", out price);
 
         Assert.NotEmpty(walls);
         Assert.Equal(walls.Count * BuildingManager.instance.GetPrice(BuildingType.WOOD_WALL).wood, price);
@@ -323,7 +202,7 @@ public class BuildingTests
         Assert.All(walls, w => Assert.NotEmpty(w.onWallPositionsList));
         Assert.Equal(walls.Skip(1), walls.Take(walls.Count - 1).Select(w => w.nextWallSegment));
 
-        Select(walls[0]);
+        GameStart.Select(walls[0]);
         GameHost.Click("Buttons/Two sides");
         Assert.All(walls, w => Assert.True(w.twoSideDeffence));
         Assert.Equal(wood - price * 1.5f, ResourceManager.instance.wood);
@@ -335,9 +214,9 @@ public class BuildingTests
     [Fact]
     public void ADestroyedWallLeavesARuinThatRepairRebuildsForHalfItsPrice()
     {
-        StartWithCastle(true);
+        GameStart.StartTown();
         int price;
-        BaseWallSegment wall = WallEdge("Wood wall", out price)[0];
+        BaseWallSegment wall = GameStart.Wall("Wood wall", out price)[0];
         Game.instance.isInstaBuild = false;
         wall.TakeDamage(new DamageData(wall.maxHealth));
         for (int i = 0; i < 10 && wall.needHide; i++) GameHost.Execute("frames 25");
@@ -345,7 +224,7 @@ public class BuildingTests
         Assert.True(wall.cell.HaveDeadWallsOnEdge(wall.edgeId));
         float wood = ResourceManager.instance.wood - wall.price.wood / 2f;
 
-        Select(wall);
+        GameStart.Select(wall);
         GameHost.Click("Buttons/Repair");
         Assert.Equal(wood, ResourceManager.instance.wood);
         for (int i = 0; i < 20 && !wall.isBuild; i++) GameHost.Execute("frames 50");
@@ -359,13 +238,13 @@ public class BuildingTests
     [Fact]
     public void ATowerSnapsToACapturedCornerTurnsToTheNextCellAndTogglesItsGroundDoor()
     {
-        StartWithCastle(true);
+        GameStart.StartTown();
         MapCell start = Map.instance.startCell;
-        CaptureAround(start);
+        GameStart.Capture();
         GameObject corner = start.cellPoints[0];
         float wood = ResourceManager.instance.wood;
 
-        Pick("Military", "Wood tower");
+        GameStart.Pick("Military", "Wood tower");
         GameStart.MouseWorld(corner.transform.position + new Vector3(1f, 0f, 1f));
         GameHost.Execute("frames 1");
         GameHost.Execute("button press 0");
@@ -374,7 +253,7 @@ public class BuildingTests
         Assert.Same(corner, tower.mapPoint);
         Assert.Equal(wood - BuildingManager.instance.GetPrice(BuildingType.TOWER_WOOD).wood, ResourceManager.instance.wood);
 
-        Select(tower);
+        GameStart.Select(tower);
         Vector3 forward = tower.transform.forward;
         bool groundDoor = tower.groundDoor;
         GameHost.Click("Buttons/Rotate tower");
@@ -385,58 +264,14 @@ public class BuildingTests
         Assert.Empty(Engine.LoggedErrors);
     }
 
-    [Fact]
-    public void AGateOnAWalledEdgeClosesAtNightOpensOnClickAndStaysOpenWhenLocked()
-    {
-        StartWithCastle(true);
-        int price;
-        var walls = WallEdge("Wood wall", out price);
-        MapCell start = Map.instance.startCell;
-        var points = start.cellPoints;
-        int edge = walls[0].edgeId;
-        GatePoint gatePoint = GatePointsManger.instance.gatePoints.Single(g => g.IsOnEdge(points[edge], points[(edge + 1) % points.Count]));
-        float wood = ResourceManager.instance.wood;
-
-        Pick("Military", "Gate");
-        GameStart.MouseWorld(gatePoint.position);
-        GameHost.Execute("frames 1");
-        GameHost.Execute("button press 0");
-        GameHost.Execute("frames 2");
-        Tower gate = (Tower)Map.instance.GetBuildingsByType(BuildingType.GATE_WOOD).Single();
-        Assert.Equal(wood - BuildingManager.instance.GetPrice(BuildingType.GATE_WOOD).wood, ResourceManager.instance.wood);
-        Assert.True(gate.doorOpend);
-        // The ghost under the placing click is not selectable, so that click leaves the gate unselected and one click opens its panel.
-        Select(gate);
-        Assert.NotNull(GameStart.Screen("Building info/Buttons/Lock gate/Label"));
-
-        Game.instance.NextPhase(false);
-        GameHost.Execute("frames 60");
-        Assert.False(gate.doorOpend);
-        Assert.False(AstarPath.active.data.graphs[0].GetNearest(gate.position).node.Walkable);
-        GameHost.Click("Buttons/Open gate");
-        Assert.True(gate.doorOpend);
-        // Units pass the open gate between its posts.
-        GameHost.Execute("frames 3");
-        Assert.True(AstarPath.active.data.graphs[0].GetNearest(gate.position).node.Walkable);
-
-        Game.instance.NextPhase(false);
-        Deselect();
-        Select(gate);
-        GameHost.Click("Buttons/Lock gate");
-        Game.instance.NextPhase(false);
-        GameHost.Execute("frames 60");
-        Assert.True(gate.doorOpend);
-        Assert.Empty(Engine.LoggedErrors);
-    }
-
     // A wood wall upgraded from its panel turns into a stone wall with the stone wall's tops and corner pillars.
     [Fact]
     public void AWoodWallUpgradesToAStoneWall()
     {
-        StartWithCastle(true);
+        GameStart.StartTown();
         int price;
-        var walls = WallEdge("Wood wall", out price);
-        Select(walls[0]);
+        var walls = GameStart.Wall("Wood wall", out price);
+        GameStart.Select(walls[0]);
         GameHost.Click("Buttons/Upgrade");
 
         Assert.All(walls, w => Assert.Equal(BuildingType.STONE_WALL, w.type));
@@ -448,10 +283,10 @@ public class BuildingTests
     [Fact]
     public void AKnightOrderedOntoABuiltWallClimbsItAndStandsOnItsTop()
     {
-        StartWithCastle(true);
+        GameStart.StartTown();
         GameHost.Execute("frames 5");
         int price;
-        List<BaseWallSegment> walls = WallEdge("Wood wall", out price);
+        List<BaseWallSegment> walls = GameStart.Wall("Wood wall", out price);
         Assert.True(GameStart.Until(() => walls.All(w => w.isBuild), 300));
         GameHost.Execute("frames 10");
         Agent knight = Game.instance.agents.First(a => a.agentType == AgentType.KNIGHT);

@@ -13,16 +13,8 @@ public class CameraSelectionTests
 
     static void Mouse(Vector2 p) { GameHost.Execute("mouse " + F(p.x) + " " + F(p.y)); }
 
-    // A new game whose castle, placed from the build menu on the centre cell, is finished at once; returns the
-    // start soldiers it puts out.
-    static List<Agent> NewGameWithCastle()
-    {
-        GameStart.NewGame();
-        Game.instance.isInstaBuild = true;
-        GameStart.PlaceCastle();
-        GameHost.Execute("frames 5");
-        return Game.instance.agents.FindAll(a => a.agentType == AgentType.KNIGHT);
-    }
+    // The start soldiers the castle puts out.
+    static List<Agent> Knights() { return Game.instance.agents.FindAll(a => a.agentType == AgentType.KNIGHT); }
 
     // The selection box dragged with the left button around the agents.
     static void BoxAround(List<Agent> agents)
@@ -35,19 +27,6 @@ public class CameraSelectionTests
         GameHost.Execute("frames 2");
         GameHost.Execute("button up 0");
         GameHost.Execute("frames 1");
-    }
-
-    // A wood wall along the start cell's longest edge, built from the build menu's wall mode.
-    static List<BaseWallSegment> WoodWall()
-    {
-        MapCell start = Map.instance.startCell;
-        List<GameObject> points = start.cellPoints;
-        int edge = Enumerable.Range(0, points.Count).OrderByDescending(i => Vector3.Distance(points[i].transform.position, points[(i + 1) % points.Count].transform.position)).First();
-        GameHost.Execute("click Categories/Military");
-        GameHost.Execute("click Wood wall");
-        GameStart.ClickWorld(Vector3.Lerp(points[edge].transform.position, points[(edge + 1) % points.Count].transform.position, 0.5f), 0);
-        GameHost.Execute("button press 1");
-        return start.m_aliveWalls.Where(w => w.edgeId == edge).ToList();
     }
 
     static float ClosestPair(List<Agent> agents)
@@ -72,10 +51,13 @@ public class CameraSelectionTests
         Assert.True(holder.position.x - start.x > 3f, "edge " + holder.position);
         Mouse(new Vector2(960f, 540f));
 
-        // A long turn of the wheel zooms in down to the lowest height, 10.
-        Engine.SetScroll(1000f);
+        // A long turn of the wheel zooms in down to the lowest height, 10, and back out up to the highest, 30.
+        GameHost.Execute("scroll 1000");
         GameHost.Execute("frames 60");
         Assert.InRange(Camera.main.transform.localPosition.y, 10f, 11f);
+        GameHost.Execute("scroll -1000");
+        Assert.True(GameStart.Until(() => Camera.main.transform.localPosition.y > 29f, 300));
+        Assert.InRange(Camera.main.transform.localPosition.y, 29f, 30f);
 
         // Dragging the middle button 100 pixels right turns the view 20 degrees.
         GameHost.Execute("button down 2");
@@ -97,9 +79,18 @@ public class CameraSelectionTests
     [Fact]
     public void ClickingAUnitOrTheCastleDoubleClickingOrDraggingABoxShowsTheMatchingPanel()
     {
-        // As the end of an earlier game in this session leaves it.
-        SelectionManager.disabledInput = true;
-        List<Agent> knights = NewGameWithCastle();
+        // An earlier game of this session lost: the fallen castle locks the input for the adviser's closing text,
+        // which leads back to the main menu.
+        GameStart.NewGame();
+        BaseBuilding lost = GameStart.PlaceCastle();
+        lost.TakeDamage(new DamageData(lost.maxHealth));
+        GameHost.Execute("frames 2");
+        Assert.True(SelectionManager.disabledInput);
+        GameHost.Click("Tutorial/Dialogue/Next");
+        GameHost.Execute("frames 5");
+        GameStart.NewGameFromMenu();
+        GameStart.BuiltCastle();
+        List<Agent> knights = Knights();
 
         GameStart.ClickWorld(knights[0].position + Vector3.up, 0);
         Assert.Same(knights[0], SelectionManager.instance.agents.Single());
@@ -123,7 +114,8 @@ public class CameraSelectionTests
     [Fact]
     public void TheArmyButtonSelectsAllSoldiersCtrlDigitStoresThemAndTheFreeWorkersButtonPicksAnIdleWorker()
     {
-        List<Agent> knights = NewGameWithCastle();
+        GameStart.StartTown();
+        List<Agent> knights = Knights();
 
         GameHost.Execute("click Whole army");
         Assert.Equal(knights.OrderBy(k => k.id), SelectionManager.instance.agents.OrderBy(k => k.id));
@@ -151,7 +143,8 @@ public class CameraSelectionTests
     [Fact]
     public void RightClickWalksTheSquadToAPointInFormationGivesItSlotsOnAWallAndSendsItAtAWolf()
     {
-        List<Agent> knights = NewGameWithCastle();
+        GameStart.StartTown();
+        List<Agent> knights = Knights();
         BoxAround(knights);
         Vector3 target = knights[0].position + new Vector3(10f, 0f, -8f);
 
@@ -161,7 +154,7 @@ public class CameraSelectionTests
         Assert.True(ClosestPair(knights) >= 0.3f, "knights stacked at " + knights[0].position);
 
         // On a wall each soldier is given a slot of its own on the wall's top.
-        List<BaseWallSegment> walls = WoodWall();
+        List<BaseWallSegment> walls = GameStart.Wall("Wood wall", out _);
         BoxAround(knights);
         GameStart.ClickWorld(walls[walls.Count / 2].position + Vector3.up * 2f, 1);
         List<CharacterWallPosition> slots = knights.Select(k => k.finalTargetWallPosition).ToList();
@@ -182,7 +175,8 @@ public class CameraSelectionTests
     [Fact]
     public void ASingleKnightOrderedToMoveWalksToThePoint()
     {
-        List<Agent> knights = NewGameWithCastle();
+        GameStart.StartTown();
+        List<Agent> knights = Knights();
         GameHost.Execute("frames 300");
         GameStart.ClickWorld(knights[0].position + Vector3.up, 0);
         Agent knight = SelectionManager.instance.agents.Single();

@@ -8,24 +8,12 @@ using Xunit;
 // The developer tools: the create-enemy panel, the test ragdoll on Insert and the camera panel's effect toggles.
 public class DevToolsTests
 {
-    // A new game with the Developer features setting turned on from the pause menu.
-    static void DevGame()
-    {
-        GameStart.NewGame();
-        GameHost.Execute("key press Escape");
-        GameHost.Execute("click Pause/Settings");
-        GameHost.Execute("set Developer features true");
-        GameHost.Execute("click Settings/Back");
-        GameHost.Execute("click Pause/Return");
-    }
-
     [Fact]
     public void TheCreateEnemyPanelSpawnsTheChosenCountsAroundTheCastle()
     {
-        DevGame();
-        Game.instance.isInstaBuild = true;
-        GameStart.PlaceCastle();
-        GameHost.Execute("frames 1");
+        GameStart.NewGame();
+        GameStart.DevFeatures();
+        GameStart.BuiltCastle();
 
         GameHost.Execute("click Create enemy/Enemies");
         GameHost.Execute("set Random/Axeman/Count 4");
@@ -50,7 +38,8 @@ public class DevToolsTests
     [Fact]
     public void TheCameraPanelTogglesSwitchTheCameraEffects()
     {
-        DevGame();
+        GameStart.NewGame();
+        GameStart.DevFeatures();
         GameObject cam = Camera.main.gameObject;
         GameHost.Execute("click Camera menu");
         GameHost.Execute("click Camera settings/SSAO");

@@ -8,109 +8,28 @@ using Xunit;
 
 // Economy and population, played through the scene: a new game, the castle placed and built, cells captured and
 // buildings placed from the build menu, workers assigned from the building panel.
-public class EconomyTests
+public class EconomyTests : IDisposable
 {
-    // A new game at 4x speed with the castle placed on the centre cell and built.
-    static Castle StartTown()
-    {
-        GameStart.NewGame();
-        Time.timeScale = 4f;
-        Castle castle = (Castle)GameStart.PlaceCastle();
-        Assert.True(GameStart.Until(() => castle.isBuild, 400));
-        return castle;
-    }
+    // The towns here run at 12.5 frames a second, so the long waits (walks, work) take fewer frames. Their buildings
+    // are built by the builders, the insta-build turned off after the castle (an insta-built market gives its trader
+    // no place near it).
+    public EconomyTests() { Engine.frameStep = 0.08f; }
 
-    // A point off the middle of the screen is first brought there, as a notification click moves the camera.
-    static void ClickInView(Vector3 p)
-    {
-        Vector3 v = Camera.main.WorldToViewportPoint(p);
-        if (v.z < 0f || Mathf.Abs(v.x - 0.5f) > 0.3f || Mathf.Abs(v.y - 0.5f) > 0.3f)
-        {
-            GameStart.CameraTo(p);
-        }
-        GameStart.ClickWorld(p);
-    }
-
-    // Clicks the ground of the cell, beside whatever stands on it, until the cell is selected.
-    static void SelectCell(MapCell cell)
-    {
-        foreach (Vector3 d in new[] { Vector3.zero, new Vector3(3f, 0f, 0f), new Vector3(-3f, 0f, 0f), new Vector3(0f, 0f, 3f), new Vector3(0f, 0f, -3f) })
-        {
-            if (!cell.IsPointInCell(cell.massCenter + d, MapCell.CellAreaType.INSIDE_ROUNDED)) continue;
-            ClickInView(cell.massCenter + d);
-            if (GameStart.Get(Map.instance, "m_selectedCell") == cell) return;
-        }
-    }
-
-    // A cell whose inside holds a building's footprint round its centre.
-    static bool Roomy(MapCell c)
-    {
-        return Roomy(c, 3.5f);
-    }
-
-    static bool Roomy(MapCell c, float half)
-    {
-        return new[] { -half, half }.All(d => c.IsPointInCell(c.massCenter + new Vector3(d, 0f, d), MapCell.CellAreaType.INSIDE_ROUNDED)
-            && c.IsPointInCell(c.massCenter + new Vector3(d, 0f, -d), MapCell.CellAreaType.INSIDE_ROUNDED));
-    }
-
-    // Captures the nearest cell that passes the filter, first capturing the cells on the way to it: each is
-    // selected by clicking its ground, then captured from the cell panel. Cells the click does not reach (a
-    // building in front of them from the camera, neutrals) are passed over.
-    static MapCell Capture(Func<MapCell, bool> want)
-    {
-        List<MapCell> tried = new List<MapCell>();
-        Vector3 start = Map.instance.startCell.massCenter;
-        for (int i = 0; i < 8; i++)
-        {
-            MapCell target = Map.instance.cells.Where(c => !c.captured && !c.blocked && !tried.Contains(c) && want(c))
-                .OrderBy(c => Vector3.Distance(c.massCenter, start)).First();
-            MapCell next = target.canBeExplored ? target : Map.instance.cells.Where(c => c.canBeExplored && !c.captured && !c.blocked && !tried.Contains(c))
-                .OrderBy(c => Vector3.Distance(c.massCenter, target.massCenter)).First();
-            SelectCell(next);
-            try { GameHost.Click("Cell info/Capture"); }
-            catch (ArgumentException) { }
-            if (!next.captured) tried.Add(next);
-            else if (next == target) return target;
-        }
-        throw new InvalidOperationException("no cell captured");
-    }
-
-    // Picks the building in the build menu and clicks it down in the middle of a captured cell.
-    static BaseBuilding Place(string category, string name, MapCell cell)
-    {
-        try { GameHost.Find(category + " buildings/" + name); }
-        catch (ArgumentException) { GameHost.Click("Categories/" + category); }
-        GameHost.Click(category + " buildings/" + name);
-        BaseBuilding ghost = Map.instance.notPlacedBuilding;
-        ClickInView(cell.massCenter);
-        Assert.Null(Map.instance.notPlacedBuilding);
-        return ghost;
-    }
-
-    static BaseBuilding Built(BaseBuilding building)
-    {
-        Assert.True(GameStart.Until(() => building.isBuild, 1500), building.name + " not built");
-        return building;
-    }
-
-    // Clicks the building, as the player does to open its panel.
-    static void Select(BaseBuilding building)
-    {
-        ClickInView(building.position + Vector3.up * building.height * 0.5f);
-        Assert.Contains(GameHost.ScreenTexts(), t => t.Contains("Building info/Name"));
-    }
+    public void Dispose() { Engine.frameStep = 0.02f; }
 
     [Fact]
     public void TopBarShowsTheStockAndTheStorageRoomCapsIt()
     {
-        StartTown();
+        GameStart.StartTown();
         ResourceManager rm = ResourceManager.instance;
         Assert.Equal(1000f, rm.foodLimit);
-        Engine.SetInputString("greedisgood");
+        Assert.True(rm.gold < rm.goldLimit && rm.wood < rm.woodLimit && rm.stone < rm.stoneLimit);
+        GameStart.Type("greedisgood");
         GameHost.Execute("frames 20");
 
+        // 1000 of each is added, up to the storage caps.
         Assert.Equal(new[] { 2000f, 1000f, 450f }, new[] { rm.goldLimit, rm.wood, rm.stone });
+        Assert.Equal(new[] { rm.woodLimit, rm.stoneLimit }, new[] { rm.wood, rm.stone });
         Assert.InRange(rm.gold, 1999f, 2000f);
         Assert.Matches("ic_gold> (1999|2000)$", GameStart.Screen("Stats/Gold/Value"));
         Assert.EndsWith("ic_wood> 1000", GameStart.Screen("Stats/Wood/Value"));
@@ -123,9 +42,10 @@ public class EconomyTests
     [Fact]
     public void HighTaxBringsGoldPerWorkerAndCostsMoodPerWorker()
     {
-        StartTown();
-        BaseBuilding treasury = Built(Place("General", "Treasury", Capture(Roomy)));
-        Select(treasury);
+        GameStart.StartTown();
+        Game.instance.isInstaBuild = false;
+        BaseBuilding treasury = GameStart.Built(GameStart.Place("General", "Treasury", GameStart.Capture()));
+        GameStart.Select(treasury);
         int workers = WorkerManager.instance.workerCount;
         float gold = ResourceManager.instance.gold;
         GameHost.Execute("frames 150");
@@ -140,14 +60,23 @@ public class EconomyTests
         Assert.True(ResourceManager.instance.gold - gold > untaxed + 1f);
         Assert.Equal(-workers, ResourceManager.instance.mood);
         Assert.EndsWith(">-" + workers + "</color>", GameStart.Screen("Stats/Mood/Value"));
+
+        // The four tax toggles are one group: choosing one turns the others off.
+        Assert.False(GameHost.Find("Treasury/No tax").GetComponent<UnityEngine.UI.Toggle>().isOn);
+        GameHost.Click("Treasury/No tax");
+        Assert.Equal(TaxType.NONE, TaxManager.instance.currentTax.type);
+        Assert.False(GameHost.Find("Treasury/High tax").GetComponent<UnityEngine.UI.Toggle>().isOn);
+        GameHost.Click("Treasury/No tax");
+        Assert.True(GameHost.Find("Treasury/No tax").GetComponent<UnityEngine.UI.Toggle>().isOn);
         Assert.Empty(Engine.LoggedErrors);
     }
 
     [Fact]
     public void AHouseTakesInANewVillagerFromTheCastle()
     {
-        StartTown();
-        BaseBuilding house = Built(Place("General", "House", Capture(Roomy)));
+        GameStart.StartTown();
+        Game.instance.isInstaBuild = false;
+        BaseBuilding house = GameStart.Built(GameStart.Place("General", "House", GameStart.Capture()));
         Assert.True(GameStart.Until(() => WorkerManager.instance.workerCount == 6, 600));
         GameHost.Execute("frames 5");
 
@@ -162,7 +91,7 @@ public class EconomyTests
     [Fact]
     public void WorkersWithoutFoodGoHungryAndLowerTheMood()
     {
-        StartTown();
+        GameStart.StartTown();
         ResourceManager.instance.ChangeResource(ResourceType.FOOD, -ResourceManager.instance.food);
         GameHost.Execute("frames 30");
 
@@ -183,15 +112,16 @@ public class EconomyTests
     [Fact]
     public void AnEmptySlotInTheBuildingPanelPullsInAFreeWorkerAndAFilledOneLetsHimGo()
     {
-        StartTown();
-        BaseBuilding tavern = Built(Place("General", "Tavern", Capture(Roomy)));
-        Select(tavern);
+        GameStart.StartTown();
+        Game.instance.isInstaBuild = false;
+        BaseBuilding tavern = GameStart.Built(GameStart.Place("General", "Tavern", GameStart.Capture()));
+        GameStart.Select(tavern);
         GameHost.Click("Workers/Worker 1");
 
         WorkerAgent bartender = WorkerAt(tavern);
         Assert.True(bartender.HaveCondition(Conditions.BARTENDER));
-        Assert.True(GameStart.Until(() => tavern.workersInPlace.Contains(bartender), 400));
-        Assert.Equal(PrototypeType.man_bartender, GameStart.Get(bartender, "m_prototypeType"));
+        // In place, he changes into the bartender's clothes.
+        Assert.True(GameStart.Until(() => tavern.workersInPlace.Contains(bartender) && PrototypeType.man_bartender.Equals(GameStart.Get(bartender, "m_prototypeType")), 400));
         Assert.Equal(1.5f, ResourceManager.instance.mood);
 
         GameHost.Click("Workers/Worker 1");
@@ -206,9 +136,10 @@ public class EconomyTests
     [Fact]
     public void ALumberjackChopsATreeAndCartsItsWoodToTheSawmill()
     {
-        StartTown();
-        BaseBuilding sawmill = Built(Place("Resources", "Sawmill", Capture(c => Roomy(c) && c.forest != null)));
-        Select(sawmill);
+        GameStart.StartTown();
+        Game.instance.isInstaBuild = false;
+        BaseBuilding sawmill = GameStart.Built(GameStart.Place("Resources", "Sawmill", GameStart.Capture(c => GameStart.Roomy(c) && c.forest != null)));
+        GameStart.Select(sawmill);
         GameHost.Click("Workers/Worker 1");
         float wood = ResourceManager.instance.wood;
 
@@ -221,9 +152,10 @@ public class EconomyTests
     [Fact]
     public void APriestRaisesAFallenSoldier()
     {
-        StartTown();
-        BaseBuilding church = Built(Place("General", "Church", Capture(Roomy)));
-        Select(church);
+        GameStart.StartTown();
+        Game.instance.isInstaBuild = false;
+        BaseBuilding church = GameStart.Built(GameStart.Place("General", "Church", GameStart.Capture()));
+        GameStart.Select(church);
         GameHost.Click("Workers/Worker 1");
         Agent knight = Game.instance.agents.First(a => a.faction == Factions.PLAYER && !a.isWorker);
         knight.TakeDamage(new DamageData(100000f));
@@ -239,9 +171,9 @@ public class EconomyTests
     [Fact]
     public void StorageRoomOfALevelThreeBuildingGoesWithIt()
     {
-        Castle castle = StartTown();
+        Castle castle = GameStart.StartTown();
         ResourceManager rm = ResourceManager.instance;
-        Select(castle);
+        GameStart.Select(castle);
         GameHost.Click("Buttons/Level up");
         GameHost.Click("Buttons/Level up");
         Assert.Equal(3, castle.lvl);
@@ -254,16 +186,17 @@ public class EconomyTests
 
     static bool WildHerd(MapCell c)
     {
-        return Roomy(c, 2f) && c.animalSpawner != null && (c.animalSpawner.type & ResourceType.WILD_ANIMAL) > 0;
+        return GameStart.Roomy(c, 2f) && c.animalSpawner != null && (c.animalSpawner.type & ResourceType.WILD_ANIMAL) > 0;
     }
 
     [Fact]
     public void HuntersShootTheHerdOfTheirCellAndTheHutFeedsTheTown()
     {
-        StartTown();
-        MapCell forest = Capture(WildHerd);
-        BaseBuilding hut = Built(Place("Resources", "Hunter hut", forest));
-        Select(hut);
+        GameStart.StartTown();
+        Game.instance.isInstaBuild = false;
+        MapCell forest = GameStart.Capture(WildHerd);
+        BaseBuilding hut = GameStart.Built(GameStart.Place("Resources", "Hunter hut", forest));
+        GameStart.Select(hut);
         GameHost.Click("Workers/Worker 1");
         GameHost.Click("Workers/Worker 2");
         List<WildAnimal> herd = forest.animalSpawner.animals.ToList();
@@ -273,7 +206,8 @@ public class EconomyTests
         // A hunter picks up the meat of the animal he shot and carries it to the hut.
         Assert.True(GameStart.Until(() => WorkerManager.instance.workers.Any(w => w.workPlace == hut && w.HaveCondition(Conditions.HUNTER_WITH_MEAT)), 600));
         Assert.True(meat.active);
-        Assert.Equal(2 * 10f, meat.ammountPerMinute);
+        // Both hunters at work, 10 a minute each.
+        Assert.True(GameStart.Until(() => meat.ammountPerMinute == 2 * 10f, 600));
         float food = ResourceManager.instance.food;
         GameHost.Execute("frames 50");
         Assert.True(ResourceManager.instance.food > food);
@@ -283,18 +217,19 @@ public class EconomyTests
     [Fact]
     public void AMarketTradesTheLeatherOfAHunterHutForGoldAndMood()
     {
-        StartTown();
-        BaseBuilding hut = Built(Place("Resources", "Hunter hut", Capture(WildHerd)));
-        Market market = (Market)Place("General", "Market", Capture(Roomy));
-        Select(hut);
+        GameStart.StartTown();
+        Game.instance.isInstaBuild = false;
+        BaseBuilding hut = GameStart.Built(GameStart.Place("Resources", "Hunter hut", GameStart.Capture(WildHerd)));
+        Market market = (Market)GameStart.Place("General", "Market", GameStart.Capture());
+        GameStart.Select(hut);
         GameHost.Click("Workers/Worker 1");
-        Built(market);
-        Select(market);
+        GameStart.Built(market);
+        GameStart.Select(market);
         GameHost.Click("Workers/Worker 1");
 
         Assert.True(GameStart.Until(() => market.isWorking, 600));
-        Select(hut);
-        Select(market);
+        GameStart.Select(hut);
+        GameStart.Select(market);
         Assert.True(market.currentResourceType == SpecialResourcesType.LEAGHER_BOAR || market.currentResourceType == SpecialResourcesType.LEAGHER_DEER);
         Assert.False(ResourceManager.instance.HaveFreeSpecResource());
         Assert.Equal(6f, ResourceModifier.GetModificationsAmmount(ResourceType.GOLD, true));
@@ -305,14 +240,15 @@ public class EconomyTests
     [Fact]
     public void DismissInTheUnitPanelSendsAWorkerFromHisWorkplaceBackToTheFreeWorkers()
     {
-        StartTown();
-        BaseBuilding tavern = Built(Place("General", "Tavern", Capture(Roomy)));
-        Select(tavern);
+        GameStart.StartTown();
+        Game.instance.isInstaBuild = false;
+        BaseBuilding tavern = GameStart.Built(GameStart.Place("General", "Tavern", GameStart.Capture()));
+        GameStart.Select(tavern);
         GameHost.Click("Workers/Worker 1");
         WorkerAgent bartender = WorkerAt(tavern);
 
         // Clicked on his way there, clear of the others, the bartender shows his panel with Dismiss.
-        Time.timeScale = 1f;
+        Engine.frameStep = 0.02f;
         Assert.True(GameStart.Until(() => Game.instance.agents.All(a => a == bartender || Vector3.Distance(a.position, bartender.position) > 4f), 400, 5));
         CameraHolder.instance.GoTo(bartender.position, 100f);
         GameHost.Execute("frames 10");
@@ -330,30 +266,29 @@ public class EconomyTests
     [Fact]
     public void TwoMarketsShareABonusAndTheGoodPickedInThePanelTradesForGoldAndMood()
     {
-        StartTown();
+        GameStart.StartTown();
+        Game.instance.isInstaBuild = false;
         // The wood cheat typed, for the cells on the way to the herds and for the markets' cells.
-        Engine.SetInputString("greedisgood");
-        GameHost.Execute("frames 2");
-        BaseBuilding hut = Built(Place("Resources", "Hunter hut", Capture(WildHerd)));
-        BaseBuilding farm = Built(Place("Resources", "Farm", Capture(c => Roomy(c, 3f) && c.animalSpawner != null && (c.animalSpawner.type & ResourceType.FARM_ANIMAL) > 0)));
-        Engine.SetInputString("greedisgood");
-        GameHost.Execute("frames 2");
-        Market first = (Market)Built(Place("General", "Market", Capture(c => Roomy(c, 2.5f))));
+        GameStart.Type("greedisgood");
+        BaseBuilding hut = GameStart.Built(GameStart.Place("Resources", "Hunter hut", GameStart.Capture(WildHerd)));
+        BaseBuilding farm = GameStart.Built(GameStart.Place("Resources", "Farm", GameStart.Capture(c => GameStart.Roomy(c, 3f) && c.animalSpawner != null && (c.animalSpawner.type & ResourceType.FARM_ANIMAL) > 0)));
+        GameStart.Type("greedisgood");
+        Market first = (Market)GameStart.Built(GameStart.Place("General", "Market", GameStart.Capture(c => GameStart.Roomy(c, 2.5f))));
         // Markets share an area within twice their bonus radius (15 m) of each other.
-        Market second = (Market)Built(Place("General", "Market", Capture(c => Roomy(c, 2.5f) && Vector3.Distance(c.massCenter, first.position) < 25f)));
-        Select(farm);
+        Market second = (Market)GameStart.Built(GameStart.Place("General", "Market", GameStart.Capture(c => GameStart.Roomy(c, 2.5f) && Vector3.Distance(c.massCenter, first.position) < 25f)));
+        GameStart.Select(farm);
         GameHost.Click("Workers/Worker 1");
-        Select(hut);
+        GameStart.Select(hut);
         GameHost.Click("Workers/Worker 1");
         Assert.True(GameStart.Until(() => farm.workersInPlace.Count == 1 && hut.workersInPlace.Count == 1, 900));
-        Select(first);
+        GameStart.Select(first);
         GameHost.Click("Workers/Worker 1");
         Assert.True(GameStart.Until(() => first.isWorking, 600));
         Assert.Equal(new[] { 0.1f, 0.1f }, new[] { first.currentBonus, second.currentBonus });
 
         SpecialResourcesType leather = hut.GetComponent<ResourceBuilding>().specialResourcesType;
         SpecialResourcesType other = first.currentResourceType == SpecialResourcesType.WOOL ? leather : SpecialResourcesType.WOOL;
-        Select(first);
+        GameStart.Select(first);
         GameHost.Click("Market/Goods");
         GameHost.Click("Products/" + other);
 
@@ -368,16 +303,16 @@ public class EconomyTests
     [Fact]
     public void AFishingHouseGoesOnTheLakeShoreAndItsFisherFishes()
     {
-        StartTown();
-        MapCell cell = Capture(c => c.HaveResource(ResourceType.FISH) != null);
+        GameStart.StartTown();
+        MapCell cell = GameStart.Capture(c => c.HaveResource(ResourceType.FISH) != null);
         Vector3 lake = cell.HaveResource(ResourceType.FISH).transform.position;
         GameHost.Click("Categories/Resources");
         GameHost.Click("Resources buildings/Fishing house");
-        ClickInView(lake);
+        GameStart.ClickInView(lake);
         Assert.NotNull(Map.instance.notPlacedBuilding);
-        for (float d = 3f; d < 6f && Map.instance.notPlacedBuilding != null; d += 1f) ClickInView(lake + new Vector3(0f, 0f, d));
-        BaseBuilding house = Built(Map.instance.GetBuildingsByType(BuildingType.FISH_HOUSE).Single());
-        Select(house);
+        for (float d = 3f; d < 6f && Map.instance.notPlacedBuilding != null; d += 1f) GameStart.ClickInView(lake + new Vector3(0f, 0f, d));
+        BaseBuilding house = GameStart.Built(Map.instance.GetBuildingsByType(BuildingType.FISH_HOUSE).Single());
+        GameStart.Select(house);
         GameHost.Click("Workers/Worker 1");
 
         WorkerAgent fisher = WorkerAt(house);

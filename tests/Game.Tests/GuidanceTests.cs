@@ -180,7 +180,7 @@ public class GuidanceTests
     [Fact]
     public void TheSavedQualityLevelIsAppliedAtStartAndTheSettingChangesIt()
     {
-        string data = TestWorld.Fresh();
+        string data = GameStart.Fresh();
         PlayerPrefs.SetInt("GAME_QUALITY_SAVE_NAME", 1);
         GameStart.Field(typeof(MainMenuGUI), "m_welcomeShown").SetValue(null, true);
         GameHost.Start(data, 1, null);
@@ -202,11 +202,7 @@ public class GuidanceTests
     {
         GameStart.NewGame();
         Assert.False(Shown("Debug menu"));
-        GameHost.Execute("key press Escape");
-        GameHost.Click("Pause/Settings");
-        GameHost.Execute("set Developer features true");
-        GameHost.Click("Settings/Back");
-        GameHost.Click("Pause/Return");
+        GameStart.DevFeatures();
         Assert.True(Game.instance.devFeatures);
 
         GameHost.Click("Debug menu");

@@ -72,7 +72,7 @@ public class MenuTests
     [Fact]
     public void SavedChoicesComeBackInTheNextSessionsMenu()
     {
-        string data = TestWorld.Fresh();
+        string data = GameStart.Fresh();
         PlayerPrefs.SetInt("GameDurationSetting", (int)GameDurationSetting.GD_UNLIMITED_DAYS);
         PlayerPrefs.SetInt("CombatDifficulty", (int)CombatDifficulty.DIVINITY);
         PlayerPrefs.SetInt("TUTORIAL_ENABLED", 0);

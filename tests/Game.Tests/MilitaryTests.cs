@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using Host;
 using Pathfinding;
 using UnityEngine;
@@ -11,13 +10,15 @@ using Xunit;
 // Military and threats, each through a started game: castle placed, start units out.
 public class MilitaryTests : IDisposable
 {
-    // The towns here run at 20 frames a second, so the long waits (construction, marches) take fewer frames.
+    // The towns here run at 20 frames a second, so the long waits (marches, fights) take fewer frames.
+    public MilitaryTests() { Engine.frameStep = 0.05f; }
+
     public void Dispose() { Engine.frameStep = 0.02f; }
 
-    // A left click on a UI button: press and release land on the button, whose handler reads the release.
+    // A click on a UI button: the pointer on it, press and release land on the button, whose handler reads the release.
     static void ClickUi(string path, int button = 0)
     {
-        Engine.pointerOverUI = true;
+        GameHost.Execute("hover " + path);
         GameHost.Execute("button down " + button);
         GameHost.Execute("frames 1");
         GameHost.Execute("button up " + button);
@@ -25,78 +26,23 @@ public class MilitaryTests : IDisposable
         GameHost.Click(path);
     }
 
-    // A new game without tutorial: the castle placed from the build menu on the centre cell and built.
-    static BaseBuilding StartTown()
-    {
-        GameStart.NewGame();
-        return PlaceCastle();
-    }
-
-    static BaseBuilding PlaceCastle()
-    {
-        Engine.frameStep = 0.05f;
-        BaseBuilding castle = GameStart.PlaceCastle();
-        Assert.True(GameStart.Until(() => castle.isBuild && Soldiers().All(s => !s.HaveCondition(Conditions.STAND_IN_BUILDING)), 600));
-        return castle;
-    }
-
-    // A new game without tutorial on the highest combat difficulty, chosen in the new-game settings.
-    static void NewGameOnTheHighestDifficulty()
-    {
-        GameStart.MainMenu();
-        GameHost.Execute("click New game");
-        GameHost.Execute("set New game settings/Combat difficulty " + (int)CombatDifficulty.DIVINITY);
-        GameHost.Execute("set New game settings/Tutorial false");
-        GameHost.Execute("click Start");
-        GameHost.Execute("frames 30");
-    }
-
-    static List<Agent> Soldiers() { return Game.instance.agents.Where(a => a.faction == Factions.PLAYER && !(a is WorkerAgent)).ToList(); }
-
     static List<Agent> Orcs() { return Game.instance.GetAllEnemies(); }
 
-    // Selects the roomiest free neighbour of the start cell with the mouse and captures it from the cell panel.
-    static MapCell CaptureNeighbour()
+    // A military building placed on a free cell captured next to the town, and built.
+    static BaseBuilding Build(string name)
     {
-        MapCell cell = Map.instance.startCell.neighbors.Cast<MapCell>()
-            .Where(c => !c.captured && !c.blocked && !c.occupiedNeutrals && c.resources.Count == 0).OrderByDescending(c => c.space).First();
-        GameStart.ClickWorld(cell.massCenter);
-        GameHost.Execute("click Cell info/Capture");
-        Assert.True(cell.captured);
-        return cell;
-    }
-
-    // Picks the building in the build menu, moves the mouse over the cell until the ghost may stand there, and clicks.
-    static BaseBuilding Build(string category, string name, MapCell cell)
-    {
-        GameHost.Execute("click " + category);
-        GameHost.Execute("click " + name);
-        MethodInfo canPlace = typeof(Map).GetMethod("CanPlace", BindingFlags.Instance | BindingFlags.NonPublic);
-        for (int r = 0; r < 6; r++)
-        {
-            for (int a = 0; a < 360; a += 30)
-            {
-                BaseBuilding ghost = Map.instance.notPlacedBuilding;
-                GameStart.MouseWorld(cell.massCenter + Quaternion.Euler(0f, a, 0f) * new Vector3(0f, 0f, r));
-                GameHost.Execute("frames 1");
-                if (!(bool)canPlace.Invoke(Map.instance, new object[] { ghost, Map.instance.GetCell(ghost.position) })) continue;
-                GameHost.Execute("button press 0");
-                GameHost.Execute("frames 1");
-                Assert.True(GameStart.Until(() => ghost.isBuild, 1500));
-                return ghost;
-            }
-        }
-        throw new InvalidOperationException("no room for " + name);
+        MapCell cell = GameStart.Capture(c => !c.occupiedNeutrals && c.resources.Count == 0 && GameStart.Roomy(c));
+        return GameStart.Built(GameStart.Place("Military", name, cell));
     }
 
     [Fact]
     public void ABarracksTakesPaymentUpFrontRefundsACancelAndTrainsAWorkerIntoAKnight()
     {
-        StartTown();
-        MilitaryBuilding barracks = (MilitaryBuilding)Build("Military", "Barracks", CaptureNeighbour());
-        GameStart.ClickWorld(barracks.position);
+        GameStart.StartTown();
+        MilitaryBuilding barracks = (MilitaryBuilding)Build("Barracks");
+        GameStart.Select(barracks);
         float gold = ResourceManager.instance.gold, price = barracks.GetUnitPrice(AgentType.KNIGHT).gold;
-        int workers = WorkerManager.instance.workerCount, knights = Soldiers().Count;
+        int workers = WorkerManager.instance.workerCount, knights = GameStart.Soldiers().Count;
         float upkeep = ResourceModifier.GetModificationsAmmount(ResourceType.GOLD, ResourceSourceCategory.MILITARY_TROOPS_SPENDING);
 
         ClickUi("Recruit/Melee units/Knight");
@@ -107,8 +53,8 @@ public class MilitaryTests : IDisposable
         Assert.Equal(1, barracks.recruitsInQueue);
         Assert.Equal(gold - price, ResourceManager.instance.gold, 1);
 
-        Assert.True(GameStart.Until(() => Soldiers().Count > knights, 1500));
-        Agent recruit = Soldiers().Last();
+        Assert.True(GameStart.Until(() => GameStart.Soldiers().Count > knights, 1500));
+        Agent recruit = GameStart.Soldiers().Last();
         Assert.Equal(AgentType.KNIGHT, recruit.agentType);
         Assert.True(Vector3.Distance(barracks.position, recruit.position) < 10f);
         Assert.Equal(workers - 1, WorkerManager.instance.workerCount);
@@ -120,8 +66,8 @@ public class MilitaryTests : IDisposable
     [Fact]
     public void KnightsThatMeetAnOrcFightItToDeathGainExperienceAndLeaveARagdoll()
     {
-        StartTown();
-        List<Agent> knights = Soldiers();
+        GameStart.StartTown();
+        List<Agent> knights = GameStart.Soldiers();
         Agent orc = EnemyManager.instance.CreateAgent(AgentType.AXEMAN, knights[0].position + new Vector3(3f, 0f, 0f));
 
         Assert.True(GameStart.Until(() => orc.dead, 400));
@@ -134,9 +80,9 @@ public class MilitaryTests : IDisposable
     [Fact]
     public void ASiegeWorkshopSellsABallistaThatItsSiegeBuilderAssemblesOnAFreeSlot()
     {
-        StartTown();
-        SiegeWorkshop workshop = (SiegeWorkshop)Build("Military", "Siege workshop", CaptureNeighbour());
-        GameStart.ClickWorld(workshop.position);
+        GameStart.StartTown();
+        SiegeWorkshop workshop = (SiegeWorkshop)Build("Siege workshop");
+        GameStart.Select(workshop);
         GameHost.Click("Workers/Worker 1");
         float gold = ResourceManager.instance.gold, wood = ResourceManager.instance.wood;
         PriceData price = workshop.GetPrice(SiegeType.BALLISTA);
@@ -159,7 +105,7 @@ public class MilitaryTests : IDisposable
         // The tutorial hands the player the spell after its army stage, which comes on the third day.
         GameStart.NewGame(tutorial: true);
         GameHost.Click("Tutorial/Dialogue/Next");
-        BaseBuilding castle = PlaceCastle();
+        BaseBuilding castle = GameStart.BuiltCastle();
         for (int i = 0; i < 10 && TutorialGUI.instance.inProgress; i++) GameHost.Click("Tutorial/Dialogue/Next");
         // The day a save of the third day loads.
         EnemyManager.instance.wave = 3;
@@ -169,12 +115,12 @@ public class MilitaryTests : IDisposable
         for (int i = 0; i < 10 && !TutorialMagic.STARTED; i++) GameHost.Click("Tutorial/Dialogue/Next");
         GameHost.Execute("frames 1");
         Assert.True(TutorialMagic.STARTED);
-        int archers = Soldiers().Count(a => a.agentType == AgentType.ARCHER);
+        int archers = GameStart.Soldiers().Count(a => a.agentType == AgentType.ARCHER);
 
         ClickUi("Magic/Summon spell");
         Vector3 target = castle.position + new Vector3(0f, 0f, -10f);
         GameStart.ClickWorld(target);
-        List<Agent> summoned = Soldiers().Where(a => a.agentType == AgentType.ARCHER).ToList();
+        List<Agent> summoned = GameStart.Soldiers().Where(a => a.agentType == AgentType.ARCHER).ToList();
         Assert.Equal(archers + 5, summoned.Count);
         Assert.All(summoned, a => Assert.True(Vector3.Distance(a.position, target) < 3f));
         UnityEngine.UI.Button button = GameHost.Find("Magic/Summon spell").GetComponent<UnityEngine.UI.Button>();
@@ -193,8 +139,9 @@ public class MilitaryTests : IDisposable
     [Fact]
     public void AtNightTheFirstWaveSpawnsWithTheDangerOfTheChosenDifficultyMarchesOnTheCastleAndIsGoneAtDawn()
     {
-        NewGameOnTheHighestDifficulty();
-        BaseBuilding castle = PlaceCastle();
+        GameStart.MainMenu();
+        GameStart.NewGameFromMenu("Combat difficulty " + (int)CombatDifficulty.DIVINITY);
+        BaseBuilding castle = GameStart.BuiltCastle();
         MapCell attackCell = EnemyManager.instance.startCell;
         Assert.NotNull(attackCell);
         Assert.False(attackCell.captured);
@@ -224,7 +171,7 @@ public class MilitaryTests : IDisposable
     [Fact]
     public void ABatteringRamTakesOnItsCrewRollsOnTheWalledCastleAndBattersTheWallFromOutside()
     {
-        BaseBuilding castle = StartTown();
+        BaseBuilding castle = GameStart.StartTown();
         List<BaseWallSegment> walls = WallInTheCastle();
         // A ram line with its axemen, as the developer panel's custom army sends it (CreateEnemyGUI.Create).
         EnemyArmyData army = ScriptableObject.CreateInstance<EnemyArmyData>();
@@ -251,7 +198,7 @@ public class MilitaryTests : IDisposable
     [Fact]
     public void WolvesRoamTheirDenCellAClearedCampPaysGoldAndFreesItADenFallingAtNightReleasesItsBoss()
     {
-        BaseBuilding castle = StartTown();
+        BaseBuilding castle = GameStart.StartTown();
         NeutralsSpawn den = Map.instance.buildings.OfType<NeutralsSpawn>().OrderBy(d => Vector3.Distance(d.position, castle.position)).First();
         MapCell cell = den.cell;
         List<Neutral> wolves = Game.instance.agents.OfType<Neutral>().Where(n => n.spawner == den).ToList();
@@ -283,9 +230,9 @@ public class MilitaryTests : IDisposable
     [Fact]
     public void ATrebuchetBoughtAtTheWorkshopIsMountedOnATowerShellsAnOrcInRangeCostsUpkeepAndIsTakenOff()
     {
-        StartTown();
-        SiegeWorkshop workshop = (SiegeWorkshop)Build("Military", "Siege workshop", CaptureNeighbour());
-        GameStart.ClickWorld(workshop.position);
+        GameStart.StartTown();
+        SiegeWorkshop workshop = (SiegeWorkshop)Build("Siege workshop");
+        GameStart.Select(workshop);
         GameHost.Click("Workers/Worker 1");
         ClickUi("Siege/Trebuchet");
         Assert.True(GameStart.Until(() => workshop.HaveBuildedSiege(SiegeType.TREBUCHET), 900));
@@ -299,7 +246,7 @@ public class MilitaryTests : IDisposable
         }
         Tower tower = (Tower)Map.instance.GetBuildingsByType(BuildingType.TOWER_WOOD).Single();
         Assert.True(GameStart.Until(() => tower.isBuild, 1500));
-        GameStart.ClickWorld(tower.position + Vector3.up * tower.height * 0.9f);
+        GameStart.Select(tower);
         float gold = ResourceManager.instance.gold;
         ClickUi("Buttons/Mount trebuchet");
         TowerSiege trebuchet = tower.GetComponentInChildren<TowerSiege>();
@@ -318,14 +265,15 @@ public class MilitaryTests : IDisposable
         GameHost.Execute("frames 1");
         Assert.False(tower.haveTowerSiege);
         Assert.True(trebuchet == null);
-        Assert.Equal(gold + price.gold / 2f, ResourceManager.instance.gold, 0);
+        // Half the price back, less the upkeep of the click's frames.
+        Assert.InRange(ResourceManager.instance.gold - gold, price.gold / 2f - 1f, price.gold / 2f);
         Assert.Empty(Engine.LoggedErrors);
     }
 
     [Fact]
     public void ACatapultStopsInRangeAndItsStonesHurtTheDefendersAroundWhereTheyLand()
     {
-        Vector3 castle = StartTown().position;
+        Vector3 castle = GameStart.StartTown().position;
         EnemyArmyData army = ScriptableObject.CreateInstance<EnemyArmyData>();
         army.AddLine(AgentType.CATAPULT, AgentType.AXEMAN, 70, 1f);
         EnemyManager.instance.SpawnEnemies(army);
@@ -341,8 +289,8 @@ public class MilitaryTests : IDisposable
         GameStart.ClickWorld(castle + side * 5f, 1);
 
         // One stone hurts several knights, standing well away from the catapult.
-        Assert.True(GameStart.Until(() => Soldiers().Count(k => k.health < k.maxHealth - 5f) >= 2, 600));
-        Assert.All(Soldiers(), k => Assert.True(Vector3.Distance(k.position, catapult.position) > 10f));
+        Assert.True(GameStart.Until(() => GameStart.Soldiers().Count(k => k.health < k.maxHealth - 5f) >= 2, 600));
+        Assert.All(GameStart.Soldiers(), k => Assert.True(Vector3.Distance(k.position, catapult.position) > 10f));
         Assert.Empty(Engine.LoggedErrors);
     }
 
@@ -350,17 +298,7 @@ public class MilitaryTests : IDisposable
     static List<BaseWallSegment> WallInTheCastle()
     {
         MapCell start = Map.instance.startCell;
-        var points = start.cellPoints;
-        GameHost.Execute("click Categories/Military");
-        for (int e = 0; e < points.Count; e++)
-        {
-            GameHost.Execute("click Wood wall");
-            GameStart.MouseWorld(Vector3.Lerp(points[e].transform.position, points[(e + 1) % points.Count].transform.position, 0.5f));
-            GameHost.Execute("frames 1");
-            GameHost.Execute("button press 0");
-            GameHost.Execute("button press 1");
-            GameHost.Execute("frames 1");
-        }
+        for (int e = 0; e < start.cellPoints.Count; e++) GameStart.Wall("Wood wall", e, out _);
         Assert.True(GameStart.Until(() => start.m_aliveWalls.All(w => w.isBuild), 1500));
         return start.m_aliveWalls;
     }
@@ -368,7 +306,7 @@ public class MilitaryTests : IDisposable
     [Fact]
     public void ASiegeLadderIsPushedToAWallLeansOnItAndJoinsTheWallWalk()
     {
-        StartTown();
+        GameStart.StartTown();
         List<BaseWallSegment> walls = WallInTheCastle();
         EnemyArmyData army = ScriptableObject.CreateInstance<EnemyArmyData>();
         army.AddLine(AgentType.LADDER, AgentType.AXEMAN, 50, 1f);
@@ -393,8 +331,9 @@ public class MilitaryTests : IDisposable
     [Fact]
     public void ANightWaveBringsLaddersAndItsOrcsClimbOntoAWall()
     {
-        NewGameOnTheHighestDifficulty();
-        PlaceCastle();
+        GameStart.MainMenu();
+        GameStart.NewGameFromMenu("Combat difficulty " + (int)CombatDifficulty.DIVINITY);
+        GameStart.BuiltCastle();
         List<BaseWallSegment> walls = WallInTheCastle();
 
         Game.instance.NextPhase(true);

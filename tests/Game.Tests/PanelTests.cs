@@ -8,17 +8,11 @@ using Xunit;
 // the day/night panel.
 public class PanelTests
 {
-    static bool OnScreen(string text) { return GameHost.ScreenTexts().Any(t => t.Contains(text)); }
-
     // A new game with the developer features turned on in the settings and the castle placed on the centre cell.
     static Castle NewGameWithCastle()
     {
         GameStart.NewGame();
-        GameHost.Execute("key press Escape");
-        GameHost.Execute("click Pause/Settings");
-        GameHost.Execute("click Developer features");
-        GameHost.Execute("click Settings/Back");
-        GameHost.Execute("click Return");
+        GameStart.DevFeatures();
         return (Castle)GameStart.PlaceCastle();
     }
 

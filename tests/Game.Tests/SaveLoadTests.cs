@@ -11,20 +11,6 @@ public class SaveLoadTests
 {
     static readonly string[] s_endings = { ".json", "_voronoi.bytes", ".terrain", "_settings.bytes" };
 
-    // A house on the start cell, bought from the build menu: tried toward its corners farthest from the castle.
-    static void PlaceHouse()
-    {
-        GameHost.Execute("click Categories/General");
-        Vector3 castle = Map.instance.GetMainTarget().position;
-        foreach (Vector3 corner in Map.instance.startCell.GetAreaPoints(MapCell.CellAreaType.INSIDE).OrderByDescending(c => (c - castle).sqrMagnitude).Take(4))
-        {
-            if (Map.instance.GetBuildingsByType(BuildingType.HOUSE).Count > 0) break;
-            GameHost.Execute("click General buildings/House");
-            Vector3 p = Vector3.Lerp(castle, corner, 0.55f);
-            GameStart.ClickWorld(new Vector3(p.x, castle.y, p.z), 0, 2);
-        }
-    }
-
     static void Save(string name)
     {
         GameHost.Execute("key press Escape");
@@ -100,7 +86,7 @@ public class SaveLoadTests
     {
         GameStart.NewGame();
         GameStart.PlaceCastle();
-        PlaceHouse();
+        GameStart.Place("General", "House", Map.instance.startCell);
         Assert.Single(Map.instance.GetBuildingsByType(BuildingType.HOUSE));
         NewGameSettings.s_currentGameSettings.combatDifficulty = CombatDifficulty.HERO;
         ResourceManager.instance.ChangeResource(ResourceType.GOLD, -123f);
@@ -204,7 +190,7 @@ public class SaveLoadTests
         Load("town");
         Assert.Equal(timer, GameStart.Screen("Day night/Time"));
         Assert.True(GameHost.Find("Categories/General").activeInHierarchy);
-        PlaceHouse();
+        GameStart.Place("General", "House", Map.instance.startCell);
         Assert.Single(Map.instance.GetBuildingsByType(BuildingType.HOUSE));
         Assert.Empty(Engine.LoggedErrors);
     }

@@ -107,10 +107,7 @@ public class SettingsTests
         Assert.Contains("MainGUI/Settings/Keys settings/CAMERA_FORWARD/Key/Label: K", GameHost.ScreenTexts());
         GameHost.Execute("click Settings/Back");
 
-        GameHost.Execute("click New game");
-        GameHost.Execute("set New game settings/Tutorial false");
-        GameHost.Execute("click Start");
-        GameHost.Execute("frames 30");
+        GameStart.NewGameFromMenu();
         Transform holder = CameraHolder.instance.transform;
         float z = holder.position.z;
         GameHost.Execute("key down W");

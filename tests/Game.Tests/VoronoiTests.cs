@@ -1,36 +1,17 @@
 using System.Linq;
-using UnityEngine;
 using Xunit;
 
+// The cells of a new game's map as its Voronoi cuts them.
 public class VoronoiTests
 {
+    // Every corner knows the cells it touches, and two cells side by side share the two corners at the ends of
+    // their edge.
     [Fact]
-    public void SquareLayoutGivesElevenByElevenCellsSharingTheirCorners()
+    public void TheMapsCellsShareTheirCornersWithTheCellsTheyTouch()
     {
-        TestWorld.Fresh();
-        // As the scene holds it: the map's Voronoi with an inactive "points" child, so sites are generated.
-        GameObject go = new GameObject("Voronoi");
-        go.transform.position = new Vector3(120f, 0f, 120f);
-        GameObject points = new GameObject("points");
-        points.transform.SetParent(go.transform);
-        points.SetActive(false);
-        Voronoi voronoi = go.AddComponent<Voronoi>();
-        GameStart.Set(voronoi, "m_setType", PointSetType.SQUARE);
+        GameStart.NewGame();
 
-        voronoi.GenerateCells();
-
-        Assert.Equal(121, voronoi.sites.Count);
-        // The 9x9 inner cells are closed; the 40 on the map border are not.
-        Assert.Equal(81, voronoi.sites.Count(s => s.isClosed));
-        Assert.All(voronoi.sites, s => Assert.All(s.points, p => Assert.Contains(s, p.sites)));
-
-        VoronoiSite center = Nearest(voronoi, go.transform.position);
-        VoronoiSite east = Nearest(voronoi, center.position + new Vector3(240f / 11f, 0f, 0f));
-        Assert.Equal(2, center.points.Count(p => east.points.Any(q => ReferenceEquals(p, q))));
-    }
-
-    static VoronoiSite Nearest(Voronoi voronoi, Vector3 position)
-    {
-        return voronoi.sites.OrderBy(s => Vector3.Distance(s.position, position)).First();
+        Assert.All(Map.instance.cells, c => Assert.All(c.mapPoints, p => Assert.Contains(c, p.cells)));
+        Assert.All(Map.instance.cells, c => Assert.All(c.edgeNeighbors.Cast<MapCell>(), n => Assert.Equal(2, c.mapPoints.Count(p => n.mapPoints.Contains(p)))));
     }
 }

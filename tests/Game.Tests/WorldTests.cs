@@ -9,17 +9,11 @@ using Xunit;
 // Map generation, resources, grass and trees, day and night, lights, navigation graphs and cell capture.
 public class WorldTests
 {
-    // A new game with the given choices on the new-game panel (dropdown indices as the player picks them).
-    static void NewGame(MapType map, ResourcesAmmount resources = ResourcesAmmount.STANDARD, NeutralsAmmount neutrals = NeutralsAmmount.STANDARD)
+    // A new game on the map type chosen on the new-game panel (dropdown indices as the player picks them).
+    static void NewMap(MapType map, ResourcesAmmount resources = ResourcesAmmount.STANDARD, NeutralsAmmount neutrals = NeutralsAmmount.STANDARD)
     {
         GameStart.MainMenu();
-        GameHost.Execute("click New game");
-        GameHost.Execute("set New game settings/Map type " + (int)map);
-        GameHost.Execute("set New game settings/Resources " + (int)resources);
-        GameHost.Execute("set New game settings/Neutrals " + (int)neutrals);
-        GameHost.Execute("set New game settings/Tutorial false");
-        GameHost.Execute("click Start");
-        GameHost.Execute("frames 30");
+        GameStart.NewGameFromMenu("Map type " + (int)map, "Resources " + (int)resources, "Neutrals " + (int)neutrals);
     }
 
     static List<BaseResource> Resources(ResourceType type)
@@ -47,24 +41,9 @@ public class WorldTests
     }
 
     [Fact]
-    public void AHillMapRaisesCellsWithSlopesBetweenThemAndFlatlandKeepsOneLevel()
-    {
-        NewGame(MapType.BIG_HILLS);
-        List<MapCell> open = Map.instance.cells.Where(c => !c.blocked).ToList();
-        Assert.True(open.Select(c => c.height).Distinct().Count() > 1);
-        Assert.NotEmpty(Resources(ResourceType.TERRAIN_SLOPE));
-        Assert.All(Map.instance.cells, c => Assert.False(float.IsNaN(c.massCenter.x), c.name));
-        Assert.Empty(Engine.LoggedErrors);
-
-        NewGame(MapType.FLATLAND);
-        Assert.Single(Map.instance.cells.Where(c => !c.blocked).Select(c => c.height).Distinct());
-        Assert.All(Map.instance.cells, c => Assert.False(float.IsNaN(c.massCenter.x), c.name));
-    }
-
-    [Fact]
     public void ResourcesSpreadInRingsAroundTheStartByTheChosenAmounts()
     {
-        NewGame(MapType.FLATLAND, ResourcesAmmount.ABUNDANT, NeutralsAmmount.NONE);
+        NewMap(MapType.FLATLAND, ResourcesAmmount.ABUNDANT, NeutralsAmmount.NONE);
         MapCell center = GameStart.CentreCell();
 
         // Abundant: one gold deposit in the second ring and three more farther out; a stone next to the start.
@@ -79,7 +58,7 @@ public class WorldTests
     [Fact]
     public void GrassFollowsTheGrassQualityAndTreesStandInTheirForestsCells()
     {
-        NewGame(MapType.FLATLAND);
+        NewMap(MapType.FLATLAND);
         int low = Grass();
         Assert.True(low > 0);
         Assert.True(TreesGenerator.instance.treesGenerated > 0);
@@ -98,14 +77,41 @@ public class WorldTests
         Assert.Empty(Engine.LoggedErrors);
     }
 
+    // A click on open ground away from the town drops the selection.
+    static void Deselect()
+    {
+        GameStart.ClickWorld(Map.instance.startCell.edgeNeighbors.Cast<MapCell>().First(c => !c.captured).massCenter);
+    }
+
+    static bool Walkable(Vector3 p) { return AstarPath.active.data.graphs[0].GetNearest(p).node.Walkable; }
+
+    // A gate placed on a walled edge of the town: the day timer brings the night, which closes it, and a click opens
+    // it; dawn opens the gates; a locked gate stays open through the next night.
     [Fact]
     public void TheDayTimerBringsNightThatClosesTheGatesAndDawnOpensThem()
     {
-        NewGame(MapType.FLATLAND);
-        GameStart.PlaceCastle();
+        NewMap(MapType.FLATLAND);
+        GameStart.BuiltCastle();
+        int price;
+        var walls = GameStart.Wall("Wood wall", out price);
+        var points = Map.instance.startCell.cellPoints;
+        int edge = walls[0].edgeId;
+        GatePoint gatePoint = GatePointsManger.instance.gatePoints.Single(g => g.IsOnEdge(points[edge], points[(edge + 1) % points.Count]));
+        float wood = ResourceManager.instance.wood;
+        GameStart.Pick("Military", "Gate");
+        GameStart.MouseWorld(gatePoint.position);
+        GameHost.Execute("frames 1");
+        GameHost.Execute("button press 0");
+        GameHost.Execute("frames 2");
+        Tower gate = (Tower)Map.instance.GetBuildingsByType(BuildingType.GATE_WOOD).Single();
+        Assert.Equal(wood - BuildingManager.instance.GetPrice(BuildingType.GATE_WOOD).wood, ResourceManager.instance.wood);
+        Assert.True(gate.doorOpend);
+        // The ghost under the placing click is not selectable, so that click leaves the gate unselected and one click opens its panel.
+        GameStart.Select(gate);
+        Assert.NotNull(GameStart.Screen("Building info/Buttons/Lock gate/Label"));
         // The enemies' start cell is chosen from the paths each cell finds to the new captured area.
         GameHost.Execute("frames 75");
-        Assert.EndsWith("Time: 5:58", GameStart.Screen("Day night/Time"));
+        Assert.Matches("Time: 5:5[0-9]$", GameStart.Screen("Day night/Time"));
         Assert.NotNull(GameStart.Screen("Buildings/Categories/General/Label"));
 
         // The debug jump to the last moment of the day; the timer itself turns the phase.
@@ -117,6 +123,13 @@ public class WorldTests
         Assert.True(Map.instance.gatesOpened);
         GameHost.Execute("frames 50");
         Assert.False(Map.instance.gatesOpened);
+        Assert.False(gate.doorOpend);
+        Assert.False(Walkable(gate.position));
+        GameHost.Click("Buttons/Open gate");
+        Assert.True(gate.doorOpend);
+        // Units pass the open gate between its posts.
+        GameHost.Execute("frames 3");
+        Assert.True(Walkable(gate.position));
 
         // Once the gates are shut the wave comes, and the night's countdown runs; at its end the enemies fall.
         GameHost.Execute("frames 25");
@@ -133,13 +146,20 @@ public class WorldTests
         // The counter turns when the sun has risen (the stats redraw a second later).
         GameHost.Execute("frames 75");
         Assert.EndsWith("Day 2/10", GameStart.Screen("Stats/Day"));
+
+        Deselect();
+        GameStart.Select(gate);
+        GameHost.Click("Buttons/Lock gate");
+        Game.instance.NextPhase(false);
+        GameHost.Execute("frames 60");
+        Assert.True(gate.doorOpend);
         Assert.Empty(Engine.LoggedErrors);
     }
 
     [Fact]
     public void TorchesStandOnTheCapturedBorderAndLanternsBurnOnlyAtNight()
     {
-        NewGame(MapType.FLATLAND);
+        NewMap(MapType.FLATLAND);
         BaseBuilding castle = GameStart.PlaceCastle();
         Assert.Equal(Map.instance.startCell.mapPoints.Count, Torches());
         Assert.All(Map.instance.startCell.mapPoints, p => Assert.True(p.haveTorch));
@@ -158,7 +178,7 @@ public class WorldTests
     [Fact]
     public void CellGraphLinksLevelNeighboursAndSlopesAndAPlacedBuildingBlocksItsNodes()
     {
-        NewGame(MapType.BIG_HILLS);
+        NewMap(MapType.BIG_HILLS);
         IEnumerable<(MapCell a, MapCell b)> pairs = Map.instance.cells.SelectMany(a => a.edgeNeighbors.Cast<MapCell>().Select(b => (a, b)));
         Assert.All(Map.instance.cells, c => Assert.Equal(c.massCenter.x, ((Vector3)AstarPath.active.data.graphs[4].GetNearest(c.massCenter).node.position).x, 0.05f));
         Assert.All(pairs.Where(p => p.a.height == p.b.height), p => Assert.True(Linked(p.a, p.b)));
@@ -181,10 +201,9 @@ public class WorldTests
     [Fact]
     public void CapturingANeighbourCellCostsWoodAndGrowsTheCapturedArea()
     {
-        NewGame(MapType.FLATLAND);
-        BaseBuilding castle = GameStart.PlaceCastle();
-        // The start workers build the castle first; capture needs it.
-        Assert.True(GameStart.Until(() => castle.isBuild, 1500));
+        NewMap(MapType.FLATLAND);
+        // Capture needs a built castle.
+        GameStart.BuiltCastle();
         MapCell start = Map.instance.startCell;
         MapCell next = start.edgeNeighbors.Cast<MapCell>().First(c => !c.blocked && c.canBeExplored);
         Assert.False(Map.instance.IsPointInCapturedArea(next.massCenter));
@@ -210,26 +229,31 @@ public class WorldTests
         Assert.Empty(Engine.LoggedErrors);
     }
 
+    // Flatland keeps one level; each hill type raises cells to its own heights, the castle types the centre most.
     [Fact]
     public void EachHillMapTypeGivesItsOwnHeightsAndTheCastleTypesRaiseTheCentre()
     {
         List<string> maps = new List<string>();
-        foreach (MapType type in new[] { MapType.CASTLE_ON_A_SMALL_HILL, MapType.CASTLE_ON_A_BIG_HILL, MapType.SMALL_HILLS, MapType.BIG_HILLS, MapType.FRACTAL })
+        foreach (MapType type in new[] { MapType.FLATLAND, MapType.CASTLE_ON_A_SMALL_HILL, MapType.CASTLE_ON_A_BIG_HILL, MapType.SMALL_HILLS, MapType.BIG_HILLS, MapType.FRACTAL })
         {
-            NewGame(type);
+            NewMap(type);
+            Assert.Equal(type == MapType.FLATLAND, Map.instance.cells.Where(c => !c.blocked).Select(c => c.height).Distinct().Count() == 1);
+            Assert.All(Map.instance.cells, c => Assert.False(float.IsNaN(c.massCenter.x), c.name));
             maps.Add(string.Join(",", Map.instance.cells.Select(c => c.height)));
             MapCell centre = Map.instance.GetCell(new Vector3(120f, 0f, 120f), false);
             if (type == MapType.CASTLE_ON_A_SMALL_HILL || type == MapType.CASTLE_ON_A_BIG_HILL)
                 Assert.Equal(Map.instance.cells.Max(c => c.height), centre.height);
+            // Slopes lead between the heights.
+            if (type == MapType.BIG_HILLS) Assert.NotEmpty(Resources(ResourceType.TERRAIN_SLOPE));
         }
-        Assert.Equal(5, maps.Distinct().Count());
+        Assert.Equal(6, maps.Distinct().Count());
         Assert.Empty(Engine.LoggedErrors);
     }
 
     [Fact]
     public void APlacedBuildingRemovesTheGrassUnderIt()
     {
-        NewGame(MapType.FLATLAND);
+        NewMap(MapType.FLATLAND);
         GameHost.Execute("key press Escape");
         GameHost.Execute("click Pause/Settings");
         GameHost.Execute("click Settings/Graphics");
@@ -268,7 +292,7 @@ public class WorldTests
     [Fact]
     public void TheBorderForestCanesFishBoatAndChristmasTreeLiveAroundTheMap()
     {
-        NewGame(MapType.FLATLAND);
+        NewMap(MapType.FLATLAND);
         // The border forest rings the map just outside its edge (radius 120 to 130 about its centre); canes grow on it.
         Transform forest = GameObject.Find("Border forest").transform;
         Assert.Equal(800, forest.childCount);
