@@ -102,7 +102,6 @@ namespace UnityEngine.StandIn
         public static void SetKey(KeyCode key, bool down) { Input.SetKey(key, down); }
         public static void SetMousePosition(Vector3 position) { Input.SetMousePosition(position); }
         public static void SetScroll(float delta) { Input.SetScroll(delta); }
-        public static void SetInputString(string text) { Input.SetString(text); }
 
         public static void Step(int frames = 1)
         {

@@ -42,7 +42,6 @@ namespace UnityEngine
 
         internal static void SetMousePosition(Vector3 position) { s_mousePosition = position; }
         internal static void SetScroll(float delta) { s_pendingScroll = delta; }
-        internal static void SetString(string text) { s_pendingString = text; }
 
         internal static void BeginFrame()
         {

@@ -47,15 +47,6 @@ namespace UnityEngine
             return Math.Abs(gap) <= maxDelta ? target : current + (gap < 0f ? -maxDelta : maxDelta);
         }
 
-        // The shortest turn in degrees from current to target, in (-180, 180].
-        public static float DeltaAngle(float current, float target)
-        {
-            float turn = (target - current) % 360f;
-            if (turn > 180f) turn -= 360f;
-            else if (turn <= -180f) turn += 360f;
-            return turn;
-        }
-
         // True when the two differ by less than a millionth of the larger one's size (or are equal).
         public static bool Approximately(float a, float b)
         {
