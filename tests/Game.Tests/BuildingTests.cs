@@ -6,7 +6,7 @@ using UnityEngine;
 using UnityEngine.StandIn;
 using Xunit;
 
-// The build menu and placement, builders, levels, repair and ruins, walls, towers and gates.
+// The build menu and placement, builders, levels, repair and ruins, walls and towers (gates: WorldTests, by night).
 public class BuildingTests
 {
     [Fact]

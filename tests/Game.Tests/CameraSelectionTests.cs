@@ -13,9 +13,6 @@ public class CameraSelectionTests
 
     static void Mouse(Vector2 p) { GameHost.Execute("mouse " + F(p.x) + " " + F(p.y)); }
 
-    // The start soldiers the castle puts out.
-    static List<Agent> Knights() { return Game.instance.agents.FindAll(a => a.agentType == AgentType.KNIGHT); }
-
     // The selection box dragged with the left button around the agents.
     static void BoxAround(List<Agent> agents)
     {
@@ -90,7 +87,7 @@ public class CameraSelectionTests
         GameHost.Execute("frames 5");
         GameStart.NewGameFromMenu();
         GameStart.BuiltCastle();
-        List<Agent> knights = Knights();
+        List<Agent> knights = GameStart.Soldiers();
 
         GameStart.ClickWorld(knights[0].position + Vector3.up, 0);
         Assert.Same(knights[0], SelectionManager.instance.agents.Single());
@@ -115,7 +112,7 @@ public class CameraSelectionTests
     public void TheArmyButtonSelectsAllSoldiersCtrlDigitStoresThemAndTheFreeWorkersButtonPicksAnIdleWorker()
     {
         GameStart.StartTown();
-        List<Agent> knights = Knights();
+        List<Agent> knights = GameStart.Soldiers();
 
         GameHost.Execute("click Whole army");
         Assert.Equal(knights.OrderBy(k => k.id), SelectionManager.instance.agents.OrderBy(k => k.id));
@@ -144,7 +141,7 @@ public class CameraSelectionTests
     public void RightClickWalksTheSquadToAPointInFormationGivesItSlotsOnAWallAndSendsItAtAWolf()
     {
         GameStart.StartTown();
-        List<Agent> knights = Knights();
+        List<Agent> knights = GameStart.Soldiers();
         BoxAround(knights);
         Vector3 target = knights[0].position + new Vector3(10f, 0f, -8f);
 
@@ -176,7 +173,7 @@ public class CameraSelectionTests
     public void ASingleKnightOrderedToMoveWalksToThePoint()
     {
         GameStart.StartTown();
-        List<Agent> knights = Knights();
+        List<Agent> knights = GameStart.Soldiers();
         GameHost.Execute("frames 300");
         GameStart.ClickWorld(knights[0].position + Vector3.up, 0);
         Agent knight = SelectionManager.instance.agents.Single();

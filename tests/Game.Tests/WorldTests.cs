@@ -6,7 +6,7 @@ using UnityEngine;
 using UnityEngine.StandIn;
 using Xunit;
 
-// Map generation, resources, grass and trees, day and night, lights, navigation graphs and cell capture.
+// Map generation, resources, grass and trees, day and night with the gates, lights, navigation graphs and cell capture.
 public class WorldTests
 {
     // A new game on the map type chosen on the new-game panel (dropdown indices as the player picks them).
