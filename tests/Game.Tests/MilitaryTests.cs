@@ -82,20 +82,22 @@ public class MilitaryTests : IDisposable
     {
         BaseBuilding castle = GameStart.StartTown();
         List<Agent> knights = GameStart.Soldiers();
-        GameStart.Select(Build("Archery range"));
+        Vector3 dir = knights[0].position - castle.position;
+        dir.y = 0f;
+        // The range on a cell on the castle's other side, out of the way of the fight.
+        MapCell cell = GameStart.Capture(c => !c.occupiedNeutrals && c.resources.Count == 0 && GameStart.Roomy(c) && Vector3.Dot(c.massCenter - castle.position, dir) < 0f);
+        GameStart.Select(GameStart.Built(GameStart.Place("Military", "Archery range", cell)));
         ClickUi("Recruit/Ranged units/Archer");
         ClickUi("Recruit/Ranged units/Archer");
         Assert.True(GameStart.Until(() => GameStart.Soldiers().Count == knights.Count + 2, 1500));
         List<Agent> archers = GameStart.Soldiers().Except(knights).ToList();
         // The knights a line in front of the castle, the archers 3 m behind them; an orc comes at them.
-        Vector3 dir = knights[0].position - castle.position;
-        dir.y = 0f;
         Vector3 front = castle.position + dir.normalized * 10f;
         GameHost.Click("Army/Knights");
-        GameStart.ClickWorld(front, 1);
+        GameStart.ClickInView(front, 1);
         GameHost.Click("Army/Archers");
         Vector3 behind = front - dir.normalized * 3f;
-        GameStart.ClickWorld(behind, 1);
+        GameStart.ClickInView(behind, 1);
         Assert.True(GameStart.Until(() => archers.All(a => Vector3.Distance(a.position, behind) < 2f), 1000));
         List<AliveObject> hits = new List<AliveObject>();
         archers.ForEach(a => a.onDoDamage += (archer, target) => hits.Add(target));
