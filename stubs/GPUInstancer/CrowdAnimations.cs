@@ -2,7 +2,7 @@
 // the animator of each registered instance every frame by Time.deltaTime; the animator plays the clips the game
 // starts (up to four, blended by weights), loops them, and fires the animation events that the prototype
 // defines for a playing clip when that clip passes the event's frame. Not the asset's code; written from the
-// game's calls (GPUIAnimationClipData.animationClip is the older API the game reads).
+// game's calls.
 using System;
 using System.Collections.Generic;
 using System.Reflection;
@@ -71,14 +71,10 @@ namespace GPUInstancer.CrowdAnimations
         public List<GPUIAnimationEvent> animationEvents = new List<GPUIAnimationEvent>();
     }
 
-    public abstract class GPUIAnimatorWorkflow
+    public class GPUICrowdAnimator
     {
         public GPUIAnimationClipData[] currentAnimationClipData = new GPUIAnimationClipData[4];
         public Vector4 currentAnimationClipDataWeights;
-    }
-
-    public class GPUICrowdAnimator : GPUIAnimatorWorkflow
-    {
         readonly float[] m_times = new float[4];
         readonly float[] m_speeds = new float[4];
         float m_transitionLeft;

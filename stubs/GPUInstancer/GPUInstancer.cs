@@ -141,8 +141,8 @@ namespace GPUInstancer
         {
         }
 
-        // The game passes a Vector3 offset (the published API takes a float); it moves the collider's bounds. Grass lies
-        // on the terrain, so a detail cell goes when its centre is inside the bounds seen from above (x and z).
+        // The offset moves the collider's bounds. Grass lies on the terrain, so a detail cell goes when its centre is
+        // inside the bounds seen from above (x and z).
         public static void RemoveInstancesInsideCollider(GPUInstancerManager manager, Collider collider, Vector3 offset)
         {
             Terrain terrain = ((GPUInstancerTerrainManager)manager).terrain;

@@ -1,4 +1,4 @@
-// Stand-in for namespaces the game imports but never uses (DOTween, GOG Galaxy, HexasphereGrid, NavMeshPlus,
+// Stand-in for namespaces the game imports but never uses (DOTween, Galaxy, HexasphereGrid, NavMeshPlus,
 // A* serialization, Unity.Profiling) and for ALINE's Drawing.Draw, imported with `using static`. A namespace
 // is only seen from another assembly when it holds a type, so each holds an empty internal one.
 namespace DG.Tweening

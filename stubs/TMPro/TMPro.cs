@@ -43,7 +43,7 @@ namespace TMPro
         [Serializable]
         public class OptionData
         {
-            [SerializeField] string m_Text;
+            [SerializeField] string m_text;
 
             public OptionData()
             {
@@ -51,68 +51,68 @@ namespace TMPro
 
             public OptionData(string text)
             {
-                m_Text = text;
+                m_text = text;
             }
 
             public string text
             {
-                get { return m_Text; }
-                set { m_Text = value; }
+                get { return m_text; }
+                set { m_text = value; }
             }
         }
 
-        [SerializeField] TMP_Text m_CaptionText;
-        [SerializeField] List<OptionData> m_Options = new List<OptionData>();
-        [SerializeField] int m_Value;
+        [SerializeField] TMP_Text m_caption;
+        [SerializeField] List<OptionData> m_options = new List<OptionData>();
+        [SerializeField] int m_value;
         public UnityEvent<int> onValueChanged = new UnityEvent<int>();
 
         public TMP_Text captionText
         {
-            get { return m_CaptionText; }
-            set { m_CaptionText = value; RefreshShownValue(); }
+            get { return m_caption; }
+            set { m_caption = value; RefreshShownValue(); }
         }
 
         public List<OptionData> options
         {
-            get { return m_Options; }
-            set { m_Options = value; RefreshShownValue(); }
+            get { return m_options; }
+            set { m_options = value; RefreshShownValue(); }
         }
 
         public int value
         {
-            get { return m_Value; }
+            get { return m_value; }
             set
             {
-                if (value == m_Value || m_Options.Count == 0)
+                if (value == m_value || m_options.Count == 0)
                     return;
-                m_Value = Math.Clamp(value, 0, m_Options.Count - 1);
+                m_value = Math.Clamp(value, 0, m_options.Count - 1);
                 RefreshShownValue();
-                onValueChanged.Invoke(m_Value);
+                onValueChanged.Invoke(m_value);
             }
         }
 
         void RefreshShownValue()
         {
-            if (m_CaptionText != null)
-                m_CaptionText.text = m_Options.Count > 0 ? m_Options[Math.Clamp(m_Value, 0, m_Options.Count - 1)].text ?? "" : "";
+            if (m_caption != null)
+                m_caption.text = m_options.Count > 0 ? m_options[Math.Clamp(m_value, 0, m_options.Count - 1)].text ?? "" : "";
         }
     }
 
     public class TMP_InputField : Selectable
     {
-        [SerializeField] string m_Text = "";
+        [SerializeField] string m_text = "";
         public UnityEvent<string> onValueChanged = new UnityEvent<string>();
         public UnityEvent<string> onEndEdit = new UnityEvent<string>();
 
         public string text
         {
-            get { return m_Text; }
+            get { return m_text; }
             set
             {
-                if (m_Text == (value ?? ""))
+                if (m_text == (value ?? ""))
                     return;
-                m_Text = value ?? "";
-                onValueChanged.Invoke(m_Text);
+                m_text = value ?? "";
+                onValueChanged.Invoke(m_text);
             }
         }
     }

@@ -16,16 +16,16 @@ namespace UnityEngine.Events
     [Serializable]
     public abstract class UnityEventBase
     {
-        [SerializeField] List<PersistentCall> m_PersistentCalls = new List<PersistentCall>();
+        [SerializeField] List<WiredCall> m_wiredCalls = new List<WiredCall>();
 
-        internal void AddPersistentCall(PersistentCall call)
+        internal void AddWiredCall(WiredCall call)
         {
-            m_PersistentCalls.Add(call);
+            m_wiredCalls.Add(call);
         }
 
-        internal void InvokePersistentCalls(object[] eventArgs)
+        internal void InvokeWiredCalls(object[] eventArgs)
         {
-            foreach (PersistentCall call in m_PersistentCalls.ToArray())
+            foreach (WiredCall call in m_wiredCalls.ToArray())
                 call.Invoke(eventArgs);
         }
     }
@@ -33,28 +33,28 @@ namespace UnityEngine.Events
     // An inspector-wired call: a method of the target (a component or a GameObject), called with no argument,
     // with the static argument when one is set, or else with the event's own arguments.
     [Serializable]
-    internal class PersistentCall
+    internal class WiredCall
     {
-        [SerializeField] internal Object m_Target;
-        [SerializeField] internal string m_MethodName;
-        [SerializeField] internal Object m_ObjectArgument;
-        [SerializeField] internal string m_StringArgument;
+        [SerializeField] internal Object target;
+        [SerializeField] internal string methodName;
+        [SerializeField] internal Object objectArgument;
+        [SerializeField] internal string textArgument;
 
         internal void Invoke(object[] eventArgs)
         {
-            if (m_Target == null)
+            if (target == null)
                 return;
-            bool hasStatic = m_ObjectArgument != null || m_StringArgument != null;
-            foreach (MethodInfo method in m_Target.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
+            bool hasStatic = objectArgument != null || textArgument != null;
+            foreach (MethodInfo method in target.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
             {
                 ParameterInfo[] parameters = method.GetParameters();
-                if (method.Name != m_MethodName || parameters.Length != (hasStatic ? 1 : eventArgs.Length) && parameters.Length != 0)
+                if (method.Name != methodName || parameters.Length != (hasStatic ? 1 : eventArgs.Length) && parameters.Length != 0)
                     continue;
                 object[] args = parameters.Length == 0 ? new object[0]
                     : hasStatic ? new object[] { StaticArgument(parameters[0].ParameterType) } : eventArgs;
                 try
                 {
-                    method.Invoke(m_Target, args);
+                    method.Invoke(target, args);
                 }
                 catch (TargetInvocationException e)
                 {
@@ -62,44 +62,44 @@ namespace UnityEngine.Events
                 }
                 return;
             }
-            Debug.LogError("UnityEvent: no method " + m_MethodName + " on " + m_Target);
+            Debug.LogError("UnityEvent: no method " + methodName + " on " + target);
         }
 
         object StaticArgument(Type type)
         {
-            if (m_ObjectArgument != null)
-                return m_ObjectArgument;
+            if (objectArgument != null)
+                return objectArgument;
             if (type.IsEnum)
-                return Enum.Parse(type, m_StringArgument);
-            return Convert.ChangeType(m_StringArgument, type, CultureInfo.InvariantCulture);
+                return Enum.Parse(type, textArgument);
+            return Convert.ChangeType(textArgument, type, CultureInfo.InvariantCulture);
         }
     }
 
     [Serializable]
     public class UnityEvent : UnityEventBase
     {
-        List<UnityAction> m_Calls;
+        List<UnityAction> m_listeners;
 
         public void AddListener(UnityAction call)
         {
-            (m_Calls ?? (m_Calls = new List<UnityAction>())).Add(call);
+            (m_listeners ?? (m_listeners = new List<UnityAction>())).Add(call);
         }
 
         public void RemoveListener(UnityAction call)
         {
-            m_Calls?.Remove(call);
+            m_listeners?.Remove(call);
         }
 
         public void RemoveAllListeners()
         {
-            m_Calls?.Clear();
+            m_listeners?.Clear();
         }
 
         public void Invoke()
         {
-            InvokePersistentCalls(new object[0]);
-            if (m_Calls != null)
-                foreach (UnityAction call in m_Calls.ToArray())
+            InvokeWiredCalls(new object[0]);
+            if (m_listeners != null)
+                foreach (UnityAction call in m_listeners.ToArray())
                     call();
         }
     }
@@ -107,28 +107,28 @@ namespace UnityEngine.Events
     [Serializable]
     public class UnityEvent<T0> : UnityEventBase
     {
-        List<UnityAction<T0>> m_Calls;
+        List<UnityAction<T0>> m_listeners;
 
         public void AddListener(UnityAction<T0> call)
         {
-            (m_Calls ?? (m_Calls = new List<UnityAction<T0>>())).Add(call);
+            (m_listeners ?? (m_listeners = new List<UnityAction<T0>>())).Add(call);
         }
 
         public void RemoveListener(UnityAction<T0> call)
         {
-            m_Calls?.Remove(call);
+            m_listeners?.Remove(call);
         }
 
         public void RemoveAllListeners()
         {
-            m_Calls?.Clear();
+            m_listeners?.Clear();
         }
 
         public void Invoke(T0 arg0)
         {
-            InvokePersistentCalls(new object[] { arg0 });
-            if (m_Calls != null)
-                foreach (UnityAction<T0> call in m_Calls.ToArray())
+            InvokeWiredCalls(new object[] { arg0 });
+            if (m_listeners != null)
+                foreach (UnityAction<T0> call in m_listeners.ToArray())
                     call(arg0);
         }
     }
@@ -143,12 +143,12 @@ namespace UnityEngine.StandIn
         // null, the event's own argument. Such calls are copied by Instantiate, as Unity copies them.
         public static void AddPersistentListener(Events.UnityEventBase unityEvent, Object target, string methodName, object argument = null)
         {
-            unityEvent.AddPersistentCall(new Events.PersistentCall
+            unityEvent.AddWiredCall(new Events.WiredCall
             {
-                m_Target = target,
-                m_MethodName = methodName,
-                m_ObjectArgument = argument as Object,
-                m_StringArgument = argument == null || argument is Object ? null : Convert.ToString(argument, CultureInfo.InvariantCulture)
+                target = target,
+                methodName = methodName,
+                objectArgument = argument as Object,
+                textArgument = argument == null || argument is Object ? null : Convert.ToString(argument, CultureInfo.InvariantCulture)
             });
         }
     }

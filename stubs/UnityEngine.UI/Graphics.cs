@@ -7,19 +7,19 @@ namespace UnityEngine.UI
 {
     public abstract class Graphic : UIBehaviour
     {
-        [SerializeField] Color m_Color = Color.white;
-        [SerializeField] bool m_RaycastTarget = true;
+        [SerializeField] Color m_color = Color.white;
+        [SerializeField] bool m_raycast = true;
 
         public virtual Color color
         {
-            get { return m_Color; }
-            set { m_Color = value; }
+            get { return m_color; }
+            set { m_color = value; }
         }
 
         public virtual bool raycastTarget
         {
-            get { return m_RaycastTarget; }
-            set { m_RaycastTarget = value; }
+            get { return m_raycast; }
+            set { m_raycast = value; }
         }
 
         public RectTransform rectTransform
@@ -38,37 +38,37 @@ namespace UnityEngine.UI
 
     public class Image : MaskableGraphic
     {
-        [SerializeField] Sprite m_Sprite;
-        [SerializeField] Material m_Material;
-        [SerializeField] float m_FillAmount = 1f;
+        [SerializeField] Sprite m_sprite;
+        [SerializeField] Material m_material;
+        [SerializeField] float m_fill = 1f;
 
         public Sprite sprite
         {
-            get { return m_Sprite; }
-            set { m_Sprite = value; }
+            get { return m_sprite; }
+            set { m_sprite = value; }
         }
 
         public Material material
         {
-            get { return m_Material; }
-            set { m_Material = value; }
+            get { return m_material; }
+            set { m_material = value; }
         }
 
         public float fillAmount
         {
-            get { return m_FillAmount; }
-            set { m_FillAmount = Math.Clamp(value, 0f, 1f); }
+            get { return m_fill; }
+            set { m_fill = Math.Clamp(value, 0f, 1f); }
         }
     }
 
     public class Text : MaskableGraphic
     {
-        [SerializeField] string m_Text = "";
+        [SerializeField] string m_text = "";
 
         public virtual string text
         {
-            get { return m_Text; }
-            set { m_Text = value ?? ""; }
+            get { return m_text; }
+            set { m_text = value ?? ""; }
         }
     }
 }

@@ -10,12 +10,12 @@ namespace UnityEngine.UI
 
     public abstract class HorizontalOrVerticalLayoutGroup : LayoutGroup
     {
-        [SerializeField] float m_Spacing;
+        [SerializeField] float m_spacing;
 
         public float spacing
         {
-            get { return m_Spacing; }
-            set { m_Spacing = value; }
+            get { return m_spacing; }
+            set { m_spacing = value; }
         }
     }
 

@@ -11,37 +11,37 @@ namespace UnityEngine.UI
     [Serializable]
     public struct ColorBlock
     {
-        [SerializeField] Color m_NormalColor;
-        [SerializeField] Color m_SelectedColor;
+        [SerializeField] Color m_normal;
+        [SerializeField] Color m_selected;
 
         public Color normalColor
         {
-            get { return m_NormalColor; }
-            set { m_NormalColor = value; }
+            get { return m_normal; }
+            set { m_normal = value; }
         }
 
         public Color selectedColor
         {
-            get { return m_SelectedColor; }
-            set { m_SelectedColor = value; }
+            get { return m_selected; }
+            set { m_selected = value; }
         }
     }
 
     public class Selectable : UIBehaviour
     {
-        [SerializeField] bool m_Interactable = true;
-        [SerializeField] ColorBlock m_Colors = new ColorBlock { normalColor = Color.white, selectedColor = new Color(0.9607843f, 0.9607843f, 0.9607843f, 1f) };
+        [SerializeField] bool m_interactable = true;
+        [SerializeField] ColorBlock m_colors = new ColorBlock { normalColor = Color.white, selectedColor = new Color(0.9f, 0.9f, 0.9f) };
 
         public bool interactable
         {
-            get { return m_Interactable; }
-            set { m_Interactable = value; }
+            get { return m_interactable; }
+            set { m_interactable = value; }
         }
 
         public ColorBlock colors
         {
-            get { return m_Colors; }
-            set { m_Colors = value; }
+            get { return m_colors; }
+            set { m_colors = value; }
         }
 
         public virtual void Select()
@@ -61,29 +61,29 @@ namespace UnityEngine.UI
     // Toggles of one group: turning one on turns the others off, and the one that is on can't be turned off.
     public class ToggleGroup : UIBehaviour
     {
-        internal readonly List<Toggle> m_Toggles = new List<Toggle>();
+        internal readonly List<Toggle> m_members = new List<Toggle>();
     }
 
     public class Toggle : Selectable
     {
-        [SerializeField] bool m_IsOn;
-        ToggleGroup m_Group;
+        [SerializeField] bool m_on;
+        ToggleGroup m_group;
         public UnityEvent<bool> onValueChanged = new UnityEvent<bool>();
 
         public ToggleGroup group
         {
-            get { return m_Group; }
+            get { return m_group; }
             set
             {
-                m_Group?.m_Toggles.Remove(this);
-                m_Group = value;
-                m_Group?.m_Toggles.Add(this);
+                m_group?.m_members.Remove(this);
+                m_group = value;
+                m_group?.m_members.Add(this);
             }
         }
 
         public bool isOn
         {
-            get { return m_IsOn; }
+            get { return m_on; }
             set { Set(value, true); }
         }
 
@@ -94,16 +94,16 @@ namespace UnityEngine.UI
 
         void Set(bool value, bool sendCallback)
         {
-            if (m_IsOn == value || !value && m_Group != null)
+            if (m_on == value || !value && m_group != null)
                 return;
-            m_IsOn = value;
-            if (m_Group != null)
+            m_on = value;
+            if (m_group != null)
             {
-                foreach (Toggle other in m_Group.m_Toggles.ToArray())
+                foreach (Toggle other in m_group.m_members.ToArray())
                 {
-                    if (other == this || !other.m_IsOn)
+                    if (other == this || !other.m_on)
                         continue;
-                    other.m_IsOn = false;
+                    other.m_on = false;
                     if (sendCallback)
                         other.onValueChanged.Invoke(false);
                 }
@@ -115,41 +115,41 @@ namespace UnityEngine.UI
 
     public class Slider : Selectable
     {
-        [SerializeField] float m_MinValue;
-        [SerializeField] float m_MaxValue = 1f;
-        [SerializeField] bool m_WholeNumbers;
-        [SerializeField] float m_Value;
+        [SerializeField] float m_min;
+        [SerializeField] float m_max = 1f;
+        [SerializeField] bool m_whole;
+        [SerializeField] float m_value;
         public UnityEvent<float> onValueChanged = new UnityEvent<float>();
 
         public float minValue
         {
-            get { return m_MinValue; }
-            set { m_MinValue = value; }
+            get { return m_min; }
+            set { m_min = value; }
         }
 
         public float maxValue
         {
-            get { return m_MaxValue; }
-            set { m_MaxValue = value; }
+            get { return m_max; }
+            set { m_max = value; }
         }
 
         public bool wholeNumbers
         {
-            get { return m_WholeNumbers; }
-            set { m_WholeNumbers = value; }
+            get { return m_whole; }
+            set { m_whole = value; }
         }
 
         public virtual float value
         {
-            get { return m_Value; }
+            get { return m_value; }
             set
             {
-                float clamped = Math.Clamp(value, Math.Min(m_MinValue, m_MaxValue), Math.Max(m_MinValue, m_MaxValue));
-                if (m_WholeNumbers)
+                float clamped = Math.Clamp(value, Math.Min(m_min, m_max), Math.Max(m_min, m_max));
+                if (m_whole)
                     clamped = (float)Math.Round(clamped);
-                if (m_Value == clamped)
+                if (m_value == clamped)
                     return;
-                m_Value = clamped;
+                m_value = clamped;
                 onValueChanged.Invoke(clamped);
             }
         }
@@ -157,12 +157,12 @@ namespace UnityEngine.UI
 
     public class Scrollbar : Selectable
     {
-        [SerializeField] float m_Value;
+        [SerializeField] float m_value;
 
         public float value
         {
-            get { return m_Value; }
-            set { m_Value = Math.Clamp(value, 0f, 1f); }
+            get { return m_value; }
+            set { m_value = Math.Clamp(value, 0f, 1f); }
         }
     }
 
@@ -171,7 +171,7 @@ namespace UnityEngine.UI
         [Serializable]
         public class OptionData
         {
-            [SerializeField] string m_Text;
+            [SerializeField] string m_text;
 
             public OptionData()
             {
@@ -179,29 +179,29 @@ namespace UnityEngine.UI
 
             public OptionData(string text)
             {
-                m_Text = text;
+                m_text = text;
             }
 
             public string text
             {
-                get { return m_Text; }
-                set { m_Text = value; }
+                get { return m_text; }
+                set { m_text = value; }
             }
         }
 
-        [SerializeField] List<OptionData> m_Options = new List<OptionData>();
-        [SerializeField] int m_Value;
+        [SerializeField] List<OptionData> m_options = new List<OptionData>();
+        [SerializeField] int m_value;
         public UnityEvent<int> onValueChanged = new UnityEvent<int>();
 
         public List<OptionData> options
         {
-            get { return m_Options; }
-            set { m_Options = value; }
+            get { return m_options; }
+            set { m_options = value; }
         }
 
         public int value
         {
-            get { return m_Value; }
+            get { return m_value; }
             set { Set(value, true); }
         }
 
@@ -212,29 +212,29 @@ namespace UnityEngine.UI
 
         void Set(int value, bool sendCallback)
         {
-            if (value == m_Value || m_Options.Count == 0)
+            if (value == m_value || m_options.Count == 0)
                 return;
-            m_Value = Math.Clamp(value, 0, m_Options.Count - 1);
+            m_value = Math.Clamp(value, 0, m_options.Count - 1);
             if (sendCallback)
-                onValueChanged.Invoke(m_Value);
+                onValueChanged.Invoke(m_value);
         }
     }
 
     public class InputField : Selectable
     {
-        [SerializeField] string m_Text = "";
+        [SerializeField] string m_text = "";
         public UnityEvent<string> onValueChanged = new UnityEvent<string>();
         public UnityEvent<string> onEndEdit = new UnityEvent<string>();
 
         public string text
         {
-            get { return m_Text; }
+            get { return m_text; }
             set
             {
-                if (m_Text == (value ?? ""))
+                if (m_text == (value ?? ""))
                     return;
-                m_Text = value ?? "";
-                onValueChanged.Invoke(m_Text);
+                m_text = value ?? "";
+                onValueChanged.Invoke(m_text);
             }
         }
     }

@@ -1,49 +1,31 @@
-// Stand-in for UnityEngine (Unity engine core): Random, an xorshift128 generator seeded by the host. Not Unity's code; written from the game's calls.
+// Stand-in for UnityEngine (Unity engine core): Random, on System.Random with the host's seed. Not Unity's code;
+// written from the game's calls.
 using System;
 
 namespace UnityEngine
 {
     public static class Random
     {
-        static uint s_x, s_y, s_z, s_w;
+        static System.Random s_random = new System.Random(0);
 
-        static Random() { Seed(0); }
+        internal static void Seed(int seed) { s_random = new System.Random(seed); }
 
-        internal static void Seed(int seed)
-        {
-            s_x = (uint)seed;
-            s_y = s_x * 1812433253u + 1u;
-            s_z = s_y * 1812433253u + 1u;
-            s_w = s_z * 1812433253u + 1u;
-        }
-
-        static uint Next()
-        {
-            uint t = s_x ^ (s_x << 11);
-            s_x = s_y;
-            s_y = s_z;
-            s_z = s_w;
-            s_w = s_w ^ (s_w >> 19) ^ t ^ (t >> 8);
-            return s_w;
-        }
-
-        public static float value { get { return (Next() & 0x7FFFFFu) / 8388607f; } }
+        public static float value { get { return (float)s_random.NextDouble(); } }
 
         public static float Range(float minInclusive, float maxInclusive) { return minInclusive + (maxInclusive - minInclusive) * value; }
 
+        // maxExclusive is left out, also when it is the smaller of the two.
         public static int Range(int minInclusive, int maxExclusive)
         {
-            if (minInclusive == maxExclusive) return minInclusive;
-            if (minInclusive < maxExclusive) return (int)(minInclusive + Next() % (uint)(maxExclusive - minInclusive));
-            return (int)(minInclusive - Next() % (uint)(minInclusive - maxExclusive));
+            return minInclusive <= maxExclusive ? s_random.Next(minInclusive, maxExclusive) : minInclusive - s_random.Next(minInclusive - maxExclusive);
         }
 
         public static Vector2 insideUnitCircle
         {
             get
             {
-                float a = value * 2f * (float)Math.PI, r = (float)Math.Sqrt(value);
-                return new Vector2(r * (float)Math.Cos(a), r * (float)Math.Sin(a));
+                double angle = s_random.NextDouble() * 2.0 * Math.PI, radius = Math.Sqrt(s_random.NextDouble());
+                return new Vector2((float)(radius * Math.Cos(angle)), (float)(radius * Math.Sin(angle)));
             }
         }
 
@@ -51,11 +33,11 @@ namespace UnityEngine
         {
             get
             {
-                float z = value * 2f - 1f, a = value * 2f * (float)Math.PI, r = (float)Math.Sqrt(1f - z * z);
-                return new Vector3(r * (float)Math.Cos(a), r * (float)Math.Sin(a), z);
+                double height = s_random.NextDouble() * 2.0 - 1.0, angle = s_random.NextDouble() * 2.0 * Math.PI, radius = Math.Sqrt(1.0 - height * height);
+                return new Vector3((float)(radius * Math.Cos(angle)), (float)(radius * Math.Sin(angle)), (float)height);
             }
         }
 
-        public static Vector3 insideUnitSphere { get { return onUnitSphere * (float)Math.Pow(value, 1.0 / 3.0); } }
+        public static Vector3 insideUnitSphere { get { return onUnitSphere * (float)Math.Cbrt(s_random.NextDouble()); } }
     }
 }

@@ -222,10 +222,6 @@ namespace UnityEngine
                 (xz - wy) * point.x + (yz + wx) * point.y + (1f - (xx + yy)) * point.z);
         }
 
-        // The documented test: the two are equal when their dot product is within a millionth of 1.
-        public static bool operator ==(Quaternion lhs, Quaternion rhs) { return Dot(lhs, rhs) > 0.999999f; }
-        public static bool operator !=(Quaternion lhs, Quaternion rhs) { return !(lhs == rhs); }
-
         public readonly bool Equals(Quaternion other) { return x.Equals(other.x) && y.Equals(other.y) && z.Equals(other.z) && w.Equals(other.w); }
         public override readonly bool Equals(object other) { return other is Quaternion q && Equals(q); }
         public override readonly int GetHashCode() { return HashCode.Combine(x, y, z, w); }
