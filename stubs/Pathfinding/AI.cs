@@ -25,9 +25,11 @@ namespace Pathfinding
         public bool updatePosition = true;
         public bool updateRotation = true;
         public float pickNextWaypointDist = 2f;
-        public float endReachedDistance = 0.2f;
         public bool constrainInsideGraph;
         public RVODestinationCrowdedBehavior rvoDensityBehavior = new RVODestinationCrowdedBehavior();
+
+        // The end of the path counts as reached this close to it.
+        const float ArriveDistance = 0.2f;
 
         protected Seeker seeker;
         protected readonly PathInterpolator interpolator = new PathInterpolator();
@@ -56,7 +58,7 @@ namespace Pathfinding
 
         public bool reachedDestination
         {
-            get { return reachedEndOfPath && interpolator.valid && remainingDistance + XZ(destination - interpolator.endPoint).magnitude <= endReachedDistance; }
+            get { return reachedEndOfPath && interpolator.valid && remainingDistance + XZ(destination - interpolator.endPoint).magnitude <= ArriveDistance; }
         }
 
         protected virtual bool shouldRecalculatePath
@@ -108,7 +110,7 @@ namespace Pathfinding
                 float step = rotationSpeed * dt;
                 transform.rotation = Quaternion.Euler(0f, yaw + Math.Max(-step, Math.Min(step, delta)), 0f);
             }
-            if (remainingDistance <= endReachedDistance) reachedEndOfPath = true;
+            if (remainingDistance <= ArriveDistance) reachedEndOfPath = true;
         }
 
         /// <summary>Asks the Seeker for a path from the current position to destination (nothing while destination is unset).</summary>
@@ -144,7 +146,7 @@ namespace Pathfinding
             }
             interpolator.SetPath(newPath.vectorPath);
             interpolator.MoveToClosestPoint(position);
-            reachedEndOfPath = remainingDistance <= endReachedDistance;
+            reachedEndOfPath = remainingDistance <= ArriveDistance;
         }
 
         void ClearPath()

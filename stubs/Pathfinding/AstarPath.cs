@@ -5,7 +5,7 @@ using UnityEngine;
 using Pathfinding;
 
 /// <summary>
-/// Holds the graphs. Scans them at Start (when scanOnStartup) or on Scan(). Work items and graph
+/// Holds the graphs. Scans them at Start or on Scan(). Work items and graph
 /// updates run in this component's Update (or at once on FlushWorkItems); paths requested by seekers
 /// are computed and returned in its first Update of a later frame.
 /// </summary>
@@ -20,8 +20,6 @@ public class AstarPath : VersionedMonoBehaviour
     public static OnScanDelegate OnGraphsUpdated;
 
     public AstarData data = new AstarData();
-
-    public bool scanOnStartup = true;
 
     internal static bool s_areasDirty = true;
 
@@ -45,7 +43,7 @@ public class AstarPath : VersionedMonoBehaviour
 
     void Start()
     {
-        if (scanOnStartup) Scan();
+        Scan();
     }
 
     void OnDestroy()

@@ -42,8 +42,6 @@ namespace Pathfinding
     /// <summary>Height and obstacle checks of a grid scan.</summary>
     public class GraphCollision
     {
-        public bool heightCheck = true;
-        public float fromHeight = 100f;
         public LayerMask heightMask = -1;
         public bool collisionCheck = true;
         public LayerMask mask;
@@ -51,7 +49,7 @@ namespace Pathfinding
     }
 
     /// <summary>
-    /// A grid of nodes on the surfaces found by rays cast straight down from fromHeight above the
+    /// A grid of nodes on the surfaces found by rays cast straight down from RayHeight above the
     /// graph centre (colliders of collision.heightMask). A node is unwalkable when no surface is found
     /// or when a collider of collision.mask stands in the column of collision.height above it.
     /// Neighbours (8 directions, diagonals only past two walkable sides) connect when their height
@@ -61,6 +59,7 @@ namespace Pathfinding
     {
         static readonly int[] s_dx = { 0, 1, 0, -1, 1, 1, -1, -1 };
         static readonly int[] s_dz = { -1, 0, 1, 0, -1, 1, 1, -1 };
+        const float RayHeight = 100f;
 
         public Vector3 center;
         public int width;
@@ -136,24 +135,17 @@ namespace Pathfinding
             Vector3 cell = origin + new Vector3((x + 0.5f) * nodeSize, 0f, (z + 0.5f) * nodeSize);
             List<float> surfaces = new List<float>();
             List<Vector2> obstacles = new List<Vector2>();
-            if (collision.heightCheck)
+            int heightMask = collision.heightMask;
+            int obstacleMask = collision.collisionCheck ? (int)collision.mask : 0;
+            RaycastHit[] hits = Physics.RaycastAll(new Ray(cell + Vector3.up * RayHeight, Vector3.down), RayHeight + 0.005f, heightMask | obstacleMask);
+            Array.Sort(hits, (a, b) => a.distance.CompareTo(b.distance));
+            foreach (RaycastHit hit in hits)
             {
-                int heightMask = collision.heightMask;
-                int obstacleMask = collision.collisionCheck ? (int)collision.mask : 0;
-                RaycastHit[] hits = Physics.RaycastAll(new Ray(cell + Vector3.up * collision.fromHeight, Vector3.down), collision.fromHeight + 0.005f, heightMask | obstacleMask);
-                Array.Sort(hits, (a, b) => a.distance.CompareTo(b.distance));
-                foreach (RaycastHit hit in hits)
-                {
-                    if (hit.collider.isTrigger) continue;
-                    int layerBit = 1 << hit.collider.gameObject.layer;
-                    if ((layerBit & obstacleMask) != 0) obstacles.Add(new Vector2(hit.collider.bounds.min.y, hit.point.y));
-                    if ((layerBit & heightMask) == 0) continue;
-                    if (surfaces.Count == 0 || (layered && surfaces[surfaces.Count - 1] - hit.point.y >= characterHeight)) surfaces.Add(hit.point.y);
-                }
-            }
-            else
-            {
-                surfaces.Add(center.y);
+                if (hit.collider.isTrigger) continue;
+                int layerBit = 1 << hit.collider.gameObject.layer;
+                if ((layerBit & obstacleMask) != 0) obstacles.Add(new Vector2(hit.collider.bounds.min.y, hit.point.y));
+                if ((layerBit & heightMask) == 0) continue;
+                if (surfaces.Count == 0 || (layered && surfaces[surfaces.Count - 1] - hit.point.y >= characterHeight)) surfaces.Add(hit.point.y);
             }
             bool noGround = surfaces.Count == 0;
             if (noGround) surfaces.Add(center.y);
@@ -340,12 +332,10 @@ namespace Pathfinding
     /// <summary>A grid graph that keeps every surface found in a cell as its own layer, lowest first.</summary>
     public class LayerGridGraph : GridGraph
     {
-        /// <summary>Surfaces closer than this below the one above are dropped.</summary>
-        public float mergeSpanRange = 0.5f;
-
         internal override bool layered { get { return true; } }
 
-        internal override float characterHeight { get { return mergeSpanRange; } }
+        // Surfaces closer than this below the one above are dropped.
+        internal override float characterHeight { get { return 0.5f; } }
 
         public GridNodeBase GetNode(int x, int z, int layer)
         {

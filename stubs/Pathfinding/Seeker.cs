@@ -151,14 +151,13 @@ namespace Pathfinding
 
     /// <summary>
     /// While enabled, connects the walkable node nearest to this transform with the one nearest to
-    /// end (both ways unless oneWay), at the straight-line cost times costFactor; after every graph
+    /// end (both ways), at the straight-line cost times costFactor; after every graph
     /// update it links the nodes nearest then (a surface made since may be nearer).
     /// </summary>
     public class NodeLink2 : GraphModifier
     {
         public Transform end;
         public float costFactor = 1f;
-        public bool oneWay;
 
         GraphNode m_start;
         GraphNode m_end;
@@ -194,7 +193,7 @@ namespace Pathfinding
             if (a == null || b == null || a == b) return;
             uint cost = (uint)Math.Round(Vector3.Distance((Vector3)a.position, (Vector3)b.position) * Int3.Precision * costFactor);
             a.AddConnection(b, cost);
-            if (!oneWay) b.AddConnection(a, cost);
+            b.AddConnection(a, cost);
             m_start = a;
             m_end = b;
         }

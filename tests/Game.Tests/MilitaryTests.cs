@@ -336,7 +336,7 @@ public class MilitaryTests : IDisposable
         Vector3 side = catapult.position - castle;
         side.y = 0f;
         side.Normalize();
-        CameraHolder.instance.Load(castle, Mathf.Atan2(-side.x, -side.z) * Mathf.Rad2Deg);
+        CameraHolder.instance.Load(castle, Mathf.Atan2(-side.x, -side.z) * 180f / Mathf.PI);
         GameHost.Execute("click Whole army");
         GameStart.ClickWorld(castle + side * 5f, 1);
 

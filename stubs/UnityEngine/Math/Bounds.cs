@@ -21,7 +21,7 @@ namespace UnityEngine
         public Vector3 min { readonly get { return m_middle - m_half; } set { SetMinMax(value, max); } }
         public Vector3 max { readonly get { return m_middle + m_half; } set { SetMinMax(min, value); } }
 
-        public void SetMinMax(Vector3 min, Vector3 max)
+        internal void SetMinMax(Vector3 min, Vector3 max)
         {
             m_half = (max - min) * 0.5f;
             m_middle = min + m_half;

@@ -8,7 +8,7 @@ namespace UnityEngine
         public const float PI = (float)Math.PI;
         public const float Infinity = float.PositiveInfinity;
         public const float Deg2Rad = PI * 2f / 360f;
-        public const float Rad2Deg = 1f / Deg2Rad;
+        internal const float Rad2Deg = 1f / Deg2Rad;
         public static readonly float Epsilon = float.Epsilon;
         // Not in Unity: the game calls it.
         public const float NaN = float.NaN;
@@ -41,7 +41,7 @@ namespace UnityEngine
         public static float Lerp(float a, float b, float t) { return a + (b - a) * Clamp01(t); }
 
         // Towards target by at most maxDelta, never past it; a negative step moves away.
-        public static float MoveTowards(float current, float target, float maxDelta)
+        internal static float MoveTowards(float current, float target, float maxDelta)
         {
             float gap = target - current;
             return Math.Abs(gap) <= maxDelta ? target : current + (gap < 0f ? -maxDelta : maxDelta);
