@@ -329,9 +329,7 @@ namespace Host
         // along the south rim and back to its landing, and the Christmas tree (it switches itself off outside December).
         // Fish swim in each lake (the lake prefab). The border forest rings the map just outside its edge; the canes are
         // scattered over the map at Start, where the terrain still lies flat at the ground height (the map is made later),
-        // so their height band is set around that. Both draw from the one random at Start, before the map is made. The
-        // forest's tree count (800, the spawner's default is 2000) keeps seed 1 off the big-hill draw, whose low ground
-        // this host's terrain does not follow (README).
+        // so their height band is set around that. Both draw from the one random at Start, before the map is made.
         static void BuildAmbient(List<GameObject> roots)
         {
             Vector3 centre = new Vector3(MapSize / 2f, GroundHeight, MapSize / 2f);
@@ -339,7 +337,7 @@ namespace Host
             Add<MeshRenderer>(borderTree);
             GameObject forest = Root("Border forest", roots);
             forest.transform.position = centre;
-            Add<BorderForestSpawner>(forest, "m_radius", MapSize / 2f, "m_offset", 10f, "m_maxTreeCount", 800f, "m_tree", borderTree);
+            Add<BorderForestSpawner>(forest, "m_radius", MapSize / 2f, "m_offset", 10f, "m_tree", borderTree);
             GameObject cane = Prefab("Cane");
             Add<MeshRenderer>(cane);
             GameObject canes = Root("Canes", roots);

@@ -8,7 +8,9 @@ using UnityEngine;
 // Starts the program as a player does: into the main menu, then a new game on a generated map.
 public static class GameStart
 {
-    public static string MainMenu(int seed = 1)
+    // Seed 2 draws a new game whose start cell lies at the terrain's flat ground height of 6, so walls on it are built
+    // (README: Rendering).
+    public static string MainMenu(int seed = 2)
     {
         string data = TestWorld.Fresh(seed);
         GameHost.Start(data, seed, null);
@@ -16,7 +18,7 @@ public static class GameStart
         return data;
     }
 
-    public static string NewGame(bool tutorial = false, int seed = 1)
+    public static string NewGame(bool tutorial = false, int seed = 2)
     {
         string data = MainMenu(seed);
         GameHost.Execute("click New game");
