@@ -206,6 +206,9 @@ public class BuildingTests
         float wood = ResourceManager.instance.wood - house.nextLvlPrice.wood;
         int places = ResourceManager.instance.workerPlaces;
 
+        // The view turned to look from the house's side away from the castle, which may stand in front of it.
+        Vector3 side = house.position - Castle.instance.position;
+        CameraHolder.instance.Load(house.position, Mathf.Atan2(-side.x, -side.z) * 180f / Mathf.PI);
         Select(house);
         GameHost.Click("Buttons/Level up");
 

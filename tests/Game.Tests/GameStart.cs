@@ -8,9 +8,9 @@ using UnityEngine;
 // Starts the program as a player does: into the main menu, then a new game on a generated map.
 public static class GameStart
 {
-    // Seed 2 draws a new game whose start cell lies at the terrain's flat ground height of 6, so walls on it are built
+    // Seed 8 draws a new game whose start cell lies at the terrain's flat ground height of 6, so walls on it are built
     // (README: Rendering).
-    public static string MainMenu(int seed = 2)
+    public static string MainMenu(int seed = 8)
     {
         string data = TestWorld.Fresh(seed);
         GameHost.Start(data, seed, null);
@@ -18,7 +18,7 @@ public static class GameStart
         return data;
     }
 
-    public static string NewGame(bool tutorial = false, int seed = 2)
+    public static string NewGame(bool tutorial = false, int seed = 8)
     {
         string data = MainMenu(seed);
         GameHost.Execute("click New game");

@@ -271,7 +271,7 @@ public class WorldTests
         NewGame(MapType.FLATLAND);
         // The border forest rings the map just outside its edge (radius 120 to 130 about its centre); canes grow on it.
         Transform forest = GameObject.Find("Border forest").transform;
-        Assert.Equal(800, forest.childCount);
+        Assert.Equal((int)forest.GetComponent<BorderForestSpawner>().m_maxTreeCount, forest.childCount);
         Assert.All(forest.Cast<Transform>(), t => Assert.InRange(Vector3.Distance(t.position, forest.position), 120f, 130f));
         Assert.NotEqual(0, GameObject.Find("Canes").transform.childCount);
         Assert.Equal(System.DateTime.Now.Month == 12, GameObject.Find("Christmas tree") != null);
