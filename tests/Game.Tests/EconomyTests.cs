@@ -190,8 +190,7 @@ public class EconomyTests
 
         WorkerAgent bartender = WorkerAt(tavern);
         Assert.True(bartender.HaveCondition(Conditions.BARTENDER));
-        Assert.True(GameStart.Until(() => tavern.workersInPlace.Contains(bartender), 400));
-        Assert.Equal(PrototypeType.man_bartender, GameStart.Get(bartender, "m_prototypeType"));
+        Assert.True(GameStart.Until(() => tavern.workersInPlace.Contains(bartender) && (PrototypeType)GameStart.Get(bartender, "m_prototypeType") == PrototypeType.man_bartender, 400));
         Assert.Equal(1.5f, ResourceManager.instance.mood);
 
         GameHost.Click("Workers/Worker 1");
@@ -352,7 +351,8 @@ public class EconomyTests
         Assert.Equal(new[] { 0.1f, 0.1f }, new[] { first.currentBonus, second.currentBonus });
 
         SpecialResourcesType leather = hut.GetComponent<ResourceBuilding>().specialResourcesType;
-        SpecialResourcesType other = first.currentResourceType == SpecialResourcesType.WOOL ? leather : SpecialResourcesType.WOOL;
+        SpecialResourcesType farmGood = farm.GetComponent<ResourceBuilding>().specialResourcesType;
+        SpecialResourcesType other = first.currentResourceType == farmGood ? leather : farmGood;
         Select(first);
         GameHost.Click("Market/Goods");
         GameHost.Click("Products/" + other);

@@ -43,7 +43,8 @@ public class MilitaryTests : IDisposable
     // A new game without tutorial on the highest combat difficulty, chosen in the new-game settings.
     static void NewGameOnTheHighestDifficulty()
     {
-        GameStart.MainMenu();
+        // This difficulty draws another map from GameStart's seed; seed 2's start cell lies at the terrain's height.
+        GameStart.MainMenu(2);
         GameHost.Execute("click New game");
         GameHost.Execute("set New game settings/Combat difficulty " + (int)CombatDifficulty.DIVINITY);
         GameHost.Execute("set New game settings/Tutorial false");

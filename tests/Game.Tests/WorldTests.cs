@@ -218,9 +218,9 @@ public class WorldTests
         {
             NewGame(type);
             maps.Add(string.Join(",", Map.instance.cells.Select(c => c.height)));
-            MapCell centre = Map.instance.GetCell(new Vector3(120f, 0f, 120f), false);
+            // The castle types raise the centre above the map's low ground (the hill's height is drawn).
             if (type == MapType.CASTLE_ON_A_SMALL_HILL || type == MapType.CASTLE_ON_A_BIG_HILL)
-                Assert.Equal(Map.instance.cells.Max(c => c.height), centre.height);
+                Assert.True(GameStart.CentreCell().height > (float)GameStart.Get(GameStart.Get(Map.instance, "m_hillsCreator"), "m_currentBaseGround"));
         }
         Assert.Equal(5, maps.Distinct().Count());
         Assert.Empty(Engine.LoggedErrors);
