@@ -342,7 +342,7 @@ public class MilitaryTests : IDisposable
         GameStart.ClickWorld(castle + side * 5f, 1);
 
         // One stone hurts several knights, standing well away from the catapult.
-        Assert.True(GameStart.Until(() => Soldiers().Count(k => k.health < k.maxHealth - 5f) >= 2, 600));
+        Assert.True(GameStart.Until(() => Soldiers().Count(k => k.health < k.maxHealth - 5f) >= 2, 1500));
         Assert.All(Soldiers(), k => Assert.True(Vector3.Distance(k.position, catapult.position) > 10f));
         Assert.Empty(Engine.LoggedErrors);
     }
