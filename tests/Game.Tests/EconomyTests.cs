@@ -287,7 +287,8 @@ public class EconomyTests : IDisposable
         Assert.Equal(new[] { 0.1f, 0.1f }, new[] { first.currentBonus, second.currentBonus });
 
         SpecialResourcesType leather = hut.GetComponent<ResourceBuilding>().specialResourcesType;
-        SpecialResourcesType other = first.currentResourceType == SpecialResourcesType.WOOL ? leather : SpecialResourcesType.WOOL;
+        SpecialResourcesType farmGood = farm.GetComponent<ResourceBuilding>().specialResourcesType;
+        SpecialResourcesType other = first.currentResourceType == farmGood ? leather : farmGood;
         GameStart.Select(first);
         GameHost.Click("Market/Goods");
         GameHost.Click("Products/" + other);

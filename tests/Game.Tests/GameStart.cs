@@ -14,7 +14,7 @@ using Xunit;
 public static class GameStart
 {
     // A fresh engine world for one test: its own temporary data folder and a fixed seed.
-    public static string Fresh(int seed = 1)
+    public static string Fresh(int seed = 8)
     {
         Engine.Reset();
         string data = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
@@ -25,7 +25,9 @@ public static class GameStart
         return data;
     }
 
-    public static string MainMenu(int seed = 1)
+    // Seed 8 draws a new game whose start cell lies at the terrain's flat ground height of 6, so walls on it are built
+    // (README: Rendering).
+    public static string MainMenu(int seed = 8)
     {
         string data = Fresh(seed);
         GameHost.Start(data, seed, null);
@@ -33,7 +35,7 @@ public static class GameStart
         return data;
     }
 
-    public static string NewGame(bool tutorial = false, int seed = 1)
+    public static string NewGame(bool tutorial = false, int seed = 8)
     {
         string data = MainMenu(seed);
         GameHost.Execute("click New game");

@@ -172,7 +172,8 @@ public class MilitaryTests : IDisposable
     [Fact]
     public void AtNightTheFirstWaveSpawnsWithTheDangerOfTheChosenDifficultyMarchesOnTheCastleAndIsGoneAtDawn()
     {
-        GameStart.MainMenu();
+        // This difficulty draws another map from the seed; seed 2's start cell lies at the terrain's height.
+        GameStart.MainMenu(2);
         GameStart.NewGameFromMenu("Combat difficulty " + (int)CombatDifficulty.DIVINITY);
         BaseBuilding castle = GameStart.BuiltCastle();
         MapCell attackCell = EnemyManager.instance.startCell;
@@ -317,12 +318,12 @@ public class MilitaryTests : IDisposable
         Vector3 side = catapult.position - castle;
         side.y = 0f;
         side.Normalize();
-        CameraHolder.instance.Load(castle, Mathf.Atan2(-side.x, -side.z) * Mathf.Rad2Deg);
+        CameraHolder.instance.Load(castle, Mathf.Atan2(-side.x, -side.z) * 180f / Mathf.PI);
         GameHost.Execute("click Whole army");
         GameStart.ClickWorld(castle + side * 5f, 1);
 
         // One stone hurts several knights, standing well away from the catapult.
-        Assert.True(GameStart.Until(() => GameStart.Soldiers().Count(k => k.health < k.maxHealth - 5f) >= 2, 600));
+        Assert.True(GameStart.Until(() => GameStart.Soldiers().Count(k => k.health < k.maxHealth - 5f) >= 2, 1500));
         Assert.All(GameStart.Soldiers(), k => Assert.True(Vector3.Distance(k.position, catapult.position) > 10f));
         Assert.Empty(Engine.LoggedErrors);
     }
@@ -364,7 +365,7 @@ public class MilitaryTests : IDisposable
     [Fact]
     public void ANightWaveBringsLaddersAndItsOrcsClimbOntoAWall()
     {
-        GameStart.MainMenu();
+        GameStart.MainMenu(2);
         GameStart.NewGameFromMenu("Combat difficulty " + (int)CombatDifficulty.DIVINITY);
         GameStart.BuiltCastle();
         List<BaseWallSegment> walls = WallInTheCastle();

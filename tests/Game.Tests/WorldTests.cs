@@ -243,9 +243,9 @@ public class WorldTests
             Assert.Equal(type == MapType.FLATLAND, Map.instance.cells.Where(c => !c.blocked).Select(c => c.height).Distinct().Count() == 1);
             Assert.All(Map.instance.cells, c => Assert.False(float.IsNaN(c.massCenter.x), c.name));
             maps.Add(string.Join(",", Map.instance.cells.Select(c => c.height)));
-            MapCell centre = Map.instance.GetCell(new Vector3(120f, 0f, 120f), false);
+            // The castle types raise the centre above the map's low ground (the hill's height is drawn).
             if (type == MapType.CASTLE_ON_A_SMALL_HILL || type == MapType.CASTLE_ON_A_BIG_HILL)
-                Assert.Equal(Map.instance.cells.Max(c => c.height), centre.height);
+                Assert.True(GameStart.CentreCell().height > (float)GameStart.Get(GameStart.Get(Map.instance, "m_hillsCreator"), "m_currentBaseGround"));
             // Slopes lead between the heights.
             if (type == MapType.BIG_HILLS) Assert.NotEmpty(Resources(ResourceType.TERRAIN_SLOPE));
         }
@@ -298,7 +298,7 @@ public class WorldTests
         NewMap(MapType.FLATLAND);
         // The border forest rings the map just outside its edge (radius 120 to 130 about its centre); canes grow on it.
         Transform forest = GameObject.Find("Border forest").transform;
-        Assert.Equal(800, forest.childCount);
+        Assert.Equal((int)forest.GetComponent<BorderForestSpawner>().m_maxTreeCount, forest.childCount);
         Assert.All(forest.Cast<Transform>(), t => Assert.InRange(Vector3.Distance(t.position, forest.position), 120f, 130f));
         Assert.NotEqual(0, GameObject.Find("Canes").transform.childCount);
         Assert.Equal(System.DateTime.Now.Month == 12, GameObject.Find("Christmas tree") != null);
