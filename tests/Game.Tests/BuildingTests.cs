@@ -292,9 +292,11 @@ public class BuildingTests
         List<BaseWallSegment> walls = GameStart.Wall("Wood wall", out price);
         Assert.True(GameStart.Until(() => walls.All(w => w.isBuild), 300));
         GameHost.Execute("frames 10");
-        Agent knight = Game.instance.agents.First(a => a.agentType == AgentType.KNIGHT);
-        GameStart.ClickWorld(knight.position + Vector3.up, 0);
+        List<Agent> knights = Game.instance.agents.Where(a => a.agentType == AgentType.KNIGHT).ToList();
+        GameStart.ClickWorld(knights[0].position + Vector3.up, 0);
         GameStart.ClickWorld(walls[walls.Count / 2].position + Vector3.up * 2f, 1);
+        // The knight the click picked out of the group takes the order.
+        Agent knight = knights.Single(a => a.finalTargetWallPosition != null);
         CharacterWallPosition slot = knight.finalTargetWallPosition;
         Assert.Contains(slot.building, walls);
 

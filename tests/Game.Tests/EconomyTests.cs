@@ -250,8 +250,7 @@ public class EconomyTests : IDisposable
         // Clicked on his way there, clear of the others, the bartender shows his panel with Dismiss.
         Engine.frameStep = 0.02f;
         Assert.True(GameStart.Until(() => Game.instance.agents.All(a => a == bartender || Vector3.Distance(a.position, bartender.position) > 4f), 400, 5));
-        CameraHolder.instance.GoTo(bartender.position, 100f);
-        GameHost.Execute("frames 10");
+        GameStart.CameraTo(bartender.position);
         GameStart.ClickWorld(bartender.position + Vector3.up);
         GameHost.Click("Unit info/Dismiss");
 

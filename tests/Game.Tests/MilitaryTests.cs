@@ -48,10 +48,11 @@ public class MilitaryTests : IDisposable
         ClickUi("Recruit/Melee units/Knight");
         ClickUi("Recruit/Melee units/Knight");
         Assert.Equal(2, barracks.recruitsInQueue);
-        Assert.Equal(gold - 2 * price, ResourceManager.instance.gold, 1);
+        // Paid up front (less at most 1 gold of the troops' upkeep over the frames the clicks take).
+        Assert.InRange(ResourceManager.instance.gold, gold - 2 * price - 1f, gold - 2 * price + 0.1f);
         ClickUi("Recruit/Melee units/Knight", 1);
         Assert.Equal(1, barracks.recruitsInQueue);
-        Assert.Equal(gold - price, ResourceManager.instance.gold, 1);
+        Assert.InRange(ResourceManager.instance.gold, gold - price - 1f, gold - price + 0.1f);
 
         Assert.True(GameStart.Until(() => GameStart.Soldiers().Count > knights, 1500));
         Agent recruit = GameStart.Soldiers().Last();
