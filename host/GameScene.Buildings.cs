@@ -67,7 +67,7 @@ namespace Host
         static void DefineBuildings()
         {
             BuildingCategory general = BuildingCategory.GENERAL, resources = BuildingCategory.RESOURCES, military = BuildingCategory.MILITARY;
-            BuildingDef castle = Def(BuildingType.CASTLE, typeof(Castle), "Castle", general, 6f, 10f, 0f, 0f, 0f, 3000, SetupCastle, BuildingLevelType.CASTLE_1, BuildingLevelType.CASTLE_2, BuildingLevelType.CASTLE_3);
+            BuildingDef castle = Def(BuildingType.CASTLE, typeof(Castle), "Castle", general, 6f, 10f, 100f, 60f, 50f, 3000, SetupCastle, BuildingLevelType.CASTLE_1, BuildingLevelType.CASTLE_2, BuildingLevelType.CASTLE_3);
             castle.people = 5;
             castle.attraction = 60;
             castle.inMenu = false;
@@ -200,10 +200,11 @@ namespace Host
             return root;
         }
 
-        // Level i of a building (0 the first): higher levels hold more and cost more.
+        // Level i of a building (0 the first): higher levels hold more and cost more. The castle's first level is free.
         static GameObject Level(BuildingDef def, GameObject level, int i, GameObject next)
         {
             float k = 1f + 0.5f * i;
+            float cost = def.type == BuildingType.CASTLE && i == 0 ? 0f : k;
             BuildingStats stats = Asset<BuildingStats>(def.name + " stats " + (i + 1), "health", (int)(def.health * k), "mood", def.mood * k,
                 "attraction", def.attraction, "people", def.people * k, "maxWorker", def.maxWorker > 0 ? def.maxWorker + i : 0);
             BuildingLevel kind = def.type == BuildingType.MARKET ? MarketLooks(level)
@@ -212,7 +213,7 @@ namespace Host
                 : Add<BuildingLevel>(level);
             Set(kind, "m_localizationId", Id(def.type), "m_type", def.type,
                 "m_lvlType", def.levels[i], "m_height", def.height, "m_stats", stats, "m_nextLvl", next);
-            Add<PriceHolder>(level, "m_price", Asset<PriceData>(def.name + " price " + (i + 1), "m_gold", def.gold * k, "m_wood", def.wood * k, "m_stone", def.stone * k));
+            Add<PriceHolder>(level, "m_price", Asset<PriceData>(def.name + " price " + (i + 1), "m_gold", def.gold * cost, "m_wood", def.wood * cost, "m_stone", def.stone * cost));
             LevelLook(level, new Vector3(def.sizeX, def.height, def.sizeZ));
             return level;
         }

@@ -844,6 +844,12 @@ public class Map : MonoBehaviour
         {
             return false;
         }
+        // A producer needs a free resource of its kind in the cell (a farm its herd, a mine its rock).
+        ResourceBuilding producer = building.GetComponent<ResourceBuilding>();
+        if (producer != null && !cell.HavePlaceForResourceBuilding(producer.type))
+        {
+            return false;
+        }
         if (!ResourceManager.instance.CanBuyBuilding(building.type))
         {
             return false;

@@ -168,20 +168,60 @@ public class EconomyTests : IDisposable
         Assert.Empty(Engine.LoggedErrors);
     }
 
+    // The castle's level up shows its price and takes it; level 3 (120 stone) is refused with the 60 stone left, and
+    // taken once there is enough. The storage room of level 3 goes with the castle.
     [Fact]
-    public void StorageRoomOfALevelThreeBuildingGoesWithIt()
+    public void TheCastlesLevelsCostTheirPriceAndTheStorageRoomOfLevelThreeGoesWithIt()
     {
         Castle castle = GameStart.StartTown();
         ResourceManager rm = ResourceManager.instance;
+        float[] stock = { rm.wood, rm.stone, rm.gold };
         GameStart.Select(castle);
+        GameHost.Execute("hover Buttons/Level up");
+        Assert.EndsWith("ic_wood> 150 <sprite name=ic_stone> 90 <sprite name=ic_gold> 75", GameStart.Screen("Button price info(Clone)/Price/Value"));
         GameHost.Click("Buttons/Level up");
+        // The gold also pays the upkeep of the click's frames.
+        Assert.Equal(new[] { stock[0] - 150f, stock[1] - 90f }, new[] { rm.wood, rm.stone });
+        Assert.InRange(rm.gold, stock[2] - 76f, stock[2] - 75f);
+        GameHost.Click("Buttons/Level up");
+        Assert.Equal(2, castle.lvl);
+        Assert.Equal(stock[1] - 90f, rm.stone);
+        GameStart.Type("greedisgood");
+        stock = new[] { rm.wood, rm.stone, rm.gold };
         GameHost.Click("Buttons/Level up");
         Assert.Equal(3, castle.lvl);
+        Assert.Equal(new[] { stock[0] - 200f, stock[1] - 120f }, new[] { rm.wood, rm.stone });
+        Assert.InRange(rm.gold, stock[2] - 101f, stock[2] - 100f);
         Assert.Equal(500f + 1500f * 2f, rm.goldLimit);
 
         castle.TakeDamage(new DamageData(1e6f));
         for (int i = 0; i < 40 && rm.goldLimit > 500f; i++) GameHost.Execute("frames 20");
         Assert.Equal(new[] { 500f, 400f, 150f, 500f }, new[] { rm.goldLimit, rm.woodLimit, rm.stoneLimit, rm.foodLimit });
+    }
+
+    // A farm, a stone mine and a hunter hut are refused in the start cell, which holds none of their resources: the ghost
+    // stays, shown as can't place. A stone mine goes on a cell with its rock, and its miner digs stone there.
+    [Fact]
+    public void ResourceBuildingsAreRefusedWhereTheirResourceIsNotAndAMineDigsTheRockOfItsCell()
+    {
+        Castle castle = GameStart.StartTown();
+        foreach (string button in new[] { "Farm", "Stone mine", "Hunter hut" })
+        {
+            GameStart.Pick("Resources", button);
+            BaseBuilding ghost = Map.instance.notPlacedBuilding;
+            GameStart.ClickInView(castle.position + new Vector3(0f, 0f, 8.5f));
+            Assert.Same(ghost, Map.instance.notPlacedBuilding);
+            Assert.True((bool)GameStart.Get(ghost, "m_cantPlaceMaterial"));
+            GameHost.Execute("button press 1");
+        }
+        Assert.Equal(new[] { castle }, Map.instance.startCell.buildings);
+
+        BaseBuilding mine = GameStart.Place("Resources", "Stone mine", GameStart.Capture(c => GameStart.Roomy(c) && c.HaveResource(ResourceType.STONE) != null));
+        GameStart.Select(mine);
+        GameHost.Click("Workers/Worker 1");
+        float stone = ResourceManager.instance.stone;
+        Assert.True(GameStart.Until(() => ResourceManager.instance.stone > stone, 900));
+        Assert.Empty(Engine.LoggedErrors);
     }
 
     static bool WildHerd(MapCell c)
