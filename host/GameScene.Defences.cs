@@ -78,7 +78,7 @@ namespace Host
             Set(open.GetComponent<OpenCloseGateButton>(), "m_icon", Img(open, "Icon"), "m_openDoor", Sprite("Door open"), "m_closedDoor", Sprite("Door closed"));
             GridButton<LockDoorButton>(grid, "Lock gate", "lock_door");
             GameObject lockGate = grid.transform.Find("Lock gate").gameObject;
-            Set(lockGate.GetComponent<LockDoorButton>(), "m_caption", lockGate.transform.Find("Label").GetComponent<TMPro.TMP_Text>());
+            Set(lockGate.GetComponent<LockDoorButton>(), "m_caption", Text(lockGate, "State"));
         }
 
         static GameObject WallSegmentPrefab(WallDef def, GameObject nextType)

@@ -514,14 +514,17 @@ namespace Host
             return g;
         }
 
-        // The Keys page: a row per action whose button waits for the next key pressed and binds it.
+        // The Keys page: a row per action, its name and a button that waits for the next key pressed and binds it.
         static void BuildKeysPage(GameObject settings)
         {
             GameObject g = SettingsPage(settings, "Keys settings", SettingsGUIElementType.KEY_BINDINGS);
             Add<KeyBindingsGUI>(g);
+            string[] names = { "Camera forward", "Camera back", "Camera right", "Camera left", "Rotate building right", "Rotate building left",
+                "Turn camera left", "Turn camera right", "Show or hide the interface" };
             foreach (InputAction action in System.Enum.GetValues(typeof(InputAction)))
             {
                 GameObject row = Ui(action.ToString(), g);
+                Label(row, "Name", names[(int)action]);
                 KeyBindingElementGUI element = Add<KeyBindingElementGUI>(row, "m_actionType", action);
                 Set(element, "m_buttonText", Btn(row, "Key", element, "OnClick").transform.Find("Label").GetComponent<TMP_Text>());
             }

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using TMPro;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.StandIn;
 using UnityEngine.UI;
 
@@ -121,7 +122,10 @@ namespace Host
             List<ProductMenuElement> goods = new List<ProductMenuElement>();
             foreach (SpecialResourcesType type in System.Enum.GetValues(typeof(SpecialResourcesType)))
             {
-                GameObject entry = Btn(products.gameObject, type.ToString(), null, null);
+                GameObject entry = Ui(type.ToString(), products.gameObject);
+                Add<Image>(entry);
+                Add<Button>(entry);
+                Label(entry, "Label", GoodsName(type));
                 Image icon = type == SpecialResourcesType.NONE ? null : Img(entry, "Icon");
                 if (icon != null) icon.sprite = Sprite(type + " icon");
                 ProductMenuElement element = Add<ProductMenuElement>(entry, "m_type", type, "m_selection", Ui("Selection", entry, false), "m_icon", icon, "m_resMenu", products);
@@ -143,10 +147,15 @@ namespace Host
                 "m_normalColor", Color.white);
             ToggleGroup taxGroup = Add<ToggleGroup>(treasury);
             foreach (Toggle t in treasury.GetComponentsInChildren<Toggle>(true)) t.group = taxGroup;
+            foreach (string tax in new[] { "None", "Min", "Mid", "Max" })
+            {
+                PointerCalls(((Toggle)Get(taxes, "m_" + tax.ToLowerInvariant())).gameObject, taxes, "Show" + tax + "TaxInfo", "HideInfo");
+            }
 
             GameObject grid = Ui("Buttons", g);
             GridButton<BuildingLvlUpButton>(grid, "Level up", "lvl_up");
             GridButton<BuildingUpgradeButton>(grid, "Upgrade", "upgrade");
+            Set(grid.transform.Find("Upgrade").GetComponent<BuildingUpgradeButton>(), "m_wallFenceToWoodId", "upgrade_fence_info", "m_wallWoodToStoneId", "upgrade_wood_wall_info");
             GridButton<RepairBuildingButton>(grid, "Repair", "repair");
             GridButton<DisassembleBuildingButton>(grid, "Disassemble", "disassemble");
             DefenceGridButtons(grid);
@@ -173,6 +182,22 @@ namespace Host
         }
 
         static string Id(AgentType type) { return type.ToString().ToLowerInvariant(); }
+
+        // The goods' names as the sheet's rows hold them, in the enum's order.
+        static string GoodsName(SpecialResourcesType type)
+        {
+            return new[] { "None", "Milk", "Wool", "Deer leather", "Boar leather", "Caviar", "Flour" }[(int)type];
+        }
+
+        // The scene's event trigger of a control: the pointer on it calls target's enter method with the control, off it the exit method.
+        static void PointerCalls(GameObject control, Object target, string enter, string exit)
+        {
+            EventTrigger.Entry on = new EventTrigger.Entry { eventID = EventTriggerType.PointerEnter };
+            EventTrigger.Entry off = new EventTrigger.Entry { eventID = EventTriggerType.PointerExit };
+            Engine.AddPersistentListener(on.callback, target, enter, control);
+            Engine.AddPersistentListener(off.callback, target, exit);
+            Add<EventTrigger>(control).triggers.AddRange(new[] { on, off });
+        }
 
         static void GridButton<T>(GameObject grid, string name, string id) where T : BuildingInfoGridButton
         {
@@ -261,7 +286,7 @@ namespace Host
             foreach (SpecialResourcesType type in System.Enum.GetValues(typeof(SpecialResourcesType)))
             {
                 if (type == SpecialResourcesType.NONE) continue;
-                TextMeshProUGUI value = Row(goods, type.ToString());
+                TextMeshProUGUI value = Row(goods, type.ToString(), GoodsName(type));
                 Add<SpecResTypeGUI>(value.transform.parent.parent.gameObject, "m_type", type, "m_val", value);
             }
             windows.AddRange(new BaseInfoWindow[] { gold, food, stone, wood, people, army, mood, goods });
@@ -285,11 +310,12 @@ namespace Host
                 "m_desc", Text(g, "Description"), "m_updatebleElement", rowsChange);
         }
 
-        // A row of a breakdown: its name and its value's text, whose parent's parent is the row the window hides.
-        static TextMeshProUGUI Row(BaseStatDetailsInfoWindow window, string name)
+        // A row of a breakdown: its name (shown as text, by default the name) and its value's text, whose parent's parent
+        // is the row the window hides.
+        static TextMeshProUGUI Row(BaseStatDetailsInfoWindow window, string name, string text = null)
         {
             GameObject row = Ui(name, ((RectTransform)Get(window, "m_elements")).gameObject);
-            Label(row, "Name", name);
+            Label(row, "Name", text ?? name);
             return Text(Ui("Value", row), "Text");
         }
 

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.EventSystems (Unity UI): UIBehaviour, EventSystem, BaseEventData. The host decides
+// Stand-in for UnityEngine.EventSystems (Unity UI): UIBehaviour, EventSystem, BaseEventData, EventTrigger. The host decides
 // whether its pointer is over a UI control (Engine.pointerOverUI) and sends it pointer enter and exit (Engine.SendPointer). Not Unity's code; written from the game's calls.
 using System.Collections.Generic;
 
@@ -49,6 +49,56 @@ namespace UnityEngine.StandIn
         public static void SendPointer(GameObject control, bool enter)
         {
             control.SendUnityMessage(enter ? "MouseOver" : "MouseOut", null);
+        }
+    }
+}
+
+namespace UnityEngine.EventSystems
+{
+    public enum EventTriggerType
+    {
+        PointerEnter,
+        PointerExit
+    }
+
+    // A control's pointer calls as the scene wires them: the host's pointer entering or leaving the control
+    // (Engine.SendPointer's MouseOver and MouseOut) invokes the entries of that event.
+    public class EventTrigger : MonoBehaviour
+    {
+        [System.Serializable]
+        public class TriggerEvent : Events.UnityEvent<BaseEventData>
+        {
+        }
+
+        [System.Serializable]
+        public class Entry
+        {
+            public EventTriggerType eventID;
+            public TriggerEvent callback = new TriggerEvent();
+        }
+
+        [SerializeField] List<Entry> m_triggers = new List<Entry>();
+
+        public List<Entry> triggers
+        {
+            get { return m_triggers; }
+        }
+
+        void MouseOver()
+        {
+            Run(EventTriggerType.PointerEnter);
+        }
+
+        void MouseOut()
+        {
+            Run(EventTriggerType.PointerExit);
+        }
+
+        void Run(EventTriggerType type)
+        {
+            foreach (Entry entry in m_triggers.ToArray())
+                if (entry.eventID == type)
+                    entry.callback.Invoke(new BaseEventData());
         }
     }
 }

@@ -92,6 +92,73 @@ public class SettingsTests
         }
     }
 
+    // With Spanish chosen the defence buttons, the wall and gate panels, the breakdowns' rows, the goods, the keys' actions and
+    // the tooltips of the upgrades, the gate's lock and the taxes read the sheet's rows; back in English, English.
+    [Fact]
+    public void InSpanishTheTownsLabelsAndTooltipsComeFromTheSheet()
+    {
+        ForgetLocalization();
+        try
+        {
+            GameStart.MainMenu();
+            GameHost.Execute("click Menu/Buttons/Settings");
+            GameHost.Execute("set General settings/Language 1");
+            GameHost.Execute("click Settings/Keys");
+            Assert.Contains("MainGUI/Settings/Keys settings/CAMERA_FORWARD/Name: Cámara adelante", GameHost.ScreenTexts());
+            GameHost.Execute("click Settings/Back");
+            GameStart.NewGameFromMenu();
+            GameStart.BuiltCastle();
+            GameStart.Type("greedisgood");
+            BaseWallSegment wall = GameStart.Wall("Wood wall", out _)[0];
+            Assert.Contains("MainGUI/Ingame/Buildings/Military buildings/Gate/Label: Puerta", GameHost.ScreenTexts());
+            var points = Map.instance.startCell.cellPoints;
+            BaseWallSegment fence = GameStart.Wall("Wood fence", (wall.edgeId + 2) % points.Count, out _)[0];
+            GameStart.Select(fence);
+            GameHost.Execute("hover Buttons/Upgrade");
+            Assert.EndsWith("Text: Reconstruye la empalizada de este borde como muralla de madera.", GameStart.Screen("Info window/Button price info(Clone)/Text"));
+            Assert.EndsWith("Label: Cambiar de lado", GameStart.Screen("Buttons/Change side/Label"));
+
+            GatePoint gatePoint = GatePointsManger.instance.gatePoints.First(g => g.IsOnEdge(points[wall.edgeId], points[(wall.edgeId + 1) % points.Count]));
+            GameStart.Pick("Military", "Gate");
+            GameStart.MouseWorld(gatePoint.position);
+            GameHost.Execute("frames 1");
+            GameHost.Execute("button press 0");
+            GameHost.Execute("frames 2");
+            GameStart.Select(Map.instance.GetBuildingsByType(BuildingType.GATE_WOOD).Single());
+            GameHost.Execute("hover Buttons/Lock gate");
+            Assert.EndsWith("Label: Bloquear la puerta", GameStart.Screen("Buttons/Lock gate/Label"));
+            Assert.EndsWith("Text: Bloquea o desbloquea la puerta: una puerta bloqueada sigue abierta o cerrada al anochecer y al amanecer.",
+                GameStart.Screen("Info window/Button info(Clone)/Text"));
+
+            GameHost.Execute("hover Stats/Gold");
+            Assert.EndsWith("Name: Reservas", GameStart.Screen("Gold info(Clone)/Rows/Stock/Name"));
+            ResourceManager.instance.AddSpecialResource(SpecialResourcesType.LEAGHER_BOAR);
+            GameHost.Execute("hover Stats/Goods");
+            Assert.EndsWith("Name: Cuero de jabalí", GameStart.Screen("Goods info(Clone)/Rows/LEAGHER_BOAR/Name"));
+
+            GameStart.Type("greedisgood");
+            GameStart.Select(GameStart.Built(GameStart.Place("General", "Treasury", GameStart.Capture())));
+            GameHost.Execute("hover Treasury/High tax");
+            Assert.Contains("Text: Impuesto alto: mucho oro, mucha ira.\nPor persona: ", GameStart.Screen("Info window/Button info(Clone)/Text"));
+
+            GameHost.Execute("key press Escape");
+            GameHost.Execute("click Pause/Settings");
+            GameHost.Execute("set General settings/Language 0");
+            GameHost.Execute("click Settings/Keys");
+            Assert.Contains("MainGUI/Settings/Keys settings/CAMERA_FORWARD/Name: Camera forward", GameHost.ScreenTexts());
+            GameHost.Execute("click Settings/Back");
+            GameHost.Execute("click Pause/Return");
+            GameHost.Execute("hover Treasury/High tax");
+            Assert.Contains("Text: High tax: much gold, much anger.\nPer person: ", GameStart.Screen("Info window/Button info(Clone)/Text"));
+            Assert.Empty(Engine.LoggedErrors);
+        }
+        finally
+        {
+            Localization.currentLanguage = Language.EN;
+            ForgetLocalization();
+        }
+    }
+
     [Fact]
     public void TheWishlistButtonOpensTheStorePageInTheBrowser()
     {
