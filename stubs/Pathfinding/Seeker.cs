@@ -30,9 +30,10 @@ namespace Pathfinding
             return StartPath(new ABPath(start, end), callback, graphMask);
         }
 
+        /// <summary>Without a mask (-1) the search keeps to this Seeker's graphs, as a path request of the Seeker does.</summary>
         public MultiTargetPath StartMultiTargetPath(Vector3 start, Vector3[] endPoints, bool pathsForAll, OnPathDelegate callback = null, int graphMask = -1)
         {
-            return (MultiTargetPath)StartPath(new MultiTargetPath(start, endPoints, pathsForAll), callback, graphMask);
+            return (MultiTargetPath)StartPath(new MultiTargetPath(start, endPoints, pathsForAll), callback, graphMask == -1 ? this.graphMask : graphMask);
         }
 
         Path StartPath(Path p, OnPathDelegate callback, GraphMask mask)
