@@ -378,4 +378,66 @@ public class MilitaryTests : IDisposable
         Assert.True(GameStart.Until(() => Orcs().Any(o => !(o is SiegeBase) && o.position.y > top - 0.5f), 3000));
         Assert.Empty(Engine.LoggedErrors);
     }
+
+    static bool OnTheirPlaces(List<Agent> units)
+    {
+        return units.All(a => a.onWallPosition != null && a.HaveCondition(Conditions.FINAL_TARGET_ON_WALL_POSITION_REACHED));
+    }
+
+    // Archers right-clicked onto a built wall climb it, each takes a place on its top, and they shoot an orc below it.
+    [Fact]
+    public void ArchersSentOntoAWallTakeTheirPlacesThereAndShootAnOrcBelow()
+    {
+        GameStart.StartTown();
+        List<BaseWallSegment> walls = GameStart.Wall("Wood wall", out _);
+        int knights = GameStart.Soldiers().Count;
+        GameStart.Select(GameStart.Built(GameStart.Place("Military", "Archery range", Map.instance.startCell)));
+        ClickUi("Recruit/Ranged units/Archer");
+        ClickUi("Recruit/Ranged units/Archer");
+        Assert.True(GameStart.Until(() => GameStart.Soldiers().Count == knights + 2, 1500));
+        List<Agent> archers = GameStart.Soldiers().Where(a => a.agentType == AgentType.ARCHER).ToList();
+        BaseWallSegment wall = walls[walls.Count / 2];
+        GameHost.Click("Army/Archers");
+        GameStart.ClickInView(wall.position + Vector3.up * wall.height, 1);
+
+        Assert.True(GameStart.Until(() => OnTheirPlaces(archers), 1500));
+        Assert.All(archers, a => Assert.Contains(a.onWallPosition.building, walls));
+        List<AliveObject> hits = new List<AliveObject>();
+        archers.ForEach(a => a.onDoDamage += (archer, target) => hits.Add(target));
+        Vector3 outward = wall.position - Map.instance.startCell.massCenter;
+        outward.y = 0f;
+        Agent orc = EnemyManager.instance.CreateAgent(AgentType.AXEMAN, wall.position + outward.normalized * 10f);
+        Assert.True(GameStart.Until(() => hits.Contains(orc), 600));
+        Assert.True(OnTheirPlaces(archers));
+        Assert.Empty(Engine.LoggedErrors);
+    }
+
+    // Knights answer each order in turn: out of the town, back in, onto a wall and down again. The first two points lie on
+    // nodes of the building helper grid, which a formation's lead search must not take for its own.
+    [Fact]
+    public void KnightsOrderedOutOfTheTownBackInOntoAWallAndDownAgainFollowEachOrder()
+    {
+        BaseBuilding castle = GameStart.StartTown();
+        List<BaseWallSegment> walls = GameStart.Wall("Wood wall", out _);
+        List<Agent> knights = GameStart.Soldiers();
+        Func<Vector3, bool> at = p => knights.All(k => Vector3.Distance(k.position, p) < 3f && k.surfaceType == SurfaceType.TERRAIN);
+        Vector3 outside = new Vector3(121f, 6f, 95f), inside = new Vector3(119f, 6f, 111f);
+        Assert.False(Map.instance.startCell.IsPointInCell(outside, MapCell.CellAreaType.INSIDE_ROUNDED));
+        foreach (Vector3 p in new[] { outside, inside })
+        {
+            GameHost.Click("Army/Knights");
+            GameStart.ClickInView(p, 1);
+            Assert.True(GameStart.Until(() => at(p), 1000), "knights at " + string.Join(" ", knights.Select(k => k.position)) + " not at " + p);
+        }
+
+        BaseWallSegment wall = walls[walls.Count / 2];
+        GameHost.Click("Army/Knights");
+        GameStart.ClickInView(wall.position + Vector3.up * wall.height, 1);
+        Assert.True(GameStart.Until(() => OnTheirPlaces(knights), 1500));
+        Vector3 down = Vector3.Lerp(wall.position, castle.position, 0.4f);
+        GameHost.Click("Army/Knights");
+        GameStart.ClickInView(down, 1);
+        Assert.True(GameStart.Until(() => at(down), 1000));
+        Assert.Empty(Engine.LoggedErrors);
+    }
 }
