@@ -377,7 +377,6 @@ namespace Host
         {
             s_selection = Add<SelectionManager>(Root("SelectionManager", roots), "m_fxTargetPoint_prefab", s_fxPrefab);
             Add<CursorManager>(Root("CursorManager", roots));
-            // The wall places along a unit's path are marked only without jobs (MarkOnWallPositionsAlongThePath).
             Add<OnWallPositionsManager>(Root("OnWallPositionsManager", roots), "m_useJobs", false);
             Add<LightsManager>(Root("LightsManager", roots));
             Add<MaterialManager>(Root("MaterialManager", roots), "m_buildingProcessStep", Mat("Building process step"), "m_ghost", Mat("Ghost"));
