@@ -266,7 +266,23 @@ namespace Host
                 {
                     Set(tower, "m_" + side + "Door", List(Go(side + " door", level, false)), "m_" + side + "Wall", List(Go(side + " wall", level)));
                 }
-                Set(tower, "m_fDoorGround", List(Go("ground door", level, false)), "m_fWallGround", List(Go("ground wall", level)));
+                GameObject groundDoor = Go("ground door", level, false);
+                Set(tower, "m_fDoorGround", List(groundDoor), "m_fWallGround", List(Go("ground wall", level)));
+                // The places on the top (CharWallPosOnTower hands them to the tower) on its walk, reached from the ground
+                // in front by the ground door's ladder.
+                BoxCollider top = Add<BoxCollider>(level.transform.Find("graph_walkable").gameObject);
+                top.center = new Vector3(0f, def.height, 0f);
+                top.size = new Vector3(def.sizeX, 0.1f, def.sizeZ);
+                Add<Pathfinding.NodeLink2>(Go("ladder", groundDoor, new Vector3(0f, 0f, def.sizeZ / 2f + 1f)), "end",
+                    Go("ladder top", groundDoor, new Vector3(0f, def.height, def.sizeZ / 2f - 0.5f)).transform);
+                GameObject places = Go("places", level);
+                Add<CharWallPosOnTower>(places, "m_type", CharWallPosOnTower.WallPosType.NO_NEIGHBOUR);
+                foreach (Vector2 at in new[] { new Vector2(-1f, 1f), new Vector2(1f, 1f), new Vector2(1f, -1f), new Vector2(-1f, -1f) })
+                {
+                    GameObject place = Go("top place", places, new Vector3(at.x * (def.sizeX / 2f - 0.6f), def.height, at.y * (def.sizeZ / 2f - 0.6f)));
+                    Add<CharacterWallPosition>(place, "m_indicator", Add<MeshRenderer>(Go("indicator", place)), "materialCanReach", Mat("Can reach"),
+                        "materialCanNotReach", Mat("Can not reach"), "isOnTopOfTower", true, "m_destroyIfOverlap", false);
+                }
             }
             return level;
         }

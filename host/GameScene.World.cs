@@ -377,7 +377,7 @@ namespace Host
         {
             s_selection = Add<SelectionManager>(Root("SelectionManager", roots), "m_fxTargetPoint_prefab", s_fxPrefab);
             Add<CursorManager>(Root("CursorManager", roots));
-            Add<OnWallPositionsManager>(Root("OnWallPositionsManager", roots));
+            Add<OnWallPositionsManager>(Root("OnWallPositionsManager", roots), "m_useJobs", false);
             Add<LightsManager>(Root("LightsManager", roots));
             Add<MaterialManager>(Root("MaterialManager", roots), "m_buildingProcessStep", Mat("Building process step"), "m_ghost", Mat("Ghost"));
             Add<QuestManager>(Root("QuestManager", roots));

@@ -954,6 +954,8 @@ public class Map : MonoBehaviour
             {
                 cell = point.cells.Find(x => x.captured);
                 segments = WallSegmentCollider.GetWallSegmentColliders(point.transform).FindAll(x => x.HaveWall());
+                // The walls' aims run from this corner, as the tower's Rotate button sets them.
+                segments.ForEach(x => x.SetCenter(point.transform));
                 Vector3 aimToCell = cell.massCenter - point.transform.position;
                 aimToCell.y = 0;
                 Vector3 position;

@@ -517,7 +517,7 @@ public class WallCreator : CachedMonoBehaviour
         BaseWallSegment wall = Instantiate(wallSegment, m_physHolder).GetComponent<BaseWallSegment>();
         wall.gameObject.name += number.ToString();
         wall.Init(start, end, edgeId, A, B, this);
-        m_aliveWalls.Add(wall);
+        AddWall(wall);
 
         return wall;
     }
@@ -527,7 +527,7 @@ public class WallCreator : CachedMonoBehaviour
         GameObject wallSegment = GetWallSegmentPrefab(wallSave.type);
         BaseWallSegment wall = Instantiate(wallSegment, m_physHolder).GetComponent<BaseWallSegment>();
         wall.Load(wallSave);
-        m_aliveWalls.Add(wall);
+        AddWall(wall);
 
         return wall;
     }
@@ -1239,8 +1239,8 @@ public class WallCreator : CachedMonoBehaviour
     }
 
     /// <summary>
-    /// Alive walls first, then dead walls. The list instance is reused on every rebuild, so a
-    /// caller holding it sees it change.
+    /// Alive walls first, then dead walls, rebuilt on the first read after a wall is added or
+    /// removed. The list instance is reused on every rebuild, so a caller holding it sees it change.
     /// </summary>
     public List<BaseWallSegment> allWalls
     {
@@ -1260,6 +1260,7 @@ public class WallCreator : CachedMonoBehaviour
         m_allWalls.Clear();
         m_allWalls.AddRange(m_aliveWalls);
         m_allWalls.AddRange(m_deadWalls);
+        m_allWallsDirty = false;
     }
 
     public bool HaveNeighborsOccupiedNeutrals(Transform A, Transform B)
