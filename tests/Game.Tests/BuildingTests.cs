@@ -267,6 +267,43 @@ public class BuildingTests
         Assert.Empty(Engine.LoggedErrors);
     }
 
+    // A tower, then walls on both its edges; walls on both edges of another corner, then a tower moved over it: the
+    // walls of each corner stop at its tower. With that corner's other two cells captured the tower turns.
+    [Fact]
+    public void WallsBesideATowerAreCutAroundItAndItTurnsBetweenThem()
+    {
+        GameStart.StartTown();
+        List<GameObject> corners = Map.instance.startCell.cellPoints;
+        int price;
+        GameStart.Pick("Military", "Wood tower");
+        GameStart.ClickWorld(corners[4].transform.position);
+        GameStart.Wall("Wood wall", 3, out price);
+        GameStart.Wall("Wood wall", 4, out price);
+        GameStart.Wall("Wood wall", 0, out price);
+        GameStart.Wall("Wood wall", 1, out price);
+        GameStart.Pick("Military", "Wood tower");
+        GameStart.MouseWorld(corners[1].transform.position + new Vector3(1f, 0f, 1f));
+        GameStart.ClickWorld(corners[1].transform.position);
+
+        List<Tower> towers = Map.instance.GetTowers();
+        Assert.Equal(new[] { corners[4], corners[1] }, towers.Select(t => t.mapPoint));
+        foreach (Tower tower in towers)
+        {
+            List<BaseWallSegment> walls = Map.instance.startCell.m_aliveWalls.Where(w => w.HavePointAsOriginalCornerPoint(tower.mapPoint)).ToList();
+            Assert.Equal(2, walls.Count);
+            Assert.All(walls, w => Assert.True(Mathf.Min(Vector3.Distance(w.start, tower.position), Vector3.Distance(w.end, tower.position)) > 1.4f));
+        }
+        MapPoint point = corners[1].GetComponent<MapPoint>();
+        GameStart.Capture(c => c.mapPoints.Contains(point));
+        GameStart.Capture(c => c.mapPoints.Contains(point));
+        Assert.All(point.cells, c => Assert.True(c.captured));
+        GameStart.Select(towers[1]);
+        Vector3 forward = towers[1].transform.forward;
+        GameHost.Click("Buttons/Rotate tower");
+        Assert.True(Vector3.Angle(forward, towers[1].transform.forward) > 10f);
+        Assert.Empty(Engine.LoggedErrors);
+    }
+
     // A wood wall upgraded from its panel turns into a stone wall with the stone wall's tops and corner pillars.
     [Fact]
     public void AWoodWallUpgradesToAStoneWall()

@@ -305,6 +305,43 @@ public class MilitaryTests : IDisposable
         Assert.Empty(Engine.LoggedErrors);
     }
 
+    // An archer right-clicked onto a wood tower whose ground door is open climbs to a place on its top and shoots an
+    // orc from there.
+    [Fact]
+    public void AnArcherSentIntoATowerStandsOnItsTopAndShootsAnOrc()
+    {
+        GameStart.StartTown();
+        GameStart.Select(Build("Archery range"));
+        ClickUi("Recruit/Ranged units/Archer");
+        Assert.True(GameStart.Until(() => GameStart.Soldiers().Any(a => a.agentType == AgentType.ARCHER), 1500));
+        Agent archer = GameStart.Soldiers().Single(a => a.agentType == AgentType.ARCHER);
+        GameHost.Execute("click Wood tower");
+        foreach (GameObject corner in Map.instance.startCell.cellPoints)
+        {
+            GameStart.ClickWorld(corner.transform.position);
+            if (Map.instance.GetBuildingsByType(BuildingType.TOWER_WOOD).Count > 0) break;
+        }
+        Tower tower = (Tower)Map.instance.GetBuildingsByType(BuildingType.TOWER_WOOD).Single();
+        Assert.True(GameStart.Until(() => tower.isBuild, 1500));
+        GameStart.Select(tower);
+        GameHost.Click("Buttons/Ground door");
+
+        GameHost.Click("Army/Archers");
+        GameStart.ClickInView(tower.position + Vector3.up * tower.height, 1);
+        CharacterWallPosition place = archer.finalTargetWallPosition;
+        Assert.Same(tower, place.building);
+        Assert.True(place.isOnTopOfTower);
+        Assert.True(GameStart.Until(() => archer.onWallPosition == place, 600));
+        List<AliveObject> hits = new List<AliveObject>();
+        archer.onDoDamage += (a, target) => hits.Add(target);
+        Vector3 away = tower.position - Map.instance.startCell.massCenter;
+        Agent orc = EnemyManager.instance.CreateAgent(AgentType.AXEMAN, tower.position + new Vector3(away.x, 0f, away.z).normalized * 15f);
+
+        Assert.True(GameStart.Until(() => hits.Contains(orc), 400));
+        Assert.Same(place, archer.onWallPosition);
+        Assert.Empty(Engine.LoggedErrors);
+    }
+
     [Fact]
     public void ACatapultStopsInRangeAndItsStonesHurtTheDefendersAroundWhereTheyLand()
     {
