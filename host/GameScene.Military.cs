@@ -22,6 +22,16 @@ namespace Host
             // an arrow passes through its own side's units.
             Engine.IgnoreLayerCollision(Layer(Consts.LAYER_PLAYER), Layer(Consts.LAYER_PLAYER));
             Engine.IgnoreLayerCollision(Layer(Consts.LAYER_ENEMY), Layer(Consts.LAYER_ENEMY));
+            // Arrows (on their side's layer) and a catapult's stones (Default layer) hurt a building where they hit its
+            // buildings_collision box (Arrow spares a friendly one there, CatapultaShell hurts no other): they pass the walls
+            // layer's bodies and the graphs' obstacle and walkable boxes, there for the graphs' scans (a pushed unit lands on the
+            // floor or a buildings_collision box); a lake's circles only shape the terrain.
+            foreach (string side in new[] { Consts.LAYER_PLAYER, Consts.LAYER_ENEMY })
+            {
+                foreach (string layer in new[] { Consts.LAYER_WALLS, Consts.LAYER_GRAPH_OBSTACLE, Consts.LAYER_GRAPH_WALKABLE, Consts.LAYER_TERRAIN_EDITORS })
+                    Engine.IgnoreLayerCollision(Layer(side), Layer(layer));
+            }
+            Engine.IgnoreLayerCollision(Layer(Consts.LAYER_DEFAULT), Layer(Consts.LAYER_GRAPH_OBSTACLE));
             s_arrowPrefab = ArrowPrefab("Arrow", Consts.LAYER_PLAYER);
             s_enemyArrowPrefab = ArrowPrefab("Enemy arrow", Consts.LAYER_ENEMY);
             s_formationPrefab = Prefab("Formation");

@@ -104,6 +104,8 @@ namespace Host
             Add<CapsuleCollider>(Go("water", circle)).isTrigger = true;
             GameObject grass = Go("grass remover", circle);
             Add<GrassRemover>(grass, "m_grassRemovers", List<Collider>(Sphere(grass, 3f)));
+            // The circle lowers the terrain (Lake.Init): it lies on the terrain editors' layer, which arrows fly through.
+            SetLayer(circle, Consts.LAYER_TERRAIN_EDITORS);
             GameObject fish = Prefab("Fish");
             Add<Fish>(fish);
             Add<FishSpawn>(Go("fish", g), "m_fishPref", fish, "m_count", 4, "m_radius", 2f);

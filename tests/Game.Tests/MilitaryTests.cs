@@ -111,6 +111,59 @@ public class MilitaryTests : IDisposable
         Assert.Empty(Engine.LoggedErrors);
     }
 
+    // The castle walled in, an archery range inside whose training targets lie beyond the south wall (seed 8): the
+    // archers' practice arrows and their shots at orc archers outside spare the wall.
+    [Fact]
+    public void ArchersInsideTheWallsShootPastThemWithoutHurtingThem()
+    {
+        GameStart.StartTown();
+        List<BaseWallSegment> walls = WallInTheCastle();
+        GameStart.Pick("Military", "Archery range");
+        GameStart.ClickInView(new Vector3(128f, 6f, 104f));
+        BaseBuilding range = GameStart.Built(Map.instance.GetBuildingsByType(BuildingType.BARRACK_RANGED).Single());
+        GameStart.Select(range);
+        int soldiers = GameStart.Soldiers().Count;
+        ClickUi("Recruit/Ranged units/Archer");
+        ClickUi("Recruit/Ranged units/Archer");
+        Assert.True(GameStart.Until(() => GameStart.Soldiers().Count == soldiers + 2, 1500));
+        List<Agent> archers = GameStart.Soldiers().Where(a => a.agentType == AgentType.ARCHER).ToList();
+        List<AliveObject> hits = new List<AliveObject>();
+        archers.ForEach(a => a.onDoDamage += (archer, target) => hits.Add(target));
+        GameHost.Execute("frames 300");
+        Assert.All(walls, w => Assert.Equal(w.maxHealth, w.health));
+
+        // Two orc archers beyond the south wall, in the archers' reach.
+        Vector3 target = range.transform.Find("training place 2/target").position;
+        for (int i = 0; i < 2; i++) EnemyManager.instance.CreateAgent(AgentType.ENEMY_ARCHER, target + new Vector3(i, 0f, -3f));
+        Assert.True(GameStart.Until(() => hits.Any(h => h is Agent), 600));
+        Assert.DoesNotContain(hits, h => h is BaseBuilding);
+        Assert.Empty(Engine.LoggedErrors);
+    }
+
+    // Orc archers on the far bank of a lake shoot across it at knights on the near bank.
+    [Fact]
+    public void OrcArchersByALakeShootOverItAtOurKnights()
+    {
+        BaseBuilding castle = GameStart.StartTown();
+        Lake lake = Map.instance.cells.SelectMany(c => c.resources).OfType<Lake>().OrderBy(l => Vector3.Distance(l.transform.position, castle.position)).First();
+        Vector3 toCastle = castle.position - lake.transform.position;
+        toCastle.y = 0f;
+        toCastle.Normalize();
+        Vector3 bank = lake.transform.position + toCastle * 7f;
+        GameHost.Click("Army/Knights");
+        GameStart.ClickInView(bank, 1);
+        Assert.True(GameStart.Until(() => GameStart.Soldiers().All(k => Vector3.Distance(k.position, bank) < 3f), 600));
+        List<AliveObject> hits = new List<AliveObject>();
+        for (int i = 0; i < 2; i++)
+        {
+            Agent orc = EnemyManager.instance.CreateAgent(AgentType.ENEMY_ARCHER, lake.transform.position - toCastle * 6f + new Vector3(0f, 0f, i));
+            orc.onDoDamage += (archer, target) => hits.Add(target);
+        }
+
+        Assert.True(GameStart.Until(() => hits.Any(h => GameStart.Soldiers().Contains(h)), 300));
+        Assert.Empty(Engine.LoggedErrors);
+    }
+
     [Fact]
     public void ASiegeWorkshopSellsABallistaThatItsSiegeBuilderAssemblesOnAFreeSlot()
     {
@@ -326,6 +379,28 @@ public class MilitaryTests : IDisposable
         // One stone hurts several knights, standing well away from the catapult.
         Assert.True(GameStart.Until(() => GameStart.Soldiers().Count(k => k.health < k.maxHealth - 5f) >= 2, 1500));
         Assert.All(GameStart.Soldiers(), k => Assert.True(Vector3.Distance(k.position, catapult.position) > 10f));
+        Assert.Empty(Engine.LoggedErrors);
+    }
+
+    // The town's knights fallen (the developers' unit panel): a catapult army's stones land on the castle and wear it down.
+    [Fact]
+    public void ACatapultsStonesWearDownTheCastle()
+    {
+        GameStart.NewGame();
+        GameStart.DevFeatures();
+        BaseBuilding castle = GameStart.BuiltCastle();
+        foreach (Agent knight in GameStart.Soldiers())
+        {
+            GameStart.ClickWorld(knight.position + Vector3.up);
+            GameHost.Click("Unit info/Dev/Die");
+        }
+        Assert.Empty(GameStart.Soldiers().Where(k => !k.dead));
+        EnemyArmyData army = ScriptableObject.CreateInstance<EnemyArmyData>();
+        army.AddLine(AgentType.CATAPULT, AgentType.AXEMAN, 70, 1f);
+        EnemyManager.instance.SpawnEnemies(army);
+
+        Assert.True(GameStart.Until(() => castle.health < castle.maxHealth, 1500));
+        Assert.All(Orcs(), o => Assert.True(Vector3.Distance(o.position, castle.position) > 10f));
         Assert.Empty(Engine.LoggedErrors);
     }
 
