@@ -35,6 +35,20 @@ public class MilitaryTests : IDisposable
         return GameStart.Built(GameStart.Place("Military", name, cell));
     }
 
+    // A wood tower on the first corner of the town that takes it, and built.
+    static Tower WoodTower()
+    {
+        GameHost.Execute("click Wood tower");
+        foreach (GameObject corner in Map.instance.startCell.cellPoints)
+        {
+            GameStart.ClickWorld(corner.transform.position);
+            if (Map.instance.GetBuildingsByType(BuildingType.TOWER_WOOD).Count > 0) break;
+        }
+        Tower tower = (Tower)Map.instance.GetBuildingsByType(BuildingType.TOWER_WOOD).Single();
+        Assert.True(GameStart.Until(() => tower.isBuild, 1500));
+        return tower;
+    }
+
     [Fact]
     public void ABarracksTakesPaymentUpFrontRefundsACancelAndTrainsAWorkerIntoAKnight()
     {
@@ -326,14 +340,7 @@ public class MilitaryTests : IDisposable
         Assert.True(GameStart.Until(() => workshop.HaveBuildedSiege(SiegeType.TREBUCHET), 900));
 
         // A wood tower on a corner of the town, then its panel's mount button.
-        GameHost.Execute("click Wood tower");
-        foreach (GameObject corner in Map.instance.startCell.cellPoints)
-        {
-            GameStart.ClickWorld(corner.transform.position);
-            if (Map.instance.GetBuildingsByType(BuildingType.TOWER_WOOD).Count > 0) break;
-        }
-        Tower tower = (Tower)Map.instance.GetBuildingsByType(BuildingType.TOWER_WOOD).Single();
-        Assert.True(GameStart.Until(() => tower.isBuild, 1500));
+        Tower tower = WoodTower();
         GameStart.Select(tower);
         float gold = ResourceManager.instance.gold;
         ClickUi("Buttons/Mount trebuchet");
@@ -368,14 +375,7 @@ public class MilitaryTests : IDisposable
         ClickUi("Recruit/Ranged units/Archer");
         Assert.True(GameStart.Until(() => GameStart.Soldiers().Any(a => a.agentType == AgentType.ARCHER), 1500));
         Agent archer = GameStart.Soldiers().Single(a => a.agentType == AgentType.ARCHER);
-        GameHost.Execute("click Wood tower");
-        foreach (GameObject corner in Map.instance.startCell.cellPoints)
-        {
-            GameStart.ClickWorld(corner.transform.position);
-            if (Map.instance.GetBuildingsByType(BuildingType.TOWER_WOOD).Count > 0) break;
-        }
-        Tower tower = (Tower)Map.instance.GetBuildingsByType(BuildingType.TOWER_WOOD).Single();
-        Assert.True(GameStart.Until(() => tower.isBuild, 1500));
+        Tower tower = WoodTower();
         GameStart.Select(tower);
         GameHost.Click("Buttons/Ground door");
 
