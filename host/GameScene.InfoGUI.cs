@@ -122,10 +122,8 @@ namespace Host
             List<ProductMenuElement> goods = new List<ProductMenuElement>();
             foreach (SpecialResourcesType type in System.Enum.GetValues(typeof(SpecialResourcesType)))
             {
-                GameObject entry = Ui(type.ToString(), products.gameObject);
-                Add<Image>(entry);
-                Add<Button>(entry);
-                Label(entry, "Label", GoodsName(type));
+                GameObject entry = Btn(products.gameObject, GoodsName(type), null, null);
+                entry.name = type.ToString();
                 Image icon = type == SpecialResourcesType.NONE ? null : Img(entry, "Icon");
                 if (icon != null) icon.sprite = Sprite(type + " icon");
                 ProductMenuElement element = Add<ProductMenuElement>(entry, "m_type", type, "m_selection", Ui("Selection", entry, false), "m_icon", icon, "m_resMenu", products);
