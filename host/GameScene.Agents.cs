@@ -73,6 +73,9 @@ namespace Host
 
         // ---- agent prefabs ----
 
+        // The units' pace, which a squad's formation keeps too.
+        const float MarchSpeed = 3f;
+
         sealed class AgentDef
         {
             public string name;
@@ -80,7 +83,7 @@ namespace Host
             public AgentType type;
             public PrototypeType model;
             public Factions faction;
-            public float health = 100f, speed = 3f, attackRadius = 1.5f, damage = 10f;
+            public float health = 100f, speed = MarchSpeed, attackRadius = 1.5f, damage = 10f;
             public CombatType combat = CombatType.MELEE;
             public DamageType damageType = DamageType.NORMAL;
             public ArmorType armor = ArmorType.LIGHT;

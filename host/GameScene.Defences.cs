@@ -26,6 +26,12 @@ namespace Host
             new WallDef { type = BuildingType.STONE_WALL, level = BuildingLevelType.STONE_WALL, name = "Stone wall", view = typeof(StoneWallSegment), stone = 10f, height = 3.5f, health = 600 },
         };
 
+        // A tower's side doors open at the walls' walk: between the wood wall's (3 m) and the stone wall's (3.5 m).
+        const float TowerDoorHeight = 3.25f;
+        static readonly string[] s_towerSides = { "l", "r", "b", "f" };
+        // Out of each side (the left door on the tower's right: Tower.UpdateShownDoors opens it toward a wall there).
+        static readonly Vector3[] s_towerSideOut = { Vector3.right, Vector3.left, Vector3.back, Vector3.forward };
+
         static readonly Dictionary<BuildingType, GameObject> s_defencePrefabs = new Dictionary<BuildingType, GameObject>();
 
         // Built after the cell prefab, whose WallCreator takes the segment prefabs.
@@ -229,6 +235,20 @@ namespace Host
                 Add<Billboard>(price);
                 Set(tower, "m_gatePriceText", price);
             }
+            else
+            {
+                // Inside each side door a place at the walls' walk, which the tower joins to its walls' places
+                // (Tower.AfterWallLinksRebuilded); they stay through the tower's levels.
+                List<CharacterWallPosition> doorPlaces = new List<CharacterWallPosition>();
+                for (int i = 0; i < s_towerSides.Length; i++)
+                {
+                    GameObject place = Go(s_towerSides[i] + " door place", root, Vector3.Scale(s_towerSideOut[i], new Vector3(def.sizeX / 2f - 0.6f, 0f, def.sizeZ / 2f - 0.6f))
+                        + Vector3.up * TowerDoorHeight);
+                    doorPlaces.Add(Add<CharacterWallPosition>(place, "m_indicator", Add<MeshRenderer>(Go("indicator", place)), "materialCanReach", Mat("Can reach"),
+                        "materialCanNotReach", Mat("Can not reach"), "m_canBeUsedByPlayer", false, "m_destroyIfOverlap", false));
+                }
+                Set(tower, "m_midTowerPositionsToConnectToWalls", doorPlaces);
+            }
             return DefenceBuilding(root, tower, level, def.type, def.health);
         }
 
@@ -262,9 +282,14 @@ namespace Host
             {
                 TowerLevel tower = DefenceLevel<TowerLevel>(level, def.name, def.type, def.level, def.height, def.health, def.wood, def.stone, nextType, size);
                 Set(tower, "m_defTop", Go("defence top", level), "m_catapultTop", Go("catapult top", level, false));
-                foreach (string side in new[] { "l", "r", "b", "f" })
+                // A side door's stairs lead from the walk of a wall beside it up to the top.
+                for (int i = 0; i < s_towerSides.Length; i++)
                 {
-                    Set(tower, "m_" + side + "Door", List(Go(side + " door", level, false)), "m_" + side + "Wall", List(Go(side + " wall", level)));
+                    GameObject door = Go(s_towerSides[i] + " door", level, false);
+                    Vector3 side = Vector3.Scale(s_towerSideOut[i], new Vector3(def.sizeX / 2f, 0f, def.sizeZ / 2f));
+                    Add<Pathfinding.NodeLink2>(Go("stairs", door, side + s_towerSideOut[i] * 0.5f + Vector3.up * TowerDoorHeight), "end",
+                        Go("stairs top", door, side - s_towerSideOut[i] * 0.75f + Vector3.up * def.height).transform);
+                    Set(tower, "m_" + s_towerSides[i] + "Door", List(door), "m_" + s_towerSides[i] + "Wall", List(Go(s_towerSides[i] + " wall", level)));
                 }
                 GameObject groundDoor = Go("ground door", level, false);
                 Set(tower, "m_fDoorGround", List(groundDoor), "m_fWallGround", List(Go("ground wall", level)));

@@ -36,7 +36,7 @@ namespace Host
             s_enemyArrowPrefab = ArrowPrefab("Enemy arrow", Consts.LAYER_ENEMY);
             s_formationPrefab = Prefab("Formation");
             Add<Seeker>(s_formationPrefab).graphMask = Consts.LAYERED_GRID_GRAPH;
-            Add<NavAI>(s_formationPrefab);
+            Add<NavAI>(s_formationPrefab, "maxSpeed", MarchSpeed);
             GameObject positions = Go("positions", s_formationPrefab, false);
             GameObject selection = Prefab("Agent selection");
             AudioSource march = Add<AudioSource>(s_formationPrefab);

@@ -1079,7 +1079,10 @@ public class Map : MonoBehaviour
             m_wallPreviewCollider = null;
             m_wallPriceGUI.Hide();
 
-            cell.RecutWallSegementsIfHaveTowersOnThem(GetTowers().FindAll(x => x.mapPoint != null && cell.HavePoint(x.mapPoint)), -1);
+            List<Tower> towers = GetTowers().FindAll(x => x.mapPoint != null && cell.HavePoint(x.mapPoint));
+            cell.RecutWallSegementsIfHaveTowersOnThem(towers, -1);
+            // A tower's doors open toward the walls now beside it, as for a tower placed onto walls.
+            towers.FindAll(x => x.isTower).ForEach(x => x.UpdateShownDoors(WallSegmentCollider.GetWallSegmentColliders(x.mapPoint.transform).FindAll(s => s.HaveWall())));
             walls.ForEach(x => onNewBuildingPlaced?.Invoke(x));
         }
     }

@@ -524,8 +524,57 @@ public class MilitaryTests : IDisposable
         Assert.Empty(Engine.LoggedErrors);
     }
 
-    // Knights answer each order in turn: out of the town, back in, onto a wall and down again. The first two points lie on
-    // nodes of the building helper grid, which a formation's lead search must not take for its own.
+    // A wood tower placed first opens its doors to the walls built beside it later. Archers on one of them, sent onto the
+    // tower's top with its ground door shut, go in by a side door without leaving the walls' height, shoot an orc below
+    // and go back onto the wall.
+    [Fact]
+    public void ArchersOnAWallGoIntoTheTowerBesideItAndBack()
+    {
+        GameStart.StartTown();
+        GameHost.Click("Categories/Military");
+        Tower tower = WoodTower();
+        Assert.False(tower.groundDoor);
+        List<GameObject> corners = Map.instance.startCell.cellPoints;
+        int corner = corners.IndexOf(tower.mapPoint);
+        List<BaseWallSegment> walls = GameStart.Wall("Wood wall", corner, out _);
+        GameStart.Wall("Wood wall", (corner + corners.Count - 1) % corners.Count, out _);
+        Assert.True(tower.groundDoor);
+        GameStart.Select(GameStart.Built(GameStart.Place("Military", "Archery range", Map.instance.startCell)));
+        ClickUi("Recruit/Ranged units/Archer");
+        ClickUi("Recruit/Ranged units/Archer");
+        Assert.True(GameStart.Until(() => GameStart.Soldiers().Count(a => a.agentType == AgentType.ARCHER) == 2, 1500));
+        List<Agent> archers = GameStart.Soldiers().Where(a => a.agentType == AgentType.ARCHER).ToList();
+        BaseWallSegment wall = walls[walls.Count / 2];
+        GameHost.Click("Army/Archers");
+        GameStart.ClickInView(wall.position + Vector3.up * wall.height, 1);
+        Assert.True(GameStart.Until(() => OnTheirPlaces(archers), 1500));
+        GameStart.Select(tower);
+        GameHost.Click("Buttons/Ground door");
+        Assert.False(tower.groundDoor);
+
+        GameHost.Click("Army/Archers");
+        GameStart.ClickInView(tower.position + Vector3.up * tower.height, 1);
+        float lowest = float.MaxValue;
+        Assert.True(GameStart.Until(() =>
+        {
+            lowest = Mathf.Min(lowest, archers.Min(a => a.position.y));
+            return OnTheirPlaces(archers) && archers.All(a => a.onWallPosition.building == tower);
+        }, 1500));
+        Assert.True(lowest > wall.position.y + wall.height - 0.5f, "an archer went down to " + lowest);
+        List<AliveObject> hits = new List<AliveObject>();
+        archers.ForEach(a => a.onDoDamage += (archer, target) => hits.Add(target));
+        Vector3 away = tower.position - Map.instance.startCell.massCenter;
+        Agent orc = EnemyManager.instance.CreateAgent(AgentType.AXEMAN, tower.position + new Vector3(away.x, 0f, away.z).normalized * 15f);
+        Assert.True(GameStart.Until(() => hits.Contains(orc), 400));
+
+        GameHost.Click("Army/Archers");
+        GameStart.ClickInView(wall.position + Vector3.up * wall.height, 1);
+        Assert.True(GameStart.Until(() => OnTheirPlaces(archers) && archers.All(a => a.onWallPosition.building.isWall), 1500));
+        Assert.Empty(Engine.LoggedErrors);
+    }
+
+    // Knights answer each order in turn, at their own pace: out of the town, back in, onto a wall and down again. The
+    // first two points lie on nodes of the building helper grid, which a formation's lead search must not take for its own.
     [Fact]
     public void KnightsOrderedOutOfTheTownBackInOntoAWallAndDownAgainFollowEachOrder()
     {
@@ -539,7 +588,8 @@ public class MilitaryTests : IDisposable
         {
             GameHost.Click("Army/Knights");
             GameStart.ClickInView(p, 1);
-            Assert.True(GameStart.Until(() => at(p), 1000), "knights at " + string.Join(" ", knights.Select(k => k.position)) + " not at " + p);
+            // Some 20 m at 3 m/s: about 130 frames out (a formation at 1 m/s takes over 300).
+            Assert.True(GameStart.Until(() => at(p), 200), "knights at " + string.Join(" ", knights.Select(k => k.position)) + " not at " + p);
         }
 
         BaseWallSegment wall = walls[walls.Count / 2];
