@@ -1280,6 +1280,7 @@ public class Map : MonoBehaviour
 
         yield return null;
 
+        OnWallPositionsManager.instance.UpdateAllPositionsGraphNode();
         for (int i = 0; i < agents.Count; i++)
         {
             agents[i].Load(agentSaves[i]);

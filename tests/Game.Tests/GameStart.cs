@@ -125,6 +125,12 @@ public static class GameStart
 
     public static List<Agent> Soldiers() { return Game.instance.agents.Where(a => a.faction == Factions.PLAYER && !(a is WorkerAgent)).ToList(); }
 
+    // Each unit stands on the place on a wall or tower that it was sent to.
+    public static bool OnTheirPlaces(List<Agent> units)
+    {
+        return units.All(a => a.onWallPosition != null && a.HaveCondition(Conditions.FINAL_TARGET_ON_WALL_POSITION_REACHED));
+    }
+
     // The Developer features setting turned on from the pause menu.
     public static void DevFeatures()
     {

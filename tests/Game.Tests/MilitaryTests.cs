@@ -491,11 +491,6 @@ public class MilitaryTests : IDisposable
         Assert.Empty(Engine.LoggedErrors);
     }
 
-    static bool OnTheirPlaces(List<Agent> units)
-    {
-        return units.All(a => a.onWallPosition != null && a.HaveCondition(Conditions.FINAL_TARGET_ON_WALL_POSITION_REACHED));
-    }
-
     // Archers right-clicked onto a built wall climb it, each takes a place on its top, and they shoot an orc below it.
     [Fact]
     public void ArchersSentOntoAWallTakeTheirPlacesThereAndShootAnOrcBelow()
@@ -512,7 +507,7 @@ public class MilitaryTests : IDisposable
         GameHost.Click("Army/Archers");
         GameStart.ClickInView(wall.position + Vector3.up * wall.height, 1);
 
-        Assert.True(GameStart.Until(() => OnTheirPlaces(archers), 1500));
+        Assert.True(GameStart.Until(() => GameStart.OnTheirPlaces(archers), 1500));
         Assert.All(archers, a => Assert.Contains(a.onWallPosition.building, walls));
         List<AliveObject> hits = new List<AliveObject>();
         archers.ForEach(a => a.onDoDamage += (archer, target) => hits.Add(target));
@@ -520,7 +515,7 @@ public class MilitaryTests : IDisposable
         outward.y = 0f;
         Agent orc = EnemyManager.instance.CreateAgent(AgentType.AXEMAN, wall.position + outward.normalized * 10f);
         Assert.True(GameStart.Until(() => hits.Contains(orc), 600));
-        Assert.True(OnTheirPlaces(archers));
+        Assert.True(GameStart.OnTheirPlaces(archers));
         Assert.Empty(Engine.LoggedErrors);
     }
 
@@ -547,7 +542,7 @@ public class MilitaryTests : IDisposable
         BaseWallSegment wall = walls[walls.Count / 2];
         GameHost.Click("Army/Archers");
         GameStart.ClickInView(wall.position + Vector3.up * wall.height, 1);
-        Assert.True(GameStart.Until(() => OnTheirPlaces(archers), 1500));
+        Assert.True(GameStart.Until(() => GameStart.OnTheirPlaces(archers), 1500));
         GameStart.Select(tower);
         GameHost.Click("Buttons/Ground door");
         Assert.False(tower.groundDoor);
@@ -558,7 +553,7 @@ public class MilitaryTests : IDisposable
         Assert.True(GameStart.Until(() =>
         {
             lowest = Mathf.Min(lowest, archers.Min(a => a.position.y));
-            return OnTheirPlaces(archers) && archers.All(a => a.onWallPosition.building == tower);
+            return GameStart.OnTheirPlaces(archers) && archers.All(a => a.onWallPosition.building == tower);
         }, 1500));
         Assert.True(lowest > wall.position.y + wall.height - 0.5f, "an archer went down to " + lowest);
         List<AliveObject> hits = new List<AliveObject>();
@@ -569,7 +564,7 @@ public class MilitaryTests : IDisposable
 
         GameHost.Click("Army/Archers");
         GameStart.ClickInView(wall.position + Vector3.up * wall.height, 1);
-        Assert.True(GameStart.Until(() => OnTheirPlaces(archers) && archers.All(a => a.onWallPosition.building.isWall), 1500));
+        Assert.True(GameStart.Until(() => GameStart.OnTheirPlaces(archers) && archers.All(a => a.onWallPosition.building.isWall), 1500));
         Assert.Empty(Engine.LoggedErrors);
     }
 
@@ -595,7 +590,7 @@ public class MilitaryTests : IDisposable
         BaseWallSegment wall = walls[walls.Count / 2];
         GameHost.Click("Army/Knights");
         GameStart.ClickInView(wall.position + Vector3.up * wall.height, 1);
-        Assert.True(GameStart.Until(() => OnTheirPlaces(knights), 1500));
+        Assert.True(GameStart.Until(() => GameStart.OnTheirPlaces(knights), 1500));
         Vector3 down = Vector3.Lerp(wall.position, castle.position, 0.4f);
         GameHost.Click("Army/Knights");
         GameStart.ClickInView(down, 1);

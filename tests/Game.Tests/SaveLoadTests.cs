@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using Host;
@@ -108,6 +109,29 @@ public class SaveLoadTests
         Assert.False(Game.IN_SAVE_LOAD_GAME);
         Assert.Empty(Engine.LoggedErrors);
         NewGameSettings.s_currentGameSettings = new NewGameSettings();
+    }
+
+    // Knights standing on a wall when the game is saved stand on its places after the load and answer an order down
+    // to open ground.
+    [Fact]
+    public void KnightsOnAWallWhenSavedFollowAnOrderDownAfterTheLoad()
+    {
+        GameStart.StartTown();
+        List<BaseWallSegment> walls = GameStart.Wall("Wood wall", out _);
+        BaseWallSegment wall = walls[walls.Count / 2];
+        GameHost.Click("Army/Knights");
+        GameStart.ClickInView(wall.position + Vector3.up * wall.height, 1);
+        Assert.True(GameStart.Until(() => GameStart.OnTheirPlaces(GameStart.Soldiers()), 1500));
+        Save("wall");
+
+        Load("wall");
+        List<Agent> knights = GameStart.Soldiers();
+        Assert.True(GameStart.OnTheirPlaces(knights));
+        Vector3 down = Vector3.Lerp(wall.position, Map.instance.startCell.massCenter, 0.4f);
+        GameHost.Click("Army/Knights");
+        GameStart.ClickInView(down, 1);
+        Assert.True(GameStart.Until(() => knights.All(k => Vector3.Distance(k.position, down) < 3f && k.surfaceType == SurfaceType.TERRAIN), 1000));
+        Assert.Empty(Engine.LoggedErrors);
     }
 
     static string[] SaveRows()
