@@ -237,15 +237,26 @@ namespace Host
             }
             else
             {
-                // Inside each side door a place at the walls' walk, which the tower joins to its walls' places
-                // (Tower.AfterWallLinksRebuilded); they stay through the tower's levels.
+                // At the foot of each side door's stairs a place on the walls' walk, which the tower joins to its walls'
+                // places (Tower.AfterWallLinksRebuilded); they stay through the tower's levels. Each is joined both ways to
+                // the two places on the top above its side, so a wall's walk leads up the stairs onto the top and down to
+                // the walk of the wall on another side (a level that an upgrade swaps in brings top places of its own,
+                // which these are not joined to).
                 List<CharacterWallPosition> doorPlaces = new List<CharacterWallPosition>();
+                CharacterWallPosition[] tops = level.GetComponentsInChildren<CharacterWallPosition>(true);
                 for (int i = 0; i < s_towerSides.Length; i++)
                 {
-                    GameObject place = Go(s_towerSides[i] + " door place", root, Vector3.Scale(s_towerSideOut[i], new Vector3(def.sizeX / 2f - 0.6f, 0f, def.sizeZ / 2f - 0.6f))
+                    GameObject place = Go(s_towerSides[i] + " door place", root, Vector3.Scale(s_towerSideOut[i], new Vector3(def.sizeX / 2f + 0.5f, 0f, def.sizeZ / 2f + 0.5f))
                         + Vector3.up * TowerDoorHeight);
-                    doorPlaces.Add(Add<CharacterWallPosition>(place, "m_indicator", Add<MeshRenderer>(Go("indicator", place)), "materialCanReach", Mat("Can reach"),
-                        "materialCanNotReach", Mat("Can not reach"), "m_canBeUsedByPlayer", false, "m_destroyIfOverlap", false));
+                    CharacterWallPosition doorPlace = Add<CharacterWallPosition>(place, "m_indicator", Add<MeshRenderer>(Go("indicator", place)), "materialCanReach", Mat("Can reach"),
+                        "materialCanNotReach", Mat("Can not reach"), "m_canBeUsedByPlayer", false, "m_destroyIfOverlap", false);
+                    foreach (CharacterWallPosition top in tops)
+                    {
+                        if (Vector3.Dot(top.transform.localPosition, s_towerSideOut[i]) <= 0f) continue;
+                        doorPlace.AddConnection(top);
+                        top.AddConnection(doorPlace);
+                    }
+                    doorPlaces.Add(doorPlace);
                 }
                 Set(tower, "m_midTowerPositionsToConnectToWalls", doorPlaces);
             }

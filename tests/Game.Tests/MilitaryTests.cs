@@ -532,7 +532,7 @@ public class MilitaryTests : IDisposable
         List<GameObject> corners = Map.instance.startCell.cellPoints;
         int corner = corners.IndexOf(tower.mapPoint);
         List<BaseWallSegment> walls = GameStart.Wall("Wood wall", corner, out _);
-        GameStart.Wall("Wood wall", (corner + corners.Count - 1) % corners.Count, out _);
+        List<BaseWallSegment> otherWalls = GameStart.Wall("Wood wall", (corner + corners.Count - 1) % corners.Count, out _);
         Assert.True(tower.groundDoor);
         GameStart.Select(GameStart.Built(GameStart.Place("Military", "Archery range", Map.instance.startCell)));
         ClickUi("Recruit/Ranged units/Archer");
@@ -561,10 +561,23 @@ public class MilitaryTests : IDisposable
         Vector3 away = tower.position - Map.instance.startCell.massCenter;
         Agent orc = EnemyManager.instance.CreateAgent(AgentType.AXEMAN, tower.position + new Vector3(away.x, 0f, away.z).normalized * 15f);
         Assert.True(GameStart.Until(() => hits.Contains(orc), 400));
+        orc.TakeDamage(new DamageData(1e6f));
 
         GameHost.Click("Army/Archers");
         GameStart.ClickInView(wall.position + Vector3.up * wall.height, 1);
         Assert.True(GameStart.Until(() => GameStart.OnTheirPlaces(archers) && archers.All(a => a.onWallPosition.building.isWall), 1500));
+
+        // From one wall onto the other through the tower, along the walks and over its top.
+        BaseWallSegment otherWall = otherWalls[otherWalls.Count / 2];
+        GameHost.Click("Army/Archers");
+        GameStart.ClickInView(otherWall.position + Vector3.up * otherWall.height, 1);
+        lowest = float.MaxValue;
+        Assert.True(GameStart.Until(() =>
+        {
+            lowest = Mathf.Min(lowest, archers.Min(a => a.position.y));
+            return GameStart.OnTheirPlaces(archers) && archers.All(a => otherWalls.Contains(a.onWallPosition.building));
+        }, 900));
+        Assert.True(lowest > wall.position.y + wall.height - 0.5f, "an archer went down to " + lowest);
         Assert.Empty(Engine.LoggedErrors);
     }
 
