@@ -28,6 +28,8 @@ namespace Host
 
         // A tower's side doors open at the walls' walk: between the wood wall's (3 m) and the stone wall's (3.5 m).
         const float TowerDoorHeight = 3.25f;
+        // How far inside a side door its stairs start.
+        const float TowerDoorDepth = 0.6f;
         static readonly string[] s_towerSides = { "l", "r", "b", "f" };
         // Out of each side (the left door on the tower's right: Tower.UpdateShownDoors opens it toward a wall there).
         static readonly Vector3[] s_towerSideOut = { Vector3.right, Vector3.left, Vector3.back, Vector3.forward };
@@ -237,16 +239,15 @@ namespace Host
             }
             else
             {
-                // At the foot of each side door's stairs a place on the walls' walk, which the tower joins to its walls'
-                // places (Tower.AfterWallLinksRebuilded); they stay through the tower's levels. Each is joined both ways to
-                // the two places on the top above its side, so a wall's walk leads up the stairs onto the top and down to
-                // the walk of the wall on another side (a level that an upgrade swaps in brings top places of its own,
-                // which these are not joined to).
+                // Inside each side door, at the foot of its stairs, a place on the tower's landing, which the tower joins to
+                // its walls' places (Tower.AfterWallLinksRebuilded); they stay through the tower's levels. Each is joined both
+                // ways to the two places on the top above its side, so a wall's walk leads up the stairs onto the top (a level
+                // that an upgrade swaps in brings top places of its own, which these are not joined to).
                 List<CharacterWallPosition> doorPlaces = new List<CharacterWallPosition>();
                 CharacterWallPosition[] tops = level.GetComponentsInChildren<CharacterWallPosition>(true);
                 for (int i = 0; i < s_towerSides.Length; i++)
                 {
-                    GameObject place = Go(s_towerSides[i] + " door place", root, Vector3.Scale(s_towerSideOut[i], new Vector3(def.sizeX / 2f + 0.5f, 0f, def.sizeZ / 2f + 0.5f))
+                    GameObject place = Go(s_towerSides[i] + " door place", root, Vector3.Scale(s_towerSideOut[i], new Vector3(def.sizeX / 2f - TowerDoorDepth, 0f, def.sizeZ / 2f - TowerDoorDepth))
                         + Vector3.up * TowerDoorHeight);
                     CharacterWallPosition doorPlace = Add<CharacterWallPosition>(place, "m_indicator", Add<MeshRenderer>(Go("indicator", place)), "materialCanReach", Mat("Can reach"),
                         "materialCanNotReach", Mat("Can not reach"), "m_canBeUsedByPlayer", false, "m_destroyIfOverlap", false);
@@ -258,6 +259,8 @@ namespace Host
                     }
                     doorPlaces.Add(doorPlace);
                 }
+                // The door places are joined to each other across the landing, whatever level stands.
+                doorPlaces.ForEach(a => doorPlaces.ForEach(b => { if (a != b) a.AddConnection(b); }));
                 Set(tower, "m_midTowerPositionsToConnectToWalls", doorPlaces);
             }
             return DefenceBuilding(root, tower, level, def.type, def.health);
@@ -293,12 +296,19 @@ namespace Host
             {
                 TowerLevel tower = DefenceLevel<TowerLevel>(level, def.name, def.type, def.level, def.height, def.health, def.wood, def.stone, nextType, size);
                 Set(tower, "m_defTop", Go("defence top", level), "m_catapultTop", Go("catapult top", level, false));
-                // A side door's stairs lead from the walk of a wall beside it up to the top.
+                // An open side door opens the landing across the tower at the walls' walk (the graphs avoid the tower below
+                // it), whatever side the walls meet; its stairs lead from the landing inside it up to the top.
+                BoxCollider body = level.transform.Find("graph_obstacle").GetComponent<BoxCollider>();
+                body.size = new Vector3(def.sizeX, TowerDoorHeight - 0.05f, def.sizeZ);
+                body.center = new Vector3(0f, body.size.y / 2f, 0f);
                 for (int i = 0; i < s_towerSides.Length; i++)
                 {
                     GameObject door = Go(s_towerSides[i] + " door", level, false);
                     Vector3 side = Vector3.Scale(s_towerSideOut[i], new Vector3(def.sizeX / 2f, 0f, def.sizeZ / 2f));
-                    Add<Pathfinding.NodeLink2>(Go("stairs", door, side + s_towerSideOut[i] * 0.5f + Vector3.up * TowerDoorHeight), "end",
+                    GameObject landing = Go("landing", door, Vector3.up * TowerDoorHeight);
+                    landing.layer = Layer(Consts.LAYER_GRAPH_WALKABLE);
+                    Add<BoxCollider>(landing).size = new Vector3(def.sizeX, 0.1f, def.sizeZ);
+                    Add<Pathfinding.NodeLink2>(Go("stairs", door, side - s_towerSideOut[i] * TowerDoorDepth + Vector3.up * TowerDoorHeight), "end",
                         Go("stairs top", door, side - s_towerSideOut[i] * 0.75f + Vector3.up * def.height).transform);
                     Set(tower, "m_" + s_towerSides[i] + "Door", List(door), "m_" + s_towerSides[i] + "Wall", List(Go(s_towerSides[i] + " wall", level)));
                 }

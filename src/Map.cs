@@ -1081,8 +1081,12 @@ public class Map : MonoBehaviour
 
             List<Tower> towers = GetTowers().FindAll(x => x.mapPoint != null && cell.HavePoint(x.mapPoint));
             cell.RecutWallSegementsIfHaveTowersOnThem(towers, -1);
-            // A tower's doors open toward the walls now beside it, as for a tower placed onto walls.
-            towers.FindAll(x => x.isTower).ForEach(x => x.UpdateShownDoors(WallSegmentCollider.GetWallSegmentColliders(x.mapPoint.transform).FindAll(s => s.HaveWall())));
+            // A tower's doors open toward the walls now beside it, as for a tower placed onto walls, and its graph takes them in.
+            towers.FindAll(x => x.isTower).ForEach(x =>
+            {
+                x.UpdateShownDoors(WallSegmentCollider.GetWallSegmentColliders(x.mapPoint.transform).FindAll(s => s.HaveWall()));
+                x.UpdateGraph();
+            });
             walls.ForEach(x => onNewBuildingPlaced?.Invoke(x));
         }
     }

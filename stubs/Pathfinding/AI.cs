@@ -7,9 +7,10 @@ namespace Pathfinding
 {
     /// <summary>
     /// Moves the transform along the current path at maxSpeed each frame (the height follows the
-    /// path points) and turns it towards the movement at rotationSpeed degrees a second. Paths come
-    /// back through the Seeker's pathCallback, which the component joins while enabled. With
-    /// canSearch it asks for a new path to destination every repathRate seconds.
+    /// path points; off the path it walks onto it) and turns it towards the movement at
+    /// rotationSpeed degrees a second. Paths come back through the Seeker's pathCallback, which
+    /// the component joins while enabled. With canSearch it asks for a new path to destination
+    /// every repathRate seconds.
     /// </summary>
     public abstract class AIBase : VersionedMonoBehaviour
     {
@@ -95,9 +96,12 @@ namespace Pathfinding
                 m_velocity = Vector3.zero;
                 return;
             }
-            if ((interpolator.position - from).sqrMagnitude > 0.25f) interpolator.MoveToClosestPoint(from);
-            interpolator.MoveAlong(maxSpeed * dt);
-            Vector3 next = interpolator.position;
+            // Off its path (as when a new path from the middle of stairs starts at the nearest node) it walks onto the path
+            // ahead of the nearest point rather than being put there.
+            float walk = maxSpeed * dt;
+            if ((interpolator.position - from).sqrMagnitude > walk * walk) interpolator.MoveToClosestPoint(from);
+            interpolator.MoveAlong(walk);
+            Vector3 next = Vector3.MoveTowards(from, interpolator.position, walk);
             m_velocity = (next - from) / dt;
             m_simulatedPosition = next;
             if (updatePosition) transform.position = next;

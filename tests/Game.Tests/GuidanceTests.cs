@@ -91,6 +91,8 @@ public class GuidanceTests
         GameStart.StartTown();
         WorkerAgent worker = Game.instance.agents.OfType<WorkerAgent>().First();
         Agent orc = EnemyManager.instance.CreateAgent(AgentType.AXEMAN, worker.position + new Vector3(4f, 0f, 0f));
+        // The cursor off the units, whose bars it would show.
+        GameHost.Execute("mouse 0 0");
         GameHost.Execute("frames 1");
         int shown = BarsShown();
         GameSettings.SHOW_DAMAGED_UNITS_HEALTH = true;

@@ -148,7 +148,7 @@ public class MilitaryTests : IDisposable
 
         // Two orc archers beyond the south wall, in the archers' reach.
         Vector3 target = range.transform.Find("training place 2/target").position;
-        for (int i = 0; i < 2; i++) EnemyManager.instance.CreateAgent(AgentType.ENEMY_ARCHER, target + new Vector3(i, 0f, -3f));
+        for (int i = 0; i < 2; i++) EnemyManager.instance.CreateAgent(AgentType.ENEMY_ARCHER, target + new Vector3(i, 0f, -5f));
         Assert.True(GameStart.Until(() => hits.Any(h => h is Agent), 600));
         Assert.DoesNotContain(hits, h => h is BaseBuilding);
         Assert.Empty(Engine.LoggedErrors);
@@ -578,6 +578,44 @@ public class MilitaryTests : IDisposable
             return GameStart.OnTheirPlaces(archers) && archers.All(a => otherWalls.Contains(a.onWallPosition.building));
         }, 900));
         Assert.True(lowest > wall.position.y + wall.height - 0.5f, "an archer went down to " + lowest);
+        Assert.Empty(Engine.LoggedErrors);
+    }
+
+    // A tower built before its walls (insta-build on; seed 8's south-east corner, walls on its two edges): archers on the
+    // east wall go up onto its top without leaving the walls' height. The click lands off the top's middle, so the third
+    // is given the south wall's end place, beside the tower's door.
+    [Fact]
+    public void ArchersOnAWallBuiltAfterTheTowerGoOntoItsTop()
+    {
+        GameStart.StartTown();
+        GameStart.DevFeatures();
+        foreach (string command in ("click Debug menu;set Insta-build true;click Debug settings/Close;click Categories/Military;"
+            + "click Military buildings/Wood tower;mouseworld 139.74 6 97.38;frames 2;button press 0;frames 10;click Military buildings/Wood wall;"
+            + "mouseworld 135.16 6 94.93;frames 2;button press 0;frames 2;mouseworld 135.87 6 116.02;frames 2;button press 0;frames 2;button press 1;"
+            + "click Military buildings/Archery range;mouseworld 128 6 104;frames 2;button press 0;frames 100;mouseworld 128 9 104;frames 2;button press 0").Split(';'))
+        {
+            GameHost.Execute(command);
+        }
+        for (int i = 0; i < 3; i++) ClickUi("Recruit/Ranged units/Archer");
+        Assert.True(GameStart.Until(() => GameStart.Soldiers().Count(a => a.agentType == AgentType.ARCHER) == 3, 1500));
+        List<Agent> archers = GameStart.Soldiers().Where(a => a.agentType == AgentType.ARCHER).ToList();
+        GameHost.Click("Army/Archers");
+        GameHost.Execute("mouseworld 135.865 9 116.02");
+        GameHost.Execute("frames 2");
+        GameHost.Execute("button press 1");
+        Assert.True(GameStart.Until(() => GameStart.OnTheirPlaces(archers), 2500));
+
+        GameHost.Click("Army/Archers");
+        GameHost.Execute("mouseworld 139.74 11.5 97.38");
+        GameHost.Execute("frames 2");
+        GameHost.Execute("button press 1");
+        float lowest = float.MaxValue;
+        Assert.True(GameStart.Until(() =>
+        {
+            lowest = Mathf.Min(lowest, archers.Min(a => a.position.y));
+            return GameStart.OnTheirPlaces(archers);
+        }, 900));
+        Assert.True(lowest > 8.5f, "an archer went down to " + lowest);
         Assert.Empty(Engine.LoggedErrors);
     }
 
