@@ -567,7 +567,7 @@ public class MilitaryTests : IDisposable
         GameStart.ClickInView(wall.position + Vector3.up * wall.height, 1);
         Assert.True(GameStart.Until(() => GameStart.OnTheirPlaces(archers) && archers.All(a => a.onWallPosition.building.isWall), 1500));
 
-        // From one wall onto the other through the tower, along the walks and over its top.
+        // From one wall onto the other through the tower, never below the walks.
         BaseWallSegment otherWall = otherWalls[otherWalls.Count / 2];
         GameHost.Click("Army/Archers");
         GameStart.ClickInView(otherWall.position + Vector3.up * otherWall.height, 1);
