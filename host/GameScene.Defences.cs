@@ -261,6 +261,17 @@ namespace Host
                 }
                 // The door places are joined to each other across the landing, whatever level stands.
                 doorPlaces.ForEach(a => doorPlaces.ForEach(b => { if (a != b) a.AddConnection(b); }));
+                // At the foot of the ground door's ladder, a place joined both ways to the two top places above the front, so a
+                // unit on the top sent down the ladder has a way along places that ends on the ground (where its formation waits).
+                GameObject foot = Go("ground door place", root, new Vector3(0f, 0f, def.sizeZ / 2f + 1f));
+                CharacterWallPosition footPlace = Add<CharacterWallPosition>(foot, "m_indicator", Add<MeshRenderer>(Go("indicator", foot)), "materialCanReach", Mat("Can reach"),
+                    "materialCanNotReach", Mat("Can not reach"), "m_canBeUsedByPlayer", false, "m_destroyIfOverlap", false);
+                foreach (CharacterWallPosition top in tops)
+                {
+                    if (Vector3.Dot(top.transform.localPosition, Vector3.forward) <= 0f) continue;
+                    footPlace.AddConnection(top);
+                    top.AddConnection(footPlace);
+                }
                 Set(tower, "m_midTowerPositionsToConnectToWalls", doorPlaces);
             }
             return DefenceBuilding(root, tower, level, def.type, def.health);

@@ -581,17 +581,15 @@ public class MilitaryTests : IDisposable
         Assert.Empty(Engine.LoggedErrors);
     }
 
-    // A tower built before its walls (insta-build on; seed 8's south-east corner, walls on its two edges): archers on the
-    // east wall go up onto its top without leaving the walls' height. The click lands off the top's middle, so the third
-    // is given the south wall's end place, beside the tower's door.
-    [Fact]
-    public void ArchersOnAWallBuiltAfterTheTowerGoOntoItsTop()
+    // A wood tower placed at the corner before the walls on its two edges (insta-build on), an archery range and three of
+    // its archers, ordered onto the wall at the point and standing on their places there.
+    static List<Agent> ArchersOnAWallBuiltAfterATower(string corner, string edge, string otherEdge, string onWall)
     {
         GameStart.StartTown();
         GameStart.DevFeatures();
         foreach (string command in ("click Debug menu;set Insta-build true;click Debug settings/Close;click Categories/Military;"
-            + "click Military buildings/Wood tower;mouseworld 139.74 6 97.38;frames 2;button press 0;frames 10;click Military buildings/Wood wall;"
-            + "mouseworld 135.16 6 94.93;frames 2;button press 0;frames 2;mouseworld 135.87 6 116.02;frames 2;button press 0;frames 2;button press 1;"
+            + "click Military buildings/Wood tower;mouseworld " + corner + ";frames 2;button press 0;frames 10;click Military buildings/Wood wall;"
+            + "mouseworld " + edge + ";frames 2;button press 0;frames 2;mouseworld " + otherEdge + ";frames 2;button press 0;frames 2;button press 1;"
             + "click Military buildings/Archery range;mouseworld 128 6 104;frames 2;button press 0;frames 100;mouseworld 128 9 104;frames 2;button press 0").Split(';'))
         {
             GameHost.Execute(command);
@@ -600,11 +598,20 @@ public class MilitaryTests : IDisposable
         Assert.True(GameStart.Until(() => GameStart.Soldiers().Count(a => a.agentType == AgentType.ARCHER) == 3, 1500));
         List<Agent> archers = GameStart.Soldiers().Where(a => a.agentType == AgentType.ARCHER).ToList();
         GameHost.Click("Army/Archers");
-        GameHost.Execute("mouseworld 135.865 9 116.02");
+        GameHost.Execute("mouseworld " + onWall);
         GameHost.Execute("frames 2");
         GameHost.Execute("button press 1");
         Assert.True(GameStart.Until(() => GameStart.OnTheirPlaces(archers), 2500));
+        return archers;
+    }
 
+    // A tower built before its walls (seed 8's south-east corner): archers on the east wall go up onto its top without
+    // leaving the walls' height. The click lands off the top's middle, so the third is given the south wall's end place,
+    // beside the tower's door.
+    [Fact]
+    public void ArchersOnAWallBuiltAfterTheTowerGoOntoItsTop()
+    {
+        List<Agent> archers = ArchersOnAWallBuiltAfterATower("139.74 6 97.38", "135.16 6 94.93", "135.87 6 116.02", "135.865 9 116.02");
         GameHost.Click("Army/Archers");
         GameHost.Execute("mouseworld 139.74 11.5 97.38");
         GameHost.Execute("frames 2");
@@ -616,6 +623,22 @@ public class MilitaryTests : IDisposable
             return GameStart.OnTheirPlaces(archers);
         }, 900));
         Assert.True(lowest > 8.5f, "an archer went down to " + lowest);
+        Assert.Empty(Engine.LoggedErrors);
+    }
+
+    // Archers on the north-east wall beside the tower on its corner, sent down to open ground, all stand there together:
+    // the one on the top leads down the ground door's ladder and the formation waits for it on the ground at its foot.
+    [Fact]
+    public void ArchersOnAWallBesideATowerSentToOpenGroundAllComeDown()
+    {
+        List<Agent> archers = ArchersOnAWallBuiltAfterATower("131.99 6 134.66", "130.27 6 135.6", "135.87 6 116.02", "130.275 9 135.6");
+        Assert.Contains(archers, a => a.onWallPosition.isOnTopOfTower);
+        GameHost.Click("Army/Archers");
+        GameHost.Execute("mouseworld 128 6 110");
+        GameHost.Execute("frames 2");
+        GameHost.Execute("button press 1");
+        Assert.True(GameStart.Until(() => archers.All(a => a.surfaceType == SurfaceType.TERRAIN && Vector3.Distance(a.position, new Vector3(128f, 6f, 110f)) < 2f), 900),
+            "archers at " + string.Join(" ", archers.Select(a => a.position)));
         Assert.Empty(Engine.LoggedErrors);
     }
 
