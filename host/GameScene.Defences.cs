@@ -247,34 +247,32 @@ namespace Host
                 CharacterWallPosition[] tops = level.GetComponentsInChildren<CharacterWallPosition>(true);
                 for (int i = 0; i < s_towerSides.Length; i++)
                 {
-                    GameObject place = Go(s_towerSides[i] + " door place", root, Vector3.Scale(s_towerSideOut[i], new Vector3(def.sizeX / 2f - TowerDoorDepth, 0f, def.sizeZ / 2f - TowerDoorDepth))
-                        + Vector3.up * TowerDoorHeight);
-                    CharacterWallPosition doorPlace = Add<CharacterWallPosition>(place, "m_indicator", Add<MeshRenderer>(Go("indicator", place)), "materialCanReach", Mat("Can reach"),
-                        "materialCanNotReach", Mat("Can not reach"), "m_canBeUsedByPlayer", false, "m_destroyIfOverlap", false);
-                    foreach (CharacterWallPosition top in tops)
-                    {
-                        if (Vector3.Dot(top.transform.localPosition, s_towerSideOut[i]) <= 0f) continue;
-                        doorPlace.AddConnection(top);
-                        top.AddConnection(doorPlace);
-                    }
-                    doorPlaces.Add(doorPlace);
+                    doorPlaces.Add(TowerPlace(s_towerSides[i] + " door place", root, Vector3.Scale(s_towerSideOut[i], new Vector3(def.sizeX / 2f - TowerDoorDepth, 0f, def.sizeZ / 2f - TowerDoorDepth))
+                        + Vector3.up * TowerDoorHeight, tops, s_towerSideOut[i]));
                 }
                 // The door places are joined to each other across the landing, whatever level stands.
                 doorPlaces.ForEach(a => doorPlaces.ForEach(b => { if (a != b) a.AddConnection(b); }));
                 // At the foot of the ground door's ladder, a place joined both ways to the two top places above the front, so a
                 // unit on the top sent down the ladder has a way along places that ends on the ground (where its formation waits).
-                GameObject foot = Go("ground door place", root, new Vector3(0f, 0f, def.sizeZ / 2f + 1f));
-                CharacterWallPosition footPlace = Add<CharacterWallPosition>(foot, "m_indicator", Add<MeshRenderer>(Go("indicator", foot)), "materialCanReach", Mat("Can reach"),
-                    "materialCanNotReach", Mat("Can not reach"), "m_canBeUsedByPlayer", false, "m_destroyIfOverlap", false);
-                foreach (CharacterWallPosition top in tops)
-                {
-                    if (Vector3.Dot(top.transform.localPosition, Vector3.forward) <= 0f) continue;
-                    footPlace.AddConnection(top);
-                    top.AddConnection(footPlace);
-                }
+                TowerPlace("ground door place", root, new Vector3(0f, 0f, def.sizeZ / 2f + 1f), tops, Vector3.forward);
                 Set(tower, "m_midTowerPositionsToConnectToWalls", doorPlaces);
             }
             return DefenceBuilding(root, tower, level, def.type, def.health);
+        }
+
+        // A place of the tower that the player is not sent to, joined both ways to the top places above its side.
+        static CharacterWallPosition TowerPlace(string name, GameObject root, Vector3 at, CharacterWallPosition[] tops, Vector3 side)
+        {
+            GameObject place = Go(name, root, at);
+            CharacterWallPosition position = Add<CharacterWallPosition>(place, "m_indicator", Add<MeshRenderer>(Go("indicator", place)), "materialCanReach", Mat("Can reach"),
+                "materialCanNotReach", Mat("Can not reach"), "m_canBeUsedByPlayer", false, "m_destroyIfOverlap", false);
+            foreach (CharacterWallPosition top in tops)
+            {
+                if (Vector3.Dot(top.transform.localPosition, side) <= 0f) continue;
+                position.AddConnection(top);
+                top.AddConnection(position);
+            }
+            return position;
         }
 
         static GameObject TowerLook(TowerDef def, GameObject level, GameObject nextType)
