@@ -240,39 +240,51 @@ namespace Host
             else
             {
                 // Inside each side door, at the foot of its stairs, a place on the tower's landing, which the tower joins to
-                // its walls' places (Tower.AfterWallLinksRebuilded); they stay through the tower's levels. Each is joined both
-                // ways to the two places on the top above its side, so a wall's walk leads up the stairs onto the top (a level
-                // that an upgrade swaps in brings top places of its own, which these are not joined to).
+                // its walls' places (Tower.AfterWallLinksRebuilded); they stay through the tower's levels, and each level's
+                // top places are joined to them (TowerLevelPlaces), so a wall's walk leads up the stairs onto the top.
                 List<CharacterWallPosition> doorPlaces = new List<CharacterWallPosition>();
-                CharacterWallPosition[] tops = level.GetComponentsInChildren<CharacterWallPosition>(true);
                 for (int i = 0; i < s_towerSides.Length; i++)
                 {
                     doorPlaces.Add(TowerPlace(s_towerSides[i] + " door place", root, Vector3.Scale(s_towerSideOut[i], new Vector3(def.sizeX / 2f - TowerDoorDepth, 0f, def.sizeZ / 2f - TowerDoorDepth))
-                        + Vector3.up * TowerDoorHeight, tops, s_towerSideOut[i]));
+                        + Vector3.up * TowerDoorHeight));
                 }
                 // The door places are joined to each other across the landing, whatever level stands.
                 doorPlaces.ForEach(a => doorPlaces.ForEach(b => { if (a != b) a.AddConnection(b); }));
-                // At the foot of the ground door's ladder, a place joined both ways to the two top places above the front, so a
-                // unit on the top sent down the ladder has a way along places that ends on the ground (where its formation waits).
-                TowerPlace("ground door place", root, new Vector3(0f, 0f, def.sizeZ / 2f + 1f), tops, Vector3.forward);
+                // At the foot of the ground door's ladder, a place joined to the top places above the front, so a unit on the
+                // top sent down the ladder has a way along places that ends on the ground (where its formation waits).
+                TowerPlace("ground door place", root, new Vector3(0f, 0f, def.sizeZ / 2f + 1f));
                 Set(tower, "m_midTowerPositionsToConnectToWalls", doorPlaces);
             }
             return DefenceBuilding(root, tower, level, def.type, def.health);
         }
 
-        // A place of the tower that the player is not sent to, joined both ways to the top places above its side.
-        static CharacterWallPosition TowerPlace(string name, GameObject root, Vector3 at, CharacterWallPosition[] tops, Vector3 side)
+        // A place on the tower's root that the player is not sent to.
+        static CharacterWallPosition TowerPlace(string name, GameObject root, Vector3 at)
         {
             GameObject place = Go(name, root, at);
-            CharacterWallPosition position = Add<CharacterWallPosition>(place, "m_indicator", Add<MeshRenderer>(Go("indicator", place)), "materialCanReach", Mat("Can reach"),
+            return Add<CharacterWallPosition>(place, "m_indicator", Add<MeshRenderer>(Go("indicator", place)), "materialCanReach", Mat("Can reach"),
                 "materialCanNotReach", Mat("Can not reach"), "m_canBeUsedByPlayer", false, "m_destroyIfOverlap", false);
-            foreach (CharacterWallPosition top in tops)
+        }
+
+        // On a tower's level (the one it is built with or one an upgrade swaps in): when the level comes in, its top places
+        // are joined both ways to each place on the tower's root (a door place, the ground door place) on the side they
+        // stand above.
+        sealed class TowerLevelPlaces : MonoBehaviour
+        {
+            void OnEnable()
             {
-                if (Vector3.Dot(top.transform.localPosition, side) <= 0f) continue;
-                position.AddConnection(top);
-                top.AddConnection(position);
+                Transform root = GetComponentInParent<Tower>().transform;
+                foreach (CharacterWallPosition top in GetComponentsInChildren<CharacterWallPosition>(true))
+                {
+                    foreach (Transform child in root)
+                    {
+                        CharacterWallPosition place = child.GetComponent<CharacterWallPosition>();
+                        if (place == null || Vector3.Dot(root.InverseTransformPoint(top.position), Vector3.Scale(child.localPosition, new Vector3(1f, 0f, 1f))) <= 0f) continue;
+                        place.AddConnection(top);
+                        top.AddConnection(place);
+                    }
+                }
             }
-            return position;
         }
 
         static GameObject TowerLook(TowerDef def, GameObject level, GameObject nextType)
@@ -324,7 +336,8 @@ namespace Host
                 GameObject groundDoor = Go("ground door", level, false);
                 Set(tower, "m_fDoorGround", List(groundDoor), "m_fWallGround", List(Go("ground wall", level)));
                 // The places on the top (CharWallPosOnTower hands them to the tower) on its walk, reached from the ground
-                // in front by the ground door's ladder.
+                // in front by the ground door's ladder. One held by a unit counts free to an enemy coming up from a place
+                // below (OnWallPath.IsOccupied), so it goes on up to fight there.
                 BoxCollider top = Add<BoxCollider>(level.transform.Find("graph_walkable").gameObject);
                 top.center = new Vector3(0f, def.height, 0f);
                 top.size = new Vector3(def.sizeX, 0.1f, def.sizeZ);
@@ -336,8 +349,9 @@ namespace Host
                 {
                     GameObject place = Go("top place", places, new Vector3(at.x * (def.sizeX / 2f - 0.6f), def.height, at.y * (def.sizeZ / 2f - 0.6f)));
                     Add<CharacterWallPosition>(place, "m_indicator", Add<MeshRenderer>(Go("indicator", place)), "materialCanReach", Mat("Can reach"),
-                        "materialCanNotReach", Mat("Can not reach"), "isOnTopOfTower", true, "m_destroyIfOverlap", false);
+                        "materialCanNotReach", Mat("Can not reach"), "isOnTopOfTower", true, "m_destroyIfOverlap", false, "m_canOccupyIfGoUp", true);
                 }
+                Add<TowerLevelPlaces>(level);
             }
             return level;
         }

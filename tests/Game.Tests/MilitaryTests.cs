@@ -365,33 +365,33 @@ public class MilitaryTests : IDisposable
         Assert.Empty(Engine.LoggedErrors);
     }
 
-    // An archer right-clicked onto a wood tower whose ground door is open climbs to a place on its top and shoots an
-    // orc from there.
+    // Archers right-clicked onto a wood tower whose ground door is open climb to places on its top and shoot an orc from
+    // there, which comes up the ladder to fight them.
     [Fact]
-    public void AnArcherSentIntoATowerStandsOnItsTopAndShootsAnOrc()
+    public void ArchersSentIntoATowerStandOnItsTopShootAnOrcAndFightItThere()
     {
         GameStart.StartTown();
         GameStart.Select(Build("Archery range"));
-        ClickUi("Recruit/Ranged units/Archer");
-        Assert.True(GameStart.Until(() => GameStart.Soldiers().Any(a => a.agentType == AgentType.ARCHER), 1500));
-        Agent archer = GameStart.Soldiers().Single(a => a.agentType == AgentType.ARCHER);
+        for (int i = 0; i < 3; i++) ClickUi("Recruit/Ranged units/Archer");
+        Assert.True(GameStart.Until(() => GameStart.Soldiers().Count(a => a.agentType == AgentType.ARCHER) == 3, 1500));
+        List<Agent> archers = GameStart.Soldiers().Where(a => a.agentType == AgentType.ARCHER).ToList();
         Tower tower = WoodTower();
         GameStart.Select(tower);
         GameHost.Click("Buttons/Ground door");
 
         GameHost.Click("Army/Archers");
         GameStart.ClickInView(tower.position + Vector3.up * tower.height, 1);
-        CharacterWallPosition place = archer.finalTargetWallPosition;
-        Assert.Same(tower, place.building);
-        Assert.True(place.isOnTopOfTower);
-        Assert.True(GameStart.Until(() => archer.onWallPosition == place, 600));
+        Assert.All(archers, a => Assert.True(a.finalTargetWallPosition.building == tower && a.finalTargetWallPosition.isOnTopOfTower));
+        Assert.True(GameStart.Until(() => GameStart.OnTheirPlaces(archers), 600));
         List<AliveObject> hits = new List<AliveObject>();
-        archer.onDoDamage += (a, target) => hits.Add(target);
+        archers.ForEach(a => a.onDoDamage += (archer, target) => hits.Add(target));
         Vector3 away = tower.position - Map.instance.startCell.massCenter;
         Agent orc = EnemyManager.instance.CreateAgent(AgentType.AXEMAN, tower.position + new Vector3(away.x, 0f, away.z).normalized * 15f);
 
         Assert.True(GameStart.Until(() => hits.Contains(orc), 400));
-        Assert.Same(place, archer.onWallPosition);
+        // The orc climbs the ground door's ladder and fights them on the top.
+        Assert.True(GameStart.Until(() => archers.Any(a => a.health < a.maxHealth), 900), "orc at " + orc.position);
+        Assert.Equal(SurfaceType.TOP_OF_TOWER_OR_GATE, orc.surfaceType);
         Assert.Empty(Engine.LoggedErrors);
     }
 
@@ -605,15 +605,31 @@ public class MilitaryTests : IDisposable
         return archers;
     }
 
-    // A tower built before its walls (seed 8's south-east corner): archers on the east wall go up onto its top without
-    // leaving the walls' height. The click lands off the top's middle, so the third is given the south wall's end place,
-    // beside the tower's door.
+    // Archers sent to open ground all stand there together, none still keeping a way along places (one that does steps
+    // to and fro there).
+    static void SentToOpenGroundAllStandThere(List<Agent> archers)
+    {
+        GameHost.Click("Army/Archers");
+        GameHost.Execute("mouseworld 128 6 110");
+        GameHost.Execute("frames 2");
+        GameHost.Execute("button press 1");
+        Assert.True(GameStart.Until(() => archers.All(a => a.surfaceType == SurfaceType.TERRAIN && !a.onWallPath.pathSet && Vector3.Distance(a.position, new Vector3(128f, 6f, 110f)) < 2f), 900),
+            "archers at " + string.Join(" ", archers.Select(a => a.position)));
+    }
+
+    // A tower built before its walls (seed 8's south-east corner), upgraded to stone: archers on the east wall go up onto
+    // its top without leaving the walls' height, then down to open ground. The click lands off the top's middle, so the
+    // third is given the south wall's end place, beside the tower's door.
     [Fact]
-    public void ArchersOnAWallBuiltAfterTheTowerGoOntoItsTop()
+    public void ArchersOnAWallBuiltAfterTheTowerGoOntoItsUpgradedTopAndDown()
     {
         List<Agent> archers = ArchersOnAWallBuiltAfterATower("139.74 6 97.38", "135.16 6 94.93", "135.87 6 116.02", "135.865 9 116.02");
+        Tower tower = (Tower)Map.instance.GetBuildingsByType(BuildingType.TOWER_WOOD).Single();
+        GameStart.ClickWorld(new Vector3(139.74f, 11.5f, 97.38f), 0, 2);
+        GameHost.Click("Buttons/Upgrade");
+        Assert.True(GameStart.Until(() => tower.type == BuildingType.TOWER_STONE && tower.isBuild, 300));
         GameHost.Click("Army/Archers");
-        GameHost.Execute("mouseworld 139.74 11.5 97.38");
+        GameHost.Execute("mouseworld 139.74 13.05 97.38");
         GameHost.Execute("frames 2");
         GameHost.Execute("button press 1");
         float lowest = float.MaxValue;
@@ -623,6 +639,7 @@ public class MilitaryTests : IDisposable
             return GameStart.OnTheirPlaces(archers);
         }, 900));
         Assert.True(lowest > 8.5f, "an archer went down to " + lowest);
+        SentToOpenGroundAllStandThere(archers);
         Assert.Empty(Engine.LoggedErrors);
     }
 
@@ -633,12 +650,7 @@ public class MilitaryTests : IDisposable
     {
         List<Agent> archers = ArchersOnAWallBuiltAfterATower("131.99 6 134.66", "130.27 6 135.6", "135.87 6 116.02", "130.275 9 135.6");
         Assert.Contains(archers, a => a.onWallPosition.isOnTopOfTower);
-        GameHost.Click("Army/Archers");
-        GameHost.Execute("mouseworld 128 6 110");
-        GameHost.Execute("frames 2");
-        GameHost.Execute("button press 1");
-        Assert.True(GameStart.Until(() => archers.All(a => a.surfaceType == SurfaceType.TERRAIN && Vector3.Distance(a.position, new Vector3(128f, 6f, 110f)) < 2f), 900),
-            "archers at " + string.Join(" ", archers.Select(a => a.position)));
+        SentToOpenGroundAllStandThere(archers);
         Assert.Empty(Engine.LoggedErrors);
     }
 
