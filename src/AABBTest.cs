@@ -32,9 +32,9 @@ public class AABBTest : MonoBehaviour
         Ray r = new Ray(a.position, (b.position - a.position).normalized);
         Bounds bb = testCol.bounds;
 
-        // The result is ignored. On a miss the out value is still overwritten, so the colour check
-        // on -1 may not tell a miss.
-        bb.IntersectRay(r, out dist);
+        // On a miss the out value is still overwritten, so it is set back to -1 for the colour
+        // check.
+        if (!bb.IntersectRay(r, out dist)) dist = -1;
 
         Gizmos.color = dist == -1 ? Color.red : Color.green;
         Gizmos.DrawLine(a.position, b.position);
