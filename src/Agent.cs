@@ -2168,7 +2168,7 @@ public class Agent : BaseAgent
 
                 // A cell is passed only for neutral targets. That limits the search to the
                 // neutral's map cell.
-                if (m_userSelectedEnemy.faction == Factions.NEUTRALS)
+                if (m_userSelectedEnemy != null && m_userSelectedEnemy.faction == Factions.NEUTRALS)
                 {
                     clickedUnitCell = Map.instance.GetCellFirstCheckNeighboursAndSelf(m_userSelectedEnemy.cell, m_lastUserSelectedEnemyPosition);
                 }
@@ -3140,16 +3140,17 @@ public class Agent : BaseAgent
     }
 
     /// <summary>
-    /// Frees the wall position before the comparison. m_onWallPosition is null by then, so the
-    /// first branch runs only when there is no final target.
+    /// Frees the wall position. The position held before freeing is compared with the final
+    /// target.
     /// </summary>
     public void ResetCharacterWallPosition()
     {
+        CharacterWallPosition prevOnWallPosition = m_onWallPosition;
         FreeOnWallPosition();
         m_onWallPath.Reset();
         StopInPosition();
 
-        if (m_finalTargetWallPosition == m_onWallPosition)
+        if (m_finalTargetWallPosition == null || m_finalTargetWallPosition == prevOnWallPosition)
         {
             SetFinalTargetPosition(null);
             TryFindNewTargetOnWallPosition();
