@@ -280,14 +280,12 @@ public class AgentAnimator : MonoBehaviour
         if (blend > 1f) blend = 1f;
         if (blend < 0f) blend = 0f;
 
-        if (m_blend != blend)
-        {
-            m_blend = blend;
-            m_blends.y = m_blend;
-            m_blends.x = 1.0f - m_blends.y;
-            return true;
-        }
-        return false;
+        bool changed = m_blend != blend;
+        m_blend = blend;
+        m_blends.y = m_blend;
+        m_blends.x = 1.0f - m_blends.y;
+        m_blends.z = 0.0f;
+        return changed;
     }
 
     public void SetAnimationWeights()
@@ -483,6 +481,7 @@ public class AgentAnimator : MonoBehaviour
             m_inAttack = false;
             m_needEndAttack = false;
             m_needAutoStopAttack = false;
+            m_needShotArrow = false;
             // Starts at time 1 with a quarter-second transition.
             PlayAnim(AgentAnimationType.COMBAT_STAND, 1, 1, 0.25f);
         }
