@@ -14,7 +14,8 @@ public class AliveObjectHpBar : MonoBehaviour
 
     void Start()
     {
-        Init();
+        if (!m_init)
+            Init();
     }
 
     void Update()
