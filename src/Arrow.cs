@@ -82,7 +82,10 @@ public class Arrow : BaseArrow
                 if(deffence)
                 {
                     if (m_failedDeffences.ContainsKey(deffence))
+                    {
+                        m_dead = false;
                         return;
+                    }
 
                     // Half the time the wall lets the arrow through: the arrow is revived and the
                     // wall is remembered.
