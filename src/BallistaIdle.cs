@@ -21,14 +21,14 @@ public class BallistaIdle : BaseTask
         m_ballista = baseAgent as TowerBallista;
         m_ballistaBase = m_ballista.baseGO;
         // The direction is taken once on Enter, opposite to the sign of the current pitch.
-        m_direction = -Mathf.Sign(m_ballistaBase.transform.eulerAngles.x);
+        m_direction = -Mathf.Sign(Mathf.DeltaAngle(0, m_ballistaBase.transform.eulerAngles.x));
     }
 
     public override TaskStatus Update(BaseAgent baseAgent)
     {
         // Within one degree either side of zero counts as level, and there the pitch is set to
         // zero.
-        if (m_ballistaBase.transform.eulerAngles.x < -1 || m_ballistaBase.transform.eulerAngles.x > 1)
+        if (Mathf.DeltaAngle(0, m_ballistaBase.transform.eulerAngles.x) < -1 || Mathf.DeltaAngle(0, m_ballistaBase.transform.eulerAngles.x) > 1)
         {
             Vector3 eulerAngles = m_ballistaBase.transform.eulerAngles;
             eulerAngles.x += m_direction * m_ballista.angularSpeed * Time.deltaTime;

@@ -40,6 +40,14 @@ namespace UnityEngine
         public static float Clamp01(float value) { return value < 0f ? 0f : (value > 1f ? 1f : value); }
         public static float Lerp(float a, float b, float t) { return a + (b - a) * Clamp01(t); }
 
+        // The shortest signed angle in degrees from current to target, in [-180, 180].
+        public static float DeltaAngle(float current, float target)
+        {
+            float delta = (target - current) % 360f;
+            if (delta < 0f) delta += 360f;
+            return delta > 180f ? delta - 360f : delta;
+        }
+
         // Towards target by at most maxDelta, never past it; a negative step moves away.
         internal static float MoveTowards(float current, float target, float maxDelta)
         {
