@@ -73,7 +73,6 @@ public class BallistaShell : Shell
 		// Building colliders both take damage and stop the bolt; floor only stops it.
 		if ( other.gameObject.layer == Consts.LAYER_FLOOR_INT || other.gameObject.layer == Consts.LAYER_BUILDINGS_COLLISIONS_INT )
 		{
-			AudioEventsManager.instance.PlaySFXInWorld( transform.position, m_hitSFX );
 			FXManager.instance.CreateFX( FX_TYPE.BALISTA_HIT_FX, transform.position ).transform.forward = prevPos - pos;
 			m_trailDestroyer.enabled = true;
 			m_stack = true;
