@@ -91,13 +91,14 @@ public class BaseResource : CachedMonoBehaviour
 					radius = ((SphereCollider)resCollider).radius;
 					size = HandyFunctions.XYZtoXY(((BoxCollider)c).bounds.size);
 				}
-				// Returns on the first mixed pair, so later colliders of this resource are not
+				// Returns only on an overlap, so later colliders of this resource are still
 				// checked.
-				return HandyFunctions.CircleWithRectIntersection(HandyFunctions.XYZtoXY(center),
+				if (HandyFunctions.CircleWithRectIntersection(HandyFunctions.XYZtoXY(center),
 															  radius,
 															  new Vector2(0, 0),
 													          size
-															  );
+															  ))
+					return true;
 			}
 			else if (c as SphereCollider && resCollider as SphereCollider)
 			{
@@ -111,10 +112,11 @@ public class BaseResource : CachedMonoBehaviour
 			{
 				BoxCollider c1 = c as BoxCollider;
 				// Box footprints use world position and x/z size, ignoring rotation and scale.
-				Rect c1Bound = new Rect(c1.transform.position, new Vector2(c1.size.x, c1.size.z));
+				Rect c1Bound = new Rect(c1.transform.position.x - c1.size.x * 0.5f, c1.transform.position.z - c1.size.z * 0.5f, c1.size.x, c1.size.z);
 				BoxCollider c2 = resCollider as BoxCollider;
-				Rect c2Bound = new Rect(c2.transform.position, new Vector2(c2.size.x, c2.size.z));
-				return c1Bound.Overlaps(c2Bound);
+				Rect c2Bound = new Rect(c2.transform.position.x - c2.size.x * 0.5f, c2.transform.position.z - c2.size.z * 0.5f, c2.size.x, c2.size.z);
+				if (c1Bound.Overlaps(c2Bound))
+					return true;
 			}
 		}
 		return false;
