@@ -1245,6 +1245,10 @@ public class BaseWallSegment : BaseBuilding
         do
         {
             cd = cd.prevWallSegment;
+            if (cd == null)
+            {
+                return true;
+            }
             // Walks backwards along the prev chain while segments share this edge id; any unbuilt
             // segment on the edge returns false. The walk stops at the first segment on another
             // edge, so the chain must leave the edge somewhere or the loop never ends.
