@@ -237,13 +237,24 @@ public class BeachSearchTree
         Vector3[] res = new Vector3[2];
 
         // A focus on the sweep line is a degenerate vertical ray, so the intersection is taken
-        // straight above focus0.x.
+        // straight above that focus's x, on the other parabola.
         if(Mathf.Abs(coef2p0) <= Mathf.Epsilon || Mathf.Abs(coef2p1) <= Mathf.Epsilon)
         {
-            float x = (Mathf.Pow(focus0.x - focus1.x, 2) + Mathf.Pow(focus1.z, 2) - Mathf.Pow(Voronoi.instance.sweepLine, 2)) / coef2p1;
+            Vector3 rayFocus = focus0;
+            Vector3 otherFocus = focus1;
+            float otherCoef = coef2p1;
 
-            res[0] = new Vector3(focus0.x, 0, x);
-            res[1] = new Vector3(focus0.x, 0, x);
+            if(Mathf.Abs(coef2p1) <= Mathf.Epsilon)
+            {
+                rayFocus = focus1;
+                otherFocus = focus0;
+                otherCoef = coef2p0;
+            }
+
+            float x = (Mathf.Pow(rayFocus.x - otherFocus.x, 2) + Mathf.Pow(otherFocus.z, 2) - Mathf.Pow(Voronoi.instance.sweepLine, 2)) / otherCoef;
+
+            res[0] = new Vector3(rayFocus.x, 0, x);
+            res[1] = new Vector3(rayFocus.x, 0, x);
         }
         else
         {
