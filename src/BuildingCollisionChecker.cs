@@ -63,12 +63,15 @@ public class BuildingCollisionChecker : MonoBehaviour
 	private void OnTriggerEnter ( Collider other )
 	{
 		// Colliders may sit on child objects, so the owning building is looked up through the
-		// parents; the Contains check keeps the list free of duplicates when several child
-		// colliders of one building enter.
+		// parents; each entering child collider adds one entry, so a building with several
+		// colliders is listed once per overlapping collider, and a collider only once.
 		BaseBuilding building = other.transform.GetComponentInParent< BaseBuilding >( ) ;
 
-		if( building && !m_buildings.Contains( building ) )
+		if( building && !m_buildingColliders.Contains( other ) )
+		{
+			m_buildingColliders.Add( other ) ;
 			m_buildings.Add( building ) ;
+		}
 
 		var collider = other.transform.GetComponentInParent< WallSegmentCollider >( ) ;
 
@@ -78,12 +81,15 @@ public class BuildingCollisionChecker : MonoBehaviour
 
 	private void OnTriggerExit ( Collider other )
 	{
-		// A building with several child colliders is removed on the first exit of any of them,
-		// even if others still overlap.
-		BaseBuilding building = other.transform.GetComponentInParent< BaseBuilding >( ) ;
+		// Each exit removes the entry of its collider, so the building stays listed while any of
+		// its child colliders still overlap.
+		int index = m_buildingColliders.IndexOf( other ) ;
 
-		if( building && m_buildings.Contains( building ) )
-			m_buildings.Remove( building ) ;
+		if( index >= 0 )
+		{
+			m_buildingColliders.RemoveAt( index ) ;
+			m_buildings.RemoveAt( index ) ;
+		}
 		
 		var collider = other.transform.GetComponentInParent< WallSegmentCollider >( ) ;
 
@@ -105,5 +111,7 @@ public class BuildingCollisionChecker : MonoBehaviour
 
 	private BaseBuilding m_buidling ;
 	private List< BaseBuilding > m_buildings = new List< BaseBuilding >( ) ;
+	// The overlapping building collider of each entry in m_buildings, at the same index.
+	private List< Collider > m_buildingColliders = new List< Collider >( ) ;
 	private List< WallSegmentCollider > m_segmentColliders = new List< WallSegmentCollider >( ) ;
 }
