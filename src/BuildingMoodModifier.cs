@@ -34,6 +34,16 @@ public class BuildingMoodModifier : MoodModifier
     }
     private void OnStatsUpdate(BaseBuilding building)
     {
+        if(m_building.maxWorkers == 0)
+        {
+            // A loaded building changes its level before it is built; OnBuilt adds its mood then.
+            if(m_building.isBuild)
+            {
+                RemoveMood(m_currentMoodCount);
+                AddMood(m_building.buildingStats.mood);
+            }
+            return;
+        }
         UpdateMood();
     }
 
