@@ -18,9 +18,9 @@ public class Button : MonoBehaviour {
 
     private void Start()
     {
-        // Needs a Tooltip on this object; the click action then fires whenever the tooltip reports
-        // a click.
-        if (clickAction != null)
+        // Needs a Tooltip on this object; unless clickActionOnUp is set, the click action fires
+        // whenever the tooltip reports a click.
+        if (clickAction != null && !clickActionOnUp)
             GetComponent<Tooltip>().onClickToolTip += clickAction.Invoke;
     }
 
