@@ -358,9 +358,17 @@ public class CapturedArea : MonoBehaviour
         }
 
         // Both lookups return null when no captured cell touches uncaptured ground, for example on
-        // an empty or fully enclosed area; the walk below would then dereference null.
+        // an empty or fully enclosed area; no loop is built then.
         MapCell startCell = FindStartCell();
+        if (startCell == null)
+        {
+            return;
+        }
         MapPoint startPoint = FindStartPoint(startCell);
+        if (startPoint == null)
+        {
+            return;
+        }
         MapPoint currentPoint = startPoint;
         MapCell currentCell = startCell;
 
