@@ -56,7 +56,7 @@ public class Castle : BaseBuilding
         nn.graphMask = (GraphMask)1;
         nn.constrainWalkability = false;
 
-        m_bonfireClosestNode = AstarPath.active.data.layerGridGraph.GetNearestForce(position, nn).node;
+        m_bonfireClosestNode = AstarPath.active.data.layerGridGraph.GetNearestForce(bonfirePosition, nn).node;
         StatsGUI.instance.UpdateStats(true);
     }
 
