@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
@@ -7,6 +8,7 @@ using UnityEngine;
 public class CellLevelModifier : LevelModifier
 {
     private MapCell m_cell;
+    private readonly HashSet<BaseBuilding> m_builtBuildings = new HashSet<BaseBuilding>();
 
     protected override void OnEnable()
     {
@@ -33,11 +35,14 @@ public class CellLevelModifier : LevelModifier
 
     private void OnBuildingBuilt(BaseBuilding building)
     {
+        m_builtBuildings.Add(building);
         AddExp(building.buildingStats.attraction);
     }
     private void OnBuildingDie(AliveObject aliveObject)
     {
         var building = aliveObject as BaseBuilding;
+        if (!m_builtBuildings.Remove(building))
+            return;
         RemoveExp(building.buildingStats.attraction);
     }
 
