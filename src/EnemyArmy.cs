@@ -34,7 +34,7 @@ public class EnemyArmy
     public void Update()
     {
         // m_armyData is null until Create runs, so nothing happens before that.
-        if (EnemyManager.instance.spawnEnemy && m_armyData != null)
+        if (EnemyManager.instance.spawnEnemy && m_armyData != null && m_battalions.Count > 0)
         {
             m_currentTimeToCheckPrevLine += Time.deltaTime;
             m_currentTimeOffsetAfterCreateLine += Time.deltaTime;
@@ -60,9 +60,9 @@ public class EnemyArmy
                     {
                         Vector3 middlePosition = m_battalions[m_createdLines - 1].GetMiddlePosition();
 
-                        // Grows only once every 0.3 s check, by one frame's deltaTime, so the 5 s
-                        // limit takes much longer than 5 s of play.
-                        m_currentTimeToSpawnLine += Time.deltaTime;
+                        // Grows by the check interval at each 0.3 s check, so the 5 s limit
+                        // roughly follows time in play.
+                        m_currentTimeToSpawnLine += m_timeToCheckPrevLine;
                         if ((Vector3.Distance(m_spawnPosition, m_mainTargetTransform.position) > Vector3.Distance(middlePosition, m_mainTargetTransform.position)) || m_currentTimeToSpawnLine >= m_timeToSpawnLine)
                         {
                             if (Vector3.Distance(m_spawnPosition, middlePosition) > m_armyData.lines[m_createdLines].m_distToPrevLine || m_currentTimeToSpawnLine >= m_timeToSpawnLine)
@@ -198,7 +198,8 @@ public class EnemyArmy
         {
             if (EnemyManager.instance.spawnEnemy)
             {
-                this.SpawnLine(0);
+                if (m_armyData.lines.Count > 0)
+                    this.SpawnLine(0);
             }
             else
             {
