@@ -72,9 +72,10 @@ public class EnemyArmyInCell : EnemyArmy
     {
         // m_lingeDecr is added back, so the spawn point is the true midpoint between the two
         // crossings.
+        Vector2 spawnXY = m_intersectionsWithCell[0] + (m_intersectionsWithCell[1] - m_intersectionsWithCell[0]).normalized * ((m_lineSize + m_lingeDecr) / 2);
         m_spawnPosition = HandyFunctions.XYtoXYZ(
-            m_intersectionsWithCell[0] + (m_intersectionsWithCell[1] - m_intersectionsWithCell[0]).normalized * ((m_lineSize + m_lingeDecr) / 2), 
-            TerrainEditor.instance.terrain ? TerrainEditor.instance.terrain.SampleHeight(m_spawnPosition) : 0f
+            spawnXY, 
+            TerrainEditor.instance.terrain ? TerrainEditor.instance.terrain.SampleHeight(HandyFunctions.XYtoXYZ(spawnXY, 0f)) : 0f
             );
     }
 
