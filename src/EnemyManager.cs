@@ -226,8 +226,10 @@ public class EnemyManager : MonoBehaviour
         if (m_waitGatesClosed && !Map.instance.gatesOpened && GraphUpdater.allUpdatesCompleted)
         {
             m_waitGatesClosed = false;
-            m_inEnemiesCreating = true;
-            FindTowerLadderPath();
+            // Without an attack cell (no start cell was found) no enemies are created.
+            m_inEnemiesCreating = m_attackCells.Count > 0;
+            if (m_inEnemiesCreating)
+                FindTowerLadderPath();
         }
 
         // Both hidden siege agents must have found a path before armies spawn. Spawn rules later
@@ -313,7 +315,7 @@ public class EnemyManager : MonoBehaviour
         }
 
         // When no path qualifies, any blocked cell marked as a possible spawner is used instead.
-        // If none exists, the Random.Range below indexes an empty list.
+        // If none exists, no start cell is chosen.
         if (pathsWithDist.Count == 0)
         {
             var blockedCells = Map.instance.GetBlockedCells();
@@ -325,6 +327,11 @@ public class EnemyManager : MonoBehaviour
                     pathsWithDist.Add(path);
                 }
             }
+        }
+
+        if (pathsWithDist.Count == 0)
+        {
+            return;
         }
 
         MapCell randomCell = null;
