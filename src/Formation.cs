@@ -582,7 +582,7 @@ public class Formation : CachedMonoBehaviour
             {
                 lastPathPos = firstPathPos;
                 firstPathPos = v;
-                rDist = Vector3.Distance(lastPathPos, v);
+                rDist = Vector3.Distance(pos, v);
 
                 if (rDist > distance)
                 {
@@ -890,6 +890,7 @@ public class Formation : CachedMonoBehaviour
         // Init and InitAgents run without a multi-target search, so the saved position and
         // mirroring are kept.
         Init(agents_tmp.Count, save.target.V);
+        transform.position = save.position.V;
         InitAgents(agents_tmp, startMultiPathSearch: false);
 
         m_trySplitWhenAllAgentsHaveOnWallPath = save.trySplitWhenAllAgentsHaveOnWallPath;
