@@ -24,6 +24,7 @@ public class GraphNodesFromTextureDeffenceStructuresTagModifier : GraphNodesFrom
 
     protected override void ModifyNode(Color color, int nodePosX, int nodePosZ)
     {
+        m_layeredGridGraph = (Pathfinding.LayerGridGraph)m_graph;
         // Starts at layer 1, so the ground layer is never tagged.
         for (int i = 1; i < m_layeredGridGraph.LayerCount; i++)
         {
