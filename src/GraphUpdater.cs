@@ -159,12 +159,17 @@ public class GraphUpdater : GraphModifier
         if (m_canUpdateTags == true)
         {
             m_canUpdateTags = false;
+            GraphUpdateObject guo = m_lastGuo;
             if (!PERFORMANCE_TEST)
             {
                 // A work item runs while no pathfinding reads the graph, so tags change safely.
                 AstarPath.active.AddWorkItem(new AstarWorkItem(() =>
                 {
-                    List<GraphNode> nodesToUpdate = m_lastGuo.changedNodes;
+                    if (guo != m_lastGuo)
+                    {
+                        return;
+                    }
+                    List<GraphNode> nodesToUpdate = guo.changedNodes;
                     if (nodesToUpdate != null)
                     {
                         //load existing node tags (It was aded to fix spawning visual traps on bridges in tutorial)
