@@ -21,6 +21,7 @@ public class GroupSelection : MonoBehaviour
     void Start()
     {
         m_instance = this;
+        CreateTexture();
     }
 
     void Update()
