@@ -1333,8 +1333,8 @@ public class HandyFunctions
 
     /// <summary>
     /// The texture is copied through a temporary 32-bit render texture, because ReadPixels reads
-    /// only from the active render target. RenderTexture.active is left on the temporary texture,
-    /// and currentRT is saved but not restored.
+    /// only from the active render target. RenderTexture.active is restored to currentRT afterward,
+    /// and the temporary texture is released and destroyed.
     /// </summary>
     public static Texture2D TextureToTexture2D(Texture texture)
     {
@@ -1346,6 +1346,10 @@ public class HandyFunctions
         RenderTexture.active = renderTexture;
         texture2D.ReadPixels(new Rect(0, 0, renderTexture.width, renderTexture.height), 0, 0);
         texture2D.Apply();
+
+        RenderTexture.active = currentRT;
+        renderTexture.Release();
+        UnityEngine.Object.Destroy(renderTexture);
 
         return texture2D;
     }

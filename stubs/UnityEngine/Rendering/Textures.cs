@@ -202,5 +202,10 @@ namespace UnityEngine
         }
 
         public static RenderTexture active { get; set; }
+
+        // Frees the texture's GPU memory; there is none here.
+        public void Release()
+        {
+        }
     }
 }
