@@ -73,7 +73,10 @@ public class ImbeddedPointGraph : MonoBehaviour
 
 		// Child nodes are collected on every enable, so node order follows the hierarchy order.
 		m_nodesPos = new List<ImbeddedPointNode>(GetComponentsInChildren<ImbeddedPointNode>());
-		CreateCollider();
+		if (m_collider == null)
+		{
+			CreateCollider();
+		}
 	}
 
 	protected virtual void OnDisable()
