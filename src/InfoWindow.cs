@@ -154,7 +154,7 @@ public class InfoWindow : MonoBehaviour
     private void CreateInfoWindow(InfoWindowType type, Vector2 position, Vector2 pivot)
     {
         GameObject infoPref = GetInfoWindow(type);
-        infoPref.transform.SetParent(transform);
+        infoPref.transform.SetParent(transform, false);
         // The pivot is set before the position so the window lines up with that point by the given
         // corner or edge.
         infoPref.GetComponent<RectTransform>().pivot = pivot;

@@ -99,7 +99,7 @@ namespace UnityEngine
 
         public void SetParent(Transform p) { SetParent(p, true); }
 
-        internal void SetParent(Transform p, bool worldPositionStays)
+        public void SetParent(Transform p, bool worldPositionStays)
         {
             if (p == null) p = null;
             if (ReferenceEquals(p, m_parent)) return;
