@@ -36,7 +36,10 @@ public class LevelModifier : MonoBehaviour
         {
             m_lvl = m_minLvl;
         }
-        m_allModifiers.Add(this);
+        if(!m_allModifiers.Contains(this))
+        {
+            m_allModifiers.Add(this);
+        }
         if(!Game.IN_SAVE_LOAD_GAME)
         {
             FindParentId();
