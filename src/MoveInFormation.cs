@@ -75,6 +75,8 @@ public class MoveInFormation : MoveCombatAgent
             m_agent.SetBaseMoveSpeed();
         
 
+        if (status == TaskStatus.COMPLETED)
+            return TaskStatus.NOT_COMPLETED;
         return status;
     }
 
