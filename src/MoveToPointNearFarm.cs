@@ -50,7 +50,8 @@ public class MoveToPointNearFarm : WorkerMove
     {
         base.Exit(agent);
 
-        // Speed is restored only on interrupt, not on a normal exit.
+        // Speed is restored on interrupt and on a normal exit.
+        m_worker.SetBaseMoveSpeed(false);
         m_worker.navAI.useAutoRepath = false;
     }
 }
