@@ -68,11 +68,14 @@ public class MoveToClosestFarm : WorkerMove
         // Dropping the MILLER condition on interrupt makes the tree choose the miller branch
         // again.
         agent.RemoveCondition(Conditions.MILLER);
+        m_worker.SetMoveSpeedMultiplier(1f);
+        base.OnInterrupt(agent);
     }
 
     public override void Exit(BaseAgent agent)
     {
-        
+        m_worker.SetMoveSpeedMultiplier(1f);
+        base.Exit(agent);
     }
 
     private void FindFarm()

@@ -47,12 +47,15 @@ public class MoveToWindmill : WorkerMove
 
     public override void OnInterrupt(BaseAgent agent)
     {
-        // Dropping MILLER on interrupt resets the miller branch; speed is not restored here.
+        // Dropping MILLER on interrupt resets the miller branch; normal speed is restored here.
         agent.RemoveCondition(Conditions.MILLER);
+        m_worker.SetMoveSpeedMultiplier(1f);
+        base.OnInterrupt(agent);
     }
 
     public override void Exit(BaseAgent agent)
     {
-        
+        m_worker.SetMoveSpeedMultiplier(1f);
+        base.Exit(agent);
     }
 }
