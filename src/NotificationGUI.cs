@@ -130,6 +130,8 @@ public class NotificationGUI : MonoBehaviour
         {
             // The index wraps with %, so repeated clicks visit each target in turn and start over
             // after the last.
+            if (m_nextTargetIndex >= m_targets.Count)
+                m_nextTargetIndex = 0;
             CameraHolder.instance.GoTo(m_targets[m_nextTargetIndex].transform.position, 100f);
             m_nextTargetIndex = (m_nextTargetIndex + 1) % m_targets.Count;
         }
