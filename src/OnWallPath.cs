@@ -96,14 +96,13 @@ public class OnWallPath
     {
         List<CharacterWallPosition> newPath = new List<CharacterWallPosition>(_newPath);
 
-        // Read before the empty check, so an empty list throws here instead of reaching
-        // NextPathPart below.
-        CharacterWallPosition lastPos = newPath[0];
-
         if (newPath.Count == 0)
         {
             return NextPathPart();
         }
+
+        // Read after the empty check, so an empty list reaches NextPathPart above.
+        CharacterWallPosition lastPos = newPath[0];
 
         bool moveSideToSide = false;
         if (m_agent.faction == Factions.PLAYER)
@@ -330,6 +329,7 @@ public class OnWallPath
                 CharacterWallPosition cwPosition = m_path[i];
                 if (IsOccupied(cwPosition))
                 {
+                    bool swapped = false;
                     if (!cwPosition.HaveAgentFromFaction(m_agent.faction))
                     {
                         foreach (CharacterWallPosition pos in cwPosition.neighbours)
@@ -343,12 +343,13 @@ public class OnWallPath
                                 m_path.Insert(i, pos);
                                 i++;
                                 forceQueueUpdat = true;
+                                swapped = true;
                                 break;
                             }
                         }
                     }
 
-                    if(forceQueueUpdat) continue;
+                    if(swapped) continue;
 
                     newPosState = PositionsState.NEAR_OBSTACLE;
                     // The target stops one position before the blocker, on the agent's side.
@@ -392,9 +393,9 @@ public class OnWallPath
             newTargetPosId = m_path.Count - 1;
         }
 
-        // A non-target spot is skipped by stepping one position back toward the agent; this
-        // assumes the next index exists.
-        if (!(m_path[newTargetPosId].useAsTarget) )
+        // A non-target spot is skipped by stepping one position back toward the agent; the last
+        // index is kept as it is.
+        if (!(m_path[newTargetPosId].useAsTarget) && newTargetPosId < m_path.Count - 1)
         {
             newTargetPosId++;
         }
@@ -1045,6 +1046,8 @@ public class OnWallPath
         else
         {
             List<CharacterWallPosition> path = m_paths[m_currentPathID + 1];
+            if (path.Count == 0)
+                return m_farestOnWallPosition;
             return path[path.Count - 1];
         }
     }
