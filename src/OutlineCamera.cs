@@ -67,6 +67,7 @@ public class OutlineCamera : MonoBehaviour
 		// Copied every frame so the outline projection keeps matching the main camera when the
 		// window resizes.
 		m_cam.aspect = m_mainCam.aspect;
+		UpdateOutlineBlink();
 	}
 
 	private void CreateRenderTexture()
