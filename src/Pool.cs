@@ -74,9 +74,10 @@ public class Pool : MonoBehaviour
 
 	public void ReturnToPool(GameObject obj)
 	{
-		if (obj!=null)
+		if (obj!=null && !m_available.Contains(obj))
 		{
 			obj.SetActive(false);
+			m_created.Remove(obj);
 			// Added at the front, so the most recently returned object is handed out first.
 			m_available.AddFirst(obj);
 		}
