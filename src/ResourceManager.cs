@@ -126,15 +126,15 @@ public class ResourceManager : MonoBehaviour
         }
 
         /// <summary>
-        /// After a unit is lost, if no unit is left free (count is at most markets plus in trade),
-        /// one trading market must give up its good: the first market frees its worker, otherwise
+        /// After a unit is lost, if fewer units remain than are in use (count is below markets plus
+        /// in trade), one trading market must give up its good: the first market frees its worker, otherwise
         /// one in-trade unit is released.
         /// </summary>
         public void Remove()
         {
             m_count--;
 
-            if(freeCount <= 0)
+            if(freeCount < 0)
             {
                 if(m_markets.Count > 0)
                 {
