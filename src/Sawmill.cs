@@ -25,6 +25,7 @@ public class Sawmill : BaseBuilding
 	{
 		base.OnEnable();
 		m_seeker = GetComponent<Seeker>();
+		m_seeker.pathCallback -= OnPathComplete;
 		m_seeker.pathCallback += OnPathComplete;
 		Map.instance.capturedArea.onCaptureAreaIncreased += CaptureAreaIncreased;
 		SawmillTreesDistanceUpdater.instance.onUpdateTreesDistancesInCapturedArea += UpdateAllTreesInCapturedArea;
