@@ -244,6 +244,22 @@ public class SelectionManager : MonoBehaviour
 				}
 			}
 		}
+		foreach (SelectableObject lockSelectedObject in m_lockSelectedObjects)
+		{
+			if (lockSelectedObject != null && !list2.Contains(lockSelectedObject))
+			{
+				list2.Add(lockSelectedObject);
+				Agent lockedAgent = lockSelectedObject.GetComponent<Agent>();
+				if (lockedAgent != null && lockedAgent.isWorker && !agentsInScreenRect.Contains((WorkerAgent)lockedAgent))
+				{
+					agentsInScreenRect.Add((WorkerAgent)lockedAgent);
+				}
+				else if (lockedAgent != null && !lockedAgent.isWorker && !list.Contains(lockedAgent))
+				{
+					list.Add(lockedAgent);
+				}
+			}
+		}
 		UpdateAgentsAndWorkerSelection(list2, agentsInScreenRect, list);
 	}
 
@@ -291,6 +307,7 @@ public class SelectionManager : MonoBehaviour
 
 	public void RemoveAgentFromSelection(SelectableObject obj, Agent agent)
 	{
+		m_lockSelectedObjects.Remove(obj);
 		if (m_selectedObjects.Remove(obj))
 		{
 			if (agent.isWorker)
@@ -493,21 +510,26 @@ public class SelectionManager : MonoBehaviour
 						}
 						else if (!m_completeInputWithMouseUp)
 						{
-							CompleteInput();
 							if (m_newFormations.Count == 1)
 							{
 								Formation formation2 = null;
+								Vector3 middle = Vector3.zero;
 								foreach (KeyValuePair<Formation, List<Agent>> newFormation2 in m_newFormations)
 								{
 									formation2 = newFormation2.Key;
+									// The formation gets its agents only in CompleteInput, so the
+									// middle is taken from the agents handed to it.
+									newFormation2.Value.ForEach(delegate(Agent x) { middle += x.position; });
+									middle /= newFormation2.Value.Count;
 								}
 								// The facing points from the agents' middle position toward the
 								// target, so the formation faces the way it is moving.
-								Vector3 vector = m_formationTarget - formation2.GetMiddleAgentsPosition();
+								Vector3 vector = m_formationTarget - middle;
 								vector.y = 0f;
 								formation2.forward = vector;
 								m_formationAim = vector;
 							}
+							CompleteInput();
 						}
 					}
 				}
