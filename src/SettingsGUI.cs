@@ -124,9 +124,9 @@ public class SettingsGUI : IngameMenuGUI
 			}
 
 			m_resolutions.options = options;
-			// Setting the value below fires SetResolution once; this flag swallows that call so
-			// opening the menu does not reset the screen.
-			m_skipResSet = true;
+			// Setting the value below fires SetResolution once if it changes; this flag swallows
+			// that call so opening the menu does not reset the screen.
+			m_skipResSet = m_resolutions.value != realIndex;
 			m_resolutions.value = realIndex;
 		}
 
