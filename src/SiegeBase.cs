@@ -224,8 +224,8 @@ public class SiegeBase : Agent
 			rb.isKinematic = false;
 			rb.interpolation = RigidbodyInterpolation.Interpolate;
 			// Debris is pushed outward from the centre with a small random spread; the force
-			// position is the raw offset vector, not a point on the part.
-			rb.AddForceAtPosition(Vector3.Normalize(part.transform.position - transform.position + UnityEngine.Random.insideUnitSphere * 0.25f) * m_partsPushForce, m_partsPushOffset);
+			// position is the offset taken as a local point on the part.
+			rb.AddForceAtPosition(Vector3.Normalize(part.transform.position - transform.position + UnityEngine.Random.insideUnitSphere * 0.25f) * m_partsPushForce, part.transform.TransformPoint(m_partsPushOffset));
 
 		}
 	}
