@@ -95,7 +95,7 @@ public class SiegeStandNearWall : Stand
                 }
                         
                 // Only buildings in the same wall zone as the enemy wall are claimed.
-                if (building.onWallPositionsList[0].wallZoneID == wallPosition.wallZoneID)
+                if (wallPosition != null && building.onWallPositionsList[0].wallZoneID == wallPosition.wallZoneID)
                 {
                     buildingToAdd.Add(building);
                 }
