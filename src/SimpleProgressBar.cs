@@ -85,6 +85,10 @@ public class SimpleProgressBar : MonoBehaviour
 				{
 					SetBarChangeVal(prc);
 				}
+				else
+				{
+					SetBarVal(prc);
+				}
 			}
 		}
 
