@@ -10,9 +10,9 @@ public class StatSpecResInfoWindow : BaseStatDetailsInfoWindow
     {
         base.Show();
 
-        // Rows are re-gathered on each call, with inactive children skipped by
+        // Rows are re-gathered on each call, with inactive children included by
         // GetComponentsInChildren.
-        m_resources = new List<SpecResTypeGUI>(GetComponentsInChildren<SpecResTypeGUI>());
+        m_resources = new List<SpecResTypeGUI>(GetComponentsInChildren<SpecResTypeGUI>(true));
 
         foreach(var r in m_resources)
         {
