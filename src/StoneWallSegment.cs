@@ -39,6 +39,8 @@ public class StoneWallSegment : WallView
         // Old pieces are destroyed first, so repeated calls never stack duplicates.
         HandyFunctions.DestroyAllGameObjects(m_wallObjs);
         HandyFunctions.DestroyAllGameObjects(m_bricks);
+        m_prevSideTopBoxConnection.Clear();
+        m_nextSideTopBoxConnection.Clear();
 
         if (m_wall.twoSideDeffence)
         {
