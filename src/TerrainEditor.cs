@@ -99,8 +99,8 @@ public class TerrainEditor : UpdateTerrainFromTexture
                 Vector2Int leftIndex   = index + new Vector2Int(-1, 0);
                 Vector2Int rightIndex  = index + new Vector2Int(1, 0);
                 
-                // Bounds use detailHeight, not the height array size.
-                int outLengthIndex = m_terrain.terrainData.detailHeight;
+                // Bounds use the height array size, which is assumed square.
+                int outLengthIndex = m_heights.GetLength(0);
                 
                 float repeats = 1;
                 
