@@ -101,6 +101,13 @@ public class TestBattle : MonoBehaviour
 
     void ClearUnits()
     {
+        // Survivors are killed, not destroyed, so Die takes them out of the game's lists first.
+        foreach (GameObject unit in m_playerUnits)
+            if (unit != null)
+                unit.GetComponent<AliveObject>().TakeDamage(new DamageData(unit.GetComponent<AliveObject>().maxHealth));
+        foreach (GameObject unit in m_enemyUnits)
+            if (unit != null)
+                unit.GetComponent<AliveObject>().TakeDamage(new DamageData(unit.GetComponent<AliveObject>().maxHealth));
         m_playerUnits.Clear();
         m_enemyUnits.Clear();
     }
