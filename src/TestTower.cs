@@ -10,6 +10,7 @@ public class TestTower : MonoBehaviour
     // Start is called before the first frame update
     void Start()
     {
+        originalPosition = transform.position;
         
     }
 
