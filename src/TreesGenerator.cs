@@ -326,7 +326,7 @@ public class TreesGenerator : MonoBehaviour {
                         // index: dist 0.4 with diameter 1 gives 0.3.
                         float pushDist = (treeDiameter - dist) / 2;
 
-                        treesPositions[index] = treePos - dirNorm * pushDist;
+                        treesPositions[index] = treesPositions[index] - dirNorm * pushDist;
                     }
                 }
             }
