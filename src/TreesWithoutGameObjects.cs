@@ -40,8 +40,8 @@ public class TreesWithoutGameObjects : MonoBehaviour
 
     private void Start()
     {
-        // Start clamps the buffer to at least 1000 entries; adds beyond bufferSize overflow the
-        // array, since nothing grows it.
+        // Start clamps the buffer to at least 1000 entries; adds beyond the current length grow the
+        // array and register it again.
         if (bufferSize < 1000)
         {
             bufferSize = 1000;
@@ -65,6 +65,7 @@ public class TreesWithoutGameObjects : MonoBehaviour
     /// </summary>
     private void AddMatrix4x4ToArray(int instanceCount)
     {
+        EnsureCapacity(treesCount + instanceCount);
         int num = treesCount;
         treesCount += instanceCount;
         for (int i = num; i < treesCount; i++)
@@ -79,6 +80,7 @@ public class TreesWithoutGameObjects : MonoBehaviour
     /// </summary>
     private void AddMatrix4x4ToArray(List<Vector3> positions)
     {
+        EnsureCapacity(treesCount + positions.Count);
         int num = treesCount;
         treesCount += positions.Count;
         for (int i = 0; i < positions.Count; i++)
@@ -100,6 +102,16 @@ public class TreesWithoutGameObjects : MonoBehaviour
         {
             _matrix4x4Array[i] = default(Matrix4x4);
         }
+    }
+
+    private void EnsureCapacity(int required)
+    {
+        if (required <= _matrix4x4Array.Length)
+        {
+            return;
+        }
+        Array.Resize(ref _matrix4x4Array, Mathf.Max(required, _matrix4x4Array.Length * 2));
+        GPUInstancerAPI.InitializeWithMatrix4x4Array(prefabManager, prefab.prefabPrototype, _matrix4x4Array);
     }
 
     private void ClearMatrixArray()
