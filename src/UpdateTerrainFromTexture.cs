@@ -75,6 +75,7 @@ public class UpdateTerrainFromTexture : MonoBehaviour
         tempTexture.Apply();
 
         Color[] colors = tempTexture.GetPixels(x, y, blockWidth, blockHeight);
+        Destroy(tempTexture);
         float[,] newHeights = new float[blockHeight, blockWidth];
 
         for (int c = x; c < x + blockWidth; c++)
