@@ -834,7 +834,7 @@ public class Voronoi : MonoBehaviour
         if (float.IsInfinity(b) && !float.IsInfinity(a))
         {
             result.x = B1.x;
-            result.y = (B1.x - A1.x) * a + B1.y;
+            result.y = (B1.x - A1.x) * a + A1.y;
             return result;
         }
         result.x = (a * A1.x - b * B1.x + B1.y - A1.y) / (a - b);
