@@ -194,8 +194,8 @@ public class WallsAnalyzer : MonoBehaviour
         int index = MapPointIndex(point);
         m_dfsClosed[index] = true;
         var neighbours = GetNeighboursWithWall(point);
-        // Neighbours without a cylinder are dropped, so MapPointIndex never returns -1 here.
-        neighbours.RemoveAll(x => !x.haveCylinder);
+        // Neighbours without a cylinder or outside the captured area are dropped, so MapPointIndex never returns -1 here.
+        neighbours.RemoveAll(x => !x.haveCylinder || MapPointIndex(x) < 0);
         foreach (MapPoint neighbour in neighbours)
         {
             int neighbourIndex = MapPointIndex(neighbour);
