@@ -91,8 +91,8 @@ public class WoodFenceSegment : WallView
 
 		if (m_wall.startIsWallCorner && m_wall.m_prevWallSegment)
 		{
-			var A = m_wall.m_start - this.transform.right * m_woodWallOffsetX;
-			var B = m_wall.m_prevWallSegment.end - m_wall.m_prevWallSegment.transform.right * m_woodWallOffsetX;
+			var A = m_wall.m_start + this.transform.right * m_woodWallOffsetX;
+			var B = m_wall.m_prevWallSegment.end + m_wall.m_prevWallSegment.transform.right * m_woodWallOffsetX;
 			Debug.DrawLine(A, B, Color.red, 10);
 			CreatePartBetweenEdges(A, B, wallPartLength);
 		}
