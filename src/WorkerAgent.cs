@@ -1081,7 +1081,8 @@ public class WorkerAgent : Agent
             if (ws.builderTargetBuildingID != -1)
             {
                 var workerTarget = Map.instance.GetBuildingWithID(ws.builderTargetBuildingID, true);
-                TryChangeWork(workPlace);
+                if (workerTarget != null && !workerTarget.dead && HaveCondition(Conditions.BUILDER_24_7))
+                    SetBuilderTarget(workerTarget);
             }
             // Workers at a finished building are marked as already standing near it, so their
             // behaviour resumes the job instead of walking there first; builders still have to
