@@ -137,9 +137,10 @@ public class MilitaryBuilding : BaseBuilding
 
     public TrainingPlace GetTrainingPlace(CombatType type)
     {
-        // This throws when there is no free place of this type, because Random.Range(0, 0) returns
-        // 0 and indexes an empty list.
+        // Returns null when there is no free place of this type.
         List<TrainingPlace> trainingPlaces = m_trainigPlaces.FindAll(x => x.type == type && x.free);
+        if (trainingPlaces.Count == 0)
+            return null;
         return trainingPlaces[Random.Range(0, trainingPlaces.Count)];
     }
 

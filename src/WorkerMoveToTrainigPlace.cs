@@ -23,6 +23,8 @@ public class WorkerMoveToTrainigPlace : WorkerMove
 
 		CombatType combatType = m_targetBarrack.GetRecruitCombatType(m_worker.recruitData.type);
 		m_place = m_targetBarrack.GetTrainingPlace(combatType);
+		if (m_place == null)
+			return;
 		m_worker.SetTrainingPlace(m_place);
 		m_worker.MoveToPoint(m_place.position);
 	}
