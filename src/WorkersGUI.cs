@@ -61,7 +61,7 @@ public class WorkersGUI : MonoBehaviour
         m_buildingsToAdd.Add(building);
 
         if (m_holder.activeSelf)
-            AddAllBuildingsNow();
+            ShowBuildings();
     }
 
     private void AddBuildingNow(BaseBuilding building)
@@ -91,7 +91,7 @@ public class WorkersGUI : MonoBehaviour
         m_buildingsToAdd.Remove(building);
 
         if (m_holder.activeSelf)
-            RemoveOldElementsNow();
+            ShowBuildings();
     }
 
     public void UpdateInfo()
