@@ -126,6 +126,15 @@ public class BuildingTests
         Assert.Same(Map.instance.startCell, statue.cell);
         Assert.Equal(2, cell.currentLvl);
         Assert.Equal(mood + 2f + 1.5f, ResourceManager.instance.mood);
+
+        // A statue destroyed before it is finished takes none of the cell's experience away.
+        Game.instance.isInstaBuild = false;
+        BaseBuilding unfinished = GameStart.Place("Decorations", "Statue");
+        GameHost.Execute("frames 2");
+        Assert.Same(Map.instance.startCell, unfinished.cell);
+        unfinished.TakeDamage(new DamageData(unfinished.maxHealth));
+        GameHost.Execute("frames 2");
+        Assert.Equal(2, cell.currentLvl);
         Assert.Empty(Engine.LoggedErrors);
     }
 

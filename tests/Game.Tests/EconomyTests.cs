@@ -165,6 +165,8 @@ public class EconomyTests : IDisposable
         Assert.True(GameStart.Until(() => Game.instance.deadPlayerWariors.Count == 0, 900));
         Assert.False(knight.dead);
         Assert.EndsWith("ic_units>5 /<color=#ffcc00>0</color>", GameStart.Screen("Stats/Army/Value"));
+        // Its experience is listed (and saved) once.
+        Assert.Single(LevelModifier.allModifiers, m => m == knight.GetComponent<AgentLevelModifier>());
         Assert.Empty(Engine.LoggedErrors);
     }
 
@@ -275,6 +277,14 @@ public class EconomyTests : IDisposable
         // The panel, open since the trader was called, shows what he earns.
         Assert.EndsWith("ic_gold> 6", GameStart.Screen("Market/Gold"));
         Assert.EndsWith("mood_ok> 1", GameStart.Screen("Market/Mood"));
+
+        // A second unit of the good that comes and goes (a second hut's hunter) leaves the market its own.
+        SpecialResourcesType good = market.currentResourceType;
+        ResourceManager.instance.AddSpecialResource(good);
+        ResourceManager.instance.RemoveSpecialResource(good);
+        GameHost.Execute("frames 5");
+        Assert.Equal(good, market.currentResourceType);
+        Assert.True(market.isWorking);
         Assert.Empty(Engine.LoggedErrors);
     }
     [Fact]

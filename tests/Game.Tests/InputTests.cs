@@ -71,4 +71,19 @@ public class InputTests
         Assert.False(Engine.fullScreen);
         Assert.Empty(Engine.LoggedErrors);
     }
+
+    // On the display's largest mode, the first entry of the list, the first choice is applied too.
+    [Fact]
+    public void TheResolutionChosenFromTheLargestModeIsApplied()
+    {
+        GameStart.MainMenu();
+        Engine.SetScreenSize(2560, 1440);
+        GameHost.Execute("click Menu/Buttons/Settings");
+        GameHost.Execute("click Settings/Graphics");
+        TMP_Dropdown resolutions = GameHost.Find("Graphics settings/Resolution").GetComponent<TMP_Dropdown>();
+        Assert.Equal("2560:1440", resolutions.options[resolutions.value].text);
+
+        GameHost.Execute("set Graphics settings/Resolution " + resolutions.options.FindIndex(o => o.text == "1280:720"));
+        Assert.Equal(new[] { 1280, 720 }, new[] { Screen.width, Screen.height });
+    }
 }

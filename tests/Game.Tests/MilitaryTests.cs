@@ -78,6 +78,24 @@ public class MilitaryTests : IDisposable
         Assert.Empty(Engine.LoggedErrors);
     }
 
+    // A barracks of level two takes four recruits at once, one more than its training places: the fourth waits.
+    [Fact]
+    public void ALevelTwoBarracksTrainsFourRecruits()
+    {
+        GameStart.StartTown();
+        MilitaryBuilding barracks = (MilitaryBuilding)Build("Barracks");
+        GameStart.Set(ResourceManager.instance, "m_gold", 5000f);
+        GameStart.Select(barracks);
+        GameHost.Click("Buttons/Level up");
+        GameHost.Execute("frames 50");
+        GameStart.Select(barracks);
+        int knights = GameStart.Soldiers().Count;
+        for (int i = 0; i < 4; i++) ClickUi("Recruit/Melee units/Knight");
+
+        Assert.True(GameStart.Until(() => GameStart.Soldiers().Count == knights + 4, 3000));
+        Assert.Empty(Engine.LoggedErrors);
+    }
+
     [Fact]
     public void KnightsThatMeetAnOrcFightItToDeathGainExperienceAndLeaveARagdoll()
     {

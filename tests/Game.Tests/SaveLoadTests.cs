@@ -134,6 +134,26 @@ public class SaveLoadTests
         Assert.Empty(Engine.LoggedErrors);
     }
 
+    // Knights sent at an orc that dies before the save, beside another, look for enemies round the spot where it fell
+    // after the load.
+    [Fact]
+    public void KnightsSentAtAnOrcThatFellBeforeTheSaveThinkOnAfterTheLoad()
+    {
+        GameStart.StartTown();
+        List<Agent> knights = GameStart.Soldiers();
+        Agent orc = EnemyManager.instance.CreateAgent(AgentType.AXEMAN, knights[0].position + new Vector3(12f, 0f, 0f));
+        EnemyManager.instance.CreateAgent(AgentType.AXEMAN, knights[0].position + new Vector3(13f, 0f, 1f));
+        GameHost.Click("Army/Knights");
+        GameStart.ClickWorld(orc.position + Vector3.up, 1);
+        Assert.Contains(knights, k => k.HaveCondition(Conditions.ATTACK_ENEMY_FROM_USER_PICK));
+        orc.TakeDamage(new DamageData(orc.maxHealth));
+        Save("fallen");
+
+        Load("fallen");
+        GameHost.Execute("frames 100");
+        Assert.Empty(Engine.LoggedErrors);
+    }
+
     static string[] SaveRows()
     {
         return GameHost.ScreenTexts().Where(t => t.Contains("/Saves/List/")).Select(t => t.Substring(t.LastIndexOf(": ") + 2)).ToArray();
