@@ -38,8 +38,8 @@ public class PickClosestEnemyForRangedCombat : BaseTask
             if (t == null || t.dead)
                 continue;
             bool add = false;
-            // This is the squared distance, so it is set against attackRadius squared and it
-            // outweighs the attacker and priority terms at range.
+            // This is the distance on the XZ plane, set against attackRadius; it outweighs the
+            // attacker and priority terms at range.
             var dist = HandyFunctions.Distance2BetweenVector3(agent.position, t.position);
             if (!fixedRangedAgent)
             {
