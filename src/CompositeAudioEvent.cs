@@ -21,17 +21,17 @@ public class CompositeAudioEvent : AudioEvent
     /// </summary>
     public override void Play(AudioSource source)
     {
-        float num = 0f;
+        float totalWeight = 0f;
         for (int i = 0; i < Entries.Length; i++)
         {
-            num += Entries[i].Weight;
+            totalWeight += Entries[i].Weight;
         }
-        float num2 = UnityEngine.Random.Range(0f, num);
+        float roll = UnityEngine.Random.Range(0f, totalWeight);
         for (int j = 0; j < Entries.Length; j++)
         {
-            if (num2 > Entries[j].Weight)
+            if (roll > Entries[j].Weight)
             {
-                num2 -= Entries[j].Weight;
+                roll -= Entries[j].Weight;
                 continue;
             }
             Entries[j].Event.Play(source);
