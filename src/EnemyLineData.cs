@@ -78,26 +78,26 @@ public class EnemyLineData : ScriptableObject
     /// </summary>
     public float GetMaxDanger(float lineSize = -1f)
     {
-        int num = m_maxSquadsInLine;
+        int squadCount = m_maxSquadsInLine;
         if (lineSize > 0f)
         {
-            num = Mathf.FloorToInt(lineSize / SquadWidth());
+            squadCount = Mathf.FloorToInt(lineSize / SquadWidth());
         }
-        return (float)num * GetMaxSquadDanger();
+        return (float)squadCount * GetMaxSquadDanger();
     }
 
     public float GetMaxSquadDanger()
     {
         EnemySpawnRules rule = EnemyManager.instance.GetRule(m_enemyType);
         // With no row limit set, rows fall back to the line size, giving a square squad.
-        int num = ((m_maxSquadLineCount > 0) ? m_maxSquadLineCount : m_maxSquadLineSize);
+        int rowCount = ((m_maxSquadLineCount > 0) ? m_maxSquadLineCount : m_maxSquadLineSize);
         // Five columns, three rows and cost 5 make 75.
-        int num2 = m_maxSquadLineSize * num * rule.dangerCost;
+        int maxDanger = m_maxSquadLineSize * rowCount * rule.dangerCost;
         if (m_canHaveFormation)
         {
-            num2 += GetFormationMaxDanger();
+            maxDanger += GetFormationMaxDanger();
         }
-        return num2;
+        return maxDanger;
     }
 
     public void SetConstantSize(int columns, int rows)
