@@ -106,23 +106,23 @@ public class NearBuildingPositionsManager : CachedMonoBehaviour
 		}
 		// Corners sit 0.5 outside the combat footprint, in local space, then go to world space.
 		// Corners run in a loop so each edge shares its end points with the next.
-		float num = 0.5f;
-		Vector3 vector = new Vector3(-m_building.m_combatSizeX / 2f - num, 0f, (0f - m_building.m_combatSizeZ) / 2f - num);
-		Vector3 vector2 = new Vector3((0f - m_building.m_combatSizeX) / 2f - num, 0f, m_building.m_combatSizeZ / 2f + num);
-		Vector3 vector3 = new Vector3(m_building.m_combatSizeX / 2f + num, 0f, m_building.m_combatSizeZ / 2f + num);
-		Vector3 vector4 = new Vector3(m_building.m_combatSizeX / 2f + num, 0f, (0f - m_building.m_combatSizeZ) / 2f - num);
-		Vector3 vector5 = base.transform.TransformPoint(vector);
-		Vector3 vector6 = base.transform.TransformPoint(vector2);
-		Vector3 vector7 = base.transform.TransformPoint(vector3);
-		Vector3 vector8 = base.transform.TransformPoint(vector4);
-		AddNearBuildingPositions(vector5, vector6);
+		float cornerOffset = 0.5f;
+		Vector3 localCorner1 = new Vector3(-m_building.m_combatSizeX / 2f - cornerOffset, 0f, (0f - m_building.m_combatSizeZ) / 2f - cornerOffset);
+		Vector3 localCorner2 = new Vector3((0f - m_building.m_combatSizeX) / 2f - cornerOffset, 0f, m_building.m_combatSizeZ / 2f + cornerOffset);
+		Vector3 localCorner3 = new Vector3(m_building.m_combatSizeX / 2f + cornerOffset, 0f, m_building.m_combatSizeZ / 2f + cornerOffset);
+		Vector3 localCorner4 = new Vector3(m_building.m_combatSizeX / 2f + cornerOffset, 0f, (0f - m_building.m_combatSizeZ) / 2f - cornerOffset);
+		Vector3 corner1 = base.transform.TransformPoint(localCorner1);
+		Vector3 corner2 = base.transform.TransformPoint(localCorner2);
+		Vector3 corner3 = base.transform.TransformPoint(localCorner3);
+		Vector3 corner4 = base.transform.TransformPoint(localCorner4);
+		AddNearBuildingPositions(corner1, corner2);
 		// Towers skip the edge between the second and third corners.
 		if (!m_building.isTower)
 		{
-			AddNearBuildingPositions(vector6, vector7);
+			AddNearBuildingPositions(corner2, corner3);
 		}
-		AddNearBuildingPositions(vector7, vector8);
-		AddNearBuildingPositions(vector8, vector5);
+		AddNearBuildingPositions(corner3, corner4);
+		AddNearBuildingPositions(corner4, corner1);
 		m_shuffledPositions = new List<NearBuildingPosition>(m_positions);
 		m_shuffledPositions.Shuffle();
 		// Queues only the overlap pass; the spots stay active until the batched update runs.
@@ -153,48 +153,48 @@ public class NearBuildingPositionsManager : CachedMonoBehaviour
 	/// </summary>
 	private void AddNearBuildingPositions(Vector3 A, Vector3 B)
 	{
-		Vector3 vector = B - A;
-		int num = Mathf.CeilToInt(vector.magnitude / 0.4f / 2f);
-		num = Math.Max(num, 1);
-		if (!(vector.magnitude >= m_minEdgeSizeForNearBuildingPos))
+		Vector3 edge = B - A;
+		int agentSpotCount = Mathf.CeilToInt(edge.magnitude / 0.4f / 2f);
+		agentSpotCount = Math.Max(agentSpotCount, 1);
+		if (!(edge.magnitude >= m_minEdgeSizeForNearBuildingPos))
 		{
 			return;
 		}
-		for (int i = 0; i < num; i++)
+		for (int i = 0; i < agentSpotCount; i++)
 		{
-			Vector3 pos = A + vector.normalized * 0.4f * 2f * (float)i;
+			Vector3 pos = A + edge.normalized * 0.4f * 2f * (float)i;
 			NearBuildingPosition nearBuildingPosition = CreateNewNearBuildingPos(pos);
 			nearBuildingPosition.type = NearBuildingPositionType.AGENT;
 			m_positions.Add(nearBuildingPosition);
 		}
 		// Ram, ladder and siege tower spots stand out from the middle of the edge on the
 		// Cross(edge, up) side, at terrain height. The ram and ladder share one point.
-		Vector3 vector2 = A + vector.normalized * vector.magnitude / 2f;
-		vector2.y = TerrainEditor.instance.terrain.SampleHeight(vector2);
-		Vector3 vector3 = Vector3.Cross(vector, Vector3.up).normalized;
-		List<NearBuildingPosition> list = new List<NearBuildingPosition>();
-		NearBuildingPosition nearBuildingPosition2 = CreateNewNearBuildingPos(vector2 + vector3 * 1.5f);
-		nearBuildingPosition2.type = NearBuildingPositionType.RAM;
-		m_positions.Add(nearBuildingPosition2);
-		list.Add(nearBuildingPosition2);
-		nearBuildingPosition2 = CreateNewNearBuildingPos(vector2 + vector3 * 1.5f);
-		nearBuildingPosition2.type = NearBuildingPositionType.LADDER;
-		m_positions.Add(nearBuildingPosition2);
-		list.Add(nearBuildingPosition2);
-		NearBuildingPosition nearBuildingPosition3 = CreateNewNearBuildingPos(vector2 + vector3 * 1.04f);
-		nearBuildingPosition3.type = NearBuildingPositionType.SIEGE_TOWER;
-		m_positions.Add(nearBuildingPosition3);
-		list.Add(nearBuildingPosition3);
+		Vector3 edgeMiddle = A + edge.normalized * edge.magnitude / 2f;
+		edgeMiddle.y = TerrainEditor.instance.terrain.SampleHeight(edgeMiddle);
+		Vector3 edgeNormal = Vector3.Cross(edge, Vector3.up).normalized;
+		List<NearBuildingPosition> siegeSpots = new List<NearBuildingPosition>();
+		NearBuildingPosition ramOrLadderPosition = CreateNewNearBuildingPos(edgeMiddle + edgeNormal * 1.5f);
+		ramOrLadderPosition.type = NearBuildingPositionType.RAM;
+		m_positions.Add(ramOrLadderPosition);
+		siegeSpots.Add(ramOrLadderPosition);
+		ramOrLadderPosition = CreateNewNearBuildingPos(edgeMiddle + edgeNormal * 1.5f);
+		ramOrLadderPosition.type = NearBuildingPositionType.LADDER;
+		m_positions.Add(ramOrLadderPosition);
+		siegeSpots.Add(ramOrLadderPosition);
+		NearBuildingPosition siegeTowerPosition = CreateNewNearBuildingPos(edgeMiddle + edgeNormal * 1.04f);
+		siegeTowerPosition.type = NearBuildingPositionType.SIEGE_TOWER;
+		m_positions.Add(siegeTowerPosition);
+		siegeSpots.Add(siegeTowerPosition);
 		// Every pair is linked twice over because both j,k and k,j are visited, so
 		// AddInitialNeighbour must tolerate duplicates.
-		for (int j = 0; j < list.Count; j++)
+		for (int j = 0; j < siegeSpots.Count; j++)
 		{
-			for (int k = 0; k < list.Count; k++)
+			for (int k = 0; k < siegeSpots.Count; k++)
 			{
 				if (j != k)
 				{
-					list[j].AddInitialNeighbour(list[k]);
-					list[k].AddInitialNeighbour(list[j]);
+					siegeSpots[j].AddInitialNeighbour(siegeSpots[k]);
+					siegeSpots[k].AddInitialNeighbour(siegeSpots[j]);
 				}
 			}
 		}
@@ -207,20 +207,20 @@ public class NearBuildingPositionsManager : CachedMonoBehaviour
 	public NearBuildingPosition GetClosestFreeNearBuildingPosition(NearBuildingPositionType type, Vector3 position)
 	{
 		NearBuildingPosition result = null;
-		float num = -1f;
-		int num2 = -1;
-		foreach (NearBuildingPosition position2 in m_positions)
+		float bestDistance = -1f;
+		int bestAgentsCount = -1;
+		foreach (NearBuildingPosition candidate in m_positions)
 		{
-			if (position2.free && position2.type == type)
+			if (candidate.free && candidate.type == type)
 			{
-				float num3 = Vector3.Distance(position2.position, position);
-				if (!(num == -1f) && (num2 <= position2.agentsCount || position2.agentsCount != 0) && (num2 != 0 || position2.agentsCount != 0 || !(num > num3)) && !(num > num3 && position2.agentsCount <= num2))
+				float distance = Vector3.Distance(candidate.position, position);
+				if (!(bestDistance == -1f) && (bestAgentsCount <= candidate.agentsCount || candidate.agentsCount != 0) && (bestAgentsCount != 0 || candidate.agentsCount != 0 || !(bestDistance > distance)) && !(bestDistance > distance && candidate.agentsCount <= bestAgentsCount))
 				{
 					continue;
 				}
-				result = position2;
-				num = num3;
-				num2 = position2.agentsCount;
+				result = candidate;
+				bestDistance = distance;
+				bestAgentsCount = candidate.agentsCount;
 			}
 		}
 		return result;
@@ -241,8 +241,8 @@ public class NearBuildingPositionsManager : CachedMonoBehaviour
 			if (position.type == type && position.free)
 			{
 				// Any graph type other than UNITS_GRAPH uses the terrain graph node.
-				GraphNode obj = ((graphType != GameGraphType.UNITS_GRAPH) ? position.terrainGraphNode : position.unitsGraphNode);
-				if (obj != null && (!doGraphCheck || PathUtilities.IsPathPossible(obj, graphNodeToCheckPath)))
+				GraphNode positionNode = ((graphType != GameGraphType.UNITS_GRAPH) ? position.terrainGraphNode : position.unitsGraphNode);
+				if (positionNode != null && (!doGraphCheck || PathUtilities.IsPathPossible(positionNode, graphNodeToCheckPath)))
 				{
 					return position;
 				}
@@ -257,21 +257,21 @@ public class NearBuildingPositionsManager : CachedMonoBehaviour
 		{
 			return null;
 		}
-		List<NearBuildingPosition> list = new List<NearBuildingPosition>();
+		List<NearBuildingPosition> reachablePositions = new List<NearBuildingPosition>();
 		foreach (NearBuildingPosition position in m_positions)
 		{
 			if (position.type == type && position.free)
 			{
-				GraphNode obj = ((graphType != GameGraphType.UNITS_GRAPH) ? position.terrainGraphNode : position.unitsGraphNode);
-				if (obj != null && PathUtilities.IsPathPossible(obj, graphNodeToCheckPath))
+				GraphNode positionNode = ((graphType != GameGraphType.UNITS_GRAPH) ? position.terrainGraphNode : position.unitsGraphNode);
+				if (positionNode != null && PathUtilities.IsPathPossible(positionNode, graphNodeToCheckPath))
 				{
-					list.Add(position);
+					reachablePositions.Add(position);
 				}
 			}
 		}
-		if (list.Count > 0)
+		if (reachablePositions.Count > 0)
 		{
-			return list[UnityEngine.Random.Range(0, list.Count)];
+			return reachablePositions[UnityEngine.Random.Range(0, reachablePositions.Count)];
 		}
 		return null;
 	}
@@ -285,8 +285,8 @@ public class NearBuildingPositionsManager : CachedMonoBehaviour
 		{
 			if (position.type == type && position.active)
 			{
-				GraphNode obj = ((graphType != GameGraphType.UNITS_GRAPH) ? position.terrainGraphNode : position.unitsGraphNode);
-				if (obj != null && PathUtilities.IsPathPossible(obj, graphNode))
+				GraphNode positionNode = ((graphType != GameGraphType.UNITS_GRAPH) ? position.terrainGraphNode : position.unitsGraphNode);
+				if (positionNode != null && PathUtilities.IsPathPossible(positionNode, graphNode))
 				{
 					return true;
 				}
@@ -300,8 +300,8 @@ public class NearBuildingPositionsManager : CachedMonoBehaviour
 		m_nearBuildingPositionsDisablers.Clear();
 		// Footprint grown by 0.8 in local space with zero height; callers flatten y before
 		// testing.
-		Bounds item = new Bounds(Vector3.zero, new Vector3(m_building.m_combatSizeX + 0.8f, 0f, m_building.m_combatSizeZ + 0.8f));
-		m_nearBuildingPositionsDisablers.Add(item);
+		Bounds footprintBounds = new Bounds(Vector3.zero, new Vector3(m_building.m_combatSizeX + 0.8f, 0f, m_building.m_combatSizeZ + 0.8f));
+		m_nearBuildingPositionsDisablers.Add(footprintBounds);
 	}
 
 	public bool IsNearBuildingPositionCollideWithMe(NearBuildingPosition nbPos)
@@ -331,12 +331,12 @@ public class NearBuildingPositionsManager : CachedMonoBehaviour
 	/// </summary>
 	public void UpdateNearBuildingPositionsAfterBuildingRemoved(Vector3 updateCenter, float radius)
 	{
-		foreach (NearBuildingPositionsManager s_allManager in s_allManagers)
+		foreach (NearBuildingPositionsManager manager in s_allManagers)
 		{
-			if (Vector3.Distance(s_allManager.position, updateCenter) < radius)
+			if (Vector3.Distance(manager.position, updateCenter) < radius)
 			{
-				s_allManager.ActivateAllNearBuildingPositions();
-				UpdateNearBuildingPositionsInRadius(s_allManager.position, s_allManager.areaRadius);
+				manager.ActivateAllNearBuildingPositions();
+				UpdateNearBuildingPositionsInRadius(manager.position, manager.areaRadius);
 			}
 		}
 	}
@@ -367,37 +367,37 @@ public class NearBuildingPositionsManager : CachedMonoBehaviour
 			return;
 		}
 		s_needUpdateNearWallPositions = false;
-		foreach (KeyValuePair<Vector3, float> s_nearBuildingPositionsUpdateCenter in s_nearBuildingPositionsUpdateCenters)
+		foreach (KeyValuePair<Vector3, float> updateArea in s_nearBuildingPositionsUpdateCenters)
 		{
-			List<NearBuildingPositionsManager> list = new List<NearBuildingPositionsManager>();
-			foreach (NearBuildingPositionsManager s_allManager in s_allManagers)
+			List<NearBuildingPositionsManager> managersInArea = new List<NearBuildingPositionsManager>();
+			foreach (NearBuildingPositionsManager candidateManager in s_allManagers)
 			{
 				// A manager takes part when its area circle meets the update circle.
-				float num = Vector3.Distance(s_allManager.position, s_nearBuildingPositionsUpdateCenter.Key);
-				float num2 = s_allManager.areaRadius + s_nearBuildingPositionsUpdateCenter.Value;
-				if (num < num2)
+				float distance = Vector3.Distance(candidateManager.position, updateArea.Key);
+				float touchDistance = candidateManager.areaRadius + updateArea.Value;
+				if (distance < touchDistance)
 				{
-					list.Add(s_allManager);
+					managersInArea.Add(candidateManager);
 				}
 			}
 			// Neighbours are cleared and overlapping spots switched off before any links are
 			// built, so links are only made between spots that stay active.
-			foreach (NearBuildingPositionsManager item2 in list)
+			foreach (NearBuildingPositionsManager manager in managersInArea)
 			{
-				foreach (NearBuildingPosition position in item2.positions)
+				foreach (NearBuildingPosition position in manager.positions)
 				{
 					position.ClearNeighbours();
 				}
-				foreach (NearBuildingPositionsManager item3 in list)
+				foreach (NearBuildingPositionsManager otherManager in managersInArea)
 				{
-					if (item2 == item3)
+					if (manager == otherManager)
 					{
 						continue;
 					}
-					for (int i = 0; i < item2.positions.Count; i++)
+					for (int i = 0; i < manager.positions.Count; i++)
 					{
-						NearBuildingPosition nearBuildingPosition = item2.positions[i];
-						if (item3.IsNearBuildingPositionCollideWithMe(nearBuildingPosition))
+						NearBuildingPosition nearBuildingPosition = manager.positions[i];
+						if (otherManager.IsNearBuildingPositionCollideWithMe(nearBuildingPosition))
 						{
 							nearBuildingPosition.SetActive(flag: false);
 						}
@@ -406,22 +406,22 @@ public class NearBuildingPositionsManager : CachedMonoBehaviour
 			}
 			// Links active spots closer than 0.8, across managers and within one. The inner target
 			// is not tested for being active.
-			foreach (NearBuildingPositionsManager item4 in list)
+			foreach (NearBuildingPositionsManager manager in managersInArea)
 			{
-				foreach (NearBuildingPositionsManager item5 in list)
+				foreach (NearBuildingPositionsManager otherManager in managersInArea)
 				{
-					foreach (NearBuildingPosition position2 in item4.positions)
+					foreach (NearBuildingPosition spot in manager.positions)
 					{
-						if (!position2.active)
+						if (!spot.active)
 						{
 							continue;
 						}
-						foreach (NearBuildingPosition position3 in item5.positions)
+						foreach (NearBuildingPosition otherSpot in otherManager.positions)
 						{
-							if (!(position2 == position3) && position2.active && Vector3.Distance(position2.position, position3.position) < 0.8f)
+							if (!(spot == otherSpot) && spot.active && Vector3.Distance(spot.position, otherSpot.position) < 0.8f)
 							{
-								position2.AddNeighbour(position3);
-								position3.AddNeighbour(position2);
+								spot.AddNeighbour(otherSpot);
+								otherSpot.AddNeighbour(spot);
 							}
 						}
 					}
