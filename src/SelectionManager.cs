@@ -200,34 +200,34 @@ public class SelectionManager : MonoBehaviour
 		}
 		rect.width = sizeDelta.x;
 		rect.height = sizeDelta.y;
-		List<Agent> list = Game.instance.GetAgentsInRect(rect);
-		List<SelectableObject> list2 = new List<SelectableObject>();
+		List<Agent> agentsInRect = Game.instance.GetAgentsInRect(rect);
+		List<SelectableObject> objectsToSelect = new List<SelectableObject>();
 		// When any player unit is inside the box, orc units are dropped so a mixed box selects
 		// only the player's side; a box holding only orcs keeps them.
-		if (list.Find((Agent x) => x.faction == Factions.PLAYER) != null)
+		if (agentsInRect.Find((Agent x) => x.faction == Factions.PLAYER) != null)
 		{
-			list.RemoveAll((Agent x) => x.faction == Factions.ORCS);
+			agentsInRect.RemoveAll((Agent x) => x.faction == Factions.ORCS);
 		}
-		for (int i = 0; i < list.Count; i++)
+		for (int i = 0; i < agentsInRect.Count; i++)
 		{
-			SelectableObject selectableObject = list[i].selectableObject;
-			if (!list2.Contains(selectableObject))
+			SelectableObject selectableObject = agentsInRect[i].selectableObject;
+			if (!objectsToSelect.Contains(selectableObject))
 			{
-				list2.Add(selectableObject);
+				objectsToSelect.Add(selectableObject);
 			}
 		}
 		List<WorkerAgent> agentsInScreenRect = WorkerManager.instance.GetAgentsInScreenRect(rect);
-		foreach (WorkerAgent item in agentsInScreenRect)
+		foreach (WorkerAgent worker in agentsInScreenRect)
 		{
-			SelectableObject selectableObject2 = item.selectableObject;
-			if (!list2.Contains(selectableObject2))
+			SelectableObject workerSelectable = worker.selectableObject;
+			if (!objectsToSelect.Contains(workerSelectable))
 			{
-				list2.Add(selectableObject2);
+				objectsToSelect.Add(workerSelectable);
 			}
 		}
 		// Buildings are box-selected only when no unit or worker is inside the box, and only the
 		// first building found is taken.
-		if (list2.Count == 0)
+		if (objectsToSelect.Count == 0)
 		{
 			List<BaseBuilding> buildingsInScreenRect = Map.instance.GetBuildingsInScreenRect(rect);
 			if (buildingsInScreenRect.Count > 0)
@@ -236,31 +236,31 @@ public class SelectionManager : MonoBehaviour
 				{
 					ResetCellSelection();
 					ResetObjectSelection();
-					list2.Add(buildingsInScreenRect[0].GetComponent<SelectableObject>());
+					objectsToSelect.Add(buildingsInScreenRect[0].GetComponent<SelectableObject>());
 				}
 				else if (!m_selectedObjects[0].isUnit)
 				{
-					list2.Add(m_selectedObjects[0]);
+					objectsToSelect.Add(m_selectedObjects[0]);
 				}
 			}
 		}
 		foreach (SelectableObject lockSelectedObject in m_lockSelectedObjects)
 		{
-			if (lockSelectedObject != null && !list2.Contains(lockSelectedObject))
+			if (lockSelectedObject != null && !objectsToSelect.Contains(lockSelectedObject))
 			{
-				list2.Add(lockSelectedObject);
+				objectsToSelect.Add(lockSelectedObject);
 				Agent lockedAgent = lockSelectedObject.GetComponent<Agent>();
 				if (lockedAgent != null && lockedAgent.isWorker && !agentsInScreenRect.Contains((WorkerAgent)lockedAgent))
 				{
 					agentsInScreenRect.Add((WorkerAgent)lockedAgent);
 				}
-				else if (lockedAgent != null && !lockedAgent.isWorker && !list.Contains(lockedAgent))
+				else if (lockedAgent != null && !lockedAgent.isWorker && !agentsInRect.Contains(lockedAgent))
 				{
-					list.Add(lockedAgent);
+					agentsInRect.Add(lockedAgent);
 				}
 			}
 		}
-		UpdateAgentsAndWorkerSelection(list2, agentsInScreenRect, list);
+		UpdateAgentsAndWorkerSelection(objectsToSelect, agentsInScreenRect, agentsInRect);
 	}
 
 	/// <summary>
@@ -270,35 +270,35 @@ public class SelectionManager : MonoBehaviour
 	/// </summary>
 	private void UpdateAgentsAndWorkerSelection(List<SelectableObject> objects, List<WorkerAgent> workers, List<Agent> agents)
 	{
-		List<SelectableObject> list = new List<SelectableObject>();
-		List<SelectableObject> list2 = new List<SelectableObject>();
+		List<SelectableObject> objectsToAdd = new List<SelectableObject>();
+		List<SelectableObject> objectsToRemove = new List<SelectableObject>();
 		foreach (SelectableObject @object in objects)
 		{
 			// Both diff lists are collected first so that m_selectedObjects is not changed while
 			// it is being enumerated.
 			if (!m_selectedObjects.Contains(@object))
 			{
-				list.Add(@object);
+				objectsToAdd.Add(@object);
 			}
 		}
 		foreach (SelectableObject selectedObject in m_selectedObjects)
 		{
 			if (!objects.Contains(selectedObject))
 			{
-				list2.Add(selectedObject);
+				objectsToRemove.Add(selectedObject);
 			}
 		}
-		foreach (SelectableObject item in list)
+		foreach (SelectableObject addedObject in objectsToAdd)
 		{
-			item.ShowHighlight();
-			item.Select();
-			m_selectedObjects.Add(item);
+			addedObject.ShowHighlight();
+			addedObject.Select();
+			m_selectedObjects.Add(addedObject);
 		}
-		foreach (SelectableObject item2 in list2)
+		foreach (SelectableObject removedObject in objectsToRemove)
 		{
-			item2.HideHighlight();
-			item2.Deselect();
-			m_selectedObjects.Remove(item2);
+			removedObject.HideHighlight();
+			removedObject.Deselect();
+			m_selectedObjects.Remove(removedObject);
 		}
 		m_workers = workers;
 		m_agents = new List<Agent>(agents);
@@ -357,12 +357,12 @@ public class SelectionManager : MonoBehaviour
 	public void SelectUnits(List<Agent> agents)
 	{
 		ResetObjectSelection();
-		List<SelectableObject> list = new List<SelectableObject>();
+		List<SelectableObject> objectsToSelect = new List<SelectableObject>();
 		foreach (Agent agent in agents)
 		{
-			list.Add(agent.selectableObject);
+			objectsToSelect.Add(agent.selectableObject);
 		}
-		UpdateAgentsAndWorkerSelection(list, new List<WorkerAgent>(), agents);
+		UpdateAgentsAndWorkerSelection(objectsToSelect, new List<WorkerAgent>(), agents);
 	}
 
 	private void UpdateInput()
@@ -386,10 +386,10 @@ public class SelectionManager : MonoBehaviour
 			}
 			if ((bool)formation)
 			{
-				Vector3 vector = m_map.mousePositionForAgents - formation.position;
-				vector.y = 0f;
-				formation.forward = vector;
-				m_formationAim = vector;
+				Vector3 aim = m_map.mousePositionForAgents - formation.position;
+				aim.y = 0f;
+				formation.forward = aim;
+				m_formationAim = aim;
 				formation.ShowAgentsPosition();
 			}
 			m_lastMousePosForFormationAim = Input.mousePosition;
@@ -412,10 +412,10 @@ public class SelectionManager : MonoBehaviour
 			{
 				if (m_selectedObjects.Count == 1)
 				{
-					BaseBuilding component2 = m_selectedObjects[0].GetComponent<BaseBuilding>();
-					if ((bool)component2)
+					BaseBuilding selectedBuilding = m_selectedObjects[0].GetComponent<BaseBuilding>();
+					if ((bool)selectedBuilding)
 					{
-						component2.OnActionClick(m_map.mousePosition);
+						selectedBuilding.OnActionClick(m_map.mousePosition);
 					}
 				}
 			}
@@ -524,10 +524,10 @@ public class SelectionManager : MonoBehaviour
 								}
 								// The facing points from the agents' middle position toward the
 								// target, so the formation faces the way it is moving.
-								Vector3 vector = m_formationTarget - middle;
-								vector.y = 0f;
-								formation2.forward = vector;
-								m_formationAim = vector;
+								Vector3 aim = m_formationTarget - middle;
+								aim.y = 0f;
+								formation2.forward = aim;
+								m_formationAim = aim;
 							}
 							CompleteInput();
 						}
@@ -596,7 +596,7 @@ public class SelectionManager : MonoBehaviour
 	/// </summary>
 	private void CompleteInput()
 	{
-		bool key = Input.GetKey(KeyCode.LeftControl);
+		bool attackWhileMoving = Input.GetKey(KeyCode.LeftControl);
 		foreach (Agent agent in m_agents)
 		{
 			if (agent.onWallPath.pathSet)
@@ -619,14 +619,14 @@ public class SelectionManager : MonoBehaviour
 			{
 				agent.ResetEnemyObject();
 			}
-			agent.SetCondition(Conditions.CAN_ATTACK_WHILE_MOVING, key);
+			agent.SetCondition(Conditions.CAN_ATTACK_WHILE_MOVING, attackWhileMoving);
 		}
 		foreach (KeyValuePair<Formation, List<Agent>> newFormation in m_newFormations)
 		{
-			Formation key2 = newFormation.Key;
-			key2.InitAgents(newFormation.Value);
-			key2.AddNeedReachFormationCondition();
-			key2.aimDirection = m_formationAim;
+			Formation formation = newFormation.Key;
+			formation.InitAgents(newFormation.Value);
+			formation.AddNeedReachFormationCondition();
+			formation.aimDirection = m_formationAim;
 		}
 		m_newFormations.Clear();
 		m_completeInputWithMouseUp = false;
@@ -648,8 +648,8 @@ public class SelectionManager : MonoBehaviour
 	/// </summary>
 	private Dictionary<Formation, List<Agent>> GetNewFormations(Vector3 target, bool isWallStructure, bool clickOnEnemy, Agent selectedAgent, bool onlyNewFormation, bool completeInputWithMouseUp)
 	{
-		Dictionary<Formation, List<Agent>> dictionary = new Dictionary<Formation, List<Agent>>();
-		List<Agent> list = new List<Agent>();
+		Dictionary<Formation, List<Agent>> newFormations = new Dictionary<Formation, List<Agent>>();
+		List<Agent> agentsToOrder = new List<Agent>();
 		if (isWallStructure)
 		{
 			if (!OnWallPositionsManager.instance.pathPossible)
@@ -658,7 +658,7 @@ public class SelectionManager : MonoBehaviour
 				{
 					NotificationsGUI.instance.AddTargetsToNotification(NotificationType.SQUAD_CANT_REACH_DESTINATION, new List<GameObject> { m_agents[0].gameObject });
 				}
-				return dictionary;
+				return newFormations;
 			}
 			if (!OnWallPositionsManager.instance.haveSpace)
 			{
@@ -666,13 +666,13 @@ public class SelectionManager : MonoBehaviour
 				{
 					NotificationsGUI.instance.AddTargetsToNotification(NotificationType.NOT_ENOUGHT_SPACE_FOR_SQUAD_ON_WALL, new List<GameObject> { m_agents[0].gameObject });
 				}
-				return dictionary;
+				return newFormations;
 			}
 			// Wall positions are assigned only when committing, so a preview does not reserve
 			// them.
 			if (!completeInputWithMouseUp)
 			{
-				list = OnWallPositionsManager.instance.AssignPositions(m_agents);
+				agentsToOrder = OnWallPositionsManager.instance.AssignPositions(m_agents);
 			}
 		}
 		else
@@ -686,105 +686,105 @@ public class SelectionManager : MonoBehaviour
 					{
 						agent.SetFinalTargetPosition(null);
 					}
-					list.Add(agent);
+					agentsToOrder.Add(agent);
 				}
 			}
 		}
-		if (list.Count > 1)
+		if (agentsToOrder.Count > 1)
 		{
-			// The flag comes only from the first agent: it is true when that agent has a wall
+			// firstAgentOnWall comes only from the first agent: it is true when that agent has a wall
 			// position.
-			bool flag = true;
-			foreach (Agent item in list)
+			bool firstAgentOnWall = true;
+			foreach (Agent firstAgent in agentsToOrder)
 			{
-				if (item.haveOnWallPosition)
+				if (firstAgent.haveOnWallPosition)
 				{
 					break;
 				}
-				flag = false;
+				firstAgentOnWall = false;
 				break;
 			}
 			// Agents are grouped by wall zone, and key -1 stands for agents not on a wall.
-			Dictionary<int, List<Agent>> dictionary2 = new Dictionary<int, List<Agent>>();
-			foreach (Agent item2 in list)
+			Dictionary<int, List<Agent>> agentsByWallZone = new Dictionary<int, List<Agent>>();
+			foreach (Agent zoneAgent in agentsToOrder)
 			{
-				int num = -1;
-				if (item2.haveOnWallPosition)
+				int wallZoneId = -1;
+				if (zoneAgent.haveOnWallPosition)
 				{
-					num = item2.onWallPosition.wallZoneID;
+					wallZoneId = zoneAgent.onWallPosition.wallZoneID;
 				}
-				if (!dictionary2.ContainsKey(num))
+				if (!agentsByWallZone.ContainsKey(wallZoneId))
 				{
-					dictionary2.Add(num, new List<Agent>());
+					agentsByWallZone.Add(wallZoneId, new List<Agent>());
 				}
-				dictionary2[num].Add(item2);
+				agentsByWallZone[wallZoneId].Add(zoneAgent);
 			}
 			// Cases: 1 keeps an existing formation when possible, 2 is one wall zone on a wall
 			// order, 3 always makes a new formation, and 4 makes one formation per wall zone.
-			int num2 = -1;
-			if (dictionary2.Count == 1)
+			int formationCase = -1;
+			if (agentsByWallZone.Count == 1)
 			{
-				if (!isWallStructure && !flag)
+				if (!isWallStructure && !firstAgentOnWall)
 				{
-					num2 = 1;
+					formationCase = 1;
 				}
 				else if (isWallStructure)
 				{
-					num2 = 2;
+					formationCase = 2;
 				}
-				else if (!isWallStructure && flag)
+				else if (!isWallStructure && firstAgentOnWall)
 				{
-					num2 = 3;
+					formationCase = 3;
 				}
 			}
 			else if (isWallStructure)
 			{
-				num2 = 4;
+				formationCase = 4;
 			}
 			else
 			{
-				num2 = 3;
+				formationCase = 3;
 			}
 			if (isWallStructure)
 			{
 				target = OnWallPositionsManager.instance.GetClosestSelectedPosition(target).position;
 			}
-			Agent agent2 = null;
+			Agent targetEnemy = null;
 			// When attacking an enemy, every formation targets that enemy's position in place of
 			// the click point.
 			if (selectedAgent != null && FactionsHepler.IsEnemy(m_agents[0].faction, selectedAgent.faction))
 			{
-				agent2 = selectedAgent;
+				targetEnemy = selectedAgent;
 				target = selectedAgent.position;
 			}
 			Formation formation;
-			switch (num2)
+			switch (formationCase)
 			{
 			case 1:
-				formation = GetFormation(list, target, onlyNewFormation);
-				dictionary.Add(formation, list);
+				formation = GetFormation(agentsToOrder, target, onlyNewFormation);
+				newFormations.Add(formation, agentsToOrder);
 				break;
 			case 2:
-				formation = GetFormation(list, target, useNewFormation: true);
+				formation = GetFormation(agentsToOrder, target, useNewFormation: true);
 				formation.trySplitWhenAllAgentsHaveOnWallPath = true;
-				dictionary.Add(formation, list);
+				newFormations.Add(formation, agentsToOrder);
 				break;
 			case 3:
-				formation = GetFormation(list, target, useNewFormation: true);
-				dictionary.Add(formation, list);
+				formation = GetFormation(agentsToOrder, target, useNewFormation: true);
+				newFormations.Add(formation, agentsToOrder);
 				break;
 			case 4:
-				foreach (KeyValuePair<int, List<Agent>> item3 in dictionary2)
+				foreach (KeyValuePair<int, List<Agent>> wallZoneAgents in agentsByWallZone)
 				{
-					formation = GetFormation(item3.Value, target, useNewFormation: true);
+					formation = GetFormation(wallZoneAgents.Value, target, useNewFormation: true);
 					formation.trySplitWhenAllAgentsHaveOnWallPath = true;
-					dictionary.Add(formation, item3.Value);
+					newFormations.Add(formation, wallZoneAgents.Value);
 				}
 				break;
 			}
-			foreach (KeyValuePair<Formation, List<Agent>> item4 in dictionary)
+			foreach (KeyValuePair<Formation, List<Agent>> newFormation in newFormations)
 			{
-				item4.Key.SetTarget(agent2, target);
+				newFormation.Key.SetTarget(targetEnemy, target);
 			}
 			if (!completeInputWithMouseUp)
 			{
@@ -794,7 +794,7 @@ public class SelectionManager : MonoBehaviour
 				});
 			}
 		}
-		return dictionary;
+		return newFormations;
 	}
 
 	private void UpdateCursor()
@@ -861,16 +861,16 @@ public class SelectionManager : MonoBehaviour
 		{
 			return;
 		}
-		List<CharacterWallPosition> list = new List<CharacterWallPosition>();
+		List<CharacterWallPosition> targetWallPositions = new List<CharacterWallPosition>();
 		foreach (Agent agent in m_agents)
 		{
 			if (agent.HaveCondition(Conditions.HAVE_FINAL_TARGET_ON_WALL_POSITION))
 			{
-				list.Add(agent.finalTargetWallPosition);
+				targetWallPositions.Add(agent.finalTargetWallPosition);
 			}
 		}
 		OnWallPositionsManager.instance.UpdatePositionForShowWallPositions(baseBuilding);
-		OnWallPositionsManager.instance.ShowAllOnWallPositions(list, m_agents);
+		OnWallPositionsManager.instance.ShowAllOnWallPositions(targetWallPositions, m_agents);
 	}
 
 	/// <summary>
@@ -879,28 +879,28 @@ public class SelectionManager : MonoBehaviour
 	/// </summary>
 	private Formation GetFormation(List<Agent> agentsThatNeedFormation, Vector3 target, bool useNewFormation = false)
 	{
-		bool flag = true;
+		bool canReuseFormation = true;
 		Formation formation = agentsThatNeedFormation[0].formation;
 		if (useNewFormation)
 		{
-			flag = false;
+			canReuseFormation = false;
 		}
 		else if (formation == null || formation.agentsCount != agentsThatNeedFormation.Count)
 		{
-			flag = false;
+			canReuseFormation = false;
 		}
 		else
 		{
-			for (int num = 1; num < agentsThatNeedFormation.Count; num++)
+			for (int i = 1; i < agentsThatNeedFormation.Count; i++)
 			{
-				if (agentsThatNeedFormation[num].formation != formation)
+				if (agentsThatNeedFormation[i].formation != formation)
 				{
-					flag = false;
+					canReuseFormation = false;
 					break;
 				}
 			}
 		}
-		if (flag)
+		if (canReuseFormation)
 		{
 			return formation;
 		}
@@ -913,27 +913,27 @@ public class SelectionManager : MonoBehaviour
 		{
 			Agent agent = m_highlightedObject.GetComponent<Agent>();
 			List<SelectableObject> selObjects = new List<SelectableObject>();
-			List<Agent> list = new List<Agent>();
-			List<WorkerAgent> list2 = new List<WorkerAgent>();
+			List<Agent> agentsToSelect = new List<Agent>();
+			List<WorkerAgent> workersToSelect = new List<WorkerAgent>();
 			if (!agent.isWorker)
 			{
-				List<Agent> list3 = new List<Agent>();
-				list = Game.instance.GetAgentsInRect(new Rect(Vector2.zero, new Vector2(Screen.width, Screen.height)));
-				foreach (Agent item in list)
+				List<Agent> sameTypeAgents = new List<Agent>();
+				agentsToSelect = Game.instance.GetAgentsInRect(new Rect(Vector2.zero, new Vector2(Screen.width, Screen.height)));
+				foreach (Agent screenAgent in agentsToSelect)
 				{
-					if (item.agentType == agent.agentType)
+					if (screenAgent.agentType == agent.agentType)
 					{
-						selObjects.Add(item.selectableObject);
-						list3.Add(item);
+						selObjects.Add(screenAgent.selectableObject);
+						sameTypeAgents.Add(screenAgent);
 					}
 				}
-				list = list3;
+				agentsToSelect = sameTypeAgents;
 			}
 			else
 			{
 				WorkerAgent workerAgent = agent as WorkerAgent;
-				list2 = WorkerManager.instance.GetAgentsInScreenRect(new Rect(Vector2.zero, new Vector2(Screen.width, Screen.height)), workerAgent.currentWork);
-				list2.ForEach(delegate(WorkerAgent x)
+				workersToSelect = WorkerManager.instance.GetAgentsInScreenRect(new Rect(Vector2.zero, new Vector2(Screen.width, Screen.height)), workerAgent.currentWork);
+				workersToSelect.ForEach(delegate(WorkerAgent x)
 				{
 					selObjects.Add(x.GetComponent<SelectableObject>());
 				});
@@ -942,7 +942,7 @@ public class SelectionManager : MonoBehaviour
 			{
 				ResetCellSelection();
 				ResetObjectSelection();
-				UpdateAgentsAndWorkerSelection(selObjects, list2, list);
+				UpdateAgentsAndWorkerSelection(selObjects, workersToSelect, agentsToSelect);
 			}
 		}
 	}
@@ -959,9 +959,9 @@ public class SelectionManager : MonoBehaviour
 		};
 		m_agents.Sort(delegate(Agent x, Agent y)
 		{
-			int value = types.IndexOf(x.agentType);
-			int value2 = types.IndexOf(y.agentType);
-			return value.CompareTo(value2);
+			int xTypeIndex = types.IndexOf(x.agentType);
+			int yTypeIndex = types.IndexOf(y.agentType);
+			return xTypeIndex.CompareTo(yTypeIndex);
 		});
 	}
 
@@ -1007,11 +1007,11 @@ public class SelectionManager : MonoBehaviour
 		{
 			return;
 		}
-		Vector2 vector = m_startPoint;
-		Vector2 vector2 = (Vector2)Input.mousePosition - vector;
-		if (vector2.x < 0f)
+		Vector2 startPoint = m_startPoint;
+		Vector2 dragDelta = (Vector2)Input.mousePosition - startPoint;
+		if (dragDelta.x < 0f)
 		{
-			if (vector2.y >= 0f)
+			if (dragDelta.y >= 0f)
 			{
 				m_selectionSquare.pivot = new Vector2(1f, 0f);
 			}
@@ -1020,7 +1020,7 @@ public class SelectionManager : MonoBehaviour
 				m_selectionSquare.pivot = new Vector2(1f, 1f);
 			}
 		}
-		else if (vector2.y >= 0f)
+		else if (dragDelta.y >= 0f)
 		{
 			m_selectionSquare.pivot = new Vector2(0f, 0f);
 		}
@@ -1028,11 +1028,11 @@ public class SelectionManager : MonoBehaviour
 		{
 			m_selectionSquare.pivot = new Vector2(0f, 1f);
 		}
-		m_selectionSquare.position = vector;
-		m_selectionSquare.sizeDelta = new Vector2(Mathf.Abs(vector2.x), Mathf.Abs(vector2.y));
+		m_selectionSquare.position = startPoint;
+		m_selectionSquare.sizeDelta = new Vector2(Mathf.Abs(dragDelta.x), Mathf.Abs(dragDelta.y));
 		m_selectionSquareImage.pivot = m_selectionSquare.pivot;
-		m_selectionSquareImage.position = vector;
-		m_selectionSquareImage.sizeDelta = m_selectionSquare.transform.parent.InverseTransformVector(new Vector2(Mathf.Abs(vector2.x), Mathf.Abs(vector2.y)));
+		m_selectionSquareImage.position = startPoint;
+		m_selectionSquareImage.sizeDelta = m_selectionSquare.transform.parent.InverseTransformVector(new Vector2(Mathf.Abs(dragDelta.x), Mathf.Abs(dragDelta.y)));
 	}
 
 	private void UpdateFindSelectableObject()
@@ -1051,7 +1051,7 @@ public class SelectionManager : MonoBehaviour
 		RaycastHit[] hits = Physics.RaycastAll(ray, float.PositiveInfinity, mask);
 		// The loop body returns on its first pass, since GetFirstObject looks at every hit on its
 		// own.
-		for (int num = 0; num < hits.Length; num++)
+		for (int i = 0; i < hits.Length; i++)
 		{
 			SelectableObject firstObject = GetFirstObject(hits);
 			if (firstObject != null)
@@ -1088,8 +1088,8 @@ public class SelectionManager : MonoBehaviour
 
 	private void ShowHighlightedHpBar(bool val)
 	{
-		BaseBuilding component = m_highlightedObject.GetComponent<BaseBuilding>();
-		if (!(component != null) || component.isPlaced)
+		BaseBuilding highlightedBuilding = m_highlightedObject.GetComponent<BaseBuilding>();
+		if (!(highlightedBuilding != null) || highlightedBuilding.isPlaced)
 		{
 			if ((bool)m_highlightedObject.GetComponent<AliveObject>())
 			{
@@ -1100,21 +1100,21 @@ public class SelectionManager : MonoBehaviour
 
 	private SelectableObject GetFirstObject(RaycastHit[] hits)
 	{
-		List<SelectableObject> list = new List<SelectableObject>();
+		List<SelectableObject> hitObjects = new List<SelectableObject>();
 		for (int i = 0; i < hits.Length; i++)
 		{
 			SelectableObject componentInParent = hits[i].transform.GetComponentInParent<SelectableObject>();
-			if (componentInParent != null && !list.Contains(componentInParent))
+			if (componentInParent != null && !hitObjects.Contains(componentInParent))
 			{
-				list.Add(componentInParent);
+				hitObjects.Add(componentInParent);
 			}
 		}
 		// Units are sorted before non-units, so a unit in front of or behind a building wins the
 		// click.
-		list.Sort((SelectableObject x, SelectableObject y) => x.isUnit ? ((!y.isUnit) ? (-1) : 0) : (y.isUnit ? 1 : 0));
-		foreach (SelectableObject item in list)
+		hitObjects.Sort((SelectableObject x, SelectableObject y) => x.isUnit ? ((!y.isUnit) ? (-1) : 0) : (y.isUnit ? 1 : 0));
+		foreach (SelectableObject hitObject in hitObjects)
 		{
-			return item;
+			return hitObject;
 		}
 		return null;
 	}
@@ -1200,18 +1200,18 @@ public class SelectionManager : MonoBehaviour
 		obj.Select();
 		if (obj.isUnit)
 		{
-			Agent component = obj.GetComponent<Agent>();
-			if (component.isWorker)
+			Agent agent = obj.GetComponent<Agent>();
+			if (agent.isWorker)
 			{
 				m_agents = new List<Agent>();
 				m_workers = new List<WorkerAgent>();
-				m_workers.Add((WorkerAgent)component);
+				m_workers.Add((WorkerAgent)agent);
 			}
 			else
 			{
 				m_workers = new List<WorkerAgent>();
 				m_agents = new List<Agent>();
-				m_agents.Add(component);
+				m_agents.Add(agent);
 			}
 		}
 	}
