@@ -407,21 +407,21 @@ public class Tower : BaseBuilding
                     float towerConectedPosToBuildingDistance = Vector3.Distance(midTowerPos.position, closestPositionOfAnotherBuilding.position);
                     float distanceFound = -1.0f;
                     bool connectionExist = false;
-                    foreach(var midTowerPos2 in m_midTowerPositionsToConnectToWalls)
+                    foreach(var otherMidTowerPos in m_midTowerPositionsToConnectToWalls)
                     {
-                        if (midTowerPos == midTowerPos2)
+                        if (midTowerPos == otherMidTowerPos)
                             continue;
 
-                        foreach(var connection in midTowerPos2.connections)
+                        foreach(var connection in otherMidTowerPos.connections)
                         {
                             if(connection == closestPositionOfAnotherBuilding)
                             {
-                                distanceFound = Vector3.Distance(midTowerPos2.position, closestPositionOfAnotherBuilding.position);
+                                distanceFound = Vector3.Distance(otherMidTowerPos.position, closestPositionOfAnotherBuilding.position);
 
                                 if(distanceFound > towerConectedPosToBuildingDistance)
                                 {
-                                    midTowerPos2.RemoveConnection(closestPositionOfAnotherBuilding);
-                                    closestPositionOfAnotherBuilding.RemoveConnection(midTowerPos2);
+                                    otherMidTowerPos.RemoveConnection(closestPositionOfAnotherBuilding);
+                                    closestPositionOfAnotherBuilding.RemoveConnection(otherMidTowerPos);
                                 }
 
                                 connectionExist = true;
