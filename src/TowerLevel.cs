@@ -41,66 +41,66 @@ public class TowerLevel : BuildingLevel
 
     public void ShowRightDoor(bool flag)
     {
-        foreach (GameObject obj in m_rDoor)
+        foreach (GameObject doorPart in m_rDoor)
         {
-            SetElemActive(obj, flag);
+            SetElemActive(doorPart, flag);
         }
 
-        foreach (GameObject obj in m_rWall)
+        foreach (GameObject wallPart in m_rWall)
         {
-            SetElemActive(obj, !flag);
+            SetElemActive(wallPart, !flag);
         }
     }
 
     public void ShowLeftDoor(bool flag)
     {
-        foreach (GameObject obj in m_lDoor)
+        foreach (GameObject doorPart in m_lDoor)
         {
-            SetElemActive(obj, flag);
+            SetElemActive(doorPart, flag);
         }
 
-        foreach (GameObject obj in m_lWall)
+        foreach (GameObject wallPart in m_lWall)
         {
-            SetElemActive(obj, !flag);
+            SetElemActive(wallPart, !flag);
         }
     }
 
     public void ShowBackDoor(bool flag)
     {
-        foreach (GameObject obj in m_bDoor)
+        foreach (GameObject doorPart in m_bDoor)
         {
-            SetElemActive(obj, flag);
+            SetElemActive(doorPart, flag);
         }
 
-        foreach (GameObject obj in m_bWall)
+        foreach (GameObject wallPart in m_bWall)
         {
-            SetElemActive(obj, !flag);
+            SetElemActive(wallPart, !flag);
         }
     }
 
     public void ShowFrontDoor(bool flag)
     {
-        foreach (GameObject obj in m_fDoor)
+        foreach (GameObject doorPart in m_fDoor)
         {
-            SetElemActive(obj, flag);
+            SetElemActive(doorPart, flag);
         }
 
-        foreach (GameObject obj in m_fWall)
+        foreach (GameObject wallPart in m_fWall)
         {
-            SetElemActive(obj, !flag);
+            SetElemActive(wallPart, !flag);
         }
     }
 
     public void ShowGroundDoor(bool flag)
     {
-        foreach (GameObject obj in m_fDoorGround)
+        foreach (GameObject doorPart in m_fDoorGround)
         {
-            SetElemActive(obj, flag);
+            SetElemActive(doorPart, flag);
         }
 
-        foreach (GameObject obj in m_fWallGround)
+        foreach (GameObject wallPart in m_fWallGround)
         {
-            SetElemActive(obj, !flag);
+            SetElemActive(wallPart, !flag);
         }
     }
 
