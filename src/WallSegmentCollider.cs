@@ -40,9 +40,9 @@ public class WallSegmentCollider : CachedMonoBehaviour
     {
         get
         {
-            Vector3 vector = end.position - center.position;
-            vector.y = 0f;
-            return vector.normalized;
+            Vector3 centerToEnd = end.position - center.position;
+            centerToEnd.y = 0f;
+            return centerToEnd.normalized;
         }
     }
 
@@ -94,10 +94,10 @@ public class WallSegmentCollider : CachedMonoBehaviour
         if (!(colider == null))
         {
             _ = colider.bounds;
-            Vector3 vector = base.transform.lossyScale / 2f;
-            vector.x = 0.5f;
+            Vector3 halfExtents = base.transform.lossyScale / 2f;
+            halfExtents.x = 0.5f;
             RaycastHit hitInfo = default(RaycastHit);
-            m_collideWithBuilding = Physics.BoxCast(base.transform.position - m_aim.normalized * m_aim.magnitude, vector, base.transform.forward, out hitInfo, base.transform.rotation, base.transform.localScale.z, LayerMask.GetMask("only_building_collision"));
+            m_collideWithBuilding = Physics.BoxCast(base.transform.position - m_aim.normalized * m_aim.magnitude, halfExtents, base.transform.forward, out hitInfo, base.transform.rotation, base.transform.localScale.z, LayerMask.GetMask("only_building_collision"));
             // Hits on walls, towers or tower points do not count as building collisions.
             if (hitInfo.transform != null && ((bool)hitInfo.transform.GetComponentInParent<BaseWallSegment>() || (bool)hitInfo.transform.GetComponentInParent<Tower>() || (bool)hitInfo.transform.GetComponentInParent<TowerPoint>()))
             {
@@ -172,30 +172,30 @@ public class WallSegmentCollider : CachedMonoBehaviour
 
     public static List<WallSegmentCollider> GetWallSegmentColliders(Transform A)
     {
-        List<WallSegmentCollider> list = new List<WallSegmentCollider>();
+        List<WallSegmentCollider> segmentColliders = new List<WallSegmentCollider>();
         foreach (WallSegmentCollider segment in ALL_SEGMENT_COLLIDERS)
         {
             if (segment.HavePoint(A))
             {
-                list.Add(segment);
+                segmentColliders.Add(segment);
             }
         }
-        return list;
+        return segmentColliders;
     }
 
     public static List<WallSegmentCollider> GetWallSegmentCollidersFromSphereCast(Vector3 position)
     {
         // Casts a 1.25 radius sphere 10 units downward on the walls layer; hits without a
         // WallSegmentCollider add null entries.
-        RaycastHit[] array = Physics.SphereCastAll(position, 1.25f, new Vector3(0f, -1f, 0f), 10f, LayerMask.GetMask("walls"));
-        List<WallSegmentCollider> list = new List<WallSegmentCollider>();
-        RaycastHit[] array2 = array;
-        for (int i = 0; i < array2.Length; i++)
+        RaycastHit[] hits = Physics.SphereCastAll(position, 1.25f, new Vector3(0f, -1f, 0f), 10f, LayerMask.GetMask("walls"));
+        List<WallSegmentCollider> segmentColliders = new List<WallSegmentCollider>();
+        RaycastHit[] hitsToScan = hits;
+        for (int i = 0; i < hitsToScan.Length; i++)
         {
-            RaycastHit raycastHit = array2[i];
-            list.Add(raycastHit.collider.GetComponent<WallSegmentCollider>());
+            RaycastHit hit = hitsToScan[i];
+            segmentColliders.Add(hit.collider.GetComponent<WallSegmentCollider>());
         }
-        return list;
+        return segmentColliders;
     }
 
     public bool HaveWall()
