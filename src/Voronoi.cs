@@ -1251,6 +1251,8 @@ public class Voronoi : MonoBehaviour
         {
             FileStream file = File.Open(HandyFunctions.SavePath(saveName, VORONOI_SAVE_ENDING), FileMode.Open);
             System.Runtime.Serialization.Formatters.Binary.BinaryFormatter formatter = new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter();
+            // The binder allows only the save's own types in the stream; any other type makes Deserialize throw.
+            formatter.Binder = new VoronoiSaveBinder();
             m_save = formatter.Deserialize(file) as VoronoiSave;
             file.Close();
         }
@@ -1273,6 +1275,24 @@ public class Voronoi : MonoBehaviour
             {
                 site.AddPoint(pointsPairs[id], false);
             }
+        }
+    }
+
+    /// <summary>
+    /// Resolves only the type names a voronoi save holds and rejects everything else.
+    /// </summary>
+    private sealed class VoronoiSaveBinder : System.Runtime.Serialization.SerializationBinder
+    {
+        private static readonly System.Type[] s_saveTypes = { typeof(VoronoiSave), typeof(VoronoiPointSave), typeof(VoronoiSiteSave), typeof(Vector3Ser),
+            typeof(List<VoronoiPointSave>), typeof(List<VoronoiSiteSave>), typeof(List<int>) };
+
+        public override System.Type BindToType(string assemblyName, string typeName)
+        {
+            System.Type type = System.Type.GetType(typeName + ", " + assemblyName, false);
+            if (System.Array.IndexOf(s_saveTypes, type) >= 0)
+                return type;
+
+            throw new System.Runtime.Serialization.SerializationException("Unexpected type in voronoi save: " + typeName);
         }
     }
     #endregion
