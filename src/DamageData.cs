@@ -10,6 +10,7 @@ public class DamageData
     public Vector3 position;
     private Vector3 m_damageDir = new Vector3(0, 0, 0);
     private float m_damageModifier = 1;
+    private float m_pushForceModifier = 1;
     private DamageDataSO m_ddSO;
 
     public DamageData(float _damage)
@@ -47,9 +48,8 @@ public class DamageData
                 radiusModifier = radiusModifier * 0.5f + 0.5f;
             }
             
-            // Writes into the shared asset, so other hits using the same asset see the scaled
-            // force, and repeated calls keep shrinking it.
-            m_ddSO.basePushForce *= radiusModifier;
+            // Kept with this hit, so the shared asset's force stays as it is.
+            m_pushForceModifier = radiusModifier;
         }
 
     }
@@ -62,7 +62,7 @@ public class DamageData
     public Vector3 pushForce
     {
         // Zero until SetDamageDirrection is called.
-        get { return m_damageDir * m_ddSO.basePushForce;}
+        get { return m_damageDir * m_ddSO.basePushForce * m_pushForceModifier;}
     }
 
     public Vector3 damageDir
