@@ -137,7 +137,7 @@ public class GraphUpdater : GraphModifier
     }
     /// <summary>
     /// Tags are not changed here but in the next Update through a work item; with no changed nodes
-    /// it finishes at once.
+    /// it finishes once no update is left queued, as this updater's own may still be waiting.
     /// </summary>
     public override void OnGraphsPostUpdate() //GraphModifier
     {
@@ -147,7 +147,7 @@ public class GraphUpdater : GraphModifier
             {
                 m_canUpdateTags = true;
             }
-            else
+            else if (!AstarPath.active.IsAnyGraphUpdateQueued)
             {
                 UpdateCompleted();
             }

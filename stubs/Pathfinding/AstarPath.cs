@@ -93,6 +93,9 @@ public class AstarPath : VersionedMonoBehaviour
         m_graphUpdates.Add(ob);
     }
 
+    /// <summary>True while an update waits for its batch; a batch takes its updates off the queue before it applies them.</summary>
+    public bool IsAnyGraphUpdateQueued { get { return m_graphUpdates.Count > 0; } }
+
     public NNInfo GetNearest(Vector3 position, NNConstraint constraint)
     {
         if (constraint == null) constraint = NNConstraint.None;
