@@ -55,9 +55,8 @@ public class MiningResource : BaseResource
 	private void UpdateMeshUnderBuildng()
 	{
 		var bounds = m_collider.bounds;
-		// The collider's world bounds are shifted again by the transform position before the
-		// pathfinding graph in that area is rebuilt with physics checks.
-		bounds.center += transform.position;
+		// The collider's bounds are already in world space; the pathfinding graph in that area is
+		// rebuilt with physics checks.
 		Pathfinding.GraphUpdateObject guo = new Pathfinding.GraphUpdateObject(bounds);
 		guo.updatePhysics = true;
 		AstarPath.active.UpdateGraphs(guo);
