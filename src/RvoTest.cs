@@ -30,6 +30,7 @@ public class RvoTest : MonoBehaviour
     public bool m_debugFlag;
 
     private RVOController m_rvo;
+    [SerializeField]
     private RVOController m_staticRvo;
 
     public enum StateType
