@@ -68,9 +68,9 @@ public class TagChangerNoMono
 			{
 				overridedTagsCount[node]--;
 
-				// With one holder left the node gets the lowest tag seen, which may belong to a
-				// changer that already left.
-				if (overridedTagsCount[node] == 1)
+				// With one holder left the node gets the lowest tag seen, unless this changer held it:
+				// the one left then holds the higher tag, which the node already shows.
+				if (overridedTagsCount[node] == 1 && newTag != lowestOverridedTag[node])
 				{
 					node.Tag = lowestOverridedTag[node];
 				}
