@@ -10,11 +10,7 @@ public enum Language
     FR,
     DE,
     RU,
-    /// <summary>
-    /// PT takes RU's value, 6. The two compare equal and cannot be told apart at run time. TR then
-    /// continues at 7.
-    /// </summary>
-    PT = RU,
+    PT,
     TR,
     UA,
     PL,
