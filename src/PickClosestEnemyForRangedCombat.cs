@@ -75,9 +75,9 @@ public class PickClosestEnemyForRangedCombat : BaseTask
         {
             foreach (KeyValuePair<AliveObject, float> entry in targetDist.OrderBy(key => key.Value))
             {
-                // Set for every pick, including enemies out of range for an agent not placed on a
-                // wall.
-                agent.AddCondition(Conditions.ENEMY_IN_ATTACK_RADIUS);
+                // Set only when the pick is in range; a ground agent approaches one out of range first.
+                if (HandyFunctions.Distance2BetweenVector3(agent.position, entry.Key.position) < agent.attackRadius)
+                    agent.AddCondition(Conditions.ENEMY_IN_ATTACK_RADIUS);
                 target = entry.Key;
                 return;
             }
