@@ -270,7 +270,7 @@ public class EnemyBattalion
 
         // Escort lines use formationSize.x as both bounds, so each escort row is always
         // formationSize.x wide.
-        int enemyInLine = FindCountEnemyInLine(m_enemyCount, m_data.minSquadLineSize, m_data.maxSquadLineCount);
+        int enemyInLine = FindCountEnemyInLine(m_enemyCount, m_data.minSquadLineSize, m_data.maxSquadLineSize);
         int addEnemyInLine = FindCountEnemyInLine(m_addEnemyCount, m_data.formationSize.x, m_data.formationSize.x);
 
         int tmpEnemyCount = m_enemyCount;
@@ -484,7 +484,7 @@ public class EnemyBattalion
 
     public float GetHeight()
     {
-        if(m_data.canHaveFormation)
+        if(!m_data.canHaveFormation)
         {
             return GetLineHeight();
         }
