@@ -287,6 +287,21 @@ public class MilitaryTests : IDisposable
         Assert.Empty(Engine.LoggedErrors);
     }
 
+    // The developers' custom army (CreateEnemyGUI.Create): a line of six axemen stands in one squad three abreast and two
+    // rows deep, as its line data's size and row count shape it.
+    [Fact]
+    public void ACustomArmysAxemenStandInASquadShapedByTheirLineData()
+    {
+        GameStart.StartTown();
+        EnemyArmyData army = ScriptableObject.CreateInstance<EnemyArmyData>();
+        army.AddLine(AgentType.AXEMAN, AgentType.AXEMAN, 60, 1f);
+        EnemyManager.instance.SpawnEnemies(army);
+        Assert.True(GameStart.Until(() => Orcs().Count == 6, 100));
+        Transform helper = EnemyManager.instance.helperTransform;
+        Assert.Equal(new[] { 3, 3 }, Orcs().GroupBy(o => Mathf.RoundToInt(helper.InverseTransformPoint(o.targetPositionInArmy).z)).Select(r => r.Count()));
+        Assert.Empty(Engine.LoggedErrors);
+    }
+
     // The castle walled in: the ram stops outside the wall and batters it.
     [Fact]
     public void ABatteringRamTakesOnItsCrewRollsOnTheWalledCastleAndBattersTheWallFromOutside()
